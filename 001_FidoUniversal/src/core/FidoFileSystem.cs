@@ -1,0 +1,432 @@
+using System;
+using System.Linq;
+using TorneLor.io;
+using TorneLor.util;
+using FidoUniversal.jalroza;
+using FileSystem = GalviNia.io.FileSystem;
+
+namespace FidoUniversal.core
+{
+    /// <summary>
+    /// Resolves channel files under the domain's Tratta.dir root, as
+    /// pointID/measureID/measureID.DAchannel, with optional .rN revision and .zip suffixes.
+    /// </summary>
+    public class FidoFileSystem: IJalroZaFileSystem
+    {
+
+        public const string EXPORT_BASE_DIR = "Export";
+        public const string DAX_BASE_DIR = "Tratta.dir";
+
+        private string domainName;
+        private string daxFolderPath;
+
+        public FidoFileSystem(string domainName)
+        {
+            this.domainName = domainName;
+            // The root path is captured once here, so every later path is built from the same
+            // string.
+            daxFolderPath = GetDaxRootDirectory().Path;
+        }
+
+        public AFile GetExportRootDirectory() {
+            return new AFile(EXPORT_BASE_DIR, domainName);
+        }
+
+        public AFile GetDaxRootDirectory()
+        {
+            return new AFile(DAX_BASE_DIR, domainName);
+        }
+
+        public AFile GetExportDirectory(String dirName)
+        {
+            AFile root = GetExportRootDirectory();
+            AFile dir = new AFile(root, dirName);
+            dir.mkdirs();
+            return dir;
+        }
+
+        public AFile GetExportFile(String dirname, String filename)
+        {
+            AFile dir = GetExportDirectory(dirname);
+            AFile rv = new AFile(dir, filename);
+            return rv;
+        }
+
+        /// <summary>
+        /// Tries the compressed name first, then the plain one; if neither exists it returns the
+        /// compressed name, so callers that create a missing file get the .zip form.
+        /// </summary>
+        public virtual string getFilePath(int? pointID, int? measureID, int channelID, int? revision)
+        {
+            string path = getRawFilePath(pointID, measureID, channelID, revision, true);
+            string quest = path;
+            AFile f = new AFile(quest);
+            if (!f.exists())
+            {
+                quest = getRawFilePath(pointID, measureID, channelID, revision, false);
+                f = new AFile(quest);
+                if (!f.exists())
+                {
+                    quest = path;
+                }
+            }
+            return quest;
+        }
+
+        /**
+         * Percorsi per:  /pointID/measureID/measureID.DAchID(.rN)(.zip)
+         */
+        private String getRawFilePath(int? pointID, int? measureID, int channelID, int? revision, bool compressed)
+        {
+
+            // {1:D} and {2:D} apply to int?; a null pointID or measureID formats as an empty
+            // string, giving a path with an empty segment.
+            string fmt1 = compressed ? "{0}\\{1:D}\\{2:D}.DA{3:D}.zip"
+                : "{0}\\{1:D}\\{2:D}.DA{3:D}";
+            string fmt2 = compressed ? "{0}\\{1:D}\\{2:D}.DA{3:D}.r{4:D}.zip"
+                : "{0}\\{1:D}\\{2:D}.DA{3:D}.r{4:D}";
+
+            string quest = null;
+            if (!revision.HasValue)
+            {
+                quest = String.Format(fmt1, this.daxFolderPath, pointID,
+                        measureID, channelID);
+            }
+            else
+            {
+                quest = String.Format(fmt2, this.daxFolderPath, pointID,
+                        measureID, channelID, revision);
+            }
+
+            // When the path already uses forward slashes, replace the
+            // backslashes too
+            if (quest.Contains("/"))
+            {
+                quest = quest.Replace("\\", "/");
+            }
+
+            return quest;
+        }
+
+        /// <summary>
+        /// True only when both channel 1 and channel 2 exist for the measure; other channels are
+        /// not checked.
+        /// </summary>
+        public bool fileExist(int? rootID, int? measureID)
+        {
+
+            return (this.fileExist(rootID, measureID, 1))
+                && (this.fileExist(rootID, measureID, 2));
+
+        }
+
+        public bool fileExist(int? rootID, int? measureID, int channelID)
+        {
+
+            bool exist = false;
+            try
+            {
+                string quest = getFilePath(rootID, measureID, channelID);
+                AFile file = new AFile(quest);
+                // A directory with the file's name does not count, and any error while probing is
+                // read as absent.
+                exist = file.exists() && (!file.isDirectory());
+            }
+            catch (Exception e)
+            {
+                exist = false;
+            }
+
+            return exist;
+        }
+
+        public string getFilePath(int? rootID, int? measureID, int channelID)
+        {
+            string quest = this.getFilePath(rootID, measureID, channelID, null);
+            return quest;
+        }
+
+        public string getFolderPath()
+        {
+            return daxFolderPath;
+        }
+
+        /**
+         * Rinomina il file indicato in una copia di backup
+         */
+        public virtual bool deleteFile(String source)
+        {
+            bool quest = false;
+
+            AFile src = new AFile(source);
+            if (src.exists())
+            {
+                quest = false;
+                try
+                {
+                    source = src.AbsolutePath + "-deleted-"
+                            + DateFormatter.toLocaleDateTimeLog(DateTime.Now)
+                            + ".bak";
+                    AFile dst = new AFile(source);
+
+                    // Just in case exists a duplicated name
+                    int i = 1;
+                    // On a clash with an existing backup, tries names ending "d.1", "d.2" and so
+                    // on until one is free.
+                    while (dst.exists())
+                    {
+                        dst = new AFile(source + "d." + (i++));
+                    }
+
+                    quest = src.renameTo(dst);
+                }
+                catch (Exception e)
+                {
+                    quest = false;
+                }
+            }
+
+            src = null;
+            return quest;
+        }
+
+        /// <summary>
+        /// Unlike deleteFile, this removes the file with no backup; returns false when it is
+        /// missing or the delete fails.
+        /// </summary>
+        public virtual bool forcefullyDeleteFile(String source)
+        {
+            bool quest = false;
+
+            AFile src = new AFile(source);
+            if (src.exists())
+            {
+                quest = false;
+                try
+                {
+                    quest = src.delete();
+                }
+                catch (Exception e)
+                {
+                    quest = false;
+                }
+            }
+
+            src = null;
+            return quest;
+        }
+
+        public bool deleteMeasureFile(int? rootID, int? measureID, int channelID)
+        {
+
+            string quest;
+            string source;
+
+            quest = getFilePath(rootID, measureID, channelID);
+            source = quest;
+            return this.deleteFile(source);
+        }
+
+        public bool forcefullyDeleteMeasureFile(int? rootID, int? measureID, int channelID)
+        {
+
+            string quest;
+            string source;
+
+            quest = getFilePath(rootID, measureID, channelID);
+            source = quest;
+            return this.forcefullyDeleteFile(source);
+        }
+
+        public virtual string getRootDir(int? rootID)
+        {
+            string quest = String.Format("{0}\\{1:D}\\", daxFolderPath, rootID);
+            // Se il percorso usa gia' le barre, sostituisce anche le \\
+            if (quest.Contains("/"))
+            {
+                quest = quest.Replace("\\", "/");
+            }
+
+            return quest;
+
+        }
+
+        public void makeRootDir(int? rootID)
+        {
+
+            try
+            {
+                AFile dir = new AFile(getRootDir(rootID));
+                dir.mkdirs();
+            }
+            catch (Exception e)
+            {
+                // Any failure creating the folders is rethrown wrapped, with an empty message.
+                throw new Exception("", e);
+            }
+
+        }
+
+        /**
+         * Copia il file attuale in una delle posizioni d'archivio. La versione
+         * da archiviare è l'ultima. Ritorna true in caso di successo
+         */
+        public bool pushMeasure(int? pointID, int? measureID, int channelID)
+        {
+            int revision = this.getMeasureRevision(pointID, measureID, channelID);
+
+            // -1 means no current file, so there is nothing to archive.
+            bool quest = (revision != -1);
+
+            if (quest)
+            {
+                revision++;
+
+                string actualFile =
+                        this.getFilePath(pointID, measureID, channelID);
+
+                bool compressed = actualFile.ToLower().EndsWith(".zip", StringComparison.Ordinal);
+
+                string newFile = this.getRawFilePath(pointID, measureID,
+                        channelID, revision, compressed);
+
+                try
+                {
+                    AFile actFile = new AFile(actualFile);
+                    AFile newFileHandle = new AFile(newFile);
+                    quest = FileSystem.Instance.copy(actFile, newFileHandle);
+                }
+                catch (Exception e)
+                {
+                    quest = false;
+                }
+
+            }
+
+            return quest;
+
+        }
+
+        public bool popMeasure(int? pointID, int? measureID, int channelID)
+        {
+
+            int revision = this.getMeasureRevision(pointID, measureID, channelID);
+
+            bool quest = (revision > 0);
+
+            if (quest)
+            {
+
+                String actualFile =
+                      this.getFilePath(pointID, measureID, channelID);
+
+                bool compressed = actualFile.ToLower().EndsWith(".zip", StringComparison.Ordinal);
+
+                String newFile = this.getRawFilePath(pointID, measureID,
+                      channelID, revision, compressed);
+
+                try
+                {
+                    // The current file must be gone before the rename, or the rename onto its name
+                    // could fail; if the rename then fails the current data is already lost.
+                    this.forcefullyDeleteMeasureFile(pointID, measureID, channelID);
+                    AFile newFileHandle = new AFile(newFile);
+                    AFile actFileHandle = new AFile(actualFile);
+                    quest = newFileHandle.renameTo(actFileHandle);
+                }
+                catch (Exception e)
+                {
+                    quest = false;
+                }
+            }
+
+            return quest;
+        }
+
+        public bool clearMeasure(int? pointID, int? measureID, int channelID)
+        {
+
+            int revision = this.getMeasureRevision(pointID, measureID, channelID);
+
+            bool quest = (revision > 0);
+
+            if (quest)
+            {
+
+                String actualFile = this.getFilePath(pointID, measureID, channelID);
+
+                String masterFile = null;
+                String measureFile = null;
+
+                try
+                {
+                    // Walks down from the highest revision; each time a lower one exists, the one
+                    // held before is backed up, so measureFile ends as the lowest existing
+                    // revision.
+                    for (int i = revision; i >= 1; i--)
+                    {
+
+                        masterFile = this.getFilePath(pointID, measureID,
+                               channelID, i);
+                        AFile masterFileHandle = new AFile(masterFile);
+                        if (masterFileHandle.exists())
+                        {
+                            if (measureFile != null)
+                            {
+                                this.deleteFile(measureFile);
+                            }
+                            measureFile = masterFile;
+                        }
+                    }
+
+                    this.forcefullyDeleteMeasureFile(pointID, measureID, channelID);
+                    AFile measureFileHandle = new AFile(measureFile);
+                    AFile actFileHandle = new AFile(actualFile);
+                    quest = measureFileHandle.renameTo(actFileHandle);
+                }
+                catch (Exception e)
+                {
+                    quest = false;
+                }
+            }
+
+            return quest;
+        }
+
+        /**
+         * Obtain the last sample revision number, or -1 when there is no file for
+         * the measure
+         */
+        public int getMeasureRevision(int? pointID, int? measureID, int channelID)
+        {
+
+            if (!this.fileExist(pointID, measureID, channelID))
+            {
+                return -1;
+            }
+
+            bool quest = true;
+            int idx = 0;
+
+            do
+            {
+                idx++;
+                try
+                {
+                    AFile file = new AFile(
+                            this.getFilePath(pointID, measureID, channelID, idx));
+                    quest = file.exists();
+                }
+                catch (Exception e)
+                {
+                    quest = false;
+                }
+            } while (quest);
+
+            // idx is one past the last existing revision when the loop ends.
+            return --idx;
+        }
+
+    }
+
+}

@@ -1,0 +1,70 @@
+using System;
+
+using FidoUniversal.core.console;
+using FidoUniversal.core.exception;
+using FidoUniversal.core.operation.@event;
+using FidoUniversal.core.operation.listener;
+using FidoUniversal.core.operation.synchronization.synchro;
+using FidoUniversal.core.operation.synchronization.cloud;
+using FidoUniversal.core.operation.synchronization.server;
+using FidoUniversal.core.operation.synchronization.synchro;
+using FidoUniversal.domain;
+using FidoUniversal.domain.js;
+using FidoUniversal.utility.Tasks;
+using GalviNia;
+using GalviNia.io;
+using GalviNia.io.ethernet;
+using GalviNia.io.util;
+using GalviNia.logger;
+using GalviNia.utility;
+using GalviNia.message;
+using GalviNia.message.api;
+using GalviNia.message.id;
+using GalviNia.utility.tasks;
+using GalviNia.message.@event;
+using GalviNia.utility.service;
+
+namespace FidoUniversal.core.operation.message
+{
+	/// <summary>
+	/// Connects to a fixed endpoint and syncs users, then installations, with no domain name. It
+	/// always reports success, even when it cannot connect.
+	/// </summary>
+	public class ActivitySyncronization : MessageOperation<String>
+	{
+		public ActivitySyncronization(CoreContext context, FidoUniversal.jsLayer.Message message)
+			: base(context, message)
+		{
+
+		}
+
+		protected override bool doExecute(String data)
+		{
+            EthernetBridge ebri = connect();
+
+            if (ebri != null)
+            {
+                int step = 1;
+
+                SyncUsers sususers = new SyncUsers(context, ebri, null);
+                // Installations are synced only when users synced; both results are discarded.
+                bool useSync = step == 1 && sususers.execute();
+                SyncInstallations suii = new SyncInstallations(context, ebri, null);
+                bool activitySync = useSync && suii.execute();
+            }
+			return true;
+		}
+
+        private EthernetBridge connect()
+        {
+            // Waits up to 5000 for the connection; returns null when it fails.
+            EthernetIO ethernet = new EthernetIO(new GalviNia.logger.Logger("ActivitySyncronization"));
+            
+            if (ethernet.connect("203.0.113.1:40003", 5000))
+            {
+                return new EthernetBridge(ethernet);
+            }
+            return null;
+        }
+	}
+}

@@ -1,0 +1,10 @@
+namespace GalviNia
+{
+	/// <summary>
+	/// A unit of work that is run through execute.
+	/// </summary>
+	public interface ICommand
+	{
+		void execute();
+	}
+}

@@ -1,0 +1,10 @@
+namespace GalviNia.action
+{
+	/// <summary>
+	/// Handles an incoming response.
+	/// </summary>
+	public interface IResponse
+	{
+		void takeResponse();
+	}
+}

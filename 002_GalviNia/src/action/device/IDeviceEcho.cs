@@ -1,0 +1,13 @@
+namespace GalviNia.action.device
+{
+	using GalviNia.io;
+	using GalviNia.logger;
+
+	/// <summary>
+	/// Handles a device echo response over a bridge of type B.
+	/// </summary>
+	public interface IDeviceEcho<B> where B : IDeviceBridge
+	{
+		void takeResponse(B bridge, Logger logger);
+	}
+}
