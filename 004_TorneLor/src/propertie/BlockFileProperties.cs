@@ -65,7 +65,7 @@ namespace TorneLor.propertie
             FileReader props_reader = new FileReader(fileProperty.Path, null, filter, null);
             props_reader.execute();
 
-            IList<string> propertyLines = props_reader.ListRows;
+            IList<string> propertyLines = props_reader.ListRows?.Cast<string>().ToList();
             if (propertyLines != null || propertyLines.Count > 0)
             {
                 result = true;

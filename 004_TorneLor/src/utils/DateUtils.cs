@@ -1,14 +1,14 @@
 using System;
 using DateTime = System.DateTime;
 
-namespace TorneLor.utils
+namespace TorneLor.utility
 {
 	/// <summary>
 	/// Class DateUtils
 	///
 	/// 
 	/// </summary>
-public sealed class DateUtils
+public static partial class DateUtility
 {
 public static string formatDateTimeMillisecond(DateTime value)
 {

@@ -1,14 +1,14 @@
 using System;
-using TorneLor.utility;
+using TorneLor.utils;
 
-namespace TorneLor.utils
+namespace TorneLor.utility
 {
 	/// <summary>
 	/// Class MathUtils
 	///
 	/// 
 	/// </summary>
-public class MathUtils
+public partial class MathUtility
 {
 	public static long getLongHex(string hex, int index, int length, bool isByte)
 	{

@@ -39,7 +39,7 @@ namespace TorneLor.utils
         }
         else if (value is DateTime)
         {
-            value = DateUtils.formatSmartDate((DateTime)value);
+            value = DateUtility.formatSmartDate((DateTime)value);
         }
         else if (value is ICollection)
         {

@@ -1,14 +1,42 @@
 using System.Collections;
 using System.Collections.Generic;
 
-namespace GalviNia.utility
+namespace TorneLor.utility
 {
 	/// <summary>
 	/// Marker interface so that the helper extensions below apply only to dictionaries declared
 	/// with this type.
 	/// </summary>
-	public interface HashMap<K, V> : IDictionary<K, V>
+	public interface IMap<K, V> : IDictionary<K, V>
 	{
+	}
+}
+
+namespace GalviNia.utility
+{
+	/// <summary>
+	/// Java-style hash map: reading a missing key gives the default value (null) instead of throwing.
+	/// </summary>
+	public class HashMap<K, V> : Dictionary<K, V>, TorneLor.utility.IMap<K, V>
+	{
+		public new V this[K key]
+		{
+			get { V value; TryGetValue(key, out value); return value; }
+			set { base[key] = value; }
+		}
+
+		V IDictionary<K, V>.this[K key]
+		{
+			get { return this[key]; }
+			set { this[key] = value; }
+		}
+
+		public void Add(KeyValuePair<K, V> entry)
+		{
+			Add(entry.Key, entry.Value);
+		}
+
+		public bool Empty { get { return Count == 0; } }
 	}
 }
 

@@ -1,0 +1,45 @@
+namespace TorneLor.domain
+{
+	using TorneLor.propertie;
+
+	/// <summary>
+	/// Shared mail profiles read from a properties file, each key under "Smtp.&lt;identifier&gt;.".
+	/// </summary>
+	public class SmtpParameters : FileProperties
+	{
+		public SmtpParameters(string resource) : base(resource, false)
+		{
+		}
+
+		private string key(string identifier, string name)
+		{
+			return "Smtp." + identifier + "." + name;
+		}
+
+		public virtual string getHostname(string identifier) { return getStringKey(key(identifier, "Hostname"), (string)null); }
+
+		public virtual string getUsername(string identifier) { return getStringKey(key(identifier, "Username"), (string)null); }
+
+		public virtual string getPassword(string identifier) { return getStringKey(key(identifier, "Password"), (string)null); }
+
+		public virtual string getSender(string identifier) { return getStringKey(key(identifier, "Sender"), (string)null); }
+
+		public virtual string getReceiversA(string identifier) { return getStringKey(key(identifier, "ReceiversA"), (string)null); }
+
+		public virtual string getReceiversCc(string identifier) { return getStringKey(key(identifier, "ReceiversCc"), (string)null); }
+
+		public virtual string getAlertPrefix(string identifier) { return getStringKey(key(identifier, "AlertPrefix"), (string)null); }
+
+		public virtual string getMonitorPrefix(string identifier) { return getStringKey(key(identifier, "MonitorPrefix"), (string)null); }
+
+		public virtual string getReviewPrefix(string identifier) { return getStringKey(key(identifier, "ReviewPrefix"), (string)null); }
+
+		public virtual string getStatusPrefix(string identifier) { return getStringKey(key(identifier, "StatusPrefix"), (string)null); }
+
+		public virtual bool isActive(string identifier) { return getBooleanKey(key(identifier, "Active"), false); }
+
+		public virtual bool isAuthentication(string identifier) { return getBooleanKey(key(identifier, "UseAuthentication"), false); }
+
+		public virtual bool isSendPowerSms(string identifier) { return getBooleanKey(key(identifier, "SendPowerSms"), false); }
+	}
+}
