@@ -8,7 +8,6 @@ using GalviNia.utility;
 namespace GalviNia.encode
 {
 
-	using IMessageEncoder = GalviNia.encode.annotation.IMessageEncoder;
 
 	/// <summary>
 	/// Top-level encoder: brackets one whole message with start/end calls on the context, using the

@@ -1,4 +1,3 @@
-using TorneLor.exception;
 using TorneLor.utility;
 using TorneLor.io;
 using System;

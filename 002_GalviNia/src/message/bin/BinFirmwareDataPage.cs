@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GalviNia.annotation;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.bin

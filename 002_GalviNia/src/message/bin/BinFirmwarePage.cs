@@ -1,4 +1,3 @@
-using GalviNia.annotation;
 using GalviNia.encode.annotation;
 using GalviNia.message.factory;
 

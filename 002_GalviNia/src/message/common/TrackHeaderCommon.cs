@@ -1,7 +1,4 @@
 using GalviNia.encode.annotation;
-using GalviNia.message.bean;
-using GalviNia.message.track;
-using GalviNia.message.track.pressure;
 
 namespace GalviNia.message.common{
 	/// <summary>

@@ -1,6 +1,5 @@
 using GalviNia.message;
 using GalviNia.message.id;
-using GalviNia.encode.parser;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.common

@@ -5,7 +5,6 @@ namespace GalviNia.message.sms {
 	using IVariableEncoder = GalviNia.encode.annotation.IVariableEncoder;
 	using IChecksumEncoder = GalviNia.encode.annotation.IChecksumEncoder;
 	using IClassEncoder = GalviNia.encode.annotation.IClassEncoder;
-	using ChecksumAlgorithm = GalviNia.crc.ChecksumAlgorithm;
 	using CRC32 = GalviNia.crc.CRC32;
 	using SmsMessageFactory = GalviNia.message.factory.SmsMessageFactory;
 	

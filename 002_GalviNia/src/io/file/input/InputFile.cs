@@ -1,6 +1,5 @@
 using TorneLor.io;
 using TorneLor.util;
-using PCLStorage;
 
 namespace GalviNia.io.file.input
 {

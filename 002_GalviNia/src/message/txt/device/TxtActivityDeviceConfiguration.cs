@@ -1,7 +1,6 @@
 using GalviNia.encode.annotation;
 using GalviNia.message.id;
 using GalviNia.message.mask;
-using GalviNia.message.wrapper;
 
 namespace GalviNia.message.txt.device
 {
