@@ -20,6 +20,7 @@ namespace GalviNia
 			/// </summary>
 			public class TxtActivity : TxtMessage
 			{
+				public const int REVIEW_STATUS_COMPLETED = IActivityStatus.ACTIVITY_STATUS_SUCCESS;
 
 				/// <summary>
 				/// ID of the device activity

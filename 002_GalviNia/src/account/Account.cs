@@ -11,6 +11,9 @@ namespace GalviNia.account
 	/// </summary>
 	public abstract class Account
 	{
+		public const int STATE_UNDEFINED = 0;
+		public const int STATE_DEFINED = 1;
+
 		[IEncoder(Order = 1)]
 		private int? accountID;
 		[IEncoder(Order = 2)]

@@ -5,6 +5,7 @@ using GalviNia.io;
 using GalviNia.logger;
 using GalviNia.message.bin;
 using GalviNia.utility;
+using StringUtility = GalviNia.utility.StringUtility;
 
 namespace GalviNia.device
 {

@@ -335,6 +335,12 @@ namespace GalviNia.encode
 			logger.exception(ex);
 		}
 
+		public virtual void exception(Property property, Exception ex)
+		{
+			logger.error(string.Format("ERRORS PROCESSING PROPERTY \"{0}\"", property), property);
+			logger.exception(ex);
+		}
+
 		private string getInstanceName(Variable variable)
 		{
 			if (variable == null || variable.Instance == null)
@@ -452,7 +458,7 @@ namespace GalviNia.encode
 
 		public string logTime()
 		{
-			return StringUtility.formatCollection(list, ",");
+			return TorneLor.utility.StringUtility.formatCollection(list, ",");
 		}
 
 		private class ExecuteGetter : ExecuteXetter

@@ -2,7 +2,6 @@ using GalviNia.logger;
 using GalviNia.utility;
 using System;
 using System.Collections.Generic;
-using TorneLor.utility;
 
 namespace GalviNia.encode
 {
@@ -10,7 +9,7 @@ namespace GalviNia.encode
     /// Node in the encoder tree. Each node holds one Property, and its ordered children describe
     /// the nested type.
     /// </summary>
-    public abstract class Encoder
+    public abstract partial class Encoder
     {
         private IList<Encoder> listChildren;
         private Property property;
@@ -86,20 +85,6 @@ namespace GalviNia.encode
                 Encoder encoder = encoders.Current;
                 encoder.executeProcess(factory, context);
             }
-        }
-
-        public override string ToString()
-        {
-            AStringBuilder toString = new AStringBuilder();
-            if (property != null)
-            {
-                toString.Append(property);
-            }
-            if (listChildren != null && listChildren.Count != 0)
-            {
-                toString.Append(" ").Append(listChildren);
-            }
-            return toString.ToString();
         }
 
         /// <summary>

@@ -82,6 +82,7 @@ namespace GalviNia.gateway
             else
             {
                 var instance = new GatewayInstance<D, C>(null, null, this, device);
+                System.Threading.Tasks.Task.Factory.StartNew(instance.run, System.Threading.Tasks.TaskCreationOptions.LongRunning);
             }
         }
 
@@ -182,7 +183,7 @@ namespace GalviNia.gateway
             }
         }
 
-        public abstract string Hello { get; }
+        public abstract override string Hello { get; }
     }
 
 }

@@ -5,6 +5,7 @@ using GalviNia.logger;
 using GalviNia.utility;
 using TorneLor.utility;
 using GalviNia.account;
+using StringUtility = GalviNia.utility.StringUtility;
 
 namespace GalviNia.io {
     internal abstract class CaseTemplate 

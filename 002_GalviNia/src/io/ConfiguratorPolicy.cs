@@ -8,6 +8,7 @@ using GalviNia.message.common;
 using GalviNia.message.id;
 using GalviNia.utility;
 using TorneLor.utility;
+using StringUtility = GalviNia.utility.StringUtility;
 
 namespace GalviNia.io
 {

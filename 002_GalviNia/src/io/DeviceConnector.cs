@@ -58,6 +58,7 @@ namespace GalviNia.io
 
 			public virtual void execute()
 			{
+				System.Threading.Tasks.Task.Factory.StartNew(run, System.Threading.Tasks.TaskCreationOptions.LongRunning);
 			}
 
 			public bool Working

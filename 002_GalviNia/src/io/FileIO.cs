@@ -11,7 +11,7 @@ using TorneLor.io;
 using TorneLor.matcher;
 using TorneLor.util;
 using TorneLor.utility;
-using PCLStorage;
+using StringUtility = GalviNia.utility.StringUtility;
 
 namespace GalviNia.io
 {

@@ -191,6 +191,15 @@ namespace GalviNia.io
             device = account;
         }
 
+        /**
+         * Connects the channel to the device the connection names. The base has no way to dial:
+         * its channel is connected before the bridge is made, so it answers whether it is open.
+         */
+        public virtual bool connect(DeviceConnection connection)
+        {
+            return Open;
+        }
+
         public virtual bool fastTake(int maxTime)
         {
             return communication.fastTake(maxTime);
@@ -212,7 +221,7 @@ namespace GalviNia.io
          */
         public BridgeStatistics Statistics
         {
-            get;
+            get { return statistics; }
         }
 
 		/**

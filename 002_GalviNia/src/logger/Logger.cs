@@ -9,6 +9,7 @@ using GalviNia.message.tcp;
 using GalviNia.service;
 using GalviNia.utility;
 using TorneLor.utility;
+using StringUtility = GalviNia.utility.StringUtility;
 
 namespace GalviNia.logger
 {

@@ -4,6 +4,7 @@ using GalviNia.utility;
 using TorneLor.io;
 using TorneLor.utility;
 using System;
+using StringUtility = GalviNia.utility.StringUtility;
 
 namespace GalviNia.logger {
 

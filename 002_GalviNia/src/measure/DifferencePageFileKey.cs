@@ -5,6 +5,7 @@ using GalviNia.message.bin;
 using GalviNia.utility;
 using System;
 using System.Collections.Generic;
+using StringUtility = GalviNia.utility.StringUtility;
 
 namespace GalviNia.measure
 {

@@ -25,6 +25,7 @@ namespace GalviNia.measure
 	using CompareUtility = TorneLor.utility.CompareUtility;
 	using FileSystemUtil = TorneLor.util.FileSystemUtility;
 	using DigestorMD5 = TorneLor.util.DigestorMD5;
+	using StringUtility = GalviNia.utility.StringUtility;
 
 
 	/// <summary>

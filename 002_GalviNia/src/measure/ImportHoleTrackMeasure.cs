@@ -12,6 +12,7 @@ using TorneLor.utility;
 namespace GalviNia.measure
 {
 	using DateTimeHelperClass = TorneLor.utility.DateTimeHelperClass;
+	using StringUtility = GalviNia.utility.StringUtility;
 
 
 	public class ImportHoleTrackMeasure

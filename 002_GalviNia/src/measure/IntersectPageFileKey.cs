@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using TorneLor.utility;
 using GalviNia.logger;
 using GalviNia.utility;
+using StringUtility = GalviNia.utility.StringUtility;
 
 namespace GalviNia.measure
 {

@@ -3,6 +3,7 @@ using TorneLor.io;
 using System;
 using GalviNia.message.bin;
 using GalviNia.utility;
+using StringUtility = GalviNia.utility.StringUtility;
 
 namespace GalviNia.measure
 {

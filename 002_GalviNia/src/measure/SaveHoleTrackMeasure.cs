@@ -1,4 +1,3 @@
-using TorneLor.exception;
 using TorneLor.io;
 using TorneLor.matcher;
 using TorneLor.util;

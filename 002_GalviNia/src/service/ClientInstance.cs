@@ -7,14 +7,12 @@ using GalviNia.io.ethernet;
 using GalviNia.logger;
 using GalviNia.message.tcp;
 using GalviNia.service;
-using GalviNia.service.forms._module;
-using GalviNia.task;
 using GalviNia.utility;
+using StringUtility = GalviNia.utility.StringUtility;
 using System;
 using Sockets.Plugin.Abstractions;
 using TorneLor.util;
 using GalviNia.message;
-using GalviNia.message.gsc;
 using GalviNia.message.bin;
 
 namespace GalviNia.service

@@ -1,11 +1,7 @@
-using TorneLor.id;
 using GalviNia.io.ethernet;
 using GalviNia.logger;
 using GalviNia.message;
 using GalviNia.message.bin;
-using GalviNia.message.gsc;
-using GalviNia.service.forms._module;
-using GalviNia.task.form;
 using Sockets.Plugin.Abstractions;
 using System;
 using GalviNia.message.tcp;

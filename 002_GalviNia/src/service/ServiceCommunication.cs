@@ -1,14 +1,10 @@
-using TorneLor.id;
 using GalviNia.action;
 using GalviNia.io;
 using GalviNia.io.ethernet;
 using GalviNia.logger;
 using GalviNia.message;
 using GalviNia.message.bin;
-using GalviNia.message.gsc;
 using GalviNia.service;
-using GalviNia.service.forms._module;
-using GalviNia.task;
 using GalviNia.utility;
 using System;
 using System.Collections.Concurrent;
@@ -84,6 +80,7 @@ namespace GalviNia.service
                     int? requestID = genRequestID();
                     clientInstance = newClientInstance(requestID, client);
                     listClients[requestID] = clientInstance;
+                    System.Threading.Tasks.Task.Factory.StartNew(clientInstance.run, System.Threading.Tasks.TaskCreationOptions.LongRunning);
                 }
                 else
                 {

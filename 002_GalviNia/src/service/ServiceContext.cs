@@ -2,9 +2,8 @@ using TorneLor.utility;
 using GalviNia.io;
 using GalviNia.message;
 using GalviNia.service;
-using GalviNia.service.forms._module;
-using GalviNia.task;
 using GalviNia.utility;
+using StringUtility = GalviNia.utility.StringUtility;
 using System;
 
 namespace GalviNia.service

@@ -1,6 +1,5 @@
 using System;
 using Sockets.Plugin;
-using Sockets.Plugin.Abstractions;
 
 namespace GalviNia.utility
 {

@@ -1,5 +1,6 @@
 namespace TorneLor.domain
 {
+	using System.Collections.Generic;
 	using TorneLor.propertie;
 
 	/// <summary>
@@ -24,9 +25,9 @@ namespace TorneLor.domain
 
 		public virtual string getSender(string identifier) { return getStringKey(key(identifier, "Sender"), (string)null); }
 
-		public virtual string getReceiversA(string identifier) { return getStringKey(key(identifier, "ReceiversA"), (string)null); }
+		public virtual IList<string> getReceiversA(string identifier) { return getStringListKey(key(identifier, "ReceiversA")); }
 
-		public virtual string getReceiversCc(string identifier) { return getStringKey(key(identifier, "ReceiversCc"), (string)null); }
+		public virtual IList<string> getReceiversCc(string identifier) { return getStringListKey(key(identifier, "ReceiversCc")); }
 
 		public virtual string getAlertPrefix(string identifier) { return getStringKey(key(identifier, "AlertPrefix"), (string)null); }
 

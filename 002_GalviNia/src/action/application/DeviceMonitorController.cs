@@ -306,7 +306,7 @@ namespace GalviNia.action.application
 			EthernetBridge ethernet = application.Ethernet;
 			while (ethernet.Open)
 			{
-				BinHeader response = ethernet.takeBinMessage<BinMessage>();
+				BinHeader response = ethernet.takeBinMessage<BinMessage>(null);
 				if (response != null && response.RequestID != null && response.OperationID != null)
 				{
 					IBinHeaderListener requestListener = null;

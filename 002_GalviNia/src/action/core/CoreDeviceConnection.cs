@@ -11,7 +11,6 @@ using GalviNia.message.common;
 using GalviNia.message.mask;
 using GalviNia.message.tcp;
 using GalviNia.message.txt;
-using GalviNia.message.ws;
 using TorneLor.utility;
 
 namespace GalviNia.action.core

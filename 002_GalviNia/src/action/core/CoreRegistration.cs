@@ -2,7 +2,6 @@ using System;
 
 using GalviNia.account;
 using GalviNia.core;
-using GalviNia.error;
 using GalviNia.io.ethernet;
 using GalviNia.logger;
 using GalviNia.message.bin;

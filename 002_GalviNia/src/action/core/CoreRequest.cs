@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using GalviNia.account;
 using GalviNia.core;
-using GalviNia.error;
 using GalviNia.logger;
 using GalviNia.message.bin;
 using GalviNia.message.mask;

@@ -1,6 +1,5 @@
 using GalviNia.account;
 using GalviNia.core;
-using GalviNia.error;
 using GalviNia.logger;
 using GalviNia.message.tcp;
 using GalviNia.service;

@@ -13,6 +13,7 @@ using GalviNia.message.mask;
 using GalviNia.message.txt;
 using GalviNia.service;
 using GalviNia.utility;
+using StringUtility = GalviNia.utility.StringUtility;
 using GalviNia.vector;
 
 namespace GalviNia.action.core

@@ -10,6 +10,7 @@ using GalviNia.message;
 using GalviNia.message.id;
 using GalviNia.message.tcp;
 using PCLStorage;
+using FileSystem = GalviNia.io.FileSystem;
 
 namespace GalviNia.action.core
 {

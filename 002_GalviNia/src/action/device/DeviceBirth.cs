@@ -8,7 +8,6 @@ using GalviNia.message.bin;
 using GalviNia.message.id;
 using GalviNia.message.status;
 using GalviNia.utility;
-using GalviNia.exception;
 
 namespace GalviNia.action.device
 {

@@ -7,9 +7,6 @@ using GalviNia.io;
 using GalviNia.logger;
 using GalviNia.message.bin;
 using GalviNia.message.id;
-using GalviNia.server;
-using GalviNia.service.provider;
-using GalviNia.utility.firmware;
 using GalviNia.device.context;
 
 namespace GalviNia.action.device

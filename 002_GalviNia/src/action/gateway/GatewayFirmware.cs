@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TorneLor.exception;
 using TorneLor.io;
 using TorneLor.util;
 using TorneLor.utility;
 using GalviNia.device;
-using GalviNia.exception;
 using GalviNia.gateway;
 using GalviNia.io;
 using GalviNia.message.bin;

@@ -1,6 +1,5 @@
 using GalviNia.account;
 using GalviNia.device;
-using GalviNia.exception;
 using GalviNia.gateway;
 using GalviNia.io;
 using GalviNia.logger;

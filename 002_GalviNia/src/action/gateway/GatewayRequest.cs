@@ -1,5 +1,4 @@
 using GalviNia.device;
-using GalviNia.exception;
 using GalviNia.gateway;
 using GalviNia.io;
 using GalviNia.logger;

@@ -1,5 +1,4 @@
 using GalviNia.device;
-using GalviNia.exception;
 using GalviNia.gateway;
 using GalviNia.io;
 using GalviNia.logger;
@@ -63,7 +62,7 @@ namespace GalviNia.action.gateway
             // A transparent instance answers the device directly over TCP; otherwise the reply
             // goes through the core server. Both paths send the same message type and header, and
             // the bool result from the bridge is passed straight back.
-            return Instance.Transparent ? io.replyTcpRequest<TcpHeader>(messageType, response) : io.replyCoreRequest<TcpHeader>(messageType, response);
+            return Instance.Transparent ? io.replyTcpRequest(messageType, response) : io.replyCoreRequest<TcpHeader>(messageType, response);
         }
 
     }

@@ -1,19 +1,14 @@
 using System;
-using TorneLor.action;
-using TorneLor.exception;
 using TorneLor.utility;
 using GalviNia.service;
-using GalviNia.action.service;
 using GalviNia.device;
 using GalviNia.device.context;
 using GalviNia.gateway;
 using GalviNia.io;
-using GalviNia.io.instance;
 using GalviNia.logger;
 using GalviNia.message.bin;
 using GalviNia.message.id;
 using GalviNia.message.tcp;
-using GalviNia.storage.descriptor;
 using GalviNia.utility;
 
 namespace GalviNia.action.gateway

@@ -12,6 +12,7 @@ using GalviNia.message.id;
 using GalviNia.message.tcp;
 using GalviNia.service;
 using GalviNia.utility;
+using StringUtility = GalviNia.utility.StringUtility;
 
 namespace GalviNia.action.gateway
 {
@@ -821,7 +822,7 @@ namespace GalviNia.action.gateway
                     _ = ipageTrack.Current;
 
                     int pageType = PageTrack.PageType.Value;
-                    IEnumerator<int?> imt = PageTrack.MeasureTypes.GetEnumerator();
+                    IEnumerator<int?> imt = ((IEnumerable<int?>)PageTrack.MeasureTypes).GetEnumerator();
 
                     while (DeviceReady & goNext && imt.MoveNext())
                     {

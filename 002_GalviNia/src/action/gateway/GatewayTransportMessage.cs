@@ -1,5 +1,5 @@
 using System;
-using GalviNia.exception;
+using GalviNia.device;
 using GalviNia.gateway;
 using GalviNia.io;
 using GalviNia.logger;

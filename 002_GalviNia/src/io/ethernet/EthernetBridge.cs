@@ -1,4 +1,3 @@
-using TorneLor.message;
 using TorneLor.utility;
 using GalviNia.account;
 using GalviNia.logger;
@@ -7,7 +6,6 @@ using GalviNia.message.common;
 using GalviNia.message.tcp;
 using GalviNia.service;
 using GalviNia.utility;
-using Plugin.BLE.Abstractions.Contracts;
 using Sockets.Plugin;
 using Sockets.Plugin.Abstractions;
 using System;

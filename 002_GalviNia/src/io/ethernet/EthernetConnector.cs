@@ -1,7 +1,6 @@
 using TorneLor.io;
 using TorneLor.utility;
 using GalviNia.gateway;
-using GalviNia.io.ble;
 using GalviNia.logger;
 using GalviNia.message;
 using GalviNia.message.bin;

@@ -4,7 +4,6 @@ using GalviNia.account;
 using GalviNia.logger;
 using GalviNia.utility;
 
-using Plugin.BLE.Abstractions.Contracts;
 
 using Sockets.Plugin;
 using Sockets.Plugin.Abstractions;
@@ -263,10 +262,10 @@ namespace GalviNia.io.ethernet {
 				};
 
 
-				server.ConnectionReceived += accept;
 				// Reset before waiting so an earlier signal cannot release this call before a new
 				// connection.
 				waitConnection.Reset();
+				server.ConnectionReceived += accept;
 				waitConnection.WaitOne();
 				// The handler is removed after each connection so one event cannot fill the result
 				// of a later call.

@@ -1,7 +1,6 @@
 using TorneLor.id;
 using GalviNia.logger;
 using GalviNia.utility;
-using Sockets.Plugin;
 using Sockets.Plugin.Abstractions;
 
 using System;
@@ -69,7 +68,9 @@ namespace GalviNia.io.ethernet {
 		}
 
 
-		public virtual void execute() { }
+		public virtual void execute() {
+			new System.Threading.Thread(run) { Name = GetType().Name }.Start();
+		}
 
 
 		public Logger Logger { get; set; }

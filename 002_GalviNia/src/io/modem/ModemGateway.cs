@@ -1005,7 +1005,7 @@ namespace GalviNia.io.modem
 							}
 							else
 							{
-								mutex.waitUnlock(millis);
+								mutex.waitUnlock((int)millis);
 							}
 						}
 						// The lock state is checked again here because the wait loop can end

@@ -1,6 +1,5 @@
 using TorneLor.utility;
 using GalviNia.gateway;
-using Sockets.Plugin.Abstractions;
 using System;
 
 namespace GalviNia.io.zigbee

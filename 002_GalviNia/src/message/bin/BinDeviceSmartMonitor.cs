@@ -217,7 +217,7 @@ namespace GalviNia.message.bin
 
         
         
-        public override IDeviceResponse getDeviceResponse <B>(DeviceInstance<B> instance)
+        public override GalviNia.action.IDeviceResponse getDeviceResponse <B>(DeviceInstance<B> instance)
         {
             return new DeviceSmartMonitor<B>(instance, header);
         }

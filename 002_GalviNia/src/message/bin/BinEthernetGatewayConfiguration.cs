@@ -1,6 +1,7 @@
 using TorneLor.utility;
 using GalviNia.encode.annotation;
 using GalviNia.utility;
+using StringUtility = TorneLor.utility.StringUtility;
 
 namespace GalviNia.message.bin
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GalviNia.annotation;
 using GalviNia.encode.annotation;
 using GalviNia.message.id;
 using GalviNia.message.factory;

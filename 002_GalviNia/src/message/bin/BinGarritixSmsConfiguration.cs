@@ -1,5 +1,4 @@
 using System;
-using GalviNia.annotation;
 using GalviNia.encode.annotation;
 using GalviNia.utility;
 using TorneLor.utility;

@@ -1,12 +1,10 @@
 using System;
-using GalviNia.annotation;
 using GalviNia.crc;
 using GalviNia.encode.annotation;
 using GalviNia.message;
 using GalviNia.message.id;
 using GalviNia.message.bin;
 using GalviNia.message.factory;
-using GalviNia.validate.annotation;
 
 namespace GalviNia.message.bin
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GalviNia.annotation;
 using GalviNia.encode.annotation;
 using GalviNia.message.id;
 using GalviNia.utility;
@@ -15,6 +14,7 @@ namespace GalviNia.message.bin
         /// Index value used to mean "no event".
         /// </summary>
         public const int INVALID_EVENT_INDEX = 0xffff;
+        public const int END_CALENDAR = INVALID_EVENT_INDEX;
 
         /// <summary>
         /// One-byte mask of which fields of the single event are present; the event is encoded

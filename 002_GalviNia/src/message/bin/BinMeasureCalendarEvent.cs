@@ -4,6 +4,7 @@ using GalviNia.message.id;
 using GalviNia.message.mask;
 using GalviNia.utility;
 using System;
+using BitMask = GalviNia.message.mask.BitMask;
 
 namespace GalviNia.message.bin
 {

@@ -3,6 +3,7 @@ using GalviNia.utility;
 using GalviNia.encode.annotation;
 using TorneLor.utility;
 using System;
+using StringUtility = GalviNia.utility.StringUtility;
 
 namespace GalviNia.message.bin
 {

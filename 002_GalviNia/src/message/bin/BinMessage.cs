@@ -1,5 +1,3 @@
-using TorneLor.dbus;
-using TorneLor.dbus.request;
 using TorneLor.utility;
 using GalviNia.action;
 using GalviNia.action.device;

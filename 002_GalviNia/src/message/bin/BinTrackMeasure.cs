@@ -9,6 +9,7 @@ using GalviNia.message.pressure;
 using GalviNia.utility;
 using System;
 using System.Collections.Generic;
+using StringUtility = GalviNia.utility.StringUtility;
 
 namespace GalviNia.message.bin
 {

@@ -2,6 +2,7 @@ using TorneLor.utility;
 using GalviNia.encode.annotation;
 using GalviNia.message.mask;
 using GalviNia.utility;
+using BitMask = GalviNia.message.mask.BitMask;
 
 namespace GalviNia.message.bin
 {

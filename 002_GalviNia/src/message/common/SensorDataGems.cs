@@ -4,6 +4,7 @@ using GalviNia.encode.annotation;
 using GalviNia.message.id;
 using GalviNia.utility;
 using TorneLor.utility;
+using StringUtility = GalviNia.utility.StringUtility;
 
 
 namespace GalviNia.message.common{

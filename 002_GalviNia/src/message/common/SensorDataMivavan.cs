@@ -4,6 +4,7 @@ using TorneLor.utility;
 using GalviNia.encode.annotation;
 using GalviNia.message.id;
 using GalviNia.utility;
+using StringUtility = GalviNia.utility.StringUtility;
 
 namespace GalviNia.message.common
 {

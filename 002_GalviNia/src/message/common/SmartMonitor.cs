@@ -1,6 +1,7 @@
 using TorneLor.utility;
 using GalviNia.encode.annotation;
 using GalviNia.message.mask;
+using BitMask = GalviNia.message.mask.BitMask;
 
 namespace GalviNia.message.common{
 	

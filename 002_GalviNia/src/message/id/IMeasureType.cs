@@ -12,5 +12,7 @@ namespace GalviNia.message.id
 		public const int MEASURE_TYPE_FIX = 3;
 
 		public const int MEASURE_TYPE_IOFF = 4;
+
+		public const int INTEGRATION = MEASURE_TYPE_LONG;
 	}
 }

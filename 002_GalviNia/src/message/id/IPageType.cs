@@ -20,5 +20,9 @@ namespace GalviNia.message.id
         public const int PAGE_TYPE_RESAMPLED_INTENSIVE = 7;
         // pressure tracks
         public const int PAGE_TYPE_PRESSURE_COMMON = 6;
+        public const int COMMON = PAGE_TYPE_COMMON;
+        public const int INTENSIVE = PAGE_TYPE_INTENSIVE;
+        public const int REPORT = PAGE_TYPE_REPORT;
+        public const int PAGE_1 = PAGE_TYPE_COMMON;
     }
 }

@@ -56,5 +56,6 @@ namespace GalviNia.message.id
         /// 255 is the low eight bits set, the same count as OLD_8_SAMPLERS.
         /// </summary>
         public static readonly int SAMPLER_FULLMASK = 255;
+        public const int SAMPLER_DATATYPE_DATE = GalviNia.encode.IDeviceType.DATETIME_TYPE;
     }
 }

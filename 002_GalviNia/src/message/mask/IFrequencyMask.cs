@@ -12,6 +12,7 @@ namespace GalviNia.message.mask
         public static readonly int FREQUENCY_60HZ = BitMask.getIntBit(2);
         public static readonly int FREQUENCY_EXCLUDE_INTENSIVE_AC_FILTER = BitMask.getIntBit(3);
         public static readonly int FREQUENCY_16Hz_TRANISTGAS = BitMask.getIntBit(6);
+        public static readonly int FREQUENCY_16Hz_RALNOFEN = FREQUENCY_16Hz_TRANISTGAS;
         /// <summary>
         /// Marked as a special case. The raw value is kept as written, so do not convert it to
         /// getIntBit.

@@ -1,4 +1,3 @@
-using Message.message.status;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.status

@@ -1,8 +1,6 @@
-using TorneLor.dao;
 using GalviNia.encode.annotation;
 using GalviNia.message.imask;
 using GalviNia.message.mask;
-using GalviNia.message.status.activity;
 using GalviNia.utility;
 using System;
 

@@ -1,8 +1,6 @@
 using System;
-using GalviNia.base64;
 using GalviNia.account;
 using GalviNia.message.common;
-using GalviNia.sharedPreference;
 using GalviNia.action;
 using GalviNia.action.core;
 using GalviNia.core;

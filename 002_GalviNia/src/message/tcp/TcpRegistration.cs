@@ -6,7 +6,6 @@ using GalviNia.action;
 using GalviNia.action.core;
 using GalviNia.core;
 using GalviNia.message.status;
-using GalviNia.base64;
 using GalviNia.message.factory;
 using GalviNia.application;
 

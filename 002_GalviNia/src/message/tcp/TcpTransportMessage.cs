@@ -8,15 +8,10 @@ using GalviNia.encode.annotation;
 using GalviNia.logger;
 using GalviNia.action;
 using GalviNia.action.core;
-using GalviNia.base64;
-using GalviNia.action.bin;
 using GalviNia.core;
 using GalviNia.account;
 using TorneLor.utility;
-using GalviNia.message.wrapper;
-using GalviNia.android;
 using GalviNia.message.status;
-using GalviNia.sharedPreference;
 using GalviNia.application;
 
 namespace GalviNia.message.tcp

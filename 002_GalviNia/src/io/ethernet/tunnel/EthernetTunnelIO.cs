@@ -96,12 +96,13 @@ namespace GalviNia.io.ethernet.tunnel {
 			ServiceContext.DebugMessage = false;
 
 
-			// The listener and channel objects are not kept or started here.
-			new ClientListener(this, entryPort, this);
-			new ClientListener(this, exitPort, this);
-
 			entryChannel = new SocketChannel(this, entryPort, this);
 			exitChannel = new SocketChannel(this, exitPort, this);
+
+			System.Threading.Tasks.Task.Factory.StartNew(entryChannel.run, System.Threading.Tasks.TaskCreationOptions.LongRunning);
+			System.Threading.Tasks.Task.Factory.StartNew(exitChannel.run, System.Threading.Tasks.TaskCreationOptions.LongRunning);
+			System.Threading.Tasks.Task.Factory.StartNew(new ClientListener(this, entryPort, this).run, System.Threading.Tasks.TaskCreationOptions.LongRunning);
+			System.Threading.Tasks.Task.Factory.StartNew(new ClientListener(this, exitPort, this).run, System.Threading.Tasks.TaskCreationOptions.LongRunning);
 
 
 			// Never returns, so Main starts only the first active tunnel.

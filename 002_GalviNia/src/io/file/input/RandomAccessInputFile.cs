@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using TorneLor.io;
 using TorneLor.util;
-using PCLStorage;
 
 namespace GalviNia.io.file.input
 {

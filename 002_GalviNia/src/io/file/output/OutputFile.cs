@@ -3,7 +3,6 @@ using TorneLor.io;
 using TorneLor.util;
 using TorneLor.utility;
 using TorneLor.zip;
-using PCLStorage;
 using GalviNia.message.mask;
 using GalviNia.message.txt;
 
