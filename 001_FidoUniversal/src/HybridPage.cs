@@ -1,4 +1,3 @@
-using AutomaLibrary.Controls;
 using FidoUniversal.core;
 using FidoUniversal.jsLayer;
 using System;

@@ -1,6 +1,4 @@
 using FidoUniversal.core.device;
-using FidoUniversal.core.message;
-using FidoUniversal.core.operation.lifecycle;
 using FidoUniversal.core.operation.message;
 using FidoUniversal.core.operation.show;
 using FidoUniversal.domain.js;

@@ -1,4 +1,3 @@
-using TorneLor.bundle;
 
 
 namespace FidoUniversal.customization

@@ -3,14 +3,11 @@ using System;
 using System.Collections.Generic;
 using SQLite;
 using System.Threading;
-using GalviNia.util;
 using System.Linq;
-using PCLStorage;
 using FidoUniversal.domain;
 using System.Linq.Expressions;
 using FidoUniversal.webprotection.domain;
 using FidoUniversal.core;
-using FidoUniversal.vault;
 
 namespace FidoUniversal.db
 {

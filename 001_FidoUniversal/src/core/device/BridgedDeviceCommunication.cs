@@ -1,15 +1,11 @@
-using TorneLor.ds.filesystem;
 using TorneLor.util;
 using TorneLor.utility;
 using GalviNia.message;
-using GalviNia.message.bunny;
 using GalviNia.message.txt;
-using Plugin.BLE.Abstractions.Contracts;
 
 using FidoUniversal.core.operation;
 using FidoUniversal.domain;
 using FidoUniversal.domain.js;
-using FidoUniversal.exceptions;
 using FidoUniversal.ui;
 using FidoUniversal.utility;
 

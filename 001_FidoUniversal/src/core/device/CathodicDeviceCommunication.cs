@@ -1,12 +1,8 @@
-using TorneLor.exception;
-using TorneLor.logging;
 using TorneLor.util;
 using GalviNia.message.txt;
-using Plugin.BLE.Abstractions.Contracts;
 
 using FidoUniversal.core.operation;
 using FidoUniversal.domain.js;
-using FidoUniversal.exceptions;
 using FidoUniversal.ui;
 
 namespace FidoUniversal.core.device {

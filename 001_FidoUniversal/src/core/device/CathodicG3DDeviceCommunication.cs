@@ -1,20 +1,14 @@
 using System;
 
-using TorneLor.ds.filesystem;
-using TorneLor.exception;
-using TorneLor.logging;
 using TorneLor.util;
 using TorneLor.utility;
 using GalviNia.message;
-using GalviNia.message.bunny;
 using GalviNia.message.txt;
 using GalviNia.message.txt.device;
-using Plugin.BLE.Abstractions.Contracts;
 
 using FidoUniversal.core.operation;
 using FidoUniversal.domain;
 using FidoUniversal.domain.js;
-using FidoUniversal.exceptions;
 
 namespace FidoUniversal.core.device {
 	/// <summary>

@@ -1,5 +1,3 @@
-using FidoUniversal.DualChannel.domain;
-using FidoUniversal.DualChannel.dto;
 using System;
 
 namespace FidoUniversal.jalroza.domain

@@ -1,11 +1,9 @@
 using FidoUniversal.core.device;
 
-using TorneLor.exception;
 
 using FidoUniversal.core.operation;
 
 using GalviNia.message;
-using GalviNia.message.bunny;
 using GalviNia.message.txt;
 
 namespace FidoUniversal.core.operation.async {

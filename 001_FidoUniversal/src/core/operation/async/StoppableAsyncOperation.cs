@@ -1,6 +1,5 @@
 using System.Threading;
 
-using TorneLor.logging;
 using FidoUniversal.core.device;
 using System;
 

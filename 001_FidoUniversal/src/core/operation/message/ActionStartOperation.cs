@@ -2,7 +2,6 @@ using System;
 
 using Newtonsoft.Json;
 using GalviNia.io.ethernet;
-using GalviNia.io.udp;
 using GalviNia.io;
 using GalviNia.logger;
 using FidoUniversal.core.device;
@@ -16,8 +15,6 @@ using GalviNia.message.id;
 using FidoUniversal.webprotection.domain;
 using FidoUniversal.core.operation.synchronization.cloud;
 using FidoUniversal.core.operation.listener;
-using FidoUniversal.utility.Tasks;
-using FidoUniversal.core.device.device;
 using FidoUniversal.core.operation.async;
 using FidoUniversal.core.operation.message;
 using TorneLor.utility;

@@ -1,28 +1,17 @@
 using System;
 
-using FidoUniversal.core.console;
-using FidoUniversal.core.exception;
-using FidoUniversal.core.operation.@event;
 using FidoUniversal.core.operation.listener;
-using FidoUniversal.core.operation.synchronization.synchro;
 using FidoUniversal.core.operation.synchronization.cloud;
 using FidoUniversal.core.operation.synchronization.server;
-using FidoUniversal.core.operation.synchronization.synchro;
 using FidoUniversal.domain;
 using FidoUniversal.domain.js;
-using FidoUniversal.utility.Tasks;
 using GalviNia;
 using GalviNia.io;
 using GalviNia.io.ethernet;
-using GalviNia.io.util;
 using GalviNia.logger;
 using GalviNia.utility;
 using GalviNia.message;
-using GalviNia.message.api;
 using GalviNia.message.id;
-using GalviNia.utility.tasks;
-using GalviNia.message.@event;
-using GalviNia.utility.service;
 
 namespace FidoUniversal.core.operation.message
 {

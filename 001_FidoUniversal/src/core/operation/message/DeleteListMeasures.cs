@@ -1,5 +1,3 @@
-using FidoUtils;
-using FidoUtils.chart;
 using FidoUniversal.jsLayer;
 using FidoUniversal.jalroza.domain;
 using FidoUniversal.jalroza.operation;

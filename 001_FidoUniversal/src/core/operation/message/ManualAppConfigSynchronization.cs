@@ -1,5 +1,4 @@
 using TorneLor.utility;
-using FidoUtils;
 using FidoUniversal.core.operation.listener;
 using FidoUniversal.core.operation.synchronization.cloud;
 using FidoUniversal.jsLayer;

@@ -9,7 +9,6 @@ using GalviNia.io.ethernet;
 using Newtonsoft.Json;
 using FidoUniversal.core.operation.simple;
 using FidoUniversal.domain.js;
-using FidoUniversal.utility.Tasks;
 using FidoUniversal.core.operation;
 
 using FidoUniversal.core.device;

@@ -3,7 +3,6 @@ using FidoUniversal.core.operation.async;
 using FidoUniversal.core.operation.synchronization;
 using FidoUniversal.core.operation.synchronization.server;
 using FidoUniversal.domain;
-using FidoUniversal.utility.Tasks;
 using FidoUniversal.core.device;
 
 using GalviNia.io;

@@ -1,6 +1,4 @@
 using TorneLor.utility;
-using FidoUtils;
-using FidoUtils.chart;
 using FidoUniversal.jsLayer;
 using FidoUniversal.jalroza.domain;
 using FidoUniversal.jalroza.operation;

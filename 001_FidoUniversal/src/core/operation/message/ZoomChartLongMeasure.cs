@@ -1,5 +1,4 @@
 using TorneLor.utility;
-using FidoUtils.chart;
 using FidoUniversal.jsLayer;
 using FidoUniversal.jalroza.domain;
 using FidoUniversal.jalroza.operation;

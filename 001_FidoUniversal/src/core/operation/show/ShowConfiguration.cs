@@ -1,10 +1,7 @@
 using TorneLor.utility;
-using FidoUtils;
 using FidoUniversal.core.operation.listener;
-using FidoUniversal.device.uut;
 using FidoUniversal.domain;
 using FidoUniversal.domain.js;
-using FidoUniversal.support;
 using FidoUniversal.ui;
 using FidoUniversal.utility;
 using GalviNia.message.id;

@@ -1,10 +1,8 @@
-using FidoUniversal.backend;
 using FidoUniversal.core.operation.async;
 using FidoUniversal.core.operation.listener;
 using FidoUniversal.domain.js;
 using FidoUniversal.ui;
 using FidoUniversal.utility;
-using GalviNia.command;
 
 
 namespace FidoUniversal.core.operation.show

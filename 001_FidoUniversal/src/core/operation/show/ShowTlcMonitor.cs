@@ -1,4 +1,3 @@
-using FidoUniversal.backend;
 using FidoUniversal.ui;
 
 namespace FidoUniversal.core.operation.show

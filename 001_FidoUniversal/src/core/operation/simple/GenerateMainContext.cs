@@ -1,11 +1,9 @@
-using FidoUniversal.backend;
 using FidoUniversal.domain;
 using FidoUniversal.domain.js;
 using FidoUniversal.ui;
 using GalviNia.logger;
 using GalviNia.message.id;
 using System.Collections.Generic;
-using TorneLor.domain.id;
 
 namespace FidoUniversal.core.operation.simple
 {

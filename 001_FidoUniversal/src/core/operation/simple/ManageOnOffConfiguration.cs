@@ -1,10 +1,7 @@
-using FidoUniversal.backend;
 using FidoUniversal.db;
 using FidoUniversal.domain;
 using FidoUniversal.odata;
 using FidoUniversal.utility;
-using GalviNia.command;
-using GalviNia.command.response;
 using GalviNia.logger;
 using GalviNia.message.id;
 using TorneLor.utility;

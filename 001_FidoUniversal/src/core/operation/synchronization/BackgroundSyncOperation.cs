@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using FidoUniversal.core.operation.synchronization.cloud;
-using FidoUniversal.database;
 using FidoUniversal.domain;
 using GalviNia.io.ethernet;
-using Plugin.Connectivity.Abstractions;
 using TorneLor.utility;
 using FidoUniversal.core.operation.synchronization.server;
 using GalviNia.logger;

@@ -1,15 +1,10 @@
 using System;
 using GalviNia.logger;
-using FidoUniversal.io;
 using FidoUniversal.core.device;
 using FidoUniversal.core.operation.show;
-using FidoUniversal.api.serialization;
-using FidoUniversal.core.device.bridge;
 using FidoUniversal.core;
 using FidoUniversal.core.tools;
-using FidoUniversal.core.device.command;
 using FidoUniversal.ui;
-using FidoUniversal.utils.xml;
 using FidoUniversal.db;
 using FidoUniversal.core.operation.listener;
 using FidoUniversal.core.operation;

@@ -1,16 +1,9 @@
 using System;
 using TorneLor.io;
-using GalviNia.http;
 using GalviNia.io;
 using GalviNia.io.ethernet;
 using GalviNia.io.file;
 using GalviNia.logger;
-using GalviNia.message.http;
-using GalviNia.message.http.fido.query;
-using GalviNia.message.http.fido.request;
-using GalviNia.message.http.fido.response;
-using GalviNia.message.http.request;
-using GalviNia.message.http.response;
 using GalviNia.message.txt;
 
 namespace FidoUniversal.core.operation.synchronization.server

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using TorneLor.io;
 using TorneLor.utility;
-using FidoUniversal.database;
 using FidoUniversal.domain;
 using FidoUniversal.utility;
 using GalviNia.io.ethernet;
