@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Threading;
-using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.Contracts;
 using Plugin.BLE.Abstractions.EventArgs;
 

@@ -7,10 +7,7 @@ using System.Text;
 
 using System.Threading.Tasks;
 
-using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.EventArgs;
-using Plugin.BLE.Abstractions.Exceptions;
-using Plugin.BLE.Abstractions.Extensions;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

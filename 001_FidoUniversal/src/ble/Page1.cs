@@ -10,10 +10,7 @@ using Xamarin.Forms.Xaml;
 
 
 using System.Collections.ObjectModel;
-using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.EventArgs;
-using Plugin.BLE.Abstractions.Exceptions;
-using Plugin.BLE.Abstractions.Extensions;
 
 namespace FidoUniversal.ble {
     /// <summary>

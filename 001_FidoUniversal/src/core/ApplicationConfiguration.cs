@@ -146,7 +146,7 @@ namespace FidoUniversal.core
             return parseTimeSpan(stringValue);
         }
 
-        public ArrayStringMatcher GetArrayStringMatcher(string key, string defaultvalue)
+        public ArrayStringMatcher GetArrayStringMatcher(string key, string defaultvalue = null)
         {
             string valueText = GetStringValue(key, defaultvalue);
 

@@ -123,7 +123,6 @@ namespace FidoUniversal.domain
         /// Not a column. Values pushed here are lost unless written elsewhere before the object is
         /// dropped.
         /// </summary>
-        [Ignore]
         List<DateMeasureValueItem> listValues;
 
         public List<DateMeasureValueItem> ListValues

@@ -15,5 +15,11 @@ namespace FidoUniversal.domain
         public int RegistrationStatus { get; set; }
         public DateTime? RegisteredDateTime { get; set; }
         public int ApplicationID { get; set; }
+
+        public static class RegistrationStatuses
+        {
+            public const int PENDING = id.IRegistrationStatus.PENDING;
+            public const int ACCEPTED = id.IRegistrationStatus.REGISTERED;
+        }
     }
 }

@@ -19,6 +19,8 @@ namespace FidoUniversal.domain
     [Table("tblReviewAction")]
     public class ReviewAction
     {
+        public const int Sync = id.IFidoActionState.SENT;
+
         [AutoIncrement, PrimaryKey]
         public int? ReviewActionID { get; set; }
         public int? UserID { get; set; }

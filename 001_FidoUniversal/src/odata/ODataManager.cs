@@ -3,8 +3,6 @@ using FidoUniversal.domain;
 using FidoUniversal.utility;
 using GalviNia.logger;
 using GalviNia.utility;
-using Plugin.Connectivity;
-using Plugin.Connectivity.Abstractions;
 using Simple.OData.Client;
 using System;
 using System.Collections.Generic;
@@ -38,7 +36,7 @@ namespace FidoUniversal.odata
             // setting the ODATA service ULR and Authorisation setting
             SETTINGS = new ODataClientSettings
             {
-                BaseUri = new Uri("http://203.0.113.10/ServiceCloud/"),
+                BaseUri = new Uri(Environment.GetEnvironmentVariable("FIDO_CLOUD_URI") ?? "http://203.0.113.10/ServiceCloud/"),
                 RequestTimeout = new TimeSpan(0, 0, 15)
             };
             // default authentification

@@ -21,8 +21,8 @@ using GalviNia.logger;
 
 namespace FidoUniversal.utility {
 
-    public class FidoDomainConverter {
-        public static IList<TxtInstallation> ToTxtInstallations(IList<Installation> listInstallation) {
+    public static class FidoDomainConverter {
+        public static IList<TxtInstallation> ToTxtInstallations(this IList<Installation> listInstallation) {
             if(listInstallation == null) {
                 return(null);
             }
@@ -96,10 +96,10 @@ namespace FidoUniversal.utility {
 
             if(action.ActionMode == 1) {
                 if(installation.ChangeDeviceID != null && installation.ChangeDeviceID > 0) {
-                    fullOpMask = BitMaskUtility.setBitSet(IOperationMask.OPERATION_DEVICE_CHANGE, fullOpMask);
+                    fullOpMask = BitMaskUtility.setBitSet(IOperationMask.OPERATION_DEVICE_CHANGE, fullOpMask, true);
                 }
                 else {
-                    fullOpMask = BitMaskUtility.setBitSet(IOperationMask.OPERATION_DEVICE_INSTALLATION, fullOpMask);
+                    fullOpMask = BitMaskUtility.setBitSet(IOperationMask.OPERATION_DEVICE_INSTALLATION, fullOpMask, true);
                 }
             }
 
@@ -208,7 +208,7 @@ namespace FidoUniversal.utility {
                 // already been assigned, and sends the switch-off delay and length.
                 if(deviceConfig.InstantOffType != null && deviceConfig.InstantOffType == 1) {
                     opMask = (int)txtActivityUserReview.OperationMask;
-                    opMask = BitMaskUtility.setBitSet(IOperationMask.OPERATION_ACTIVATE_OFF_SAMPLER, opMask);
+                    opMask = BitMaskUtility.setBitSet(IOperationMask.OPERATION_ACTIVATE_OFF_SAMPLER, opMask, true);
 
                     txtActivityUserReview.OperationMask = opMask;
                     txtActivityUserReview.SwitchOffSampleDelay = deviceConfig.SwitchOffSampleDelay;
@@ -434,7 +434,7 @@ namespace FidoUniversal.utility {
         /// Turns one schedule into one or more device calendar events. Returns null for a null
         /// schedule and an empty list when every sampler mask is -1.
         /// </summary>
-        public static IList<BinMeasureCalendarEvent> getBinMeasureCalendarEvent(ScheduleEvent fidoEvent) {
+        public static IList<BinMeasureCalendarEvent> getBinMeasureCalendarEvent(this ScheduleEvent fidoEvent) {
             if(fidoEvent == null) {
                 return null;
             }
@@ -615,7 +615,7 @@ namespace FidoUniversal.utility {
         /// rejects are logged and skipped. A null or empty input gives an empty list. The filter
         /// and the logger must not be null.
         /// </summary>
-        public static List<ScheduleEvent> toListFidoScheduleEvents(IList<BinMeasureCalendarEvent> listBinEvents,
+        public static List<ScheduleEvent> toListFidoScheduleEvents(this IList<BinMeasureCalendarEvent> listBinEvents,
                 FilterSchedule filter, FidoDeviceConfiguration deviceConfig, Logger logger) {
             List<ScheduleEvent> listFidoEvents = new List<ScheduleEvent>();
             if(listBinEvents != null && listBinEvents.Count > 0) {

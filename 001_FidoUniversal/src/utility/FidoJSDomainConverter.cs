@@ -9,13 +9,10 @@ using FidoUniversal.domain.pressure;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FidoUniversal.domain.js.it;
 using TorneLor.utility;
 using TorneLor.io;
-using FidoUniversal.domain.it;
 using GalviNia.utility;
 using FidoUniversal.jalroza.domain.id;
-using Simple.OData.Client;
 using FidoUniversal.domain.fido;
 using GalviNia.domain;
 
@@ -25,7 +22,7 @@ namespace FidoUniversal.utility
     /// Static converters between the stored records and the plain screen models. Nullable numeric
     /// fields collapse to fixed defaults so screens never see null numbers.
     /// </summary>
-    public class FidoJSDomainConverter
+    public static class FidoJSDomainConverter
     {
 
         public static SimplePoint toSimplePoint(Installation installation)
@@ -307,7 +304,7 @@ namespace FidoUniversal.utility
         /// <summary>
         /// Returns null for a null input, so callers must check before iterating.
         /// </summary>
-        public static List<SimpleSchedule> toListSimpleScheduleEvent(IList<ScheduleEvent> listEvents)
+        public static List<SimpleSchedule> toListSimpleScheduleEvent(this IList<ScheduleEvent> listEvents)
         {
             if ( listEvents == null)
             {
@@ -542,7 +539,7 @@ namespace FidoUniversal.utility
         /// action.PressureDevice is read without a null check, so a non-null action must carry a
         /// pressure device.
         /// </summary>
-        public static PressureMonitorDevice toPressureMonitorDevice(ReviewAction action)
+        public static PressureMonitorDevice toPressureMonitorDevice(this ReviewAction action)
         {
             if (action == null)
             {

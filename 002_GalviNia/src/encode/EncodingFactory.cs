@@ -9,6 +9,7 @@ using System.Reflection;
 using TorneLor.utility;
 using ClassHashMapProperty = GalviNia.utility.ClassHashMap<System.Collections.Generic.ISet<GalviNia.encode.Property>>;
 using ClassHashMapEncoders = GalviNia.utility.ClassHashMap<GalviNia.encode.MessageEncoder>;
+using Range = GalviNia.message.Range;
 
 namespace GalviNia.encode
 {

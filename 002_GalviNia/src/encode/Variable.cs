@@ -8,6 +8,7 @@ using TorneLor.utility;
 using GalviNia.logger;
 using GalviNia.message;
 using GalviNia.utility;
+using Range = GalviNia.message.Range;
 
 namespace GalviNia.encode
 {

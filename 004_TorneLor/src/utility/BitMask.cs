@@ -59,8 +59,6 @@ namespace TorneLor.utility
             // A zero failure mask means it has no text, so the short MASK= form is printed.
             if (failureText == null)
             {
-                // The "%s" markers are not replaced by format, which only replaces "#i" and "{i}"
-                // tokens, so this text keeps "%s" literally.
                 text = StringUtility.format("MASK=%s", successText == null ? "0" : successText);
             }
             else

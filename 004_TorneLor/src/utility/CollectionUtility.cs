@@ -6,9 +6,9 @@ using GalviNia.utility;
 namespace TorneLor.utility
 {
 
-	public sealed class CollectionUtility
+	public static class CollectionUtility
 	{
-		public static HashMap<TKey, TValue> getHashMap<TKey, TValue>(IEnumerable<TValue> source, Func<TValue, TKey> keySelector)
+		public static HashMap<TKey, TValue> getHashMap<TKey, TValue>(this IEnumerable<TValue> source, Func<TValue, TKey> keySelector)
 		{
 			HashMap<TKey, TValue> map = new HashMap<TKey, TValue>();
 			if (source != null)

@@ -7,7 +7,7 @@ using TorneLor.util;
 
 namespace TorneLor.utility
 {
-    public class StringUtility
+    public static class StringUtility
     {
         public const string FILESYSTEM_SLASH_REPLACER = "$S$";
 
@@ -16,6 +16,9 @@ namespace TorneLor.utility
 
         public static string format(string message, params object[] args)
         {
+            // Java-style "%s" and "%d" markers take the arguments in order.
+            int next = 0;
+            message = System.Text.RegularExpressions.Regex.Replace(message, "%[sd]", m => next < args.Length ? ToString(args[next++]) : m.Value);
             for (int i=0; i< args.Length; i++)
             {
                 // Both the "#i" and "{i}" placeholders are replaced with the text of argument i
@@ -459,7 +462,7 @@ namespace TorneLor.utility
         /// <summary>
         /// These markers can be reversed, unlike ensureFilename, and restoreSlashWPC undoes them.
         /// </summary>
-        public static string replaceSlashWPC(string text)
+        public static string replaceSlashWPC(this string text)
         {
             if (text == null)
                 return text;

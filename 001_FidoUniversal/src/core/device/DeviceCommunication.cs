@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Sockets.Plugin.Abstractions;
 using GalviNia.action;
 using GalviNia.action.gateway;
 using TorneLor.io;
 using GalviNia.service;
-using GalviNia.firmware;
 using GalviNia.device;
 using GalviNia.gateway;
 using GalviNia.logger;
@@ -13,8 +11,6 @@ using GalviNia.message.bin;
 using GalviNia.message.common;
 using GalviNia.message.id;
 using GalviNia.message.tcp;
-using GalviNia.message.writer;
-using GalviNia.message.writer.field;
 using GalviNia.utility;
 using GalviNia.account;
 using TorneLor.utility;
@@ -31,7 +27,6 @@ using FidoUniversal.webbabel.domain;
 using FidoUniversal.jalroza.domain.id;
 using FidoUniversal.domain.id;
 using System.Threading;
-using FidoUniversal.core.js;
 
 namespace FidoUniversal.core.device
 {
@@ -100,7 +95,7 @@ namespace FidoUniversal.core.device
 			PopulateDeviceAccount(birth);
 		}
 
-		public void InitSimpleDevice(string guid, int rssi)
+		public void InitSimpleDevice(string guid = null, int rssi = 0)
 		{
 			// The device name replaces the GUID when none is given; battery and restart counter
 			// default to 0 when the latest monitor lacks them.
@@ -857,7 +852,7 @@ namespace FidoUniversal.core.device
 					gateway.setMemoryStore(true, downloadedMeasures);
 					request.Message = options.GetRequestMessage();
 
-					TcpTransportMessage response = gateway.getPublicResponse(null, transportMessage, device, logger);
+					TcpMessage response = gateway.getPublicResponse(null, transportMessage, device, logger);
 					if (response == null)
 					{
 						logger.error("ERRORS DOWNLOADING {0}", options);
@@ -974,7 +969,7 @@ namespace FidoUniversal.core.device
 						{
 							request.Message = firmware;
 
-							TcpTransportMessage response = GATEWAY.getPublicResponse(null, transportMessage, device, logger);
+							TcpMessage response = GATEWAY.getPublicResponse(null, transportMessage, device, logger);
 							if (response == null)
 							{
 								logger.error("ERRORS UPDATING FIRMWARE");

@@ -1,4 +1,5 @@
 using GalviNia.device;
+using FidoUniversal.domain.id;
 
 namespace FidoUniversal.core.device
 {
@@ -8,6 +9,13 @@ namespace FidoUniversal.core.device
     /// </summary>
     public class FirmwareUpdateDeviceListener : EmptyDeviceListener
     {
+        public const int Status_Ready = IFIdoFirmwareUpdateStatus.DEVICE_TO_UPDATE;
+        public const int Status_Preparing = IFIdoFirmwareUpdateStatus.UPDATE_ON_PROGRESS;
+        public const int Status_Rebooting = IFIdoFirmwareUpdateStatus.REBOOT_ON_PROGRESS;
+        public const int Status_Success = IFIdoFirmwareUpdateStatus.UPDATE_SUCCESS;
+        public const int Status_Failure = IFIdoFirmwareUpdateStatus.UPDATE_FAILURE;
+        public const int Status_Aborted = IFIdoFirmwareUpdateStatus.UPDATE_STOPPED;
+
         public class FirmwareUpdateArgs
         {
             public bool Success { get; set; }

@@ -152,7 +152,7 @@ namespace FidoUniversal.core.device
 
 
                         // CME Errors and Ignores
-                        if (cmeIgnoreErrors.match(line))
+                        if (cmeIgnoreErrors.match(line, true))
                         {
                             cmeErrors++;
                             // Without SkipErrors the first CME error stops listening; with it,
@@ -169,7 +169,7 @@ namespace FidoUniversal.core.device
                         {
                             // Each flag latches once true, so a repeated line raises its event
                             // only once.
-                            serverConnected = serverConnectedSuccessSig.match(line);
+                            serverConnected = serverConnectedSuccessSig.match(line, true);
                             if (serverConnected)
                             {
                                 logger.info("DETECTED GPRS-OPEN-SUCCESS ON \"{0}\" TEXT.", line);
@@ -179,7 +179,7 @@ namespace FidoUniversal.core.device
                         }
                         if (!serverConnectedFailure)
                         {
-                            serverConnectedFailure = serverConnectedFailureSig.match(line);
+                            serverConnectedFailure = serverConnectedFailureSig.match(line, true);
                             if (serverConnectedFailure)
                             {
                                 logger.info("DETECTED GPRS-OPEN-FAILURE ON \"{0}\" TEXT.", line);
@@ -192,7 +192,7 @@ namespace FidoUniversal.core.device
                         // failure pattern has no such gate.
                         if ((serverConnected || serverConnectedFailure) && !deviceConfiguratedSuccess)
                         {
-                            deviceConfiguratedSuccess = deviceConfiguratedSuccessSig.match(line);
+                            deviceConfiguratedSuccess = deviceConfiguratedSuccessSig.match(line, true);
                             if (deviceConfiguratedSuccess)
                             {
                                 logger.info("DETECTED DEVICE-CONFIGURATION-SUCCESS ON \"{0}\" TEXT.", line);
@@ -202,7 +202,7 @@ namespace FidoUniversal.core.device
                         }
                         if (!deviceConfiguratedFailure)
                         {
-                            deviceConfiguratedFailure = deviceConfiguratedFailureSig.match(line);
+                            deviceConfiguratedFailure = deviceConfiguratedFailureSig.match(line, true);
                             if (deviceConfiguratedFailure)
                             {
                                 logger.info("DETECTED DEVICE-CONFIGURATION-FAILURE ON \"{0}\" TEXT.", line);
@@ -213,7 +213,7 @@ namespace FidoUniversal.core.device
 
                         if (!samplerConfiguratedSuccess)
                         {
-                            samplerConfiguratedSuccess = samplerConfiguratedSuccessSig.match(line);
+                            samplerConfiguratedSuccess = samplerConfiguratedSuccessSig.match(line, true);
                             if (samplerConfiguratedSuccess)
                             {
                                 logger.info("DETECTED SAMPLER-CONFIGURATION-SUCCESS ON \"{0}\" TEXT.", line);
@@ -223,7 +223,7 @@ namespace FidoUniversal.core.device
                         }
                         if (!samplerConfiguratedFailure)
                         {
-                            samplerConfiguratedFailure = samplerConfiguratedFailureSig.match(line);
+                            samplerConfiguratedFailure = samplerConfiguratedFailureSig.match(line, true);
                             if (samplerConfiguratedFailure)
                             {
                                 logger.info("DETECTED SAMPLER-CONFIGURATION-FAILURE ON \"{0}\" TEXT.", line);
@@ -237,7 +237,7 @@ namespace FidoUniversal.core.device
                         // Server Disconnected
                         if (!serverDisconnected)
                         {
-                            serverDisconnected = serverDisconnectedSig.match(line);
+                            serverDisconnected = serverDisconnectedSig.match(line, true);
                             if (serverDisconnected)
                             {
                                 logger.info("DETECTED GPRS-CLOSE-SUCCESS ON \"{0}\" TEXT.", line);
@@ -248,7 +248,7 @@ namespace FidoUniversal.core.device
 
                         if (!serverDisconnectedFailure)
                         {
-                            serverDisconnectedFailure = serverDisconnectedFailureSig.match(line);
+                            serverDisconnectedFailure = serverDisconnectedFailureSig.match(line, true);
                             if (serverDisconnectedFailure)
                             {
                                 logger.info("DETECTED GPRS-CLOSE-FAILURE \"{0}\" TEXT.", line);
@@ -263,7 +263,7 @@ namespace FidoUniversal.core.device
                         {
                             // Once the ready pattern matches, the loop exits and the return value
                             // is decided by the flags already set.
-                            open = deviceReady.match(line);
+                            open = deviceReady.match(line, true);
                             if (open)
                             {
                                 logger.info("DETECTED DEVICE-READY ON \"{0}\" TEXT.", line);
@@ -273,7 +273,7 @@ namespace FidoUniversal.core.device
                         // NOTE: Reset and Other Startup Conditions (The first produced by close of connection?)
                         if (!softReset)
                         {
-                            softReset = softResetMatch.match(line);
+                            softReset = softResetMatch.match(line, true);
                             if (softReset)
                             {
                                 logger.error("MMMMMH.. SOFT-RESET TEXT \"{0}\" DETECTED!", line);
@@ -285,14 +285,14 @@ namespace FidoUniversal.core.device
                         }
                         // GSM init failure and a missing SIM end all passes and force a false
                         // return.
-                        if (gsmInitKoMatch.match(line))
+                        if (gsmInitKoMatch.match(line, true))
                         {
                             logger.error("GSM-INIT-KO SOFT-RESET TEXT \"{0}\" DETECTED!", line);
                             open = false;
                             stop = true;
                             break; // forever listening cycle
                         }
-                        if (gsmSimNotInsertedMatch.match(line))
+                        if (gsmSimNotInsertedMatch.match(line, true))
                         {
                             logger.error("SIM-NOT-INSERTED TEXT \"{0}\" DETECTED!", line);
                             open = false;

@@ -10,6 +10,19 @@ namespace FidoUniversal.domain.id
 {
     public sealed class IPressureSamplerTypeID : IPressureSamplerType
     {
+        public const int SAMPLER_DEPRESSION = TYPE_CONTACT;
+        public const int SAMPLER_PREALARM = TYPE_COUNTER;
+        public const int SAMPLER_PRESSURE = TYPE_TEMPERATURE;
+        public const int SAMPLER_SENSOR = TYPE_SENSOR;
+        public const int SAMPLER_TRANSMITTER = TYPE_TRANSMITTER;
+        public const int SAMPLER_CONTACT_T100 = TYPE_EXTRA;
+        public const int SAMPLER_CONTACT_SENSOR = TYPE_CONTACT_SENSORS;
+        public const int SAMPLER_INDUCTIVE = TYPE_INDUCTIVE_TRANSMITTER;
+        public const int SAMPLER_CONTACT_TRANSMITTER = TYPE_CONTACT_TRANSMITTER;
+        public const int SAMPLER_MECI = TYPE_CORRECTOR;
+        public const int SAMPLER_GOLEM = TYPE_GOLEM;
+        public const int SAMPLER_COMMON = TYPE_COMMON;
+
         /// <summary>
         /// T100 and MECI samplers get null. The other types get a letter plus a zero-based index,
         /// for example type SENSOR with id 3 gives "S2". An unknown type gets no letter, giving

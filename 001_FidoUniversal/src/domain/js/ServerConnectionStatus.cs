@@ -10,6 +10,9 @@ namespace FidoUniversal.domain.js
     /// </summary>
     public class ServerConnectionStatus
     {
+        public const int SUCCESS = IServerConnectionStatus.CONNECTION_SUCCESS;
+        public const int FAILED = IServerConnectionStatus.CONNECTION_ERROR;
+
         public int connectionState;
         public int dataTransferStatus;
         public int deviceConnectionStatus;

@@ -4,12 +4,9 @@ using System.Text;
 using GalviNia.domain;
 using GalviNia.message.common;
 using GalviNia.message.id;
-using GalviNia.message.request;
-using GalviNia.util;
 
 
 
-using TorneLor.language;
 using TorneLor.utility;
 
 namespace FidoUniversal.domain.pressure

@@ -4,7 +4,6 @@ using System.Text;
 using GalviNia.domain;
 using GalviNia.message.common;
 
-using TorneLor.language;
 
 namespace FidoUniversal.domain.pressure
 {

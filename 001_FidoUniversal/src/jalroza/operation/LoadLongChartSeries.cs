@@ -140,7 +140,7 @@ namespace FidoUniversal.jalroza.operation
             }
             if (options.ensureRegAsMin && measure.timeBase.Value == 1d)
             {
-                double reg = measure.REG;
+                bool reg = measure.REG;
             }
             long sampleEveryTimeMS = OFFSET_24h;
             long offsetMS;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 
 using TorneLor.io;
-using TorneLor.log;
 using TorneLor.util;
 using TorneLor.utility;
 

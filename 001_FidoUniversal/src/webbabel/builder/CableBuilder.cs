@@ -9,6 +9,7 @@ using GalviNia.message.id;
 using GalviNia.utility;
 
 using TorneLor.utility;
+using BitMask = GalviNia.message.mask.BitMask;
 
 namespace FidoUniversal.webbabel.builder
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using GalviNia.message;
+using Range = GalviNia.message.Range;
 using GalviNia.message.txt;
 using GalviNia.io.@file.input;
 using GalviNia.io.@file.output;

@@ -5,7 +5,7 @@ namespace GalviNia.message.id
 	/// <summary>
 	/// Feature checks that combine device class, class mask, customization and firmware version.
 	/// </summary>
-	public class IDeviceVersion
+	public static class IDeviceVersion
 	{
 		public const int G2O_FIRMWARE_VERSION_109 = 109;
 		public const int G2O_CUSTOM_ON_OFF_VERSION = 112;
@@ -101,7 +101,7 @@ namespace GalviNia.message.id
             return ret;
         }
 
-        public static bool hasFiveChannels(IDeviceIdentity identity)
+        public static bool hasFiveChannels(this IDeviceIdentity identity)
         {
             bool dalranorCustomizationActivated = IDeviceCustomization.isDalranorCustomization(identity.DeviceCustomization);
             bool g4e_G4C_Device = IDeviceClass.isG4E_G4C_Device(identity.DeviceClass);

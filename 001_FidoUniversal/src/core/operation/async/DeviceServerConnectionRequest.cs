@@ -2,20 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 
-using TorneLor.exception;
 using TorneLor.utility;
 using TorneLor.zip;
 using GalviNia.message;
-using GalviNia.message.data;
 using GalviNia.message.txt;
 using GalviNia.message.txt.device;
-using Plugin.BLE.Abstractions.Contracts;
 
 using FidoUniversal.core.device;
 using FidoUniversal.domain;
 using FidoUniversal.domain.js;
 using FidoUniversal.service;
-using FidoUniversal.service.ws;
 using FidoUniversal.utility;
 
 namespace FidoUniversal.core.operation.async {

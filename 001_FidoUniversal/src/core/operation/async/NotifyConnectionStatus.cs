@@ -1,4 +1,4 @@
-using Plugin.BLE.Abstractions.Contracts;
+using Plugin.BLE.Abstractions;
 
 using FidoUniversal.domain.js;
 using System;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TorneLor.domain;
-using TorneLor.exception;
 using TorneLor.io;
 using TorneLor.utility;
 using FidoUniversal.domain.export;
@@ -9,13 +7,10 @@ using FidoUniversal.domain;
 using FidoUniversal.utility;
 using FidoUniversal.webbabel.builder;
 using FidoUniversal.webbabel.domain;
-using FidoUniversal.jalroza.builder;
 using FidoUniversal.jalroza.domain;
-using GalviNia.exception;
 using GalviNia.measure;
 using GalviNia.message.bin;
 using GalviNia.message.common;
-using GalviNia.text;
 using GalviNia.utility;
 using GalviNia.message.id;
 
@@ -108,7 +103,7 @@ namespace FidoUniversal.core.operation.export
             get
             {
                 if (input.PointName != null && input.PointName.Trim().Length > 0)
-                    return StringUtility.replaceSlashWPC(input.PointName);
+                    return TorneLor.utility.StringUtility.replaceSlashWPC(input.PointName);
                 return "";
             }
         }
@@ -249,7 +244,7 @@ namespace FidoUniversal.core.operation.export
                                 continue;
                         }
 
-                        SortedSet<BinHeader> track = geoMeasure.getSetTrackMeasures(ID, key, true, true);
+                        SortedSet<BinHeader> track = geoMeasure.getSetTrackMeasures(ID, key, true, true, null);
                         if (track == null || track.Count == 0)
                         {
                             Logger.error("MEASURE KEY \"{0}\" IS INCOMPLETE, PLEASE WAIT NEXT LOOP.", key);

@@ -19,7 +19,7 @@ namespace FidoUniversal.core.operation.listener
 		/// Fields are passed through unchanged, so the percentage refers to the current step, not
 		/// the whole run.
 		/// </summary>
-		public void onProgress (int currentStep, int totalSteps, String currentStepInfo = null, double? currentStepPercentage = null, int? remainingSeconds = null)
+		public override void onProgress (int currentStep, int totalSteps, String currentStepInfo = null, double? currentStepPercentage = null, int? remainingSeconds = null)
 		{
 
 			// Send a message for progress bar update

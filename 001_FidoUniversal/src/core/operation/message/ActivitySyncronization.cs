@@ -49,7 +49,7 @@ namespace FidoUniversal.core.operation.message
             // Waits up to 5000 for the connection; returns null when it fails.
             EthernetIO ethernet = new EthernetIO(new GalviNia.logger.Logger("ActivitySyncronization"));
             
-            if (ethernet.connect("203.0.113.1:40003", 5000))
+            if (ethernet.connect(System.Environment.GetEnvironmentVariable("FIDO_SYNC_SERVER") ?? "203.0.113.1:40003", 5000))
             {
                 return new EthernetBridge(ethernet);
             }

@@ -16,8 +16,8 @@ namespace FidoUniversal.core.operation.message {
     /// the received data argument is not used.
     /// </summary>
     public class DeviceConfigurationOperation : MessageOperation<InstallationConfigurationItem> {
-        private const string TEST_SERVER = "203.0.113.10";
-        private const int TEST_PORT = 40005;
+        private static readonly string TEST_SERVER = System.Environment.GetEnvironmentVariable("FIDO_TEST_SERVER_HOST") ?? "203.0.113.10";
+        private static readonly int TEST_PORT = int.TryParse(System.Environment.GetEnvironmentVariable("FIDO_TEST_SERVER_PORT"), out int port) ? port : 40005;
 
         private int REQUESTID = 1;
 
@@ -71,7 +71,7 @@ namespace FidoUniversal.core.operation.message {
 
                 listener.onProgress(1, 1, null, 10);
 
-                var responseHeader = bridge.putTxtRequest(header, typeof (TxtUser));
+                var responseHeader = bridge.putTxtRequest<TxtUser>(header, typeof (TxtUser));
 
                 if (responseHeader != null) {
                     // A plain success response carries no stream and yields no users; only a

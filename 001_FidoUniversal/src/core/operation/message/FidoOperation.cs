@@ -8,15 +8,10 @@ using System.Linq;
 using PCLStorage;
 
 using TorneLor;
-using TorneLor.almbridge;
-using TorneLor.context;
 using TorneLor.io;
-using TorneLor.operation;
 using TorneLor.utility;
 using TorneLor.util;
 using TorneLor.matcher;
-using TorneLor.operation.listener;
-using TorneLor.operation.message;
 
 using FidoUniversal.domain;
 using FidoUniversal.domain.js;
@@ -24,15 +19,13 @@ using FidoUniversal.jsLayer;
 using FidoUniversal.jalroza.domain;
 using FidoUniversal.jalroza.domain.id;
 using FidoUniversal.utility;
-using FidoUniversal.database;
-using FidoUniversal.core.device.DeviceCommunication;
+using static FidoUniversal.core.device.DeviceCommunication;
 using FidoUniversal.core.operation.@async;
 using FidoUniversal.core.operation.simple;
 using FidoUniversal.core.operation.listener;
 using FidoUniversal.core.operation.synchronization.cloud;
 
 using GalviNia.message.id;
-using GalviNia.challenge;
 using GalviNia.utility;
 #endregion // USING_DIRECTIVES
 

@@ -1,6 +1,7 @@
 using FidoUniversal.core.operation.listener;
 using FidoUniversal.domain;
 using FidoUniversal.jsLayer;
+using Newtonsoft.Json.Linq;
 
 namespace FidoUniversal.core.operation.message
 {
@@ -23,6 +24,62 @@ namespace FidoUniversal.core.operation.message
         {
             this.message = message;
             this.listener = new MessageListener(context);
+        }
+
+        /// <summary>
+        /// Runs doExecute on the message data turned into D. In callback mode the outcome goes back
+        /// on the message; in any other mode a failure is also sent as an error. The listener gets
+        /// the message on completion in every case.
+        /// </summary>
+        public override bool execute()
+        {
+            bool result = false;
+            bool isRxMessage = (message != null && message.operationMode == OperationModeID.OPERATION_MODE_CALLBACK);
+            try
+            {
+                result = doExecute(toData(message != null ? message.data : null));
+            }
+            catch (System.Exception ex)
+            {
+                context.Logger.error("EXCEPTION OCCURRED IN MESSAGE OPERATION {0}", this);
+                context.Logger.exception(ex);
+
+                operationError = (ex is SQLite.SQLiteException) ? ERROR_DATABASE : ERROR_EXCEPTION;
+                operationErrorText = ex.Message;
+
+                resetProgressOnError();
+            }
+            finally
+            {
+                resetProgress();
+
+                if (isRxMessage)
+                {
+                    message.success = result;
+                    if (!result && message.error == ERROR_UNKOWN)
+                        message.error = operationError;
+                }
+                else if (!result)
+                {
+                    listener.onError(operationError, getErrorText());
+                }
+
+                listener.onComplete(message);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// JSON objects and arrays of the message arrive as JTokens and are read into D; plain
+        /// values arrive boxed and are cast or converted. No data gives default(D).
+        /// </summary>
+        private D toData(object data)
+        {
+            if (data == null)
+                return default(D);
+            if (data is JToken && !(data is D))
+                return ((JToken) data).ToObject<D>();
+            return tryCast(data);
         }
 
         private D tryCast(object data)

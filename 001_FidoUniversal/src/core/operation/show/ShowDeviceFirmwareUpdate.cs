@@ -1,4 +1,3 @@
-using FidoUniversal.backend;
 using FidoUniversal.core.operation.simple;
 using FidoUniversal.db;
 using FidoUniversal.domain;

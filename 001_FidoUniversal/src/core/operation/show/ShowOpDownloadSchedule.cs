@@ -1,4 +1,3 @@
-using FidoUniversal.backend;
 using FidoUniversal.core.operation.async;
 using FidoUniversal.domain.js;
 using FidoUniversal.ui;

@@ -1,4 +1,3 @@
-using FidoUniversal.backend;
 using FidoUniversal.domain;
 using FidoUniversal.domain.js;
 using FidoUniversal.ui;

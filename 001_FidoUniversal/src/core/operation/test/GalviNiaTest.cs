@@ -14,13 +14,11 @@ using GalviNia.message.tcp;
 using GalviNia.gateway;
 using GalviNia.service;
 using System.Collections.Generic;
-using Plugin.ShareFile;
 using Xamarin.Forms;
 using FidoUniversal.db;
 using GalviNia.message.txt;
 using GalviNia.message;
 using TorneLor.utility;
-using TorneLor.ctx;
 using GalviNia.message.common;
 using GalviNia.device;
 using FidoUniversal.core.device;
@@ -346,7 +344,7 @@ namespace FidoUniversal.core.operation.test
 			binHeader.DeviceID = 0;
 			TcpTransportMessage transportMessage1 = new TcpTransportMessage ();
 			transportMessage1.Message = binHeader;
-			Device device1 = new Device ((int?)0, bridge, birth, null);
+			GalviNia.device.Device device1 = new GalviNia.device.Device ((int?)0, bridge, birth, null);
 			GatewayFirmware gatewayFirmware1 = new GatewayFirmware (new GatewayInstance<GalviNia.io.DeviceConnector, GatewayContext> ((int?) 0, null, (GatewayService<GalviNia.io.DeviceConnector,GatewayContext>)null, device1), (TcpHeader)null, null, false);
 			// Small blocks and short read times, so the update runs quickly when used as a test.
 			gatewayFirmware1.BlockSize = 10;

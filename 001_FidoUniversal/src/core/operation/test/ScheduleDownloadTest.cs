@@ -7,21 +7,16 @@ using FidoUniversal.core.device;
 using FidoUniversal.core.operation.show;
 using FidoUniversal.core.operation.export;
 using FidoUniversal.core;
-using FidoUniversal.core.device.command;
 using FidoUniversal.ui;
-using FidoUniversal.ui.fmk;
 using FidoUniversal.db;
-using FidoUniversal.api.serialization;
 using FidoUniversal.core.tools;
 using FidoUniversal.domain;
 using FidoUniversal.domain.js;
 using FidoUniversal.domain.export;
-using FidoUniversal.utils.xml;
-using FidoUniversal.io;
 using FidoUniversal.core.operation.listener;
 using FidoUniversal.core.operation;
 using FidoUniversal.jsLayer;
-using FidoUniversal.core.device.bridge;
+using DeviceBridge = GalviNia.io.IDeviceBridge;
 
 namespace FidoUniversal.core.operation.test
 {
@@ -55,7 +50,7 @@ namespace FidoUniversal.core.operation.test
 				exportOptions.UseShortMeasures = false;
 				// The five-sampler export follows the channel count reported by the connected
 				// device.
-				exportOptions.FiveSamplers = device.GetCurrentDevice().hasFiveChannels();
+				exportOptions.FiveSamplers = IDeviceVersion.hasFiveChannels(device.GetCurrentDevice());
 				
 				var schedules = device.requestListMeasureSchedules(true);
 				if (schedules != null && schedules.Count > 0)

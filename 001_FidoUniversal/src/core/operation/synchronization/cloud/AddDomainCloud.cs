@@ -4,7 +4,6 @@ using FidoUniversal.domain;
 using FidoUniversal.webprotection.domain;
 using FidoUniversal.db;
 using FidoUniversal.utility;
-using FidoUniversal.domain.common;
 
 namespace FidoUniversal.core.operation.synchronization.cloud
 {

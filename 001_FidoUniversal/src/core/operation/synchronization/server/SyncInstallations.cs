@@ -9,7 +9,6 @@ using TorneLor.utility;
 using FidoUniversal.jalroza.domain;
 using FidoUniversal.domain.synchronization;
 using GalviNia.message.mask;
-using TorneLor.domain;
 using FidoUniversal.utility;
 using FidoUniversal.domain.Filters;
 using FidoUniversal.domain;

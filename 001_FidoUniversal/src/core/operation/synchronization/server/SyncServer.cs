@@ -1,7 +1,5 @@
 using System;
 using System.Text;
-using TorneLor.domain;
-using TorneLor.operation;
 using FidoUniversal.db;
 using GalviNia.io.ethernet;
 using GalviNia.message;

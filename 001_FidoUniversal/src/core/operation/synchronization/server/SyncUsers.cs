@@ -15,7 +15,7 @@ using System.Collections.Generic;
 namespace FidoUniversal.core.operation.synchronization.server
 {
 
-	public class SyncUsers : SyncServer<FidoUser>
+	public class SyncUsers : SyncServer<TxtUser>
 	{
 
 		private bool onProgress;
@@ -77,7 +77,7 @@ namespace FidoUniversal.core.operation.synchronization.server
 			if(list != null && list.Count > 0) {
 				foreach(FidoUser user in list) {
 					if(user != null) {
-						TxtUser txtUser = UserList.encodeUser(user, true, true);
+						TxtUser txtUser = UserList.encodeUser(user, true, true, false);
 						listTxt.Add(txtUser);
 					}
 				}
