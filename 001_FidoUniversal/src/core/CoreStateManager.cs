@@ -258,6 +258,7 @@ namespace FidoUniversal.core
 					if (currentExtraView != null && currentExtraView == nextExtraView)
 					{
 						context.Logger.error("EXTRA VIEW {0} ALREADY VISIBLE", nextExtraView.Name);
+						context.viewManager.revertChangeView();
 						return;
 					}
 					context.Logger.debug("CHANGING EXTRA VIEW {0} -> {1}", "?", nextExtraView.Name);

@@ -38,9 +38,8 @@ namespace TorneLor.utility
         	int count = 1;
         	lock(CACHE)
         	{
-        		// Add is used, not the indexer, so a repeated key is not overwritten; whether it
-        		// throws depends on HashMap.
-        		CACHE.Add(key, value);
+        		// A repeated key (two threads caching the same entry) replaces the value.
+        		CACHE[key] = value;
         		updateFifo(key);
         		// Only one key is evicted per put; since every put adds one entry, the count stays
         		// at maxSize.

@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Threading.Tasks;
+using AutomaLibrary.Controls;
+using FidoUniversal.core;
+using FidoUniversal.jsLayer;
+using Xunit;
+
+namespace Tests.FidoUniversal
+{
+	/// <summary>The app started as Android starts it (MainActivity), once per process, on a temporary
+	/// home folder kept until the process ends.</summary>
+	public static class FidoApp
+	{
+		private static readonly object gate = new object();
+		private static string home;
+
+		/// <summary>Points HOME (the app's storage) at the temporary home and gives the started app's
+		/// context.</summary>
+		public static CoreContext Start()
+		{
+			lock (gate)
+			{
+				if (home == null)
+				{
+					home = Path.Combine(Path.GetTempPath(), "fido-app-" + Guid.NewGuid().ToString("N"));
+					Directory.CreateDirectory(Path.Combine(home, "Documents"));
+					AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(home, true); } catch (IOException) { } };
+				}
+				Environment.SetEnvironmentVariable("HOME", home);
+				if (Xamarin.Forms.Application.Current == null || CoreContext.getInstance().viewController == null)
+				{
+					using var calls = new JsCalls();
+					var created = new TaskCompletionSource<bool>();
+					new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() =>
+					{
+						try
+						{
+							var activity = new global::FidoUniversal.Droid.MainActivity();
+							new Android.App.Instrumentation().CallActivityOnCreate(activity, new Android.OS.Bundle());
+							created.SetResult(true);
+						}
+						catch (Exception e) { created.SetException(e); }
+					});
+					Assert.True(created.Task.Wait(TimeSpan.FromSeconds(30)));
+					calls.Next("notifyChangeView", m => true);
+				}
+				return CoreContext.getInstance();
+			}
+		}
+	}
+
+	/// <summary>What the app calls in the page (HybridWebView.JsFunctionCalled) from its creation on.</summary>
+	public sealed class JsCalls : IDisposable
+	{
+		private readonly BlockingCollection<(string name, Message message)> calls = new BlockingCollection<(string, Message)>();
+
+		public JsCalls() { HybridWebView.JsFunctionCalled += onCall; }
+
+		private void onCall(string name, object[] args)
+		{
+			if (args.Length == 1 && args[0] is Message message) calls.Add((name, message));
+		}
+
+		/// <summary>The next call of the function whose message matches, within 20 s.</summary>
+		public Message Next(string function, Func<Message, bool> match)
+		{
+			DateTime end = DateTime.UtcNow.AddSeconds(20);
+			while (calls.TryTake(out var call, end - DateTime.UtcNow > TimeSpan.Zero ? end - DateTime.UtcNow : TimeSpan.Zero))
+			{
+				if (call.name == function && match(call.message)) return call.message;
+			}
+			throw new TimeoutException("no " + function);
+		}
+
+		public void Dispose() { HybridWebView.JsFunctionCalled -= onCall; }
+	}
+}
+
+namespace Tests.FidoUniversal
+{
+	public static class FidoAppData
+	{
+		/// <summary>Stores, in the started app's databases, a new domain holding one user "anna" with
+		/// password "secret" and the given rights and tree permissions; gives the domain.</summary>
+		public static global::FidoUniversal.domain.Domain AddDomainUser(CoreContext context,
+			System.Collections.Generic.List<global::FidoUniversal.domain.UserRight> rights = null,
+			System.Collections.Generic.List<global::FidoUniversal.domain.TreePermission> permissions = null)
+		{
+			var domain = new global::FidoUniversal.domain.Domain { DomainID = new Random().Next(100000, int.MaxValue), DomainName = "d" + Guid.NewGuid().ToString("N").Substring(0, 12), DisplayName = "Sales" };
+			Assert.True(context.mainDatabaseManager.insertItem(domain));
+			var user = new global::FidoUniversal.domain.FidoUser
+			{
+				Username = "anna", Name = "Anna", ListRights = rights, ListPermissions = permissions,
+				Password = global::FidoUniversal.webprotection.domain.LoginUser.getMd5(new global::FidoUniversal.webprotection.domain.LoginUser { Domain = domain.DomainName, Username = "anna", Password = "secret" }),
+			};
+			var users = new GalviNia.utility.HashMap<string, global::FidoUniversal.domain.FidoUser>();
+			users["anna"] = user;
+			var db = new global::FidoUniversal.db.DomainDatabaseManager(domain.DomainName);
+			Assert.True(db.storeListUsers(users, null, null));
+			db.Dispose();
+			return domain;
+		}
+	}
+}
