@@ -13,11 +13,24 @@ using Sockets.Plugin.Abstractions;
 namespace GalviNia.gateway
 {
     /// <summary>
+    /// What a connector uses of its gateway. Covariant, so that every connector holds its gateway
+    /// as IGatewayService&lt;DeviceConnector, GatewayContext&gt;.
+    /// </summary>
+    public interface IGatewayService<out D, out C> where D : DeviceConnector where C : GatewayContext
+    {
+        Logger Logger { get; }
+        C Context { get; }
+        GatewayAccount Account { get; }
+        void onConnectDevice(Device device);
+        void onDevicesChange(bool free);
+    }
+
+    /// <summary>
     /// Base gateway: registers itself with the core, then accepts connections in a loop. Subclasses
     /// supply the connector, scope mask and hello text.
     /// </summary>
     public abstract class GatewayService<D, C>
-        : ServiceCommunication<C, GatewayInstance<D, C>, GatewayService<D, C>>
+        : ServiceCommunication<C, GatewayInstance<D, C>, GatewayService<D, C>>, IGatewayService<D, C>
         where D : DeviceConnector
         where C : GatewayContext
     {

@@ -276,11 +276,11 @@ namespace GalviNia.io
 		public abstract string BridgeDescription { get; }
 
 		private readonly HashMap<int?, Device> mapDevices = new HashMap<int?, Device>();
-		private readonly GatewayService<DeviceConnector, GatewayContext> gateway;
+		private readonly IGatewayService<DeviceConnector, GatewayContext> gateway;
 		private readonly LockMutex incomingMutex;
 		private int pending;
 
-		protected DeviceConnector(GatewayService<DeviceConnector,
+		protected DeviceConnector(IGatewayService<DeviceConnector,
 			GatewayContext> gateway)
 		{
 			this.incomingMutex = new LockMutex();
@@ -321,7 +321,7 @@ namespace GalviNia.io
 			}
 		}
 
-		public virtual GatewayService<DeviceConnector, GatewayContext> Gateway
+		public virtual IGatewayService<DeviceConnector, GatewayContext> Gateway
 		{
 			get
 			{

@@ -22,9 +22,8 @@ namespace GalviNia.io
         public FileIOInputStream(AFile file, Type headerClass)
         {
             this.input = file.OpenFile(false);
-            // Reads UTF-16 big-endian, unlike FileIO, which reads ISO-8859-1, so files must be
-            // written in the matching encoding.
-            this.reader = new StreamReader(input, Encoding.BigEndianUnicode);
+            // Reads ISO-8859-1, the encoding FileIO writes and reads the files with.
+            this.reader = new StreamReader(input, Encoding.GetEncoding("ISO-8859-1"));
             this.converter = new HeaderConverter<H,T>(headerClass);
             this.rowCounter = 0 ;
         }

@@ -9,7 +9,7 @@ namespace GalviNia.io
 	/// <summary>
 	/// Writes a text into a file in packs through PackedWriter, appending or replacing the file,
 	/// one byte per character (ISO-8859-1, the encoding FileIO reads with) or one byte per code
-	/// point. The file is opened on start and always closed.
+	/// point. The file is opened on start, its folders created if missing, and always closed.
 	/// </summary>
 	public class FilePackedWriter : PackedWriter
 	{
@@ -29,6 +29,11 @@ namespace GalviNia.io
 
 		protected internal override void start()
 		{
+			AFile parent = file.getParentFile();
+			if (parent != null)
+			{
+				parent.mkdirs();
+			}
 			stream = file.OpenFile(true, append);
 			if (stream == null)
 			{

@@ -130,8 +130,8 @@ namespace GalviNia.utility
 
         /// <summary>
         /// Writes the converted values back into args, so the caller's array is changed. With no
-        /// args the message is returned without going through string.Format, so stray braces cannot
-        /// throw.
+        /// args the message is returned without going through string.Format; a message that is
+        /// already formatted, whose braces come from the data it shows, is returned as it is.
         /// </summary>
         public static string format(string message, params object[] args)
         {
@@ -182,7 +182,14 @@ namespace GalviNia.utility
                 }
                 args[i] = o;
             }
-            return string.Format(message, args);
+            try
+            {
+                return string.Format(message, args);
+            }
+            catch (FormatException)
+            {
+                return message;
+            }
         }
 
         /// <summary>

@@ -215,14 +215,14 @@ namespace TorneLor.util
 
 			// Segments after the first are created one by one under the previous folder, which is
 			// opened if it already exists.
-			string currentRoot = o1[0] + "\\";
+			string currentRoot = o1[0] + PortablePath.DirectorySeparatorChar;
 
 			for (int n = 1; n < o1.Length; n++)
 			{
 				string name = o1[n];
 
 				currentRoot = FileSystem.Current.GetFolderFromPathAsync(currentRoot).Result.CreateFolderAsync(name, CreationCollisionOption.OpenIfExists).Result.Path;
-				currentRoot += "\\";
+				currentRoot += PortablePath.DirectorySeparatorChar;
 			}
 		}
 

@@ -22,7 +22,7 @@ namespace GalviNia.io.ethernet {
 		private readonly int serverPort;
 
 
-		public EthernetConnector(GatewayService<EthernetConnector, GatewayContextETH> gateway, int serverPort, string hello) : base((GatewayService<DeviceConnector, GatewayContext>)Convert.ChangeType(gateway, typeof(GatewayService<,>))) {
+		public EthernetConnector(GatewayService<EthernetConnector, GatewayContextETH> gateway, int serverPort, string hello) : base(gateway) {
 		
 			this.hello = hello;
 	

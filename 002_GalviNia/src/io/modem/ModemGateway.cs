@@ -486,7 +486,7 @@ namespace GalviNia.io.modem
 		private const int RING_TIMEOUT = 2000;
 		private readonly ModemBridge modem;
 
-		public ModemConnector(GalviNia.gateway.GatewayService<ModemConnector, GalviNia.gateway.GatewayContextCOM> gateway, string portname, GalviNia.io.com.ComPortParameter parameter) : base((GalviNia.gateway.GatewayService<DeviceConnector, GalviNia.gateway.GatewayContext>)System.Convert.ChangeType(gateway, typeof(GalviNia.gateway.GatewayService<,>)))
+		public ModemConnector(GalviNia.gateway.GatewayService<ModemConnector, GalviNia.gateway.GatewayContextCOM> gateway, string portname, GalviNia.io.com.ComPortParameter parameter) : base(gateway)
 		{
 			modem = new ModemBridge(new GsmModem(gateway.Logger, portname, parameter));
 			modem.Logger = Logger;

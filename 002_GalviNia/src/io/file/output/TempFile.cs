@@ -96,7 +96,7 @@ namespace GalviNia.io.file.output
 				}
 				else
 				{
-					if (fileIO.putln(values.ToString()))
+					if (fileIO.putln<TxtHeader, TxtMessage>(values))
 					{
 						logger.info("SUCCESSFULLY STORED {0} RECEIVED MESSAGES ON TEMPORARY FILE.", values.Count);
 						@return = true;
