@@ -11,6 +11,7 @@ using GalviNia.logger;
 using GalviNia.message.bin;
 using GalviNia.utility;
 using Xunit;
+using IOperationMask = FidoUniversal.webbabel.domain.mask.IOperationMask;
 
 namespace Tests.FidoUniversal
 {
@@ -188,6 +189,12 @@ namespace Tests.FidoUniversal
 			var txt = Assert.Single(new List<Installation> { installation }.ToTxtInstallations());
 			Assert.Equal(("PP-007", 7, "Rete"), (txt.Point, txt.PointID, txt.System));
 			Assert.Equal("PP-007", FidoDomainConverter.ToFidoInstallation(txt).PointName);
+
+			var reviewInstallation = new ReviewInstallation();
+			reviewInstallation.PopulateInstallation(new Installation { PointID = 7, Latitude = 45.5, Longitude = 9.25 });
+			var review = FidoDomainConverter.getTxtActivityUserReview(new ReviewAction { ActionMode = 1, ReviewInstallation = reviewInstallation,
+				OperationMask = IOperationMask.OPERATION_SCOPE_ISSUE_DEVICE_BATTERY | IOperationMask.CHANGE_POINT_ADDRESS }, false);
+			Assert.Equal((45.5, 9.25, true, false), (review.Latitude, review.Longitude, review.BatteryChange, review.FilterChange));
 		}
 	}
 }

@@ -111,10 +111,8 @@ namespace FidoUniversal.domain
             Cable = installation.Cable;
             ShuntMilliVoltage = installation.ShuntMilliVoltage;
             ShuntMilliAmpere = installation.ShuntMilliAmpere;
-            // Both coordinates come from PointID, so they equal the point number instead of a real
-            // position.
-            Latitude = installation.PointID == null ? null : (double?)installation.PointID;
-            Longitude = installation.PointID == null ? null : (double?)installation.PointID;
+            Latitude = installation.Latitude;
+            Longitude = installation.Longitude;
             Address = installation.Address;
             Place = installation.Place;
         }

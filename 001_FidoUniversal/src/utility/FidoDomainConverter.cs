@@ -141,8 +141,8 @@ namespace FidoUniversal.utility {
             TxtActivityUserReview txtActivityUserReview = new TxtActivityUserReview();
             txtActivityUserReview.ReviewState = getReviewState((int)action.ActionMode, activitySync);
             txtActivityUserReview.AbortMask = action.CauseAbortMask;
-            txtActivityUserReview.BatteryChange = BitMaskUtility.areBitsSet(opMask, IOperationMask.OPERATION_SCOPE_ISSUE_DEVICE_BATTERY);
-            txtActivityUserReview.FilterChange = BitMaskUtility.areBitsSet(opMask, IOperationMask.OPERATION_SCOPE_ISSUE_DEVICE_FILTER);
+            txtActivityUserReview.BatteryChange = BitMaskUtility.areBitsSet(IOperationMask.OPERATION_SCOPE_ISSUE_DEVICE_BATTERY, opMask);
+            txtActivityUserReview.FilterChange = BitMaskUtility.areBitsSet(IOperationMask.OPERATION_SCOPE_ISSUE_DEVICE_FILTER, opMask);
             txtActivityUserReview.Cable = reviewInstallation.Cable;
 
             int fullOpMask = getFullOperationMask(action, reviewInstallation);
