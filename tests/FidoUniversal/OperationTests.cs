@@ -57,6 +57,14 @@ namespace Tests.FidoUniversal
 				Assert.True(done.success);
 				Assert.Equal("anna", context.getUserInfo().Username);
 				Assert.Equal("Sales", context.getCurrentDomainName());
+
+				// The domain database is exported by its domain name, not its display name.
+				string export = System.IO.Path.Combine(Environment.GetEnvironmentVariable("HOME"), "Android/data/FidoUniversal.Droid/files/Fido/FidoDB_Export.db3");
+				if (System.IO.File.Exists(export)) System.IO.File.Delete(export);
+				Send(context, 3, new { mainDatabase = false }, "ExportDatabase");
+				Assert.True(calls.Next("notifyCallback", m => m.requestId == requestId).success);
+				using var exported = new SQLite.SQLiteConnection(export);
+				Assert.Equal("anna", exported.ExecuteScalar<string>("select Username from tblUser"));
 			}
 			finally
 			{

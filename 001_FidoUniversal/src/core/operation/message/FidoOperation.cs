@@ -580,9 +580,9 @@ namespace FidoUniversal.core.operation.message {
 				}
 			}
 			else {
-				// Other exports pass the current domain name as the channel; the main database
-				// passes null.
-				channelName = context.getCurrentDomainName();
+				// Other exports pass the current domain's name (its database file's name) as the
+				// channel; the main database passes null.
+				channelName = context.getCurrentDomainID() == null ? null : context.mainDatabaseManager.getDomain(context.getCurrentDomainID()).DomainName;
 			}
 			
 			XamDeviceManager.Instance.ShareDatabase(channelName);
