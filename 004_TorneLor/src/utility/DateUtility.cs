@@ -189,7 +189,7 @@ namespace TorneLor.utility
 
 		public static int getMilliSecond(DateTime date)
 		{
-			return date.Millisecond;
+			return getMilliseconds(date);
 		}
 
 		/// <summary>
