@@ -1,0 +1,28 @@
+// Stand-ins for the peers the app talks to, which these machines lack: one program, one file a peer.
+// dotnet run --project stubs/Peers -- <peer> <options>; each peer listens on 127.0.0.1 and logs
+// what it takes and gives on standard error.
+using System;
+
+namespace Peers
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			string[] options = args.Length > 0 ? args[1..] : args;
+			switch (args.Length > 0 ? args[0] : "")
+			{
+				// peers: one case each
+				default:
+					Console.Error.WriteLine("usage: Peers <cloud|server|device|core|modem> <options>");
+					return 2;
+			}
+		}
+
+		/// <summary>Writes one line of the peer's log on standard error.</summary>
+		public static void Log(string peer, string text)
+		{
+			Console.Error.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff") + " " + peer + ": " + text);
+		}
+	}
+}
