@@ -118,7 +118,7 @@ namespace FidoUniversal.db
         {
             bool result = false;
             PrimaryKeyAttribute pkKey = new PrimaryKeyAttribute();
-            object value = null;
+            object value = item.GetType().GetProperties().FirstOrDefault(p => p.IsDefined(pkKey.GetType(), true))?.GetValue(item);
             if (value != null)
             {
                 result = updateItem(item);
