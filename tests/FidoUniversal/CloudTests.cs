@@ -23,6 +23,7 @@ namespace Tests.FidoUniversal
 	public class CloudTests
 	{
 		private static int cloudPort;
+		private static readonly string dataFolders = Path.Combine(Path.GetTempPath(), "cloud-" + Guid.NewGuid().ToString("N"));
 		private static int requestId = 5000;
 
 		[ModuleInitializer]
@@ -30,6 +31,7 @@ namespace Tests.FidoUniversal
 		{
 			cloudPort = Tests.Protocol.Net.FreePort();
 			Environment.SetEnvironmentVariable("FIDO_CLOUD_URI", "http://127.0.0.1:" + cloudPort + "/ServiceCloud/");
+			AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(dataFolders, true); } catch (IOException) { } };
 		}
 
 		private static Message Call(CoreContext context, JsCalls calls, string operationName, object data)
@@ -61,7 +63,7 @@ namespace Tests.FidoUniversal
 		/// configurations, one mobile provider and the revisions.</summary>
 		private static string CloudData(int id, bool localMode, int serverPort)
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "cloud-" + Guid.NewGuid().ToString("N"));
+			string folder = Path.Combine(dataFolders, id.ToString());
 			Directory.CreateDirectory(folder);
 			Write(folder, "Domain", new { DomainID = id, DomainName = "c" + id, DisplayName = "Rete " + id, SerialNumber = "SN-" + id });
 			Write(folder, "AppConfiguration", Row(1, id, "Application.LocalMode", localMode ? "true" : "false"),
