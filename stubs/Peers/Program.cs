@@ -14,6 +14,7 @@ namespace Peers
 			{
 				// peers: one case each
 				case "cloud": return CloudPeer.Run(options);
+				case "device": return DevicePeer.Run(options);
 				default:
 					Console.Error.WriteLine("usage: Peers <cloud|server|device|core|modem> <options>");
 					return 2;
