@@ -39,6 +39,9 @@ namespace Peers
 		private readonly Dictionary<Type, BinMessage> held = new Dictionary<Type, BinMessage>();
 		private readonly List<string[]> data = new List<string[]>();
 		private readonly List<DeviceLink> links = new List<DeviceLink>();
+		private readonly List<BinMeasureCalendarEvent> calendar = new List<BinMeasureCalendarEvent>();
+		private readonly SortedDictionary<int, BinFirmware> firmwarePages = new SortedDictionary<int, BinFirmware>();
+		private int firmwareBlock;
 		private TcpListener listener;
 
 		/// <summary>Answers by operation id (BinMessage.TRACK_MEASURE...), tried before the plain
@@ -60,6 +63,9 @@ namespace Peers
 						data.Add(words);
 				}
 			}
+			Operations[BinMessage.TRACK_MEASURE] = trackMeasure;
+			Operations[111] = measureCalendar;
+			Operations[105] = firmware;
 		}
 
 		public static int Run(string[] options)
@@ -301,6 +307,129 @@ namespace Peers
 			}
 			return "MODIFIER " + modifier;
 		}
+
+		/// <summary>The measure calendar: a SCHEDULE adds the event at the next index, a SET of an
+		/// index adds its state bits (confirmation), a DELETE empties it, a GET answers the events
+		/// confirmed or not as the request's state asks. An event's state follows the clock: scheduled,
+		/// then on progress, then completed once its end has passed.</summary>
+		private bool measureCalendar(DeviceLink link, BinHeader request)
+		{
+			BinMeasureCalendar message = (BinMeasureCalendar)request.Message;
+			BinMeasureCalendarEvent given = message.Event;
+			BinMeasureCalendar answer = new BinMeasureCalendar();
+			lock (sync)
+			{
+				if (request.hasModifier(IModifier.MODIFIER_SCHEDULE) && given?.Key != null)
+				{
+					given.Index = calendar.Count == 0 ? 1 : calendar.Max(e => e.Index ?? 0) + 1;
+					given.State = BinMeasureCalendarEvent.STATE_SCHEDULED;
+					calendar.Add(given);
+					answer.Event = given;
+				}
+				else if (request.ModifierSet && given?.Index != null)
+				{
+					BinMeasureCalendarEvent held = calendar.FirstOrDefault(e => e.Index == given.Index);
+					if (held == null)
+						return link.Fail(request);
+					held.State |= given.State ?? 0;
+					answer.Event = held;
+				}
+				else if (request.hasModifier(IModifier.MODIFIER_DELETE))
+				{
+					calendar.Clear();
+				}
+				else
+				{
+					bool confirmed = given != null && (given.State ?? 0) != 0 && given.Confirmed;
+					foreach (BinMeasureCalendarEvent e in calendar)
+						e.State = clockState(e);
+					answer.ListEvents = calendar.Where(e => e.Confirmed == confirmed).ToList();
+					answer.NextEventIndex = BinMeasureCalendar.END_CALENDAR;
+				}
+			}
+			return link.Reply(request, answer);
+		}
+
+		private static int clockState(BinMeasureCalendarEvent e)
+		{
+			int state = (e.State ?? 0) & ~(BinMeasureCalendarEvent.STATE_ON_PROGESS | BinMeasureCalendarEvent.STATE_COMPLETED);
+			DateTime now = DateTime.Now;
+			if (now >= e.Key.EndDateTime)
+				return state | BinMeasureCalendarEvent.STATE_COMPLETED;
+			return now >= e.Key.BeginDateTime ? state | BinMeasureCalendarEvent.STATE_ON_PROGESS : state;
+		}
+
+		/// <summary>The events of the measure calendar held.</summary>
+		public IList<BinMeasureCalendarEvent> Calendar()
+		{
+			lock (sync)
+			{
+				return calendar.ToList();
+			}
+		}
+
+		/// <summary>A GET of a track measure: confirms, streams one present page of the asked key over
+		/// the asked dates, carrying the data file's "measure" lines of the key's samplers (one sample a
+		/// second, one every 50 ms on intensive pages, from the page's begin), and closes the stream.
+		/// The app's acknowledgement of the close needs no answer.</summary>
+		private bool trackMeasure(DeviceLink link, BinHeader request)
+		{
+			if (!request.ModifierGet)
+				return true;
+			BinTrackMeasure asked = (BinTrackMeasure)request.Message;
+			BinMeasureKey key = asked.Key;
+			bool sent = link.Reply(request, new BinTrackMeasure { Key = key, BeginDateTime = asked.BeginDateTime, EndDateTime = asked.EndDateTime });
+			Dictionary<int, double[]> samples = Data("measure").Where(m => (key.SamplerMask & BitMask.getIntBit(int.Parse(m[0]))) != 0)
+				.ToDictionary(m => BitMask.getIntBit(int.Parse(m[0])), m => m.Skip(1).Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray());
+			int mask = samples.Keys.Aggregate(0, (all, m) => all | m);
+			Page page = new Page { DateTime = asked.BeginDateTime, PageNumber = 1, PageVersion = 1, Counter = 1 };
+			page.TrackHeader = key.PageType == 2 ? new TrackHeaderIntensive { SamplerMask = mask, SamplePerSecond = 20 } : (TrackHeader)new TrackHeaderCommon { SamplerMask = mask };
+			page.ListMeasureHeaders = new SortedMap<int?, MeasureHeader>();
+			foreach (int m in samples.Keys)
+				page.ListMeasureHeaders[m] = new MeasureHeader { Input = 254, FullScale = 0, Offset = 0, Limit = 0 };
+			page.ListMeasures = new List<PageMeasure>();
+			for (int i = 0; i < samples.Values.Select(v => v.Length).DefaultIfEmpty(0).Max(); i++)
+			{
+				PageMeasure measure = new PageMeasure { ListReports = new SortedMap<int?, MeasureReport>() };
+				foreach (var sampler in samples.Where(s => i < s.Value.Length))
+					measure.ListReports[sampler.Key] = new MeasureReport { Value = (int)Math.Round(sampler.Value[i] * 1000) };
+				page.ListMeasures.Add(measure);
+			}
+			page.PageSize = page.ListMeasures.Count;
+			BinMeasureKey pageKey = new BinMeasureKey { PageType = key.PageType, MeasureType = key.MeasureType, SamplerMask = key.SamplerMask, BeginDateTime = key.BeginDateTime ?? asked.BeginDateTime, EndDateTime = key.EndDateTime ?? asked.EndDateTime };
+			BinTrackMeasure present = new BinTrackMeasure { Key = pageKey, BeginDateTime = asked.BeginDateTime, EndDateTime = asked.EndDateTime, PageNumber = 1, PageStatus = 1, SequenceProgressive = 1, SequenceSize = 1, Page = page };
+			sent = sent && link.Send(request, IMessageType.MESSAGE_STREAMING, present);
+			return sent && link.Send(request, IMessageType.MESSAGE_CLOSING, new BinTrackMeasure { Key = pageKey, BeginDateTime = asked.BeginDateTime, EndDateTime = asked.EndDateTime });
+		}
+
+		/// <summary>Firmware: each streamed page is kept, the confirmation GET answers the pages taken
+		/// since the last one, the burn EXECUTE succeeds when every page of the image is held and
+		/// makes its version the one the next BIRTH reports.</summary>
+		private bool firmware(DeviceLink link, BinHeader request)
+		{
+			BinFirmware message = (BinFirmware)request.Message;
+			lock (sync)
+			{
+				if (request.ModifierSet)
+				{
+					firmwarePages[message.PageNumber ?? 0] = message;
+					firmwareBlock++;
+					return true;
+				}
+				if (request.ModifierGet)
+				{
+					BinFirmware ack = new BinFirmware { FirmwareVersion = message.FirmwareVersion, PageCount = message.PageCount, SequenceSize = message.SequenceSize, SuccessCount = firmwareBlock, FailureCount = 0 };
+					firmwareBlock = 0;
+					return link.Reply(request, ack);
+				}
+				if (!request.hasModifier(IModifier.MODIFIER_EXECUTE) || firmwarePages.Count != message.PageCount || firmwarePages.Values.Any(p => p.FirmwareVersion != message.FirmwareVersion))
+					return link.Fail(request);
+				firmwarePages.Clear();
+				FirmwareVersion = message.FirmwareVersion.Value;
+			}
+			Program.Log("device", string.Format("G2-{0} burns firmware {1}", DeviceID, FirmwareVersion));
+			return link.Reply(request, message);
+		}
 	}
 
 	/// <summary>One link to the device: a GalviNia bridge over the accepted socket.</summary>
@@ -325,6 +454,25 @@ namespace Peers
 			request.Message = message ?? request.Message;
 			bool sent = Bridge.replyBinRequest(IMessageType.MESSAGE_SUCCESS, request);
 			Program.Log("device", string.Format("{0} answers {1}{2}", this, request.Message.GetType().Name, sent ? "" : " (not sent)"));
+			return sent;
+		}
+
+		/// <summary>Answers the request as a failure.</summary>
+		public bool Fail(BinHeader request)
+		{
+			bool sent = Bridge.replyBinRequest(IMessageType.MESSAGE_FAILURE, request);
+			Program.Log("device", string.Format("{0} answers {1} failure", this, request.Message.GetType().Name));
+			return sent;
+		}
+
+		/// <summary>Sends a message of the request's stream (streaming or closing) under its id.</summary>
+		public bool Send(BinHeader request, int type, BinMessage message)
+		{
+			BinHeader header = Bridge.newBinRequest(type, message);
+			header.RequestID = request.RequestID;
+			header.Modifier = request.Modifier;
+			bool sent = Bridge.putBinMessage(header);
+			Program.Log("device", string.Format("{0} streams {1} {2}{3}", this, message.GetType().Name, type, sent ? "" : " (not sent)"));
 			return sent;
 		}
 
