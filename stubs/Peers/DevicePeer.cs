@@ -226,6 +226,7 @@ namespace Peers
 			birth.MacAddress = MacAddress;
 			birth.FirmwareVersion = FirmwareVersion;
 			birth.DeviceClass = DeviceClass;
+			birth.BoardRevision = number("boardRevision") ?? birth.BoardRevision;
 			birth.SenderTime = DateTime.Now;
 			bool sent = link.Reply(request, birth);
 			// From its birth on, both ends encode with the message utility of the device's account.
@@ -371,10 +372,10 @@ namespace Peers
 		/// <summary>A GET of a track measure: confirms, streams one present page of the asked key over
 		/// the asked dates, carrying the data file's "measure" lines of the key's samplers (one sample a
 		/// second, one every 50 ms on intensive pages, from the page's begin), and closes the stream.
-		/// The app's acknowledgement of the close needs no answer.</summary>
+		/// The app's acknowledgement of the close (a success) needs no answer.</summary>
 		private bool trackMeasure(DeviceLink link, BinHeader request)
 		{
-			if (!request.ModifierGet)
+			if (!request.ModifierGet || request.ResponseSuccess)
 				return true;
 			BinTrackMeasure asked = (BinTrackMeasure)request.Message;
 			BinMeasureKey key = asked.Key;
