@@ -42,6 +42,7 @@ namespace Peers
 		private readonly List<BinMeasureCalendarEvent> calendar = new List<BinMeasureCalendarEvent>();
 		private readonly SortedDictionary<int, BinFirmware> firmwarePages = new SortedDictionary<int, BinFirmware>();
 		private int firmwareBlock;
+		private readonly Dictionary<int, BinCalibration> calibrations = new Dictionary<int, BinCalibration>();
 		private TcpListener listener;
 
 		/// <summary>Answers by operation id (BinMessage.TRACK_MEASURE...), tried before the plain
@@ -66,6 +67,8 @@ namespace Peers
 			Operations[BinMessage.TRACK_MEASURE] = trackMeasure;
 			Operations[111] = measureCalendar;
 			Operations[105] = firmware;
+			Operations[106] = calibration;
+			holdPressureSamplers();
 		}
 
 		public static int Run(string[] options)
@@ -255,7 +258,7 @@ namespace Peers
 			}
 			if (values.Count > 0)
 				monitor.ListMeasureValues = values;
-			return new BinDeviceSmartMonitor { Monitor = monitor };
+			return pressureValues(new BinDeviceSmartMonitor { Monitor = monitor });
 		}
 
 		private int? number(string key)
@@ -401,6 +404,51 @@ namespace Peers
 			BinTrackMeasure present = new BinTrackMeasure { Key = pageKey, BeginDateTime = asked.BeginDateTime, EndDateTime = asked.EndDateTime, PageNumber = 1, PageStatus = 1, SequenceProgressive = 1, SequenceSize = 1, Page = page };
 			sent = sent && link.Send(request, IMessageType.MESSAGE_STREAMING, present);
 			return sent && link.Send(request, IMessageType.MESSAGE_CLOSING, new BinTrackMeasure { Key = pageKey, BeginDateTime = asked.BeginDateTime, EndDateTime = asked.EndDateTime });
+		}
+
+		/// <summary>The data file's "pressure &lt;sampler&gt; &lt;input id&gt; &lt;scada address&gt; &lt;operator code&gt;
+		/// &lt;value in units&gt;" lines are the sampler configuration the device holds from its start.</summary>
+		private void holdPressureSamplers()
+		{
+			BinSamplerConfiguration samplers = new BinSamplerConfiguration();
+			foreach (string[] p in Data("pressure"))
+			{
+				SamplerConfigurationPressure pressure = new SamplerConfigurationPressure { CommunicationSamplerID = int.Parse(p[2]), AnalogOperatorCode = p[3] };
+				samplers.pushSampler(BitMask.getIntBit(int.Parse(p[0])), new SamplerConfiguration { SamplerInputID = int.Parse(p[1]), Flags = 1, SamplerConfigurationPressure = pressure });
+			}
+			if (samplers.ListSamplerConfigurations != null && samplers.ListSamplerConfigurations.Count > 0)
+				held[typeof(BinSamplerConfiguration)] = samplers;
+		}
+
+		/// <summary>Adds the pressure lines' values (in thousandths) by sampler mask, with the masks the
+		/// encoder does not work out for these fields (samplers; corrected and raw value).</summary>
+		private BinDeviceSmartMonitor pressureValues(BinDeviceSmartMonitor message)
+		{
+			HashMap<int, AnalogSamplerMonitor> values = new HashMap<int, AnalogSamplerMonitor>();
+			foreach (string[] p in Data("pressure"))
+			{
+				int value = (int)Math.Round(double.Parse(p[4], System.Globalization.CultureInfo.InvariantCulture) * 1000);
+				values[BitMask.getIntBit(int.Parse(p[0]))] = new AnalogSamplerMonitor { FlagsBitmask = 1, SamplerValueMask = 3, SamplerValue = new AnalogSamplerValue { CorrectedValue = value, ElrarexValue = value } };
+			}
+			if (values.Count > 0)
+			{
+				message.AnalogSamplers = values;
+				message.AnalogSamplerMask = values.Keys.Aggregate(0, (all, mask) => all | mask);
+			}
+			return message;
+		}
+
+		/// <summary>A calibration GET answers the calibration held for its input (a SET stores one an
+		/// input), an empty one of that input until set.</summary>
+		private bool calibration(DeviceLink link, BinHeader request)
+		{
+			BinCalibration message = (BinCalibration)request.Message;
+			lock (sync)
+			{
+				if (request.ModifierSet)
+					calibrations[message.Input ?? 0] = message;
+				return link.Reply(request, calibrations.TryGetValue(message.Input ?? 0, out BinCalibration held) ? held : new BinCalibration { Input = message.Input });
+			}
 		}
 
 		/// <summary>Firmware: each streamed page is kept, the confirmation GET answers the pages taken
