@@ -13,6 +13,7 @@ namespace Peers
 			switch (args.Length > 0 ? args[0] : "")
 			{
 				// peers: one case each
+				case "server": return ServerPeer.Run(options);
 				default:
 					Console.Error.WriteLine("usage: Peers <cloud|server|device|core|modem> <options>");
 					return 2;

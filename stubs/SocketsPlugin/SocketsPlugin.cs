@@ -58,7 +58,7 @@ namespace Sockets.Plugin
 		{
 		}
 
-		internal TcpSocketClient(TcpClient accepted)
+		public TcpSocketClient(TcpClient accepted)
 		{
 			attach(accepted);
 		}
