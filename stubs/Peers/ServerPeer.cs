@@ -115,7 +115,7 @@ namespace Peers
 					}
 					catch (Exception e)
 					{
-						reply(bridge, TYPE_FAILURE, request, "failure: " + e.Message);
+						reply(bridge, TYPE_FAILURE, request, "failure: " + e);
 					}
 				}
 			}
@@ -147,8 +147,8 @@ namespace Peers
 			}
 			else if (name.StartsWith("TxtActivity", StringComparison.Ordinal))
 			{
-				string file = store("activities", name + "-" + message.ActivityID + ".json", JsonSerializer.Serialize(message, message.GetType(), JSON));
-				Program.Log("server", "takes " + name + " of activity " + message.ActivityID + ", stored in " + file);
+				string file = store("activities", name + ".json", JsonSerializer.Serialize(message, message.GetType(), JSON));
+				Program.Log("server", "takes " + name + ", stored in " + file);
 				reply(bridge, TYPE_SUCCESS, request, "stored");
 			}
 			else

@@ -91,5 +91,86 @@ namespace Tests.FidoUniversal
 			Assert.Null(context.domainDatabaseManager.getUser("giulia"));
 			Assert.NotNull(context.domainDatabaseManager.getUser("marco"));
 		}
+
+		[Fact]
+		public void SyncInstallationsStoresTheInstallationsWithTheirPointsAndDropsTheOnesTheServerNoLongerHas()
+		{
+			Domain domain = selectServerDomain(peer.Port);
+			EthernetBridge bridge = connect();
+			Assert.True(new SyncInstallations(context, bridge, domain.DomainName).execute());
+			List<Installation> stored = context.domainDatabaseManager.listInstallations(new Installation());
+			Assert.Equal(new[] { (10, 101), (10, 102), (11, 111) }, stored.Select(i => (i.SystemID.Value, i.PointID.Value)).OrderBy(i => i));
+			Assert.All(stored, i => Assert.Equal((1, "Pipeline A"), (i.ZoneID.Value, i.PlantName)));
+			// The app's search finds a point by the elements of its name.
+			Assert.Equal(102, context.domainDatabaseManager.searchInstallations(new global::FidoUniversal.domain.Filters.FilterInstallation
+				{ SearchElementLike = global::FidoUniversal.jalroza.operation.ISearchElements.getLikeElement("102 bridge") }).Single().PointID);
+
+			// Unchanged on the server: the tree's checksums agree; a point removed there goes here too.
+			Assert.True(new SyncInstallations(context, bridge, domain.DomainName).execute());
+			keepRows("installations.json", i => (int)i["PointID"] != 111);
+			Assert.True(new SyncInstallations(context, bridge, domain.DomainName).execute());
+			bridge.close();
+			Assert.Equal(new[] { 101, 102 }, context.domainDatabaseManager.listInstallations(new Installation()).Select(i => i.PointID.Value).OrderBy(i => i));
+		}
+
+		[Fact]
+		public void SyncActivitySendsATerminatedActionAndMarksItSyncedThenSyncPhotoSendsItsPhoto()
+		{
+			Domain domain = selectServerDomain(peer.Port);
+			EthernetBridge bridge = connect();
+			Assert.True(new SyncUsers(context, bridge, domain.DomainName).execute());
+			Assert.True(context.doLogin(domain.DomainID.Value, "marco", "marco1", false, "en"));
+			context.onActionStart(1);
+			int actionID = context.currentAction.ReviewActionID.Value;
+			// The point the action reviews, as the installation views choose it.
+			context.currentAction.ReviewInstallation = new ReviewInstallation { PointID = 101, PointName = "PT 101 Valve" };
+			Assert.True(new TakePhoto(context, new global::FidoUniversal.jsLayer.Message()).execute());
+			Assert.True(new TerminateAction(context, new global::FidoUniversal.jsLayer.Message()).execute());
+
+			var activities = new SyncActivity(context, bridge, domain.DomainName);
+			activities.setSyncronizationTypes(true, true, true, true, true, true);
+			Assert.True(activities.execute());
+			Assert.True(new SyncPhoto(context, bridge, domain.DomainName).execute());
+			bridge.close();
+
+			Assert.Equal(3, context.domainDatabaseManager.getAction(actionID, true).ActionState);
+			JObject activity = JObject.Parse(File.ReadAllText(Directory.GetFiles(Path.Combine(folder, "activities"), "*-TxtActivity.json").First()));
+			Assert.Equal((3, "marco"), ((int)activity["ActivityStatus"], (string)activity["Username"]));
+			ReviewPhoto photo = context.domainDatabaseManager.getAction(actionID, true).listReviewPhoto.Single();
+			Assert.Equal(3, photo.PhotoState);
+			Assert.Equal(File.ReadAllBytes(photo.PhotoPath), File.ReadAllBytes(Directory.GetFiles(Path.Combine(folder, "photos")).Single()));
+		}
+
+		[Fact]
+		public void SyncMeasureSendsTheMeasureFileWhole()
+		{
+			Domain domain = selectServerDomain(peer.Port);
+			string file = Path.Combine(folder, "M_" + Guid.NewGuid().ToString("N") + ".dax");
+			byte[] bytes = new byte[3 * 4096 + 123];
+			new Random(7).NextBytes(bytes);
+			File.WriteAllBytes(file, bytes);
+			var measure = new FidoMeasure { DaxFilepath = file, State = 0, FromDateTime = DateTime.Now.AddHours(-1), ToDateTime = DateTime.Now };
+			Assert.True(context.domainDatabaseManager.insertItem(measure));
+
+			EthernetBridge bridge = connect();
+			var sync = new SyncMeasure(context, bridge, domain.DomainName) { MeasureToSynchronize = new List<FidoMeasure> { measure } };
+			Assert.True(sync.execute());
+			bridge.close();
+			Assert.Equal(bytes, File.ReadAllBytes(Directory.GetFiles(Path.Combine(folder, "measures")).Single()));
+			Assert.Equal(1, measure.State);
+		}
+
+		[Fact]
+		public void ARefusedConnectionFailsWithError2()
+		{
+			var closed = new TcpListener(IPAddress.Loopback, 0);
+			closed.Start();
+			int port = ((IPEndPoint)closed.LocalEndpoint).Port;
+			closed.Stop();
+			selectServerDomain(port);
+			var start = new StartServerConnection(context);
+			Assert.False(start.execute());
+			Assert.Equal(BaseOperation.ERROR_NETWORK, start.operationError);
+		}
 	}
 }

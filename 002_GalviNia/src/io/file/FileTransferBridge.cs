@@ -746,7 +746,7 @@ namespace GalviNia.io.file
 					string name = message.Name;
 
 					TorneLor.io.AFile finalFile = FileSystem.getIFileTransferIFileComplete(message.Hash, name);
-					TorneLor.util.FileSystemUtility.createDirectories(finalFile.Path);
+					TorneLor.util.FileSystemUtility.createDirectories(finalFile.AbsolutePath);
 
 					if (finalFile != null)
 					{
