@@ -9,6 +9,7 @@ using FidoUniversal.core.operation;
 using FidoUniversal.core.operation.message;
 using FidoUniversal.core.operation.synchronization.server;
 using FidoUniversal.domain;
+using FidoUniversal.jsLayer;
 using GalviNia.io.ethernet;
 using Newtonsoft.Json.Linq;
 using Peers;
@@ -161,16 +162,29 @@ namespace Tests.FidoUniversal
 		}
 
 		[Fact]
-		public void ARefusedConnectionFailsWithError2()
+		public void ManualServerSynchronizationWithTheServerRefusingFailsWithError2()
 		{
 			var closed = new TcpListener(IPAddress.Loopback, 0);
 			closed.Start();
 			int port = ((IPEndPoint)closed.LocalEndpoint).Port;
 			closed.Stop();
-			selectServerDomain(port);
-			var start = new StartServerConnection(context);
-			Assert.False(start.execute());
-			Assert.Equal(BaseOperation.ERROR_NETWORK, start.operationError);
+			Domain domain = selectServerDomain(port);
+			Assert.True(context.doLogin(domain.DomainID.Value, "anna", "secret", false, "en"));
+			using var calls = new JsCalls();
+			Send(5, 5);
+			calls.Next("notifyChangeView", m => true);
+			Send(3, null, "ManualServerSynchronization");
+			Message done = calls.Next("notifyCallback", m => m.requestId == requestId);
+			Assert.Equal((false, BaseOperation.ERROR_NETWORK), (done.success, done.error));
+		}
+
+		private static int requestId = 2000;
+
+		/// <summary>Hands the message to the page's jsCall callback, as the page does.</summary>
+		private void Send(int mode, object data, string operationName = null)
+		{
+			string json = Newtonsoft.Json.JsonConvert.SerializeObject(new { operationMode = mode, operationName, requestId = ++requestId, data });
+			Assert.True(context.viewController.WebView.InvokeCallback("jsCall", json));
 		}
 	}
 }

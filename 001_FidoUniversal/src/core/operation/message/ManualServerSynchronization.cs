@@ -70,6 +70,7 @@ namespace FidoUniversal.core.operation.message
 			// Start connection on customer server
 			StartServerConnection startServerConnect = new StartServerConnection(context);
 			success = startServerConnect.execute();
+			message.error = startServerConnect.operationError;
 
 			if (success)
 			{
