@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using FidoUniversal.core;
 using FidoUniversal.core.operation;
 using FidoUniversal.core.operation.message;
@@ -162,20 +160,35 @@ namespace Tests.FidoUniversal
 		}
 
 		[Fact]
-		public void ManualServerSynchronizationWithTheServerRefusingFailsWithError2()
+		public void ManualServerSynchronizationThroughThePageThenWithTheServerStoppedFailsWithError2()
 		{
-			var closed = new TcpListener(IPAddress.Loopback, 0);
-			closed.Start();
-			int port = ((IPEndPoint)closed.LocalEndpoint).Port;
-			closed.Stop();
-			Domain domain = selectServerDomain(port);
+			Domain domain = selectServerDomain(peer.Port);
 			Assert.True(context.doLogin(domain.DomainID.Value, "anna", "secret", false, "en"));
 			using var calls = new JsCalls();
-			Send(5, 5);
+			Send(4, null);
 			calls.Next("notifyChangeView", m => true);
+			Send(5, 5);
+			Assert.Equal("server-synchronization", calls.Next("notifyChangeView", m => true).routeUrl);
+
 			Send(3, null, "ManualServerSynchronization");
-			Message done = calls.Next("notifyCallback", m => m.requestId == requestId);
-			Assert.Equal((false, BaseOperation.ERROR_NETWORK), (done.success, done.error));
+			var steps = new List<string>();
+			while (steps.LastOrDefault() != "ServerSync.SyncPhotos")
+			{
+				string step = (string)JObject.FromObject(calls.Next("notifyAsync", m => m.asyncFunctionName == "onServerSyncProgress").data)["currentStepInfo"];
+				if (steps.LastOrDefault() != step) steps.Add(step);
+			}
+			Assert.Equal(new[] { "ServerSync.SyncUsers", "ServerSync.SyncInstallations", "ServerSync.SyncActivities", "ServerSync.SyncPhotos" }, steps);
+			Assert.True(calls.Next("notifyCallback", m => m.requestId == requestId).success);
+			// The current domain's database now holds the server's points.
+			Send(3, "102 bridge", "SearchPoints");
+			Assert.Single(JArray.FromObject(calls.Next("notifyCallback", m => m.requestId == requestId).data));
+			Send(3, "zzz", "SearchPoints");
+			Assert.Empty(JArray.FromObject(calls.Next("notifyCallback", m => m.requestId == requestId).data));
+
+			peer.Dispose();
+			Send(3, null, "ManualServerSynchronization");
+			Message refused = calls.Next("notifyCallback", m => m.requestId == requestId);
+			Assert.Equal((false, BaseOperation.ERROR_NETWORK), (refused.success, refused.error));
 		}
 
 		private static int requestId = 2000;

@@ -38,7 +38,8 @@ namespace FidoUniversal.core.operation.message
 		protected override bool doExecute(object data)
 		{
 			bool success = false;
-			String domain = context.getCurrentDomainName();
+			// The steps open the current domain's database, named by the domain name (not its display name).
+			String domain = context.getCurrentDomainID() == null ? null : context.mainDatabaseManager.getDomain(context.getCurrentDomainID()).DomainName;
 
 			//Post work count
 			int stepCount = 4;
