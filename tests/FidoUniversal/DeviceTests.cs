@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using FidoUniversal.core;
 using FidoUniversal.domain;
+using FidoUniversal.domain.js;
+using FidoUniversal.service;
 using FidoUniversal.jsLayer;
 using GalviNia.message.bin;
 using Newtonsoft.Json;
@@ -53,6 +55,35 @@ namespace Tests.FidoUniversal
 		}
 
 		[Fact]
+		public void ConnectPollsTheDeviceOverTcpUntilDisconnected()
+		{
+			CoreContext context = FidoApp.Start();
+			using DevicePeer device = StartDevice(1, 4714);
+			using var calls = new JsCalls();
+			try
+			{
+				JObject connected = JObject.FromObject(Call(context, calls, "ConnectDevice", new { deviceUrl = "127.0.0.1:" + device.Port }).data);
+				Assert.Equal(("G2C-4714", 4714, true, 3600), ((string)connected["deviceName"], (int)connected["deviceID"], (bool)connected["connected"], (int)connected["battery"]));
+
+				// The device loop polls the monitor while a view asks for it.
+				context.deviceManager.ToggleRequestMask(2, true);
+				for (int i = 0; i < 2; i++)
+					Assert.Equal(-1.125, (double)JObject.FromObject(calls.Next("notifyAsync", m => m.asyncFunctionName == "onDeviceMonitor").data)["listSamplers"][0]["measureAvg"]);
+				context.deviceManager.ToggleRequestMask(2, false);
+
+				Assert.False(Call(context, calls, "DisconnectDevice", new { deviceUrl = "127.0.0.1:" + device.Port }).success);
+				Assert.True(Call(context, calls, "DisconnectDevice", connected).success);
+				Assert.Null(context.deviceManager.GetSimpleDeviceInfo());
+			}
+			finally
+			{
+				context.deviceManager.ToggleRequestMask(2, false);
+				context.deviceManager.currentDevice?.Close();
+				context.deviceManager.currentDevice = null;
+			}
+		}
+
+		[Fact]
 		public void DeviceHoldsWhatTheAppSetsAndMonitorsItsValues()
 		{
 			CoreContext context = FidoApp.Start();
@@ -78,6 +109,60 @@ namespace Tests.FidoUniversal
 			finally
 			{
 				communication.Close();
+				context.deviceManager.currentDevice = null;
+			}
+		}
+
+		private static string View(CoreContext context, JsCalls calls, int mode, object data)
+		{
+			string json = JsonConvert.SerializeObject(new { operationMode = mode, requestId = ++requestId, data });
+			Assert.True(context.viewController.WebView.InvokeCallback("jsCall", json));
+			return calls.Next("notifyChangeView", m => m.routeUrl != "loading-progress").routeUrl;
+		}
+
+		[Fact]
+		public void InstallationStepsWriteTheirConfigurationsToTheDeviceWhichReportsItsServerConnection()
+		{
+			CoreContext context = FidoApp.Start();
+			Domain domain = FidoAppData.AddDomainUser(context);
+			using var calls = new JsCalls();
+			Assert.True(Call(context, calls, "LoginUser", new { domainID = domain.DomainID, username = "anna", password = "secret" }).success);
+			Assert.True(context.domainDatabaseManager.storeInstallation(new Installation { InstallationID = 9001, PointID = 9001, PointName = "PP-9001", Cable = 2, ShuntMilliAmpere = 30000, ShuntMilliVoltage = 60 }));
+			using DevicePeer device = StartDevice(1, 4713);
+			Assert.True(Call(context, calls, "ConnectDevice", new { deviceUrl = "127.0.0.1:" + device.Port }).success);
+			System.Net.Sockets.TcpListener server = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			server.Start();
+			try
+			{
+				Assert.Equal("main", View(context, calls, 4, null));
+				Assert.Equal("tlc-installation-config", View(context, calls, 5, 1));
+				JToken point = JArray.FromObject(Call(context, calls, "SearchPoints", "PP-9001").data).Single();
+				context.currentAction.DeviceConfiguration.ModemConfiguration.PublicServer1 = "127.0.0.1:" + ((System.Net.IPEndPoint)server.LocalEndpoint).Port;
+				Assert.Equal("tlc-installation-secondary", View(context, calls, 1, new { firstPointID = (int)point["pointID"], cableID = 2 }));
+				Assert.Equal("tlc-modem-config", View(context, calls, 1, new { secondPointID = 9001 }));
+				Assert.Equal("tlc-sampler-config", View(context, calls, 1, new { providerID = -1, apnAddress = "apn.field.test", apnUsername = "fido", smscPhone = "+3900" }));
+				Assert.Equal("tlc-monitor", View(context, calls, 1, null));
+
+				var modem = device.Held<BinDeviceConfiguration>().Configuration;
+				Assert.Equal(("apn.field.test", "fido", "+3900"), (modem.PrivateApnAddress, modem.PrivateApnUsername, modem.SmscPhone));
+				var samplers = device.Held<BinSamplerConfiguration>().ListSamplerConfigurations;
+				Assert.Equal(context.currentAction.DeviceConfiguration.ListSamplerConfigurations.Select(s => s.SamplerID ?? 0).OrderBy(i => i), samplers.Where(p => (p.Value.Flags ?? 0) != 0).Select(p => GalviNia.utility.SamplerUtility.getSamplerByMask(p.Key.Value)).OrderBy(i => i));
+
+				// The cruncher reads the device's log of the server it reached, then of one that refused it.
+				foreach (bool listening in new[] { true, false })
+				{
+					if (!listening)
+						server.Stop();
+					Assert.True(Call(context, calls, "StartDeviceServerConnection", null).success);
+					var status = JObject.FromObject(calls.Next("notifyAsync", m => m.asyncFunctionName == "onServerConnectionStatus" && (int)JObject.FromObject(m.data)["connectionState"] != ServerConnectionState.Start).data);
+					Assert.Equal(listening ? (ServerConnectionState.Synchronize, ServerConnectionStatus.SUCCESS) : (ServerConnectionState.Failed, ServerConnectionStatus.FAILED), ((int)status["connectionState"], (int)status["deviceConnectionStatus"]));
+				}
+			}
+			finally
+			{
+				server.Stop();
+				context.doLogout();
+				context.deviceManager.currentDevice?.Close();
 				context.deviceManager.currentDevice = null;
 			}
 		}

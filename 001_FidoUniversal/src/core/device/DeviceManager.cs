@@ -159,8 +159,8 @@ namespace FidoUniversal.core.device
         }
 
         /// <summary>
-        /// Only acts on Bluetooth devices whose guid matches the current one; network devices
-        /// always return false.
+        /// Only acts on a device whose guid matches the current one (a network device's guid is its
+        /// name); a device without a guid returns false.
         /// </summary>
         public Boolean StopDeviceCommunication(SimpleDevice device)
         {
@@ -196,6 +196,8 @@ namespace FidoUniversal.core.device
                 if(success == true)
                 {
                     currentDevice = recognizer.CurrentDevice;
+                    currentDevice.InitSimpleDevice();
+                    requestManager.SyncUnlock();
                 }
             }
             
