@@ -13,6 +13,8 @@ namespace Peers
 			switch (args.Length > 0 ? args[0] : "")
 			{
 				// peers: one case each
+				case "core": return CorePeer.Run(options);
+				case "modem": return ModemPeer.Run(options);
 				default:
 					Console.Error.WriteLine("usage: Peers <cloud|server|device|core|modem> <options>");
 					return 2;

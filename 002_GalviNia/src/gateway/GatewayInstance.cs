@@ -210,7 +210,7 @@ namespace GalviNia.gateway
                     putDeviceHistory("TRY ON " + DateTime.Now + " DEVICE \"" + device + "\" CONNECTED HAS TIME " + device.BirthTime, DateTime.Now, device, device.BirthTime);
                     putDeviceHistory("USING %s", device.Description);
 
-                    GatewayDeviceLink link = new GatewayDeviceLink((object)this as GatewayInstance<DeviceConnector, GatewayContext>, true);
+                    GatewayDeviceLink<D, C> link = new GatewayDeviceLink<D, C>(this, true);
                     link.putRequest();
 
                     logger.debug("DEVICE \"" + device + "\" CORRECTLY REGISTRED! START DEVICE" + " SLAVE MODE, READY TO RECEIVE COMMAND..", device);
@@ -264,7 +264,7 @@ namespace GalviNia.gateway
                 }
                 if (deviceIsOk)
                 {
-                    GatewayDeviceLink link = new GatewayDeviceLink((object)this as GatewayInstance<DeviceConnector, GatewayContext>, false);
+                    GatewayDeviceLink<D, C> link = new GatewayDeviceLink<D, C>(this, false);
                     link.putRequest();
                 }
 

@@ -128,7 +128,7 @@ namespace GalviNia.gateway
 
                 // A fresh client instance without socket or request ID carries the registration
                 // request.
-                GatewayRegistration registration = new GatewayRegistration((object)this.newClientInstance() as GatewayInstance<DeviceConnector, GatewayContext>, account, state);
+                GatewayRegistration<D, C> registration = new GatewayRegistration<D, C>(this.newClientInstance(), account, state);
                 registration.putRequest();
                 registred = registration.Success;
 
@@ -139,6 +139,8 @@ namespace GalviNia.gateway
         protected internal override void doProcess(Logger logger)
         {
             logger.info("STARTING GATEWAY \"" + filename + "\"..", filename);
+            // The connector takes the devices' calls on its own thread, registered or not yet.
+            System.Threading.Tasks.Task.Factory.StartNew(connector.run, System.Threading.Tasks.TaskCreationOptions.LongRunning);
 
 
             EthernetBridge bridge = Ethernet;

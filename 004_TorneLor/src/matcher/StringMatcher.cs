@@ -118,7 +118,8 @@ namespace TorneLor.matcher
 			{
 				break;
 			}
-			else if (start == max && !iterator.MoveNext())
+			// The whole name is taken by the last matcher; later ones (a trailing "*") still run.
+			else if (start == max && match.End)
 			{
 			  completeMatch = true;
 			  break;

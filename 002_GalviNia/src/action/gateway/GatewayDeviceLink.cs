@@ -10,12 +10,12 @@ namespace GalviNia.action.gateway
 	/// Registers the device account at the core: a new account when connecting, or the existing one
 	/// marked status 1 when disconnecting.
 	/// </summary>
-	public class GatewayDeviceLink : GatewayRequest
+	public class GatewayDeviceLink<D, C> : GatewayRequest<D, C> where D : DeviceConnector where C : GalviNia.gateway.GatewayContext
 	{
 		private readonly bool connected;
 		private bool success;
 
-		public GatewayDeviceLink(GalviNia.gateway.GatewayInstance<GalviNia.io.DeviceConnector, GalviNia.gateway.GatewayContext> instance, bool connected) : base(instance)
+		public GatewayDeviceLink(GalviNia.gateway.GatewayInstance<D, C> instance, bool connected) : base(instance)
 		{
 			this.connected = connected;
 		}

@@ -13,7 +13,7 @@ namespace GalviNia.action.gateway
     /// This must be called immediately after connecting - the logon request on core will fail if it fails.
     /// (whereas the client will just reconnect until successful, it is best to not bother core if unnecessary).
     /// </summary>
-    public class GatewayRegistration : GatewayRequest
+    public class GatewayRegistration<D, C> : GatewayRequest<D, C> where D : DeviceConnector where C : GatewayContext
     {
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace GalviNia.action.gateway
         /// <param name="instance">The instance to get the device from.</param>
         /// <param name="account">The account to register the device to</param>
         /// <param name="state">The device's current state (RobotState.state)</param>
-        public GatewayRegistration(GatewayInstance<DeviceConnector, GatewayContext> instance, Account account, int? state)
+        public GatewayRegistration(GatewayInstance<D, C> instance, Account account, int? state)
             : base(instance)
         {
             this.account = account;

@@ -10,7 +10,7 @@ namespace GalviNia.action.gateway
     /// An abstract request object for the gateway service, to simplify tcp logging and
     /// protection against erroneous stream interactions (since they are asynchronous).
     /// </summary>
-    public abstract class GatewayRequest : ActionRequest<GatewayInstance<DeviceConnector, GatewayContext>, GatewayService<DeviceConnector, GatewayContext>, GatewayContext>
+    public abstract class GatewayRequest<D, C> : ActionRequest<GatewayInstance<D, C>, GatewayService<D, C>, C> where D : DeviceConnector where C : GatewayContext
     {
 
         /// <summary>
@@ -25,7 +25,7 @@ namespace GalviNia.action.gateway
         /// Mandatory settings.
         /// </summary>
         /// <param name="instance">The connection instance</param>
-        public GatewayRequest(GatewayInstance<DeviceConnector, GatewayContext> instance)
+        public GatewayRequest(GatewayInstance<D, C> instance)
             : base(instance)
         {
             // empty ctr

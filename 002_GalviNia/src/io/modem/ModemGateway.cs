@@ -334,15 +334,15 @@ namespace GalviNia.io.modem
 			beginTimeout = 0;
 			endTimout = 0;
 			this.newline = newline;
-			// The request is passed through string.Format only when there are parameters. This
-			// keeps literal braces in requests that have no parameters.
+			// The request is formatted only when there are parameters, Java-style "%d"/"%s" markers
+			// included. This keeps literal braces in requests that have no parameters.
 			if (parameters == null || parameters.Length == 0)
 			{
 				this.request = request;
 			}
 			else
 			{
-				this.request = string.Format(request, parameters);
+				this.request = TorneLor.utility.StringUtility.format(request, parameters);
 			}
 			// CRLF is added once here when the request is built. Setting Newline later does not
 			// add or remove it.
