@@ -2,11 +2,14 @@
 // answers each TcpRegistration (the gateway's, then each device link's) with a new account id
 // and logs it; an exit message ends the connection. It does nothing more.
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using GalviNia.account;
 using GalviNia.io.ethernet;
 using GalviNia.logger;
 using GalviNia.message.tcp;
+using GalviNia.service;
 using Sockets.Plugin;
 
 namespace Peers
@@ -15,6 +18,7 @@ namespace Peers
 	{
 		private readonly Logger logger = new Logger(2, "CorePeer");
 		private readonly EthernetIO server;
+		private readonly List<Account> registered = new List<Account>();
 		private readonly int port;
 		private int lastAccountID;
 		private volatile bool stopped;
@@ -26,6 +30,12 @@ namespace Peers
 			new Thread(accept) { IsBackground = true, Name = "core" }.Start();
 		}
 
+		/// <summary>The accounts answered so far, in order, each with the id it was given.</summary>
+		public IReadOnlyList<Account> Registered
+		{
+			get { lock (registered) { return registered.ToArray(); } }
+		}
+
 		public static int Run(string[] options)
 		{
 			if (options.Length != 1 || !int.TryParse(options[0], out _))
@@ -35,7 +45,9 @@ namespace Peers
 			}
 			using (new CorePeer(int.Parse(options[0])))
 			{
-				Program.Log("core", "listening on 127.0.0.1:" + options[0]);
+				// The library's own log keeps to what the policy shows when console debug is off.
+				ServiceContext.ConsoleCategoryMask = 1 << 3 | 1 << 4;
+				Program.Log("core", "listening on port " + options[0]);
 				Thread.Sleep(Timeout.Infinite);
 			}
 			return 0;
@@ -82,6 +94,10 @@ namespace Peers
 				}
 				string taken = registration.Account.ToString();
 				registration.Account.AccountID = Interlocked.Increment(ref lastAccountID);
+				lock (registered)
+				{
+					registered.Add(registration.Account);
+				}
 				Program.Log("core", "registration of " + taken + " state " + registration.StateID + ": account #" + registration.Account.AccountID);
 				bridge.replyTcpRequest(8, request);
 			}

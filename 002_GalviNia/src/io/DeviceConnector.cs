@@ -105,6 +105,9 @@ namespace GalviNia.io
 					bool fwError = false;
 					bool formatError = false;
 
+					// Binary frames go out as the app sends them (as RecognizeDeviceCommunication
+					// does): the native text-to-binary conversion is not part of the library.
+					GalviNia.service.ServiceContext.BinNative = false;
 					BinBirth request = new BinBirth();
 					request.SenderTime = new Nullable<DateTime>(DateTime.Now);
 					BinHeader getMsg = bridge.getGetBinHeader(request, 1);

@@ -109,7 +109,7 @@ namespace GalviNia.service
         {
             try
             {
-                logger.info(string.Format("THREAD ({0}) STARTED WITH REQUESTID {1} FOR SERVING \"", new object[]{logger.Filename, requestID.Value}) + string.Format("{0}\" REQUESTS..", new object[]{ethernet.Client}), new object[]{logger.Filename, requestID.Value, ethernet.Client});
+                logger.info(string.Format("THREAD ({0}) STARTED WITH REQUESTID {1} FOR SERVING \"", new object[]{logger.Filename, requestID}) + string.Format("{0}\" REQUESTS..", new object[]{ethernet.Client}), new object[]{logger.Filename, requestID, ethernet.Client});
                 long milliseconds = DateTimeHelperClass.CurrentUnixTimeMillis();
                 int count = 0;
                 exit = false;
