@@ -13,6 +13,8 @@ namespace Peers
 			switch (args.Length > 0 ? args[0] : "")
 			{
 				// peers: one case each
+				case "cloud": return CloudPeer.Run(options);
+				case "device": return DevicePeer.Run(options);
 				case "core": return CorePeer.Run(options);
 				case "modem": return ModemPeer.Run(options);
 				default:
