@@ -3,32 +3,33 @@
 // and logs it; an exit message ends the connection. It does nothing more.
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
-using System.Threading.Tasks;
 using GalviNia.account;
-using GalviNia.io.ethernet;
 using GalviNia.logger;
 using GalviNia.message.tcp;
 using GalviNia.service;
-using Sockets.Plugin;
 
 namespace Peers
 {
 	public sealed class CorePeer : IDisposable
 	{
 		private readonly Logger logger = new Logger(2, "CorePeer");
-		private readonly EthernetIO server;
+		private readonly TcpListener listener;
 		private readonly List<Account> registered = new List<Account>();
-		private readonly int port;
 		private int lastAccountID;
-		private volatile bool stopped;
 
+		/// <summary>Listens on 127.0.0.1:port (0: a free one).</summary>
 		public CorePeer(int port)
 		{
-			this.port = port;
-			server = new EthernetIO(logger);
+			listener = new TcpListener(IPAddress.Loopback, port);
+			listener.Start();
+			Port = ((IPEndPoint) listener.LocalEndpoint).Port;
 			new Thread(accept) { IsBackground = true, Name = "core" }.Start();
 		}
+
+		public int Port { get; }
 
 		/// <summary>The accounts answered so far, in order, each with the id it was given.</summary>
 		public IReadOnlyList<Account> Registered
@@ -43,11 +44,11 @@ namespace Peers
 				Console.Error.WriteLine("usage: Peers core <port>");
 				return 2;
 			}
-			using (new CorePeer(int.Parse(options[0])))
+			using (var peer = new CorePeer(int.Parse(options[0])))
 			{
 				// The library's own log keeps to what the policy shows when console debug is off.
 				ServiceContext.ConsoleCategoryMask = 1 << 3 | 1 << 4;
-				Program.Log("core", "listening on port " + options[0]);
+				Program.Log("core", "listening on 127.0.0.1:" + peer.Port);
 				Thread.Sleep(Timeout.Infinite);
 			}
 			return 0;
@@ -55,25 +56,30 @@ namespace Peers
 
 		public void Dispose()
 		{
-			stopped = true;
-			server.close();
+			listener.Stop();
 		}
 
 		private void accept()
 		{
-			while (!stopped)
+			while (true)
 			{
-				var client = (TcpSocketClient) server.accept(port, 1, null);
-				if (client != null)
+				TcpClient client;
+				try
 				{
-					Task.Run(() => serve(new EthernetBridge(logger, client)));
+					client = listener.AcceptTcpClient();
 				}
+				catch (Exception)
+				{
+					return;
+				}
+				// A link waits for its next request as long as it stays up.
+				new Thread(() => serve(new DeviceBridge(new SocketIO(client, logger)) { Timeout = 0 })) { IsBackground = true, Name = "core link" }.Start();
 			}
 		}
 
-		private void serve(EthernetBridge bridge)
+		private void serve(DeviceBridge bridge)
 		{
-			while (!stopped && bridge.Open)
+			while (bridge.Open)
 			{
 				TcpHeader request = bridge.takeTcpRequest<TcpMessage>(null);
 				if (request == null)
