@@ -22,8 +22,8 @@ namespace Tests.Protocol
 			new Logger(2, "GatewayTest"); // its type initializer applies the default policy before the core address is set
 			ServiceContext.CoreHostname = "127.0.0.1";
 			ServiceContext.CorePort = corePort;
-			// As GatewayGSM.Main builds it; no modem listens on the port, so only the registration runs.
-			var context = new GatewayContextCOM { Name = "T1", OnlyLocalhost = false, MaxDevices = 1, Parameter = new ComPortParameter { BitRate = 115200 }, Portname = "127.0.0.1:" + Net.FreePort() };
+			// As GatewayGSM.Main builds it; no modem answers on port 1, so only the registration runs.
+			var context = new GatewayContextCOM { Name = "T1", OnlyLocalhost = false, MaxDevices = 1, Parameter = new ComPortParameter { BitRate = 115200 }, Portname = "127.0.0.1:1" };
 			var gateway = new GatewayGSM(serverPort, context);
 			gateway.execute();
 
