@@ -16,6 +16,8 @@ namespace Peers
 				case "cloud": return CloudPeer.Run(options);
 				case "device": return DevicePeer.Run(options);
 				case "server": return ServerPeer.Run(options);
+				case "core": return CorePeer.Run(options);
+				case "modem": return ModemPeer.Run(options);
 				default:
 					Console.Error.WriteLine("usage: Peers <cloud|server|device|core|modem> <options>");
 					return 2;
