@@ -5,18 +5,21 @@
 // answers the identity given; a GET of the smart monitor answers the monitor lines of the data file;
 // each SET is stored (its given fields over what is held) and each GET answers what is held, an empty
 // message of the asked type until set; the server-connection EXECUTE connects to the first server of
-// the modem configuration held and writes the text log lines of what happened; the disconnection
+// the modem configuration held, hands it the action the app put in the user data, and writes the
+// text log lines of what happened; the disconnection
 // EXECUTE closes the link. Not a simulator of the device's physics. Operations maps an operation id
 // to its own answer, for the jobs that need more.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using GalviNia.account;
+using GalviNia.encode;
 using GalviNia.io;
 using GalviNia.io.ethernet;
 using GalviNia.logger;
@@ -24,6 +27,8 @@ using GalviNia.message;
 using GalviNia.message.bin;
 using GalviNia.message.common;
 using GalviNia.message.id;
+using GalviNia.message.txt;
+using GalviNia.message.txt.device;
 using GalviNia.service;
 using GalviNia.utility;
 using TorneLor.utility;
@@ -275,20 +280,21 @@ namespace Peers
 			return sent;
 		}
 
-		/// <summary>Connects to the first server of the modem configuration held (host:port) and
-		/// writes on the link the text log lines of what happened.</summary>
+		/// <summary>Connects to the first server of the modem configuration held (host:port), hands it
+		/// the action held in the user data, and writes on the link the text log lines of what happened.</summary>
 		private void contactServer(DeviceLink link)
 		{
 			DeviceConfiguration configuration = Held<BinDeviceConfiguration>()?.Configuration;
 			string server = configuration == null ? null : new[] { configuration.PrivateServer1, configuration.PublicServer1, configuration.PrivateServer2, configuration.PublicServer2, configuration.PrivateServer3, configuration.PublicServer3 }.FirstOrDefault(s => !string.IsNullOrWhiteSpace(s));
-			EthernetIO modem = new EthernetIO(DevicePeer.Logger);
-			bool open = server != null && modem.connect(server.Trim(), EthernetBridge.CONNECT_TIMEOUT) && modem.Open;
+			EthernetBridge modem = new EthernetBridge(DevicePeer.Logger);
+			bool open = server != null && modem.Communication.connect(server.Trim(), EthernetBridge.CONNECT_TIMEOUT) && modem.Open;
 			Program.Log("device", link + (open ? " reached the server " : " could not reach the server ") + (server ?? "(none held)"));
 			if (open)
 			{
 				link.Text("MODEM-COMM SUCCESS OPEN GPRS TO " + server);
-				link.Text("DEVICE-CONFIG " + (configuration != null ? "SUCCESS CONFIGURATION HELD" : "FAILURE CONFIGURATION MISSING"));
-				link.Text("SAMPLER-CONFIG " + (Held<BinSamplerConfiguration>() != null ? "SUCCESS CONFIGURATION HELD" : "FAILURE CONFIGURATION MISSING"));
+				List<string> taken = putAction(link, modem);
+				link.Text("DEVICE-CONFIG " + (taken.Contains(nameof(TxtActivityDeviceConfiguration)) ? "SUCCESS CONFIGURATION SENT" : "FAILURE CONFIGURATION NOT SENT"));
+				link.Text("SAMPLER-CONFIG " + (taken.Contains(nameof(TxtActivitySamplerConfiguration)) ? "SUCCESS CONFIGURATION SENT" : "FAILURE CONFIGURATION NOT SENT"));
 				modem.close();
 				link.Text("CONNECTION TERMINATED");
 			}
@@ -297,6 +303,35 @@ namespace Peers
 				link.Text("MODEM-COMM FAILURE OPEN GPRS" + (server != null ? " TO " + server : ""));
 			}
 			link.Text("CLOSE GPRS: DEVICE READY");
+		}
+
+		/// <summary>Sends the server, one request each, the text messages of the action that the app put
+		/// in the user data (gzip and Base64 of "#START-ACTION", one message a line, "#END-ACTION");
+		/// gives the names of the messages the server took.</summary>
+		private List<string> putAction(DeviceLink link, EthernetBridge modem)
+		{
+			List<string> taken = new List<string>();
+			string data = Held<BinUserData>()?.Data;
+			if (string.IsNullOrEmpty(data))
+				return taken;
+			string text;
+			using (StreamReader reader = new StreamReader(new GZipStream(new MemoryStream(Convert.FromBase64String(data)), CompressionMode.Decompress)))
+				text = reader.ReadToEnd();
+			foreach (string line in text.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
+			{
+				DecodeContext<TxtHeader, TxtMessage> decoded = new DecodeContext<TxtHeader, TxtMessage>(line, Logger);
+				EncodingFactory factory = new EncodingFactory();
+				factory.getMessageEncoder(typeof(TxtHeader), null).execute(factory, decoded);
+				TxtMessage message = decoded.Output?.Message;
+				if (message == null)
+					continue;
+				TxtHeader response = modem.putTxtRequest<TxtMessage>(modem.newTxtRequest(message), null);
+				bool success = response != null && response.ResponseSuccess;
+				Program.Log("device", link + " puts " + message.GetType().Name + " to the server: " + (success ? "taken" : "refused"));
+				if (success)
+					taken.Add(message.GetType().Name);
+			}
+			return taken;
 		}
 
 		private static string modifierName(int? modifier)

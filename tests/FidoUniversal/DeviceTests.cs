@@ -130,14 +130,14 @@ namespace Tests.FidoUniversal
 			Assert.True(context.domainDatabaseManager.storeInstallation(new Installation { InstallationID = 9001, PointID = 9001, PointName = "PP-9001", Cable = 2, ShuntMilliAmpere = 30000, ShuntMilliVoltage = 60 }));
 			using DevicePeer device = StartDevice(1, 4713);
 			Assert.True(Call(context, calls, "ConnectDevice", new { deviceUrl = "127.0.0.1:" + device.Port }).success);
-			System.Net.Sockets.TcpListener server = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-			server.Start();
+			string folder = Directory.CreateTempSubdirectory("device-server-").FullName;
+			ServerPeer server = new ServerPeer(0, folder);
 			try
 			{
 				Assert.Equal("main", View(context, calls, 4, null));
 				Assert.Equal("tlc-installation-config", View(context, calls, 5, 1));
 				JToken point = JArray.FromObject(Call(context, calls, "SearchPoints", "PP-9001").data).Single();
-				context.currentAction.DeviceConfiguration.ModemConfiguration.PublicServer1 = "127.0.0.1:" + ((System.Net.IPEndPoint)server.LocalEndpoint).Port;
+				context.currentAction.DeviceConfiguration.ModemConfiguration.PublicServer1 = "127.0.0.1:" + server.Port;
 				Assert.Equal("tlc-installation-secondary", View(context, calls, 1, new { firstPointID = (int)point["pointID"], cableID = 2 }));
 				Assert.Equal("tlc-modem-config", View(context, calls, 1, new { secondPointID = 9001 }));
 				Assert.Equal("tlc-sampler-config", View(context, calls, 1, new { providerID = -1, apnAddress = "apn.field.test", apnUsername = "fido", smscPhone = "+3900" }));
@@ -148,19 +148,24 @@ namespace Tests.FidoUniversal
 				var samplers = device.Held<BinSamplerConfiguration>().ListSamplerConfigurations;
 				Assert.Equal(context.currentAction.DeviceConfiguration.ListSamplerConfigurations.Select(s => s.SamplerID ?? 0).OrderBy(i => i), samplers.Where(p => (p.Value.Flags ?? 0) != 0).Select(p => GalviNia.utility.SamplerUtility.getSamplerByMask(p.Key.Value)).OrderBy(i => i));
 
-				// The cruncher reads the device's log of the server it reached, then of one that refused it.
+				// The cruncher reads the device's log of the server it reached (which took the action the
+				// app put on the device), then of one that refused it.
 				foreach (bool listening in new[] { true, false })
 				{
 					if (!listening)
-						server.Stop();
+						server.Dispose();
 					Assert.True(Call(context, calls, "StartDeviceServerConnection", null).success);
 					var status = JObject.FromObject(calls.Next("notifyAsync", m => m.asyncFunctionName == "onServerConnectionStatus" && (int)JObject.FromObject(m.data)["connectionState"] != ServerConnectionState.Start).data);
 					Assert.Equal(listening ? (ServerConnectionState.Synchronize, ServerConnectionStatus.SUCCESS) : (ServerConnectionState.Failed, ServerConnectionStatus.FAILED), ((int)status["connectionState"], (int)status["deviceConnectionStatus"]));
+					if (listening)
+						Assert.Contains("PP-9001", File.ReadAllText(Directory.GetFiles(Path.Combine(folder, "activities"), "*TxtActivityUserReview.json").Single()));
 				}
+				Assert.Equal(ActionState.READY_TO_SEND, context.domainDatabaseManager.listActions(new ReviewAction { ReviewActionID = context.currentAction.ReviewActionID }, false).Single().ActionState);
 			}
 			finally
 			{
-				server.Stop();
+				server.Dispose();
+				Directory.Delete(folder, true);
 				context.doLogout();
 				context.deviceManager.currentDevice?.Close();
 				context.deviceManager.currentDevice = null;

@@ -200,6 +200,7 @@ namespace FidoUniversal.core.operation.async {
 				// The state changes only after the device accepts the data, so a failed put leaves
 				// the action in its previous state and it can be sent again.
 				action.ActionState = ActionState.READY_TO_SEND;
+				context.storeCurrentAction();
 			}
 
 			return success;
