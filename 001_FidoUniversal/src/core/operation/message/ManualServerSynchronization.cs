@@ -38,7 +38,8 @@ namespace FidoUniversal.core.operation.message
 		protected override bool doExecute(object data)
 		{
 			bool success = false;
-			String domain = context.getCurrentDomainName();
+			// The steps open the current domain's database, named by the domain name (not its display name).
+			String domain = context.getCurrentDomainID() == null ? null : context.mainDatabaseManager.getDomain(context.getCurrentDomainID()).DomainName;
 
 			//Post work count
 			int stepCount = 4;
@@ -70,6 +71,7 @@ namespace FidoUniversal.core.operation.message
 			// Start connection on customer server
 			StartServerConnection startServerConnect = new StartServerConnection(context);
 			success = startServerConnect.execute();
+			message.error = startServerConnect.operationError;
 
 			if (success)
 			{
