@@ -204,7 +204,13 @@ namespace Tests.FidoUniversal
 				JObject monitor = (JObject)JObject.FromObject(contact.data)["monitor"];
 				Assert.Equal(3550, (int)monitor["battery"]);
 				Assert.Equal(new[] { (1001, "PT-IN", 4.25), (1003, "PS-OUT", 3.98) }, monitor["listPreasureSamplers"].Select(s => ((int)s["registerAddress"], (string)s["operatorCode"], Math.Round((double)s["samplerValue"], 3))).OrderBy(s => s.Item1).ToArray());
-				View(context, calls, 4, null);
+
+				// An abort stops the request still running: the steps after it are not taken.
+				var request = new DevicePressureContactRequest(context, context.deviceManager.currentDevice);
+				context.deviceManager.currentAsyncOperation = request;
+				Assert.Equal("main", View(context, calls, 4, null).routeUrl);
+				request.execute();
+				Assert.Null(request.contactContainer.monitor);
 			}
 			finally
 			{

@@ -12,7 +12,8 @@ using TorneLor.utility;
 namespace FidoUniversal.core.operation.message
 {
     /// <summary>
-    /// Marks an open action (state 0) as aborted (state 2) and turns off request masks 2, 4 and 8.
+    /// Marks an open action (state 0) as aborted (state 2), stops the running async operation and
+    /// turns off request masks 2, 4 and 8.
     /// </summary>
     public class AbortAction : MessageOperation<Object>
     {
@@ -24,6 +25,9 @@ namespace FidoUniversal.core.operation.message
         protected override bool doExecute(object data)
         {
             context.onActionAbort();     
+            // A request still running for the action (e.g. the pressure contact request) is
+            // stopped; its steps check for the stop.
+            context.deviceManager.currentAsyncOperation?.Stop();
 
             ReviewAction action = context.currentAction;
             // Only an open action changes state, so aborting twice or aborting a finished action
