@@ -8,7 +8,8 @@
 // the modem configuration held, hands it the action the app put in the user data, and writes the
 // text log lines of what happened; the disconnection
 // EXECUTE closes the link. Not a simulator of the device's physics. Operations maps an operation id
-// to its own answer, for the jobs that need more.
+// to its own answer, for the jobs that need more: the measure calendar, the track-measure pages of the
+// data file's measures, the firmware blocks and burn, the pressure calibrations.
 using System;
 using System.Collections.Generic;
 using System.IO;
