@@ -105,9 +105,9 @@ namespace Tests.FidoUniversal
 				JToken main = JToken.FromObject(calls.Next("notifyChangeView", m => m.routeUrl == "main").data);
 				Assert.Contains(main["listContext"], c => c["ListActions"].Values<int>().Contains(101));
 
-				// A change that the cloud's revision does not announce is not fetched.
+				// A change that the cloud's revision does not announce is not fetched; up to date is success.
 				Write(folder, "AppConfiguration", Row(1, id, "Application.LocalMode", "true"), Row(2, id, "Modem.ServerHostname", "127.0.0.2"));
-				Call(context, calls, "ManualAppConfigSynchronization", null);
+				Assert.True(Call(context, calls, "ManualAppConfigSynchronization", null).success);
 				Assert.Equal("127.0.0.1", Configurations(context, id)["Modem.ServerHostname"]);
 
 				// Announced: updated, deleted and inserted to match the cloud, and in use.

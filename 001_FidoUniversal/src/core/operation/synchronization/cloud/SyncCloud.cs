@@ -62,6 +62,11 @@ namespace FidoUniversal.core.operation.synchronization.cloud
                         operationError = 5;
                     }
                 }
+                else
+                {
+                    // Already up to date: nothing to fetch, and the callers go on.
+                    executionResult = true;
+                }
             }
             catch (Exception e)
             {
