@@ -23,10 +23,9 @@ namespace Peers
 		/// <summary>Listens on 127.0.0.1:port (0: a free one).</summary>
 		public CorePeer(int port)
 		{
-			listener = new TcpListener(IPAddress.Loopback, port);
-			listener.Start();
+			// A link waits for its next request as long as it stays up.
+			listener = Program.Listen(port, client => serve(new DeviceBridge(new SocketIO(client, logger)) { Timeout = 0 }));
 			Port = ((IPEndPoint) listener.LocalEndpoint).Port;
-			new Thread(accept) { IsBackground = true, Name = "core" }.Start();
 		}
 
 		public int Port { get; }
@@ -57,24 +56,6 @@ namespace Peers
 		public void Dispose()
 		{
 			listener.Stop();
-		}
-
-		private void accept()
-		{
-			while (true)
-			{
-				TcpClient client;
-				try
-				{
-					client = listener.AcceptTcpClient();
-				}
-				catch (Exception)
-				{
-					return;
-				}
-				// A link waits for its next request as long as it stays up.
-				new Thread(() => serve(new DeviceBridge(new SocketIO(client, logger)) { Timeout = 0 })) { IsBackground = true, Name = "core link" }.Start();
-			}
 		}
 
 		private void serve(DeviceBridge bridge)

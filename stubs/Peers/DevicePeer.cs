@@ -109,11 +109,15 @@ namespace Peers
 			// policy defaults that the logger applies when first used say native).
 			Logger.info("DEVICE {0} STARTING", DeviceID);
 			ServiceContext.BinNative = false;
-			listener = new TcpListener(IPAddress.Loopback, port);
-			listener.Start();
+			listener = Program.Listen(port, client =>
+			{
+				DeviceLink link = new DeviceLink(this, client);
+				lock (links)
+					links.Add(link);
+				serve(link);
+			});
 			Port = ((IPEndPoint)listener.LocalEndpoint).Port;
 			Program.Log("device", string.Format("G2-{0} class {1} mac {2} firmware {3} listening on 127.0.0.1:{4}", DeviceID, DeviceClass, MacAddress, FirmwareVersion, Port));
-			new Thread(accept) { IsBackground = true }.Start();
 			return Port;
 		}
 
@@ -142,27 +146,6 @@ namespace Peers
 			return data.Where(words => words[0] == key).Select(words => words.Skip(1).ToArray());
 		}
 
-		private void accept()
-		{
-			try
-			{
-				while (true)
-				{
-					TcpClient client = listener.AcceptTcpClient();
-					DeviceLink link = new DeviceLink(this, client);
-					lock (links)
-						links.Add(link);
-					new Thread(() => serve(link)) { IsBackground = true }.Start();
-				}
-			}
-			catch (SocketException)
-			{
-				// stopped
-			}
-			catch (ObjectDisposedException)
-			{
-			}
-		}
 
 		private void serve(DeviceLink link)
 		{

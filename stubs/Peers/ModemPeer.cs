@@ -34,10 +34,15 @@ namespace Peers
 		public ModemPeer(int port, string device)
 		{
 			this.device = device;
-			listener = new TcpListener(IPAddress.Loopback, port);
-			listener.Start();
+			listener = Program.Listen(port, line =>
+			{
+				lock (lines)
+				{
+					lines.Add(line);
+				}
+				new Line(this, line).serve();
+			});
 			Port = ((IPEndPoint) listener.LocalEndpoint).Port;
-			new Thread(accept) { IsBackground = true, Name = PEER }.Start();
 		}
 
 		public static int Run(string[] options)
@@ -61,27 +66,6 @@ namespace Peers
 			lock (lines)
 			{
 				lines.ForEach(line => line.Dispose());
-			}
-		}
-
-		private void accept()
-		{
-			while (true)
-			{
-				TcpClient line;
-				try
-				{
-					line = listener.AcceptTcpClient();
-				}
-				catch (Exception)
-				{
-					return;
-				}
-				lock (lines)
-				{
-					lines.Add(line);
-				}
-				new Thread(() => new Line(this, line).serve()) { IsBackground = true, Name = PEER + " line" }.Start();
 			}
 		}
 

@@ -2,6 +2,9 @@
 // dotnet run --project stubs/Peers -- <peer> <options>; each peer listens on 127.0.0.1 and logs
 // what it takes and gives on standard error.
 using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 
 namespace Peers
 {
@@ -22,6 +25,31 @@ namespace Peers
 					Console.Error.WriteLine("usage: Peers <cloud|server|device|core|modem> <options>");
 					return 2;
 			}
+		}
+
+		/// <summary>Listens on 127.0.0.1:port (0: a free one) and serves each connection on its own
+		/// thread, until the listener stops.</summary>
+		public static TcpListener Listen(int port, Action<TcpClient> serve)
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, port);
+			listener.Start();
+			new Thread(() =>
+			{
+				while (true)
+				{
+					TcpClient client;
+					try
+					{
+						client = listener.AcceptTcpClient();
+					}
+					catch (Exception)
+					{
+						return;
+					}
+					new Thread(() => serve(client)) { IsBackground = true }.Start();
+				}
+			}) { IsBackground = true }.Start();
+			return listener;
 		}
 
 		/// <summary>Writes one line of the peer's log on standard error.</summary>

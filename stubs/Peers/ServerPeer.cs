@@ -51,9 +51,7 @@ namespace Peers
 		{
 			this.folder = Path.GetFullPath(folder);
 			logger.Console = false;
-			listener = new TcpListener(IPAddress.Loopback, port);
-			listener.Start();
-			new Thread(acceptLoop) { IsBackground = true }.Start();
+			listener = Program.Listen(port, serve);
 		}
 
 		public int Port
@@ -79,23 +77,6 @@ namespace Peers
 		public void Dispose()
 		{
 			listener.Stop();
-		}
-
-		private void acceptLoop()
-		{
-			while (true)
-			{
-				TcpClient client;
-				try
-				{
-					client = listener.AcceptTcpClient();
-				}
-				catch (Exception)
-				{
-					return;
-				}
-				new Thread(() => serve(client)) { IsBackground = true }.Start();
-			}
 		}
 
 		private void serve(TcpClient client)

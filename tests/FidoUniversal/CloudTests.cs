@@ -13,6 +13,7 @@ using Newtonsoft.Json.Linq;
 using Peers;
 using TorneLor.io;
 using Xunit;
+using static Tests.FidoUniversal.Page;
 
 namespace Tests.FidoUniversal
 {
@@ -24,7 +25,6 @@ namespace Tests.FidoUniversal
 	{
 		private static int cloudPort;
 		private static readonly string dataFolders = Path.Combine(Path.GetTempPath(), "cloud-" + Guid.NewGuid().ToString("N"));
-		private static int requestId = 5000;
 
 		[ModuleInitializer]
 		internal static void PointTheAppAtTheCloudPeer()
@@ -32,14 +32,6 @@ namespace Tests.FidoUniversal
 			cloudPort = Tests.Protocol.Net.FreePort();
 			Environment.SetEnvironmentVariable("FIDO_CLOUD_URI", "http://127.0.0.1:" + cloudPort + "/ServiceCloud/");
 			AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(dataFolders, true); } catch (IOException) { } };
-		}
-
-		private static Message Call(CoreContext context, JsCalls calls, string operationName, object data)
-		{
-			string json = JsonConvert.SerializeObject(new { operationMode = 3, operationName, requestId = ++requestId, data });
-			Assert.True(context.viewController.WebView.InvokeCallback("jsCall", json));
-			int id = requestId;
-			return calls.Next("notifyCallback", m => m.requestId == id);
 		}
 
 		private static object Row(int id, int domainID, string key, string value)
@@ -101,7 +93,7 @@ namespace Tests.FidoUniversal
 				// The domain's user is its name, with its name as password; a local-mode domain's
 				// main view offers the measure list to share (action 101).
 				Assert.True(Call(context, calls, "LoginUser", new { domainID = id, username = name, password = name }).success);
-				Assert.True(context.viewController.WebView.InvokeCallback("jsCall", JsonConvert.SerializeObject(new { operationMode = 6, data = "main" })));
+				Send(context, 6, "main");
 				JToken main = JToken.FromObject(calls.Next("notifyChangeView", m => m.routeUrl == "main").data);
 				Assert.Contains(main["listContext"], c => c["ListActions"].Values<int>().Contains(101));
 

@@ -7,10 +7,10 @@ using FidoUniversal.domain.js;
 using FidoUniversal.service;
 using FidoUniversal.jsLayer;
 using GalviNia.message.bin;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Peers;
 using Xunit;
+using static Tests.FidoUniversal.Page;
 
 namespace Tests.FidoUniversal
 {
@@ -18,16 +18,6 @@ namespace Tests.FidoUniversal
 	[Collection("App")]
 	public class DeviceTests
 	{
-		private static int requestId = 5000;
-
-		private static Message Call(CoreContext context, JsCalls calls, string operation, object data)
-		{
-			int id = ++requestId;
-			string json = JsonConvert.SerializeObject(new { operationMode = 3, operationName = operation, requestId = id, data });
-			Assert.True(context.viewController.WebView.InvokeCallback("jsCall", json));
-			return calls.Next("notifyCallback", m => m.requestId == id);
-		}
-
 		private static DevicePeer StartDevice(int deviceClass, int deviceID)
 		{
 			string data = Path.GetTempFileName();
@@ -113,13 +103,6 @@ namespace Tests.FidoUniversal
 			}
 		}
 
-		private static string View(CoreContext context, JsCalls calls, int mode, object data)
-		{
-			string json = JsonConvert.SerializeObject(new { operationMode = mode, requestId = ++requestId, data });
-			Assert.True(context.viewController.WebView.InvokeCallback("jsCall", json));
-			return calls.Next("notifyChangeView", m => m.routeUrl != "loading-progress").routeUrl;
-		}
-
 		[Fact]
 		public void InstallationStepsWriteTheirConfigurationsToTheDeviceWhichReportsItsServerConnection()
 		{
@@ -134,14 +117,14 @@ namespace Tests.FidoUniversal
 			ServerPeer server = new ServerPeer(0, folder);
 			try
 			{
-				Assert.Equal("main", View(context, calls, 4, null));
-				Assert.Equal("tlc-installation-config", View(context, calls, 5, 1));
+				Assert.Equal("main", View(context, calls, 4, null).routeUrl);
+				Assert.Equal("tlc-installation-config", View(context, calls, 5, 1).routeUrl);
 				JToken point = JArray.FromObject(Call(context, calls, "SearchPoints", "PP-9001").data).Single();
 				context.currentAction.DeviceConfiguration.ModemConfiguration.PublicServer1 = "127.0.0.1:" + server.Port;
-				Assert.Equal("tlc-installation-secondary", View(context, calls, 1, new { firstPointID = (int)point["pointID"], cableID = 2 }));
-				Assert.Equal("tlc-modem-config", View(context, calls, 1, new { secondPointID = 9001 }));
-				Assert.Equal("tlc-sampler-config", View(context, calls, 1, new { providerID = -1, apnAddress = "apn.field.test", apnUsername = "fido", smscPhone = "+3900" }));
-				Assert.Equal("tlc-monitor", View(context, calls, 1, null));
+				Assert.Equal("tlc-installation-secondary", View(context, calls, 1, new { firstPointID = (int)point["pointID"], cableID = 2 }).routeUrl);
+				Assert.Equal("tlc-modem-config", View(context, calls, 1, new { secondPointID = 9001 }).routeUrl);
+				Assert.Equal("tlc-sampler-config", View(context, calls, 1, new { providerID = -1, apnAddress = "apn.field.test", apnUsername = "fido", smscPhone = "+3900" }).routeUrl);
+				Assert.Equal("tlc-monitor", View(context, calls, 1, null).routeUrl);
 
 				var modem = device.Held<BinDeviceConfiguration>().Configuration;
 				Assert.Equal(("apn.field.test", "fido", "+3900"), (modem.PrivateApnAddress, modem.PrivateApnUsername, modem.SmscPhone));

@@ -80,6 +80,36 @@ namespace Tests.FidoUniversal
 
 namespace Tests.FidoUniversal
 {
+	/// <summary>The page's side: the messages it hands to the started app's jsCall callback, and the
+	/// app's answers to them.</summary>
+	public static class Page
+	{
+		private static int requestId = 1000;
+
+		/// <summary>Hands the message to the page's jsCall callback, as the page does; gives its request id.</summary>
+		public static int Send(CoreContext context, int mode, object data, string operationName = null)
+		{
+			int id = System.Threading.Interlocked.Increment(ref requestId);
+			string json = Newtonsoft.Json.JsonConvert.SerializeObject(new { operationMode = mode, operationName, requestId = id, data });
+			Assert.True(context.viewController.WebView.InvokeCallback("jsCall", json));
+			return id;
+		}
+
+		/// <summary>Runs the operation (mode 3) and gives its notifyCallback answer.</summary>
+		public static Message Call(CoreContext context, JsCalls calls, string operationName, object data)
+		{
+			int id = Send(context, 3, data, operationName);
+			return calls.Next("notifyCallback", m => m.requestId == id);
+		}
+
+		/// <summary>Sends a move of the given mode and gives the view shown next, past the progress view.</summary>
+		public static Message View(CoreContext context, JsCalls calls, int mode, object data)
+		{
+			Send(context, mode, data);
+			return calls.Next("notifyChangeView", m => m.routeUrl != "loading-progress");
+		}
+	}
+
 	public static class FidoAppData
 	{
 		/// <summary>Stores, in the started app's databases, a new domain holding one user "anna" with

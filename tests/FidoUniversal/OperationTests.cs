@@ -7,24 +7,15 @@ using FidoUniversal.core.operation.message;
 using FidoUniversal.domain;
 using FidoUniversal.jsLayer;
 using FidoUniversal.ui;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Tests.FidoUniversal.Page;
 
 namespace Tests.FidoUniversal
 {
 	[Collection("App")]
 	public class OperationTests
 	{
-		private static int requestId = 1000;
-
-		/// <summary>Hands the message to the page's jsCall callback, as the page does.</summary>
-		private static void Send(CoreContext context, int mode, object data, string operationName = null)
-		{
-			string json = JsonConvert.SerializeObject(new { operationMode = mode, operationName, requestId = ++requestId, data });
-			Assert.True(context.viewController.WebView.InvokeCallback("jsCall", json));
-		}
-
 		[Fact]
 		public void OperationUtilBuildsMessageOperationsByName()
 		{
@@ -44,16 +35,13 @@ namespace Tests.FidoUniversal
 			using var calls = new JsCalls();
 			try
 			{
-				Send(context, 3, new { domainID = domain.DomainID, username = "anna", password = "wrong" }, "LoginUser");
-				Message failed = calls.Next("notifyCallback", m => m.requestId == requestId);
+				Message failed = Call(context, calls, "LoginUser", new { domainID = domain.DomainID, username = "anna", password = "wrong" });
 				Assert.False(failed.success);
 				Assert.False(context.isUserLogged());
-				Send(context, 3, null, "LoginUser");
-				Message thrown = calls.Next("notifyCallback", m => m.requestId == requestId);
+				Message thrown = Call(context, calls, "LoginUser", null);
 				Assert.Equal((false, BaseOperation.ERROR_EXCEPTION), (thrown.success, thrown.error));
 
-				Send(context, 3, new { domainID = domain.DomainID, username = "anna", password = "secret", language = "it" }, "LoginUser");
-				Message done = calls.Next("notifyCallback", m => m.requestId == requestId);
+				Message done = Call(context, calls, "LoginUser", new { domainID = domain.DomainID, username = "anna", password = "secret", language = "it" });
 				Assert.True(done.success);
 				Assert.Equal("anna", context.getUserInfo().Username);
 				Assert.Equal("Sales", context.getCurrentDomainName());
@@ -61,8 +49,7 @@ namespace Tests.FidoUniversal
 				// The domain database is exported by its domain name, not its display name.
 				string export = System.IO.Path.Combine(Environment.GetEnvironmentVariable("HOME"), "Android/data/FidoUniversal.Droid/files/Fido/FidoDB_Export.db3");
 				if (System.IO.File.Exists(export)) System.IO.File.Delete(export);
-				Send(context, 3, new { mainDatabase = false }, "ExportDatabase");
-				Assert.True(calls.Next("notifyCallback", m => m.requestId == requestId).success);
+				Assert.True(Call(context, calls, "ExportDatabase", new { mainDatabase = false }).success);
 				using var exported = new SQLite.SQLiteConnection(export);
 				Assert.Equal("anna", exported.ExecuteScalar<string>("select Username from tblUser"));
 			}
@@ -105,11 +92,7 @@ namespace Tests.FidoUniversal
 			Domain domain = FidoAppData.AddDomainUser(context);
 			context.selectDomain(domain);
 			using var calls = new JsCalls();
-			string View(int mode, object data)
-			{
-				Send(context, mode, data);
-				return calls.Next("notifyChangeView", m => m.routeUrl != "loading-progress").routeUrl;
-			}
+			string View(int mode, object data) => Page.View(context, calls, mode, data).routeUrl;
 
 			Assert.Equal("main", View(4, null));
 			// Action 5 lists the measures to sync; with none its first view is skipped.

@@ -8,11 +8,11 @@ using FidoUniversal.domain;
 using FidoUniversal.jsLayer;
 using GalviNia.io;
 using GalviNia.message.bin;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Peers;
 using TorneLor.io;
 using Xunit;
+using static Tests.FidoUniversal.Page;
 
 namespace Tests.FidoUniversal
 {
@@ -21,28 +21,6 @@ namespace Tests.FidoUniversal
 	[Collection("App")]
 	public class OperatorTests
 	{
-		private static int requestId = 7000;
-
-		private static int Send(CoreContext context, int mode, object data, string operationName = null)
-		{
-			int id = ++requestId;
-			string json = JsonConvert.SerializeObject(new { operationMode = mode, operationName, requestId = id, data });
-			Assert.True(context.viewController.WebView.InvokeCallback("jsCall", json));
-			return id;
-		}
-
-		private static Message Call(CoreContext context, JsCalls calls, string operation, object data)
-		{
-			int id = Send(context, 3, data, operation);
-			return calls.Next("notifyCallback", m => m.requestId == id);
-		}
-
-		private static Message View(CoreContext context, JsCalls calls, int mode, object data)
-		{
-			Send(context, mode, data);
-			return calls.Next("notifyChangeView", m => m.routeUrl != "loading-progress");
-		}
-
 		private static DevicePeer StartDevice(int deviceClass, int deviceID, int firmware, params string[] lines)
 		{
 			string data = Path.GetTempFileName();

@@ -12,6 +12,7 @@ using GalviNia.io.ethernet;
 using Newtonsoft.Json.Linq;
 using Peers;
 using Xunit;
+using static Tests.FidoUniversal.Page;
 
 namespace Tests.FidoUniversal
 {
@@ -165,12 +166,12 @@ namespace Tests.FidoUniversal
 			Domain domain = selectServerDomain(peer.Port);
 			Assert.True(context.doLogin(domain.DomainID.Value, "anna", "secret", false, "en"));
 			using var calls = new JsCalls();
-			Send(4, null);
+			Send(context, 4, null);
 			calls.Next("notifyChangeView", m => true);
-			Send(5, 5);
+			Send(context, 5, 5);
 			Assert.Equal("server-synchronization", calls.Next("notifyChangeView", m => true).routeUrl);
 
-			Send(3, null, "ManualServerSynchronization");
+			int sync = Send(context, 3, null, "ManualServerSynchronization");
 			var steps = new List<string>();
 			while (steps.LastOrDefault() != "ServerSync.SyncPhotos")
 			{
@@ -178,26 +179,14 @@ namespace Tests.FidoUniversal
 				if (steps.LastOrDefault() != step) steps.Add(step);
 			}
 			Assert.Equal(new[] { "ServerSync.SyncUsers", "ServerSync.SyncInstallations", "ServerSync.SyncActivities", "ServerSync.SyncPhotos" }, steps);
-			Assert.True(calls.Next("notifyCallback", m => m.requestId == requestId).success);
+			Assert.True(calls.Next("notifyCallback", m => m.requestId == sync).success);
 			// The current domain's database now holds the server's points.
-			Send(3, "102 bridge", "SearchPoints");
-			Assert.Single(JArray.FromObject(calls.Next("notifyCallback", m => m.requestId == requestId).data));
-			Send(3, "zzz", "SearchPoints");
-			Assert.Empty(JArray.FromObject(calls.Next("notifyCallback", m => m.requestId == requestId).data));
+			Assert.Single(JArray.FromObject(Call(context, calls, "SearchPoints", "102 bridge").data));
+			Assert.Empty(JArray.FromObject(Call(context, calls, "SearchPoints", "zzz").data));
 
 			peer.Dispose();
-			Send(3, null, "ManualServerSynchronization");
-			Message refused = calls.Next("notifyCallback", m => m.requestId == requestId);
+			Message refused = Call(context, calls, "ManualServerSynchronization", null);
 			Assert.Equal((false, BaseOperation.ERROR_NETWORK), (refused.success, refused.error));
-		}
-
-		private static int requestId = 2000;
-
-		/// <summary>Hands the message to the page's jsCall callback, as the page does.</summary>
-		private void Send(int mode, object data, string operationName = null)
-		{
-			string json = Newtonsoft.Json.JsonConvert.SerializeObject(new { operationMode = mode, operationName, requestId = ++requestId, data });
-			Assert.True(context.viewController.WebView.InvokeCallback("jsCall", json));
 		}
 	}
 }
