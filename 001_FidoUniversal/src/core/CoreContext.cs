@@ -209,6 +209,12 @@ namespace FidoUniversal.core
 			return true;
 		}
 
+		/// <summary>The selected domain; its DomainName names its database and files.</summary>
+		public Domain getCurrentDomain()
+		{
+			return currentDomain;
+		}
+
 		public String getCurrentDomainName()
 		{
 			if (currentDomain != null)

@@ -582,7 +582,7 @@ namespace FidoUniversal.core.operation.message {
 			else {
 				// Other exports pass the current domain's name (its database file's name) as the
 				// channel; the main database passes null.
-				channelName = context.getCurrentDomainID() == null ? null : context.mainDatabaseManager.getDomain(context.getCurrentDomainID()).DomainName;
+				channelName = context.getCurrentDomain()?.DomainName;
 			}
 			
 			XamDeviceManager.Instance.ShareDatabase(channelName);

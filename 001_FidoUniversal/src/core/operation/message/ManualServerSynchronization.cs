@@ -39,7 +39,7 @@ namespace FidoUniversal.core.operation.message
 		{
 			bool success = false;
 			// The steps open the current domain's database, named by the domain name (not its display name).
-			String domain = context.getCurrentDomainID() == null ? null : context.mainDatabaseManager.getDomain(context.getCurrentDomainID()).DomainName;
+			String domain = context.getCurrentDomain()?.DomainName;
 
 			//Post work count
 			int stepCount = 4;
