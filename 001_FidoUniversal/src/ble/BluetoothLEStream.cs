@@ -178,13 +178,18 @@ namespace FidoUniversal.ble
                     b = new byte[len];
                 }
                 Array.ConstrainedCopy(buffer, offset + start, b, 0, len);
+                var written = false;
                 try
                 {
-                    this.WriteSync(b);
+                    written = this.WriteSync(b);
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
-
+                    throw new IOException("Characteristic write failed.", e);
+                }
+                if (!written)
+                {
+                    throw new IOException("Characteristic write failed or timed out.");
                 }
                 start += len;
             }
