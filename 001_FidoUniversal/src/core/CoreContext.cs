@@ -81,7 +81,10 @@ namespace FidoUniversal.core
 				//Change already stored language
 				if (change)
 				{
-					storeCredentials(currentUser, getCurrentDomainID() ?? 0, language);
+					if (currentUser != null)
+					{
+						storeCredentials(currentUser, getCurrentDomainID() ?? 0, language);
+					}
 					onLanguageChange(language);
 				}
 			}
