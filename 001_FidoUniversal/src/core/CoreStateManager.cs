@@ -128,7 +128,16 @@ namespace FidoUniversal.core
 			try
 			{
 				Task<bool> task = Task.Run(() => {
-					return operation.execute();
+					try
+					{
+						return operation.execute();
+					}
+					catch (Exception e)
+					{
+						context.Logger.exception(e);
+						context.Logger.error("EXCEPTION OCCURRED EXECUTING OPERATION \"{0}\"!!!", operation);
+						return false;
+					}
 				});
 			}
 			catch (Exception exp)
