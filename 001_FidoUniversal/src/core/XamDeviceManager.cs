@@ -97,15 +97,21 @@ namespace FidoUniversal.core
                     Name = filename
                 };
 
-                file = await media.TakePhotoAsync(storeCameraMediaOptions);
-
-                waitFile.Set();
+                try
+                {
+                    file = await media.TakePhotoAsync(storeCameraMediaOptions);
+                }
+                catch (Exception)
+                {
+                    file = null;
+                }
+                finally
+                {
+                    waitFile.Set();
+                }
 
             });
 
-            // The event was created unsignalled; if the UI callback has already set it, this reset
-            // makes the wait never end.
-            waitFile.Reset();
             waitFile.WaitOne();
 
             string fileName = null;
