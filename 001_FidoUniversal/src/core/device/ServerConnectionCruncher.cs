@@ -112,6 +112,7 @@ namespace FidoUniversal.core.device
             {
                 // 5 * 24000 ms gives each pass two minutes of reading.
                 long READ_TIMEOUT = 5 * 24000L;
+                softReset = false;
 
                 if (this.bridge.Open)
                 {
