@@ -111,6 +111,12 @@ namespace FidoUniversal.core.operation.async
                 contactContainer.status.requestState = DevicePressureContactStatus.STATUS_REQUEST_COMPLETED;
                 notifyAsync(contactContainer);
             }
+            else
+            {
+                contactContainer.status.monitorStatus = DevicePressureContactStatus.STATUS_REQUEST_COMPLETED;
+                contactContainer.status.requestState = DevicePressureContactStatus.STATUS_REQUEST_COMPLETED;
+                notifyAsync(contactContainer);
+            }
 
             return result;
         }
