@@ -217,6 +217,8 @@ namespace FidoUniversal.core.operation.export
 
                     // Returning here skips finalizeExport, so nothing is stored in DomainDS for
                     // this run.
+                    if (txt != null)
+                        txt.close();
                     return true;
                 }
 
@@ -455,7 +457,7 @@ namespace FidoUniversal.core.operation.export
                 }
             }
 
-            if (options.ExportTxt && loadMeasures)
+            if (txt != null)
             {
                 Logger.debug("CLOSING TXT FILE");
                 txt.close();
