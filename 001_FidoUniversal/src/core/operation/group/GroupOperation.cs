@@ -33,9 +33,9 @@ namespace FidoUniversal.core.operation.group
 
 		public void onProgress (int currentStep, int totalSteps, String currentStepInfo = null, double? currentStepPercentage = null, int? remainingSeconds = null)
 		{
-			// A fraction between 0 and 1, not a percentage. For example, step 2 of 4 at 50% gives
-			// (2 + 0.5) / 4 = 0.625. A null percentage makes the result null.
-			double? totalStepPerc = (currentStep + currentStepPercentage / 100) / totalSteps;
+			// A percentage of the whole sub-operation. For example, step 2 of 4 at 50% gives
+			// (1 + 0.5) / 4 * 100 = 37.5. A null percentage makes the result null.
+			double? totalStepPerc = (currentStep - 1 + currentStepPercentage / 100) / totalSteps * 100;
 
 			onGroupProgress (globalCurrentStep, globalTotalSteps, null, totalStepPerc);
 		}
