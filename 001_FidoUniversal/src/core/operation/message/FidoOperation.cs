@@ -189,12 +189,12 @@ namespace FidoUniversal.core.operation.message {
 
 		/// <summary>
 		/// Sets bit 4 of the device mask when the cable always uses PBT or its text matches the
-		/// configured "Application.PbtEnabledConfigurations" list. Requires a non-null cable.
+		/// configured "Application.PbtEnabledConfigurations" list. A null cable counts as cable 0.
 		/// </summary>
 		private void checkPbtEnabled(FidoDeviceConfiguration device) {
 			ArrayStringMatcher arrayStringMatcher = context.configuration.GetArrayStringMatcher(
 				"Application.PbtEnabledConfigurations", null);
-			bool pbtEnabled = ICable.isAlwaysPbtEnabled(device.Cable.Value)
+			bool pbtEnabled = ICable.isAlwaysPbtEnabled(device.Cable ?? 0)
 				|| (arrayStringMatcher!=null && arrayStringMatcher.match(
 					ICable.getText(device.Cable), true));
 			device.DeviceMask = BitMaskUtility.setBitSet(4,
