@@ -241,9 +241,9 @@ namespace FidoUniversal.core.operation.message
             var pbtEnabledConfigurations =
                 context.configuration.GetArrayStringMatcher("Application.PbtEnabledConfigurations");
 
-            // Throws if Cable is null; PBT is on either for cables always enabled or for cables
+            // PBT is on either for cables always enabled or for cables
             // whose text matches a configured pattern.
-            var checkPbtEnabled = ICable.isAlwaysPbtEnabled(device.Cable.Value)
+            var checkPbtEnabled = (device.Cable != null && ICable.isAlwaysPbtEnabled(device.Cable.Value))
                                   || (pbtEnabledConfigurations != null &&
                                       pbtEnabledConfigurations.match(ICable.getText(device.Cable), true));
 
