@@ -20,7 +20,7 @@ namespace FidoUniversal.core.operation.message
             var deviceConfiguration = context.currentAction.DeviceConfiguration;
 
             // Without a device configuration nothing is copied, but the action is still stored.
-            if (deviceConfiguration != null)
+            if (deviceConfiguration != null && data != null)
             {
                 deviceConfiguration.ModemConfiguration.PrivateApnAddress = data.ApnAddress;
                 deviceConfiguration.ModemConfiguration.PrivateApnUsername = data.ApnUsername;
