@@ -33,8 +33,8 @@ namespace FidoUniversal.core.operation.show
                     context.configuration.FillModemConfiguration(fidoConfiguration.ModemConfiguration);
                 }
             }
-            // Throws if the device could not be read, since fidoConfiguration is still null here.
-            List<int> listCables = getCableList(fidoConfiguration.DeviceClass);
+            // The cable list stays empty if the device could not be read.
+            List<int> listCables = fidoConfiguration != null ? getCableList(fidoConfiguration.DeviceClass) : new List<int>();
             // A one-element array; the entry stays null when there is no current installation.
             var currentLocation = new object[1];
             if (currentAction.CurrentInstallation != null)
