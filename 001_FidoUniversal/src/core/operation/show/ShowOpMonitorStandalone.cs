@@ -51,14 +51,14 @@ namespace FidoUniversal.core.operation.show
                 }
             }
             var permanentInstallation = currentAction.ReviewInstallation;
-            if (permanentInstallation == null)
+            if (permanentInstallation == null && fidoConfig != null)
             {
                 // An empty installation is stored even when none is found, so the database is not
                 // searched again on later runs.
                 permanentInstallation = new domain.ReviewInstallation();
                 currentAction.ReviewInstallation = permanentInstallation;
                 var searchedInstallation = new Installation();
-                // Throws when the device could not be read and fidoConfig is still null.
+                // Only reached when the device info could be read.
                 searchedInstallation.DeviceID = fidoConfig.DeviceID;
                 var installationList = DomainDS.listInstallations(searchedInstallation);
                 if (installationList != null && installationList.Count > 0)
