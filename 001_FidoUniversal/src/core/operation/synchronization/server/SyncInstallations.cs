@@ -510,9 +510,9 @@ namespace FidoUniversal.core.operation.synchronization.server
                     {   // Ritrovo i progressivi mancanti ...
                         IList<int?> progressiveRequired = new List<int?>();
 
-                        // Only progressives 1 to total-1 are checked, so with total 4 the ids 1, 2
-                        // and 3 are looked at and 4 is never requested.
-                        for (int id = 1; id < total; id++)
+                        // Progressives 1 to total are checked, so with total 4 the ids 1, 2, 3
+                        // and 4 are looked at.
+                        for (int id = 1; id <= total; id++)
                         {
                             // The lookup is expected to return null for a missing key rather than
                             // throw; the null is what marks a progressive as missing.
@@ -532,10 +532,10 @@ namespace FidoUniversal.core.operation.synchronization.server
                         foreach (int? id in progressiveRequired)
                         {
                             // installation is the last buffered or received child, and each new
-                            // reply replaces it, so Progressive and Size are set on that object
-                            // and not on the parent that is actually sent.
-                            installation.Progressive = id;
-                            installation.Size = total;
+                            // reply replaces it; Progressive and Size are set on the parent that
+                            // is actually sent.
+                            parent.Progressive = id;
+                            parent.Size = total;
 
                             response = this.putTxtRequest(parent, "INSTALLATION-REQUEST");
 
