@@ -49,7 +49,15 @@ namespace FidoUniversal.db
             {
                 if (POOL.Count == 0)
                 {
-                    connection = createConnection();
+                    try
+                    {
+                        connection = createConnection();
+                    }
+                    catch
+                    {
+                        SEMAPHORE.Release();
+                        throw;
+                    }
                     
                 } else
                 {
