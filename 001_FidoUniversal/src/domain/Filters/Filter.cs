@@ -30,7 +30,7 @@ namespace FidoUniversal.domain.Filters
         {
             V value = default(V);
             if (PARAMETERS.ContainsKey(key) && PARAMETERS[key] != null)
-                value = (V)Convert.ChangeType(PARAMETERS[key], typeof( V));
+                value = (V)Convert.ChangeType(PARAMETERS[key], Nullable.GetUnderlyingType(typeof(V)) ?? typeof( V));
             return value;
         }
 
