@@ -244,15 +244,15 @@ namespace FidoUniversal.domain
             else if (comparestate != null && comparestate.Value != State.Value)
             {
                 if (OnProgress)
-                    icompare = -1;
+                    icompare = compare.OnProgress ? 0 : -1;
                 else if (compare.OnProgress)
                     icompare = 1;
                 else if (Scheduled && !Completed)
-                    icompare = -1;
+                    icompare = (compare.Scheduled && !compare.Completed) ? 0 : -1;
                 else if (compare.Scheduled && !compare.Completed)
                     icompare = 1;
                 else if (Completed && !Confirmed)
-                    icompare = -1;
+                    icompare = (compare.Completed && !compare.Confirmed) ? 0 : -1;
                 else if (compare.Completed && !compare.Confirmed)
                     icompare = 1;
                 else if(PageStatusMissing && !compare.PageStatusMissing)
@@ -280,7 +280,7 @@ namespace FidoUniversal.domain
             else if (comparedate != null && comparedate.Value.Ticks != FromDateTime.Value.Ticks)
             {
                 icompare = 1;
-                if ((comparedate.Value.Ticks) < (FromDateTime.Value.Ticks))
+                if ((comparedate.Value.Ticks) > (FromDateTime.Value.Ticks))
                     icompare = -1;
             }
             return icompare;
