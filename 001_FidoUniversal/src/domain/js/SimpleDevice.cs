@@ -71,13 +71,12 @@ namespace FidoUniversal.domain.js
 
 
         /// <summary>
-        /// Devices match by deviceGuid when both sides have one, and by deviceID otherwise. The
-        /// result also depends on base.Equals, which is reference equality, so two distinct objects
-        /// never compare equal. GetHashCode is not overridden.
+        /// Devices match by deviceGuid when both sides have one, and by deviceID otherwise. An
+        /// object that is not a SimpleDevice never compares equal. GetHashCode is not overridden.
         /// </summary>
         public override Boolean Equals(object obj)
         {
-            Boolean areSameDevices = base.Equals(obj);
+            Boolean areSameDevices = true;
             areSameDevices &= obj is SimpleDevice;
             if (areSameDevices)
             {
