@@ -428,19 +428,19 @@ namespace FidoUniversal.jalroza.domain {
 					continue;
 				}
 				installation.removeNotIncludedFields(includeMask);
-				// Each level is reused while consecutive points share its ID, so input grouped by
+				// Each level is reused while consecutive points share its ID and parent, so input grouped by
 				// path makes fewer lookups. putChild still finds existing nodes, so ungrouped
 				// input gives the same tree.
 				if (zone == null || !zone.Identifier.Equals(installation.ZoneID)) {
 					zone = root.putChild(installation.ZoneID, includeMask);
 				}
-				if (manager == null || !manager.Identifier.Equals(installation.ManagerID)) {
+				if (manager == null || manager.Parent != zone || !manager.Identifier.Equals(installation.ManagerID)) {
 					manager = zone.putChild(installation.ManagerID, includeMask);
 				}
-				if (plant == null || !plant.Identifier.Equals(installation.PlantID)) {
+				if (plant == null || plant.Parent != manager || !plant.Identifier.Equals(installation.PlantID)) {
 					plant = manager.putChild(installation.PlantID, includeMask);
 				}
-				if (system == null || !system.Identifier.Equals(installation.SystemID)) {
+				if (system == null || system.Parent != plant || !system.Identifier.Equals(installation.SystemID)) {
 					system = plant.putChild(installation.SystemID, includeMask);
 				}
 				system.putInstallation(installation);
@@ -464,10 +464,22 @@ namespace FidoUniversal.jalroza.domain {
 					inst.PlantID = gc.PlantID;
 					inst.SystemID = gc.SystemID;
 					inst.PointID = null;
-					count += getPointCount(inst);
+					count += countPoints(gc);
 				}
 			} else if (child.hasInstallations()) {
 				count = child.ListInstallations.Count;
+			}
+			return count;
+		}
+
+		private int countPoints(InstallationChild node) {
+			int count = 0;
+			if (node.hasChildren()) {
+				foreach (InstallationChild gc in node.ListChildren.Values) {
+					count += countPoints(gc);
+				}
+			} else if (node.hasInstallations()) {
+				count = node.ListInstallations.Count;
 			}
 			return count;
 		}
