@@ -79,8 +79,8 @@ namespace FidoUniversal.jalroza.domain {
 
 		/// <summary>
 		/// The next-day shift applies only when onlyday and checkTime are both true and the time of
-		/// day is past offset. The result is in ticks with offset added afterwards, so the offset
-		/// counts twice as milliseconds in the test and once as ticks in the sum.
+		/// day is past offset. The result is in ticks with offset added afterwards, converted from
+		/// milliseconds to ticks.
 		/// </summary>
 		public virtual long getMeasureDateTime(long offset, bool onlyday, bool checkTime) {
 			DateTime dt = fromDateTime;
@@ -97,7 +97,7 @@ namespace FidoUniversal.jalroza.domain {
 				dt = DateUtility.toDate(dt);
 			}
 
-			return dt.Ticks + offset;
+			return dt.Ticks + offset * TimeSpan.TicksPerMillisecond;
 		}
 		
 		public virtual bool hasTitles() {
