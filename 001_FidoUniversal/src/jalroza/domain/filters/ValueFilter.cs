@@ -38,9 +38,9 @@ namespace FidoUniversal.jalroza.domain.filters
         public string asString()
         {
             String result = null;
-            // A filter set to null throws here, since GetType is called on the value; the same
-            // holds for the other typed accessors.
-            if (valueSet && value.GetType() == typeof(String))
+            // A filter set to null yields null here; the same holds for the other typed
+            // accessors.
+            if (valueSet && value?.GetType() == typeof(String))
             {
                 result = (String)value;
             }
@@ -51,7 +51,7 @@ namespace FidoUniversal.jalroza.domain.filters
         {
             OrderSet<int?> result = null;
             // Types are compared exactly, so a subclass of OrderSet or List does not match.
-            if (valueSet && value.GetType() == typeof(OrderSet<int?>))
+            if (valueSet && value?.GetType() == typeof(OrderSet<int?>))
             {
                 result = (OrderSet<int?>)value;
             }
@@ -71,7 +71,7 @@ namespace FidoUniversal.jalroza.domain.filters
         public List<int?> asList()
         {
             List<int?> result = null;
-            if (valueSet && value.GetType() == typeof(List<int?>))
+            if (valueSet && value?.GetType() == typeof(List<int?>))
             {
                 result = (List<int?>)value;
             }
@@ -82,7 +82,7 @@ namespace FidoUniversal.jalroza.domain.filters
         public DateTime? asDate()
         {
             DateTime? result = null;
-            if (valueSet && value.GetType() == typeof(DateTime))
+            if (valueSet && value?.GetType() == typeof(DateTime))
             {
                 result = (DateTime)value;
             }
@@ -93,7 +93,7 @@ namespace FidoUniversal.jalroza.domain.filters
         public Collection<int?> asCollection()
         {
             Collection<int?> result = null;
-            if (valueSet && value.GetType() == typeof(Collection<int?>))
+            if (valueSet && value?.GetType() == typeof(Collection<int?>))
             {
                 result = (Collection<int?>)value;
             }
@@ -107,11 +107,11 @@ namespace FidoUniversal.jalroza.domain.filters
             {
                 // A boxed double? arrives as a plain double, and unboxing it to int? throws rather
                 // than truncating.
-                if (value.GetType() == typeof(double?))            
+                if (value?.GetType() == typeof(double?))            
                 {
                     result = (int?)value;
                 }
-                else if (value.GetType() == typeof(int?))
+                else if (value?.GetType() == typeof(int))
                 { 
                     result = (int?)value;
                 }
@@ -124,11 +124,11 @@ namespace FidoUniversal.jalroza.domain.filters
             double? result = null;
             if (valueSet) 
             {
-                if (value.GetType() == typeof(double?))            
+                if (value?.GetType() == typeof(double))            
                 {
                     result = (double?)value;
                 }
-                else if (value.GetType() == typeof(int?))
+                else if (value?.GetType() == typeof(int))
                 { 
                     // Boxed int? is an int, so this widens it, for example 7 becomes 7.0.
                     result = ((int?)value == null) ? null : (double?)(int?)value;
@@ -150,7 +150,7 @@ namespace FidoUniversal.jalroza.domain.filters
         {
             // An open generic type never equals a closed runtime type, so this branch never runs
             // and collections are stored as given.
-            if (value.GetType() == typeof(Collection<>) && value.GetType() != typeof(List<>))
+            if (value?.GetType() == typeof(Collection<>) && value.GetType() != typeof(List<>))
             {
                 List<int?> temp = new List<int?>();
                 temp.AddRange((Collection<int?>)value);
