@@ -67,8 +67,13 @@ namespace FidoUniversal.jalroza.operation
 
         private static string ComposeAlfaNumricElements(string text, string separator, bool useJolly)
         {
+            return ComposeAlfaNumricElements(text, separator, useJolly, '%');
+        }
+
+        private static string ComposeAlfaNumricElements(string text, string separator, bool useJolly, char jolly)
+        {
             StringBuilder buffer = new StringBuilder();
-            string[] elements = DecomposeAlfaNumricElements(text, useJolly);
+            string[] elements = DecomposeAlfaNumricElements(text, useJolly, jolly);
 
             if (elements != null && elements.Length > 0)
             {
@@ -88,6 +93,11 @@ namespace FidoUniversal.jalroza.operation
         /// "PT", "7", "B". Returns null for blank text.
         /// </summary>
         private static string[] DecomposeAlfaNumricElements(string text, bool useJolly)
+        {
+            return DecomposeAlfaNumricElements(text, useJolly, '%');
+        }
+
+        private static string[] DecomposeAlfaNumricElements(string text, bool useJolly, char jolly)
         {
             if (text == null || text.Trim().Length == 0)
             {
@@ -110,12 +120,13 @@ namespace FidoUniversal.jalroza.operation
 
                 // An asterisk never becomes part of a run. It always ends the current run state,
                 // so "12*34" yields two numeric runs. With useJolly, the text collected so far is
-                // flushed with a trailing "%".
+                // flushed with a trailing jolly ("%" by default).
                 if (ch == '*')
                 {
                     if (useJolly)
                     {
-                        processElement(buffer, listElements, state, true);
+                        processElement(buffer, listElements, state, false);
+                        listElements[listElements.Count - 1] += jolly;
                     }
 
                     state = STATE_UNKNOWN;
@@ -211,12 +222,12 @@ namespace FidoUniversal.jalroza.operation
             buffer.Append(jolly).Append(",");
 
             string element = elements[0];
-            buffer.Append(ComposeAlfaNumricElements(element, ch, true));
+            buffer.Append(ComposeAlfaNumricElements(element, ch, true, jolly));
 
             for (int index = 1; index < elements.Length; index++)
             {
                 element = elements[index];
-                buffer.Append(",").Append(jolly).Append(",").Append(ComposeAlfaNumricElements(element, ch, true));
+                buffer.Append(",").Append(jolly).Append(",").Append(ComposeAlfaNumricElements(element, ch, true, jolly));
             }
 
             buffer.Append(",").Append(jolly);
