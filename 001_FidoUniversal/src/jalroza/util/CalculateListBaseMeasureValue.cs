@@ -332,8 +332,8 @@ namespace FidoUniversal.jalroza.util
 			channel.VariabilityID = variabilityID;
 
 			//EXPECTED END DATE
-			int delta = (int)(measureNumber * timeBase * 1000);
-			System.DateTime toTime = DateUtility.addTime(measure.FromDateTime, DateUtility.CALENDAR.MILLISECOND, delta);
+			double delta = measureNumber * timeBase * 1000;
+			System.DateTime toTime = measure.FromDateTime.AddMilliseconds(delta);
 			measure.ToDateTime = toTime;
 
 			//MEASURE EFFECTIVE NUMBER
@@ -417,22 +417,19 @@ namespace FidoUniversal.jalroza.util
 			IList<MeasureValueItem> listAvg60 = new List<MeasureValueItem>();
 			//ALL POSSIBLE subLIST OF 60 ELEMENTS
 			IEnumerator<T> iterator = list.GetEnumerator();
-			while (iterator.MoveNext())
+			bool hasNext = iterator.MoveNext();
+			while (hasNext)
 			{
 				double cnt = 0;
 				double sum = 0;
 				////FOR EVERY ELEMENTS  detect THE AVG VAL
-				for (cnt = 0; cnt < 60; ++cnt)
+				for (cnt = 0; cnt < 60 && hasNext; ++cnt)
 				{
 					T value2 = iterator.Current;
 					sum += value2.Value.Value;
-					if (!(iterator.MoveNext()))
-					{
-						break;
-					}
+					hasNext = iterator.MoveNext();
 				}
-				// cnt counts the samples added minus one when the block ends early, because the
-				// loop breaks before incrementing; a one-sample tail divides by zero.
+				// cnt counts the samples added to this block.
 				sum = sum / cnt;
 				average += sum;
 				MeasureValueItem avg_sample = new MeasureValueItem();
