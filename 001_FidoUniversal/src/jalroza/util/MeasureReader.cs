@@ -421,14 +421,14 @@ namespace FidoUniversal.jalroza.util
                 DateTime? result = null;
 				try
 				{
-					// Each field is a single character, because Substring takes a length, here 1.
-					int dd = Convert.ToInt32(date.Substring(0, (1) - (0)));
-					int mm = Convert.ToInt32(date.Substring(2, (3) - (2)));
+					// Each field is two characters, because Substring takes a length, here 2.
+					int dd = Convert.ToInt32(date.Substring(0, (2) - (0)));
+					int mm = Convert.ToInt32(date.Substring(2, (4) - (2)));
 					// Years are offset from 2000.
-					int yy = 2000 + Convert.ToInt32(date.Substring(4, (5) - (4)));
-					int hh = Convert.ToInt32(time.Substring(0, (1) - (0)));
-					int ii = Convert.ToInt32(time.Substring(2, (3) - (2)));
-					int ss = Convert.ToInt32(time.Substring(4, (5) - (4)));
+					int yy = 2000 + Convert.ToInt32(date.Substring(4, (6) - (4)));
+					int hh = Convert.ToInt32(time.Substring(0, (2) - (0)));
+					int ii = Convert.ToInt32(time.Substring(2, (4) - (2)));
+					int ss = Convert.ToInt32(time.Substring(4, (6) - (4)));
 					result = DateUtil.toDateTime(yy, mm, dd, hh, ii, ss);
 				}
 				catch (Exception)
