@@ -211,6 +211,7 @@ namespace FidoUniversal.ui
             if (result)
             {
                 // reset current view
+                stackViews.Clear();
                 currentView.initActionMode(actionMode, mapActionView[actionMode]);
             }
             return result;
@@ -362,6 +363,7 @@ namespace FidoUniversal.ui
                 this.listCurrentViews = listViews;
                 this.viewIndex = 0;
                 this.asyncViewID = null;
+                this.asyncDescriptor = null;
             }
 
             public void initAsync(String viewID, ViewDescriptor descriptor)
