@@ -108,9 +108,8 @@ namespace FidoUniversal.utility
                         try
                         {
                             // Convert.ChangeType is used here, unlike getParameter. ChangeType
-                            // does not accept a Nullable type, so that conversion fails and gives
-                            // default.
-                            outValue = (T)Convert.ChangeType(internalValue, type);
+                            // does not accept a Nullable type, so the underlying type is used.
+                            outValue = (T)Convert.ChangeType(internalValue, Nullable.GetUnderlyingType(type) ?? type);
                         }
                         catch (Exception)
                         {
