@@ -330,8 +330,8 @@ namespace FidoUniversal.webbabel.builder
                 case 7:
                     pushPipelineEnterDDP(device, samplers, pointID);
                     pushPipelineAmpereIc(device, samplers, shuntUpper, shuntMilliVoltage, shuntMilliAmpere, pointID);
-                    // The exit channel is linked to the counter point, not the pressure point.
-                    pushPipelineExitDDP(device, samplers, false, pointIDCounter);
+                    // The exit channel is linked to the pressure point.
+                    pushPipelineExitDDP(device, samplers, false, pointIDPressure);
                     if (enablePbt)
                     {
                         pushPipelinePBT(device, samplers, false, false, pointID);
