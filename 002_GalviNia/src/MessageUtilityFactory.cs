@@ -40,8 +40,8 @@ namespace GalviNia {
 				} else if (previous == null || current == null) {
 					needed = true;
 				} else {
-					needed = CompareUtility.areEquals(previous.DeviceClass, current.DeviceClass);
-					needed = CompareUtility.areEquals(previous.DeviceCustomization, current.DeviceCustomization);
+					needed = !CompareUtility.areEquals(previous.DeviceClass, current.DeviceClass)
+						|| !CompareUtility.areEquals(previous.DeviceCustomization, current.DeviceCustomization);
 				}
 				return needed;
 			}
