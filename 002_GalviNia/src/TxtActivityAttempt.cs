@@ -100,13 +100,13 @@ namespace GalviNia
 				/// <summary>
 				/// A bin response built on its point
 				/// </summary>
-				[IEncoder(Order = 15), IClassEncoder(Mask = "binRequestMask")]
+				[IEncoder(Order = 15), IClassEncoder(Mask = "binResponseMask")]
 				private BinHeader binResponse;
 
 				/// <summary>
 				/// A bin response built on its point
 				/// </summary>
-				[IEncoder(Order = 14)]
+				[IEncoder(Order = 14, MaskOf = "binResponse")]
 				private int? binResponseMask;
 
 				/// <summary>
@@ -180,9 +180,8 @@ namespace GalviNia
 					}
 					set
 					{
-						// value.Value throws InvalidOperationException when null is assigned, so
-						// this property cannot be cleared.
-						this.attemptDateTime = new DateTime?(value.Value);
+						// Assigning null clears the stored date.
+						this.attemptDateTime = value;
 					}
 				}
 
