@@ -30,7 +30,7 @@ namespace GalviNia.account
 		private readonly SortedMap<int?, DeviceAccount> mapDevices;
 
 		/// <summary>
-		/// Mac address to device ID, read by getDeviceByMacAddress. Nothing shown ever adds to it.
+		/// Mac address to device ID, read by getDeviceByMacAddress and filled by putDeviceAccount.
 		/// </summary>
 		private readonly SortedMap<int?, int?> mapMacAddress;
 
@@ -171,7 +171,10 @@ namespace GalviNia.account
 
 				account.LastUpdate = DateTime.Now;
 
-				mapAccounts[account.AccountID] = account;
+				lock (mapAccounts)
+				{
+					mapAccounts[account.AccountID] = account;
+				}
 
 				// A device account lands in the device map only when its device ID, mac address
 				// and account ID are all set.
@@ -209,9 +212,14 @@ namespace GalviNia.account
 				if (accountID == null)
 					return null;
 
-				var account = mapAccounts[accountID];
+				Account account;
 
-				mapAccounts.Remove(accountID);
+				lock (mapAccounts)
+				{
+					account = mapAccounts[accountID];
+
+					mapAccounts.Remove(accountID);
+				}
 
 				if (account is DeviceAccount)
 					removeDeviceAccount((DeviceAccount) account);
@@ -245,7 +253,12 @@ namespace GalviNia.account
 
 		public virtual DeviceAccount getDeviceByMacAddress(int? macAddress)
 		{
-			var deviceID = mapMacAddress[macAddress];
+			int? deviceID;
+
+			lock (mapDevices)
+			{
+				deviceID = mapMacAddress[macAddress];
+			}
 
 			return getDevice(deviceID);
 		}
@@ -272,6 +285,7 @@ namespace GalviNia.account
 				lock (mapDevices)
 				{
 					mapDevices[deviceID] = account;
+					mapMacAddress[macAddress] = deviceID;
 				}
 			}
 		}
