@@ -172,11 +172,13 @@ namespace GalviNia.action
 					if (reg != null)
 					{
 						int? accountoid = reg.Account.AccountID;
-						// Reads .Value before the null check below, so a reply with no account ID
-						// throws here instead of returning false.
-						account.AccountID = accountoid.Value;
-						account.Hostname = reg.Account.Hostname;
-						account.Port = reg.Account.Port;
+						// A reply with no account ID leaves the account untouched and returns false.
+						if (accountoid != null)
+						{
+							account.AccountID = accountoid.Value;
+							account.Hostname = reg.Account.Hostname;
+							account.Port = reg.Account.Port;
+						}
 						result = accountoid != null;
 					}
 				}
