@@ -87,6 +87,10 @@ namespace GalviNia.action.application
                     }
                 }
             }
+            else if (Ethernet.Open)
+            {
+                Ethernet.close();
+            }
             errors = !success;
             running = false;
         }
@@ -99,7 +103,7 @@ namespace GalviNia.action.application
 		{
             lock (typeof(ApplicationAction<>))
             {
-                return (REQUESTID = REQUESTID + 1);
+                return (ApplicationActionRequestCounter.Value = ApplicationActionRequestCounter.Value + 1);
             }
 		}
 
@@ -108,5 +112,13 @@ namespace GalviNia.action.application
 			return new ApplicationService(context).newClientInstance(ApplicationAction<A>.genRequestID(), null);
 		}
 		
+	}
+	
+	/// <summary>
+	/// Request-id counter shared by all account types of ApplicationAction.
+	/// </summary>
+	internal static class ApplicationActionRequestCounter
+	{
+		internal static int Value = 0;
 	}
 }
