@@ -85,13 +85,13 @@ namespace GalviNia.action.application
 			{
                 BinBirth birth = new BinBirth();
                 // A zeroed id and MAC make this a query and not a claim of identity. The listener
-                // receives this request object, not the device's response.
+                // receives the device's response, not this request object.
                 birth.DeviceID = 0;
                 birth.MacAddress = 0;
 				BinBirth response = putRequest(birth, IModifier.MODIFIER_GET);
 				if (response != null)
 				{
-					listener.onBirth(birth);
+					listener.onBirth(response);
 				}
 				return response;
 			}
