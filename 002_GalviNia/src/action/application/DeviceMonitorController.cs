@@ -427,16 +427,19 @@ namespace GalviNia.action.application
 				{
 					// Registered under the operation ID, which run uses to send streaming and
 					// closing messages to this listener.
-					mapPendingStreaming.Remove(listener.OperationID);
-					mapPendingStreaming[listener.OperationID] = listener;
+					lock (mapPendingStreaming)
+					{
+						mapPendingStreaming.Remove(listener.OperationID);
+						mapPendingStreaming[listener.OperationID] = listener;
+					}
 					logger.debug("RECEIVED DEVICE MONITOR STREAMING CONFIRMATION, WAITING FOR CLOSING..");
 					int streamingAtCaller;
-					// streamingAtCaller is reset to 0 each pass, so the loop ends once no
-					// streaming packets have been counted and waits again otherwise.
+					// streamingAtCaller takes the listener count after each wake, so the loop ends
+					// once the closing or dispose notification has been received.
 					do
 					{
 						MonitorUtility.waitNotify(listener.CLOSING);
-						streamingAtCaller = 0;
+						streamingAtCaller = listener.Streaming;
 					}
 					while (streamingAtCaller != listener.Streaming);
 					logger.debug("DEVICE MONITOR CLOSING NOTIFIED, TRYING TO SEND ANOTHER STREAMING..");
