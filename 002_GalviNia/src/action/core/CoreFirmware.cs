@@ -110,6 +110,7 @@ namespace GalviNia.action.core
 				{
 					instance.putDeviceHistory(id, "ERRORS SENDING CONTACT-SERVER CONFIGURATIONS DUE PREVIOUS ERRORS!");
 				}
+				pushActivity(activity);
 			}
 			else
 			{
