@@ -135,6 +135,10 @@ namespace GalviNia.action.device
                         }
 
                         hdr = bridge.takeBinMessage<BinFirmware>(null);
+                        if (hdr == null)
+                        {
+                            return;
+                        }
                         respHdr = hdr;
                     }
                     else
