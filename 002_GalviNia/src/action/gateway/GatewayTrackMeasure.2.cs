@@ -163,8 +163,8 @@ namespace GalviNia.action.gateway
                     .Append(PageType)
                     .Append(", ");
 
-            // The enumerator object is appended rather than the array items.
-            var measTypes = MeasureTypes.GetEnumerator();
+            // The array items are appended, separated by commas.
+            var measTypes = MeasureTypes == null ? "" : string.Join(",", MeasureTypes);
             asb.Append("MEASURETYPES=")
                     .Append(measTypes);
             return asb.ToString();
