@@ -593,8 +593,8 @@ namespace com.renneto.elrarex.measure {
         }
 
         /// <summary>
-        /// Writes one line per device or domain id. The checksum is built from this text, so it
-        /// changes only when the set of ids changes.
+        /// Writes one line per device or domain id with the state of its import index. The checksum
+        /// is built from this text, so it changes when the set of ids or an import index changes.
         /// </summary>
         private void pushDirectories(bool device, AStringBuilder output) {
             output.AppendLine();
@@ -609,8 +609,8 @@ namespace com.renneto.elrarex.measure {
             IEnumerator<object> iter = ids.GetEnumerator();
             while (iter.MoveNext()) {
                 object id = iter.Current;
-                output.Append(id + " :O").AppendLine();
                 AFile import_ = FileSystem.getImportIndex(id, device);
+                output.Append(id + " :O " + (import_ != null && import_.exists())).AppendLine();
             }
         }
         private bool hasImportIndexChanges() {
@@ -619,8 +619,9 @@ namespace com.renneto.elrarex.measure {
             pushDirectories(true, output);
             pushDirectories(false, output);
             bool output1 = false;
-            // Hashes the listing of device ids and domain ids. A round runs only when that set
-            // differs from the previous round or GLOBAL_CHECKSUM has been cleared.
+            // Hashes the listing of device ids and domain ids with their import index states. A
+            // round runs only when that listing differs from the previous round or GLOBAL_CHECKSUM
+            // has been cleared.
             string checksum = DigestorMD5.digestMD5("" + output);
             if (GLOBAL_CHECKSUM == null || !GLOBAL_CHECKSUM.Equals(checksum)) {
                 GLOBAL_CHECKSUM = checksum;
