@@ -25,8 +25,8 @@ namespace GalviNia.encode
 		{
 			get
 			{
-				// Returns this object's runtime type, not ClassType.
-				return GetType();
+				// Returns the wrapped value type, ClassType.
+				return ClassType;
 			}
 		}
 
