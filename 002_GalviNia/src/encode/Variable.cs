@@ -58,7 +58,7 @@ namespace GalviNia.encode
 		{
 			get
 			{
-				return setPrimitives.contains(instance.GetType());
+				return instance != null && setPrimitives.contains(instance.GetType());
 			}
 		}
 
@@ -203,7 +203,9 @@ namespace GalviNia.encode
 
 		public bool MoveNext()
 		{
-			return instanceIt.MoveNext();
+			bool has = instanceIt.MoveNext();
+			Current = has ? instanceIt.Current : null;
+			return has;
 		}
 
 		public void Reset()
@@ -211,7 +213,7 @@ namespace GalviNia.encode
 			throw new System.NotSupportedException();
 		}
 
-		public object Current { get; }
+		public object Current { get; private set; }
 
 		public virtual void refreshIterator()
 		{
@@ -282,7 +284,7 @@ namespace GalviNia.encode
 		{
 			AStringBuilder sb = new AStringBuilder();
 
-			sb.Append("(").Append(instance.GetType().Name).Append(") ");
+			sb.Append("(").Append(instance == null ? "null" : instance.GetType().Name).Append(") ");
 			sb.Append(instance);
 
 			return sb.ToString();
