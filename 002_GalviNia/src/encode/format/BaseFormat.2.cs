@@ -148,9 +148,8 @@ namespace GalviNia.encode.format{
 				result = BitConverter.ToDouble(text, 0);
 				break;
 			case 15:
-				// Reads the four bytes as an integer and converts its numeric value; it does not
-				// reinterpret the bits as a float.
-				result = Convert.ToSingle(BitConverter.ToInt32(text, 0));
+				// Reads the four bytes as a float.
+				result = BitConverter.ToSingle(text, 0);
 				break;
 			}
 			return (result);
