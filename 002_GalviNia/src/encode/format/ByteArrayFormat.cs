@@ -143,9 +143,9 @@ public class ByteArrayFormat : BaseFormat<ByteArray>
             byte[] _result;
             if (value != null)
             {
-                // Unlike encodeValue, this reads the bytes as UTF-8, so only valid UTF-8 input
+                // Like encodeValue, this reads the bytes as ISO-8859-1, so every byte value
                 // round-trips.
-                string temp = System.Text.Encoding.UTF8.GetString((byte[])Convert.ChangeType(value.Bytes, typeof(byte[])), 0, value.Bytes.Length);
+                string temp = System.Text.Encoding.GetEncoding("ISO-8859-1").GetString((byte[])Convert.ChangeType(value.Bytes, typeof(byte[])), 0, value.Bytes.Length);
                 result = escape(temp);
             }
             if (result == null)
