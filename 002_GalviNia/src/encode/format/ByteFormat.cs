@@ -32,9 +32,8 @@ namespace GalviNia.encode.format{
 			{
 				return null;
 			}
-			// Convert.ToByte throws on negative values, which BaseFormat.encodeBytes handles per
-			// the exception flag.
-			return new byte [1]{ Convert.ToByte(value)};
+			// Reinterprets the value as a raw byte, so -1 gives 0xFF, matching decodeBytes.
+			return new byte [1]{ unchecked((byte)value.Value)};
 		}
 	}
 }
