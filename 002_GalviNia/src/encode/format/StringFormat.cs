@@ -44,7 +44,7 @@ namespace GalviNia.encode.format
 		/// <summary>
 		/// Text escaping: '&amp;' becomes "&amp;&amp;", ';' becomes "&amp;X", control codes become
 		/// "&amp;0".."&amp;9" or "&amp;A".."&amp;V", and code points above 0xFF become
-		/// "&amp;u&lt;hex&gt;X". A '\0' ends the output early.
+		/// "&amp;u&lt;decimal&gt;X". A '\0' ends the output early.
 		/// </summary>
 		private string escape(string input)
 		{
@@ -63,18 +63,18 @@ namespace GalviNia.encode.format
 			bool doContinue = false;
 			while (!doContinue && (offset < length))
 			{
-				// Reads one char per step, so a surrogate pair is read half at a time and is not
-				// emitted as a single code point.
-				int codepoint = char.ConvertToUtf32(input, offset++);
+				// Reads one code point per step, so a surrogate pair is emitted as a single code
+				// point.
+				int codepoint = char.ConvertToUtf32(input, offset);
+				offset += char.IsSurrogatePair(input, offset) ? 2 : 1;
 				if (codepoint > 0xFF)
 				{
 					/* Escape Unicode code points above 0xFF with &u<codepoint>X.
 					 */
 					sb.Append(char.ConvertFromUtf32('&'));
 					sb.Append(char.ConvertFromUtf32('u'));
-					// Written in hex here, but parseCodePoint reads it back as decimal, so
-					// "&u263aX" does not return the same value.
-					sb.Append(codepoint.ToString("x"));
+					// Written in decimal here, as parseCodePoint reads it back as decimal.
+					sb.Append(codepoint.ToString());
 					sb.Append(char.ConvertFromUtf32('X'));
 				}
 				else
@@ -142,7 +142,8 @@ namespace GalviNia.encode.format
 			bool doContinue = false;
 			while (!doContinue && (offset < length))
 			{
-				int codepoint = char.ConvertToUtf32(input, offset++);
+				int codepoint = char.ConvertToUtf32(input, offset);
+				offset += char.IsSurrogatePair(input, offset) ? 2 : 1;
 				if (codepoint > 0xFF)
 				{
 					/*
@@ -150,7 +151,7 @@ namespace GalviNia.encode.format
 					 */
 					sb.Append(char.ConvertFromUtf32('&'));
 					sb.Append(char.ConvertFromUtf32('u'));
-					sb.Append(codepoint.ToString("x"));
+					sb.Append(codepoint.ToString());
 					sb.Append(char.ConvertFromUtf32('X'));
 				}
 				else
@@ -212,7 +213,8 @@ namespace GalviNia.encode.format
 			bool doContinue = false;
 			while (!doContinue && (offset < length))
 			{
-				c = char.ConvertToUtf32(input, offset++);
+				c = char.ConvertToUtf32(input, offset);
+				offset += char.IsSurrogatePair(input, offset) ? 2 : 1;
 				if ((c == ';') || (c < ' '))
 				{
 					doContinue = true;
@@ -301,7 +303,8 @@ namespace GalviNia.encode.format
 			bool doContinue = false;
 			while (!doContinue && (offset < length))
 			{
-				c = char.ConvertToUtf32(input, offset++);
+				c = char.ConvertToUtf32(input, offset);
+				offset += char.IsSurrogatePair(input, offset) ? 2 : 1;
 				if (c < ' ')
 				{
 					doContinue = true;
@@ -438,7 +441,7 @@ namespace GalviNia.encode.format
 			}
 			// Truncation leaves one byte for the terminator. Example: MaxByteSize 8 with 12 chars
 			// gives 7 chars plus '\0'. A null value leaves text null and throws here.
-			int bytes = property.MaxByteSize < text.Length ? property.MaxByteSize - 1 : text.Length;
+			int bytes = property.MaxByteSize <= text.Length ? property.MaxByteSize - 1 : text.Length;
 			/* ensure that the string is null terminated */
 			text = text.Insert(bytes, "\0");
 			// Counts chars, not bytes, so a char outside ASCII can make the array longer than
