@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using GalviNia.logger;
 using GalviNia.utility;
 using TorneLor.utility;
@@ -141,7 +142,8 @@ namespace GalviNia.io {
         protected DateTime? getDateTime(string text) {
             if (text==null || text.Length==0) return null;
             DateTime? value = null;
-            var seconds = getSeconds(text, 0, null);
+            var first = getPipeText(text, 0);
+            var seconds = first!=null && first.Length>0 && char.IsLetter(first[first.Length-1]) ? getSeconds(text, 0, null) : null;
             if (seconds!=null) {
                 value = DateTime.Now;
                 value = DateUtility.addDate(value.Value, DateUtility.CALENDAR.SECOND, seconds.Value);
@@ -230,11 +232,11 @@ namespace GalviNia.io {
         protected double? parseDouble(string text) {
             double? value = null;
             try {
-                value = double.Parse(text);
+                value = double.Parse(text, NumberStyles.Float);
             } catch (Exception) {
                 try {
                     text = text.Replace(",", ".");
-                    value = double.Parse(text);
+                    value = double.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
                 } catch (Exception) {
                     value = null;
                 }
