@@ -179,9 +179,8 @@ namespace GalviNia.io
                 }
                 text = getStringKey(KEY_ACTIVATION_MODE);
                 if (text!=null && text.Length>0) {
-                    // Unparsable text gives -1. That is not 0, so it reaches the GPRS bit check
-                    // and passes only if the GPRS bit is set.
-                    var value = parseInt(text,-1);
+                    // Unparsable text gives 0, which is rejected as a mismatch.
+                    var value = parseInt(text,0);
                     if (value==0) {
                         logger.error("RECOGNIZED MISMATCHED ACTIVATION-MODE OF " + value, value);
                     } else if (!BitMaskUtility.areBitsSet(IActivationMode.MODE_GPRS, value)) {
