@@ -779,10 +779,12 @@ namespace GalviNia.io
 						var dur = seconds.Value;
 						logger.info($"> SETTING RESAMPLE ON {date} OF {dur} SECONDS", date, dur);
 
-						// The cast throws when no date was parsed. The catch then drops both slots
-						// for this input.
-						updateSamplerResample(dc, sampler, (DateTime) date, dur);
-						updateSamplerResample(ac, samplerR, (DateTime) date, dur);
+						// Resample is left unset when no date was parsed.
+						if (date != null)
+						{
+							updateSamplerResample(dc, sampler, (DateTime) date, dur);
+							updateSamplerResample(ac, samplerR, (DateTime) date, dur);
+						}
 
 
 						value = getStringKey(KEY_SAMPLER_INTENSIVE, n);
@@ -791,8 +793,11 @@ namespace GalviNia.io
 						int durInt = seconds.Value;
 						logger.info($"> SETTING INTENSIVE ON {dateInt} OF {durInt} SECONDS", dateInt, durInt);
 
-						updateSamplerIntensive(dc, sampler, (DateTime) dateInt, durInt);
-						updateSamplerIntensive(ac, samplerR, (DateTime) dateInt, durInt);
+						if (dateInt != null)
+						{
+							updateSamplerIntensive(dc, sampler, (DateTime) dateInt, durInt);
+							updateSamplerIntensive(ac, samplerR, (DateTime) dateInt, durInt);
+						}
 					}
 
 					// Input n maps to slots 2n-1 and 2n. For example, input 1 uses slots 1 and 2,
