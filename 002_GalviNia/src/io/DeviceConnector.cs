@@ -92,6 +92,7 @@ namespace GalviNia.io
 			{
 				bridge.dispose();
 				complete = false;
+				bool released = false;
 
 				BinBirth whois = null;
 				try
@@ -186,6 +187,7 @@ namespace GalviNia.io
 					if (device == null)
 					{
 						connector.decPending();
+						released = true;
 						if (!bridge.putBinExitMessage())
 						{
 							logger.error("ERRORS REJECTING CONNECTION USING BIN-EXIT!");
@@ -196,12 +198,16 @@ namespace GalviNia.io
 				catch (Exception e)
 				{
 					logger.exception(e);
+					if (!released && device == null)
+					{
+						connector.decPending();
+					}
 					bridge.close();
 				}
 				finally
 				{
-					MonitorUtility.notifyOneWaiting(this);
 					complete = true;
+					MonitorUtility.notifyOneWaiting(this);
 				}
 
 				if (device != null && autoRegister)
