@@ -226,8 +226,8 @@ namespace GalviNia.io
 		public virtual bool atRow(int index, string text, bool sensitive)
 		{
 
-			// The index doubles as the row limit, so only the lines up to it are read.
-			IList<string> list = takeln(index);
+			// The row limit covers the indexed line, so only the lines up to and including it are read.
+			IList<string> list = takeln(index < 0 ? -1 : index + 1);
 
 			bool match = false;
 
@@ -266,9 +266,9 @@ namespace GalviNia.io
 		public virtual bool mkDirs()
 		{
 
-			if (File != null)
+			if (File == null)
 			{
-				return true;
+				return false;
 			}
 
 			FileSystemUtility.createDirectories(File.Path);
@@ -832,6 +832,11 @@ namespace GalviNia.io
 				fileCopy = FileSystem.Instance.get(copy);
 
 				string text = fileCopy.take();
+
+				if (overwrite && text == null)
+				{
+					return false;
+				}
 
 				if (overwrite && exists() && !delete())
 				{
