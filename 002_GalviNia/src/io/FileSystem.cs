@@ -1199,7 +1199,7 @@ namespace GalviNia.io
                     int measureType = int.Parse(patterns[2]);
                     DateTime beginDate = (DateTime)parseDateTime(patterns[3]);
                     DateTime endDate = (DateTime)parseDateTime(patterns[4]);
-                    int mask = int.Parse(patterns[5], NumberStyles.AllowTrailingWhite);
+                    int mask = Convert.ToInt32(patterns[5].TrimEnd(), 2);
                     DateTime uploadDate = (DateTime)parseDateTime(patterns[6]);
                     DateTime writeDate = (DateTime)parseDateTime(patterns[7]);
                     int pageStatus = int.Parse(patterns[8]);
