@@ -33,7 +33,7 @@ namespace GalviNia.io
             {
                 // Works per UTF-16 index, so a surrogate pair yields two entries, the first from
                 // the full code point.
-                int hexdata = Char.ConvertToUtf32(DataHex, i);
+                int hexdata = Char.IsLowSurrogate(DataHex, i) ? DataHex[i] : Char.ConvertToUtf32(DataHex, i);
                 sb.Append(String.Format("{0:x2}", hexdata & 0xff));
             }
 
