@@ -71,10 +71,10 @@ namespace GalviNia.io
 			System.Collections.Generic.List<BinFirmwareAddress> listAddressGroups = new System.Collections.Generic.List<BinFirmwareAddress>();
 			try
 			{
-				// Subtraction binds tighter than &, so the offset from fullAddressMin is rounded
-				// down to a multiple of 4 and then 4 is added. For an offset of 10 this gives 10 &
-				// -4 = 8, plus 4 = 12 bytes.
-				int maxByteCount = (int)(coded.MaxAddress - fullAddressMin & -4L) + 4;
+				// Subtraction and addition bind tighter than &, so the offset from fullAddressMin
+				// is rounded up to a multiple of 4. For an offset of 10 this gives 10 + 3 = 13 &
+				// -4 = 12 bytes.
+				int maxByteCount = (int)(coded.MaxAddress - fullAddressMin + 3L & -4L);
 				foreach (int firstByte in coded.ListIndexes)
 				{
 					// Walks in 512-byte steps from each run start. It stops at the first missing
