@@ -26,11 +26,11 @@ namespace GalviNia.io
 			int underscore = name.LastIndexOf("_", StringComparison.Ordinal);
 			if (underscore > -1)
 			{
-				// This also drops the character just before the underscore.
-				string class_ = name.Substring(0, underscore - 1);
+				// The class part ends just before the underscore.
+				string class_ = name.Substring(0, underscore);
 				System.DateTime date = FileSystem.parseDateFile(name.Substring(underscore + 1));
 
-				if (date > toDate && date < fromDate)
+				if (date >= fromDate && date <= toDate)
 				{
 					// A null matcher accepts any class.
 					accepted = matcher == null || matcher.match(class_, true);
