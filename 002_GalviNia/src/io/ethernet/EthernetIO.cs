@@ -250,8 +250,14 @@ namespace GalviNia.io.ethernet {
 				// The listener is created once and reused; later calls with another port keep the
 				// first port.
 				if (server == null) {
-					server = new TcpSocketListener();
-					server.StartListeningAsync(port);
+					TcpSocketListener listener = new TcpSocketListener();
+					try {
+						listener.StartListeningAsync(port).Wait();
+					} catch (Exception) {
+						listener.Dispose();
+						throw;
+					}
+					server = listener;
 					
 				}
 
