@@ -181,6 +181,8 @@ namespace GalviNia.io.file
 			if (!abortWithNoReply)
 			{
 				logger.error("FORCEFULLY EXIT DUE NO FILE CONFIRMATION RECEIVED");
+				stats.complete(success);
+				inputFile.close();
 				return success;
 			}
 
@@ -189,6 +191,8 @@ namespace GalviNia.io.file
 			if (countReplies <= 0)
 			{
 				logger.error("UNABLE TO SEND %d FILE MESSAGES DUE MAX REPLIES %d EXCEEDED!", lastCount, MAX_REPLIES);
+				stats.complete(success);
+				inputFile.close();
 				return success;
 			}
 
@@ -783,7 +787,10 @@ namespace GalviNia.io.file
 					{
 						try
 						{
-							inputTemp.close();
+							if (inputTemp != null)
+							{
+								inputTemp.close();
+							}
 						}
 						catch (System.IO.IOException e)
 						{
@@ -792,7 +799,10 @@ namespace GalviNia.io.file
 						}
 						try
 						{
-							binaryFile.close();
+							if (binaryFile != null)
+							{
+								binaryFile.close();
+							}
 						}
 						catch (System.IO.IOException e)
 						{
@@ -802,11 +812,11 @@ namespace GalviNia.io.file
 					}
 
 					timestampTx = TorneLor.utility.DateTimeHelperClass.CurrentUnixTimeMillis();
-					binaryFile.process();
+					binaryFile?.process();
 					timestampTx = TorneLor.utility.DateTimeHelperClass.CurrentUnixTimeMillis() - timestampTx;
 					logger.debug(string.Format("FILE PROCESSED IN {0} MILLIS", timestampTx), timestampTx);
 					// check if all data in temp file has a pattern in order
-					if (binaryFile.FileComplete)
+					if (binaryFile != null && binaryFile.FileComplete)
 					{
 						// check if scheme is correct
 						if (binaryFile.HashCompliant)
@@ -825,7 +835,7 @@ namespace GalviNia.io.file
 				}
 				else
 				{
-					logger.error(string.Format("TEMPORARY FILE \"{0}\" NOT EXIST", temporaryFile.Path), temporaryFile.Path);
+					logger.error(string.Format("TEMPORARY FILE \"{0}\" NOT EXIST", message.Hash), message.Hash);
 				}
 			}
 			else
