@@ -45,10 +45,13 @@ namespace GalviNia.io.file.input
         public virtual int read(byte[] buffer, int offset, int count)
         {
             int n = 0;
-            var stream = file.OpenFile(false);
-            if (stream != null)
+            using (var stream = file.OpenFile(false))
             {
-                n = stream.Read(buffer, offset, count);
+                if (stream != null)
+                {
+                    stream.Seek(offset, System.IO.SeekOrigin.Begin);
+                    n = stream.Read(buffer, 0, count);
+                }
             }
             return n;
         }
