@@ -203,6 +203,9 @@ namespace GalviNia.io.modem {
 						countPlus++;
 					}
 					sb.Append(read);
+					if (countPlus == 3) {
+						break;
+					}
 				}
 				if (sb.Length > 0) {
 					ret = sb.ToString();
@@ -922,7 +925,7 @@ namespace GalviNia.io.modem {
 				if (!this.putRequest("initGprs", req, rsp)) {
 					return false;
 				}
-				req = new AtRequest(true, String.Format("AT^SICS=0,passwd,\"{0}",password), password);
+				req = new AtRequest(true, String.Format("AT^SICS=0,passwd,\"{0}\"",password), password);
 				if (!this.putRequest("initGprs", req, rsp)) {
 					return false;
 				}
@@ -995,7 +998,7 @@ namespace GalviNia.io.modem {
 				if (!this.putRequest("unregisterServer", req, rsp)) {
 					return false;
 				}
-				req = new AtRequest(true, "AT^SISO=%d", 0);
+				req = new AtRequest(true, "AT^SISC=%d", 0);
 				rsp = new OkResponse();
 				if (!this.putRequest("unregisterServer", req, rsp)) {
 					return false;
@@ -1617,7 +1620,9 @@ namespace GalviNia.io.modem {
 								}
 								else {
 									IEnumerator<TextCompare> iterator = list.GetEnumerator();
-									while (iterator.MoveNext()) {
+									bool retry = false;
+									while (retry || iterator.MoveNext()) {
+										retry = false;
 										TextCompare compare = iterator.Current;
 										AStringBuilder b = new AStringBuilder();
 										done = compare.match(this, response, logger, b);
@@ -1639,6 +1644,7 @@ namespace GalviNia.io.modem {
 													break;
 												}
 												logger.error(String.Format("RETRYING DUE TEXT \"{0}\" DOES NOT MATCH WITH \"{1}\" BECAUSE WHILE-NOT-MATCH ACTIVE..", text, compare), text, compare);
+												retry = true;
 											}
 											else {
 												logger.error(String.Format("UNABLE TO MATCH \"{0}\" WITH COMPARE \"{1}\"", text, compare), text, compare);
