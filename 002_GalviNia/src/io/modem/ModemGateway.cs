@@ -80,6 +80,7 @@ namespace GalviNia.io.modem
 						{
 							logger.error(string.Format("ITERATION TEXT \"{0}\" DOES NOT MATCH WITH PATTERN \"{1}\"", text, pattern), text, pattern);
 							exit = true;
+							break;
 						}
 					}
 					else
@@ -87,6 +88,7 @@ namespace GalviNia.io.modem
 						logger.error(string.Format("UNABLE TO TAKE ITERATION TEXT AS PATTERN \"{0}\" FROM CHANNEL UNTIL \"{1}\"", pattern, this.exitPattern), pattern, this.exitPattern);
 						test = false;
 						exit = true;
+						break;
 					}
 				}
 			}
@@ -539,9 +541,9 @@ namespace GalviNia.io.modem
 		protected internal override bool close()
 		{
 			bool test = false;
-			// Closes only when the modem reports it is not open. When it is open, nothing is done
+			// Closes only when the modem reports it is open. When it is not open, nothing is done
 			// and false is returned.
-			if (modem != null && !modem.Open)
+			if (modem != null && modem.Open)
 			{
 				test = modem.close();
 			}
@@ -905,11 +907,12 @@ namespace GalviNia.io.modem
 					else
 					{
 						logger.info(string.Format("ASSERVING REQUEST FROM {0}..", client), client);
-						// The instance is created but its run() is not called here.
+						// The instance is created and its run() is started on a background task.
 						SmsGatewayInstance instance = new SmsGatewayInstance(logger.newLoggerInstance(), client, mutex, modem);
 						if (instance != null)
 						{
 							logger.debug("INSTANCE OF SMS-GATEWAY CORRECTLY CREATED.");
+							System.Threading.Tasks.Task.Run(() => instance.run());
 						}
 					}
 				}
