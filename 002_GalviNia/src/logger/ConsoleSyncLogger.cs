@@ -81,6 +81,7 @@ namespace GalviNia.logger
 			entryMessage.Append(category).Append(" (");
 			entryMessage.Append(getInstanceID(InstanceID)).Append(") ");
 			entryMessage.Append(textMessage);
+			new GalviNia.utility.ConsoleWriter(entryMessage.ToString()).execute();
 		}
 	}
 }
