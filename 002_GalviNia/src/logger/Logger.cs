@@ -606,15 +606,15 @@ namespace GalviNia.logger
             {
                 return null;
             }
-            // Each step only continues if the previous result is non-empty. Note that each Replace
-            // works on the original text, not on the previous result.
+            // Each step only continues if the previous result is non-empty. Each Replace works on
+            // the previous result.
             string reduced = text.Replace("-", "");
             if (reduced != null && reduced.Length > 0)
             {
-                reduced = text.Replace("0", "");
+                reduced = reduced.Replace("0", "");
                 if (reduced != null && reduced.Length > 0)
                 {
-                    reduced = text.Replace("9", "");
+                    reduced = reduced.Replace("9", "");
                 }
             }
             // An empty result becomes null, which is what isSameDate tests for.
@@ -1122,6 +1122,7 @@ namespace GalviNia.logger
             encoder = encodingFactory.getMessageEncoder(decodedHeader.GetType(), messageUtility);
             assertNotNull(encoder);
             debug(string.Format("FACTORY RESULT {0}", encoder), encoder);
+            encodeContext = new EncodeContext<T, H>((T)decodedHeader, this);
             encoder.execute(encodingFactory, encodeContext);
 
             string output2 = encodeContext.Output;
