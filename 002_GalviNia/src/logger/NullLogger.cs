@@ -49,11 +49,12 @@ namespace GalviNia.logger
 		}
 
 		/// <summary>
-		/// Even rethrowException swallows the exception here, so the caller's flow continues
-		/// normally.
+		/// rethrowException logs nothing here but still rethrows the exception, so the caller's
+		/// error flow is kept.
 		/// </summary>
 		public override void rethrowException(Exception ex)
 		{
+			throw new LoggerThrownException(ex.Message, ex);
 		}
 	}
 }
