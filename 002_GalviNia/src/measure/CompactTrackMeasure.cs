@@ -237,6 +237,7 @@ namespace GalviNia.measure
                 {
                     logger.exception(e);
                     logger.error("ERRORS STORING PAGE FILE \"%s\"..", page);
+                    ret = false;
                 }
                 finally
                 {
@@ -280,6 +281,7 @@ namespace GalviNia.measure
                     {
                         logger.exception(e);
                         logger.error("ERRORS DELETING PAGE FILE \"%s\"..", page);
+                        ret = false;
                     }
                     finally
                     {
@@ -379,13 +381,20 @@ namespace GalviNia.measure
 
             AFile aFile = FileSystem.getDevicePage(deviceID, key, beginDateTime, endDateTime, status);
             FileIO page = FileSystem.Instance.@get(aFile);
-            // A duplicate target is logged and then overwritten, so the earlier run's headers are
-            // lost from the output.
+            // A duplicate target is logged and the run's headers are appended to the earlier
+            // run's list, so no headers are lost from the output.
             if (output.ContainsKey(page))
             {
                 logger.error("PAGE FILE \"%s\" ALREADY EXIST!", page);
+                foreach (BinHeader value in values)
+                {
+                    output[page].Add(value);
+                }
             }
-            output[page] = values;
+            else
+            {
+                output[page] = values;
+            }
         }
 
     }
