@@ -194,7 +194,13 @@ namespace GalviNia.measure
                                             }
                                         }
 
-                                        if (itemBinTrackMeasure.EndDateTime.Value.CompareTo(endDateTime.Value) < 0)
+                                        if (itemBinTrackMeasure.BeginDateTime.Value.CompareTo(beginDateTime.Value) < 0 &&
+                                          itemBinTrackMeasure.EndDateTime.Value.CompareTo(endDateTime.Value) > 0)
+                                        {
+                                            itemBinTrackMeasure.EndDateTime = endDateTime;
+                                        }
+
+                                        if (itemBinTrackMeasure.EndDateTime.Value.CompareTo(endDateTime.Value) <= 0)
                                         {
                                             if (itemBinTrackMeasure.BeginDateTime.Value.CompareTo(beginDateTime.Value) < 0)
                                             {
