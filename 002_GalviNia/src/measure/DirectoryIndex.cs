@@ -108,9 +108,9 @@ namespace GalviNia.measure
 			virtual public void recalc(bool file)
 			{
 				AFile curFile = File;
-				// Returns without changing checksum when the path is not an existing directory, so
-				// the old value stays.
-				if (!FileSystemUtil.existDirectory(File.Path))
+				// Returns without changing checksum when the path is not an existing file or
+				// directory, so the old value stays.
+				if (file ? !System.IO.File.Exists(curFile.Path) : !FileSystemUtil.existDirectory(File.Path))
 				{
 					return;
 				}
@@ -208,11 +208,11 @@ namespace GalviNia.measure
 
 		/// <summary>
 		/// True when the stored entry with the same name differs in time or checksum, or when none
-		/// is found. Only the largest and smallest keys are compared, not the whole set.
+		/// is found. The whole set is searched for the entry with the same name.
 		/// </summary>
 		public virtual bool hasFileChanges(FileKey current)
 		{
-				FileKey first = Keys.Max;
+				FileKey first = Keys.FirstOrDefault(k => k != null && k.CompareTo(current) == 0);
 				if (first == null || first.CompareTo(current) != 0)
 				{
 					first = Keys.Min;

@@ -449,7 +449,7 @@ namespace com.renneto.elrarex.measure {
         private bool takeFileActivities(string fullname, string pattern, SortedSet<DirectoryIndex.FileKey> output, DirectoryIndex index, Logger logger) {
             long begin = DateTimeHelperClass.CurrentUnixTimeMillis();
             DirectoryIndex.FileKey fkey = new DirectoryIndex.FileKey(fullname);
-            fkey.recalc(true);
+            fkey.recalc(false);
             if (!index.hasFileChanges(fkey)) {
                 return true;
             }
