@@ -151,9 +151,14 @@ namespace GalviNia.measure
 					result = false;
 				}
 
-				// With no keys nothing is written and the original index file stays as it is.
+				// With no keys nothing is written and the original index file is deleted.
 				if (keys == null || keys.Count == 0)
 				{
+					if (file.exists() && !file.delete())
+					{
+						outerInstance.Logger.error(string.Format("UNABLE TO DELETE TRACK-MEASURE-INDEX FILE \"{0}\" DUE PREVIOUS ERRORS", file), file); //$NON-NLS-1$
+						result = false;
+					}
 					return result;
 				}
 
