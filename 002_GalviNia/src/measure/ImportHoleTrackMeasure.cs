@@ -239,7 +239,7 @@ namespace GalviNia.measure
 				return entry.getContent<BinTrackMeasure>().EndDateTime;
 			}
 
-			protected internal override BinHeader getEntry(DateTime beginDateTime, DateTime endDateTime, BinHeader previous, BinHeader current)
+			protected internal override BinHeader getEntry(DateTime? beginDateTime, DateTime? endDateTime, BinHeader previous, BinHeader current)
 			{
 					BinTrackMeasure measure = new BinTrackMeasure();
 					measure.BeginDateTime = beginDateTime;

@@ -108,7 +108,7 @@ namespace GalviNia.measure
         /// page's key. A gap with no neighbours takes the constructor key, or null unless both
         /// parts are set. The value 2 is passed as the page status of every generated entry.
         /// </summary>
-        protected internal override PageFileKey getEntry(DateTime beginDateTime, DateTime endDateTime, PageFileKey previous, PageFileKey current)
+        protected internal override PageFileKey getEntry(DateTime? beginDateTime, DateTime? endDateTime, PageFileKey previous, PageFileKey current)
         {
             DateTime? keyBegin = null;
             DateTime? keyEnd = null;

@@ -25,7 +25,7 @@ namespace GalviNia.measure
         protected internal abstract string RequestAsText { get; }
         protected internal abstract DateTime? getBeginDateTime(T entry);
         protected internal abstract DateTime? getEndDateTime(T entry);
-        protected internal abstract T getEntry(DateTime beginDateTime, DateTime endDateTime, T previous, T current);
+        protected internal abstract T getEntry(DateTime? beginDateTime, DateTime? endDateTime, T previous, T current);
         protected internal abstract void pushEntry(T entry);
         protected internal abstract string getElementAsText(T entry);
 
@@ -62,8 +62,8 @@ namespace GalviNia.measure
         }
         /// <summary>
         /// Order of output: the gap before the first entry, then the gap after the last entry, then
-        /// the gaps between neighbours. With an empty input the whole compare range is one gap, and
-        /// both compare dates must then be non-null or Value throws.
+        /// the gaps between neighbours. With an empty input the whole compare range is one gap, open
+        /// where a compare date is null.
         /// </summary>
         public virtual void execute()
         {
@@ -76,7 +76,7 @@ namespace GalviNia.measure
                 endCompareDateTime = CompareEndDateTime;
 
                 logger.dummy($"FULLY-INTERSECT BETWEEN {beginCompareDateTime} AND {endCompareDateTime} AS SORTEDSET", beginCompareDateTime, endCompareDateTime);
-                T fullIntersectEntry = getEntry(beginCompareDateTime.Value, endCompareDateTime.Value, default(T), default(T));
+                T fullIntersectEntry = getEntry(beginCompareDateTime, endCompareDateTime, default(T), default(T));
                 pushEntry(fullIntersectEntry);
                 return;
             }
@@ -86,15 +86,14 @@ namespace GalviNia.measure
             beginCompareDateTime = CompareBeginDateTime;
             DateTime? firstEntryBeginDateTime = getBeginDateTime(firstEntry);
 
-            // A leading gap is pushed when the first entry starts after the compare begin, or when
-            // there is no compare begin but the entry has a begin date. In that second case
-            // beginCompareDateTime.Value is read while null and throws.
+            // A leading gap is pushed when the first entry starts after the compare begin. When
+            // there is no compare begin but the entry has a begin date, the gap has no begin.
             if (beginCompareDateTime != null || firstEntryBeginDateTime != null)
             {
                 if (((beginCompareDateTime != null) && (firstEntryBeginDateTime != null) && (firstEntryBeginDateTime.Value > beginCompareDateTime.Value)) || (beginCompareDateTime == null && firstEntryBeginDateTime != null))
                 {
                     logger.dummy($"INTERSECT BETWEEN {beginCompareDateTime} AND {firstEntryBeginDateTime} BEFORE FIRST ELEMENT", beginCompareDateTime, firstEntryBeginDateTime);
-                    T intersectEntry = getEntry(beginCompareDateTime.Value, firstEntryBeginDateTime.Value, default(T), default(T));
+                    T intersectEntry = getEntry(beginCompareDateTime, firstEntryBeginDateTime, default(T), default(T));
                     pushEntry(intersectEntry);
                 }
             }
@@ -105,7 +104,7 @@ namespace GalviNia.measure
 
             // Example: compare range 10:00-12:00 and a last entry ending at 11:30 give a trailing
             // gap 11:30-12:00. As with the leading gap, a null compare end with a non-null entry
-            // end reaches Value on null.
+            // end gives a gap with no end.
             T lastEntry = input.Max;
             endCompareDateTime = CompareEndDateTime;
             DateTime? lastEntryEndDateTime = getEndDateTime(lastEntry);
@@ -117,7 +116,7 @@ namespace GalviNia.measure
                 if (((endCompareDateTime != null) && (lastEntryEndDateTime != null) && (lastEntryEndDateTime.Value < endCompareDateTime.Value)) || (endCompareDateTime == null && lastEntryEndDateTime != null))
                 {
                     logger.dummy($"INTERSECT BETWEEN {endCompareDateTime} AND {lastEntryEndDateTime} AFTER FIRST ELEMENT", lastEntryEndDateTime, endCompareDateTime);
-                    T f = getEntry(lastEntryEndDateTime.Value, endCompareDateTime.Value, default(T), default(T));
+                    T f = getEntry(lastEntryEndDateTime, endCompareDateTime, default(T), default(T));
                     pushEntry(f);
                 }
             }
