@@ -79,6 +79,7 @@ namespace GalviNia.measure
             FileIO parentIO = FileSystem.Instance.get(parentFile);
 
             PageFileKey page = null;
+            PageFileKey lastMerged = null;
             IList<AFile> toDelete = new List<AFile>();
             bool error = false;
 
@@ -119,6 +120,7 @@ namespace GalviNia.measure
                         temporary.Append(content);
                     }
                     toDelete.Add(page.Source);
+                    lastMerged = page;
                 }
                 catch (Exception exc)
                 {
@@ -134,6 +136,7 @@ namespace GalviNia.measure
                     }
                 }
             }
+            page = lastMerged;
             if (toDelete.Count == 0)
             {
                 logger.error("NO FILE TO DELETE SO NO FILE TO COMPRESS.");
