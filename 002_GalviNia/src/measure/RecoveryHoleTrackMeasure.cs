@@ -18,8 +18,8 @@ namespace GalviNia.measure
 			{
 				foreach (string path in listPath)
 				{
-					// Null paths and paths that fail the directory check are skipped silently.
-					if (path != null && FileSystemUtility.existDirectory(path))
+					// Null paths, missing paths and directories are skipped silently.
+					if (path != null && !FileSystemUtility.existDirectory(path) && new AFile(path).exists())
 					{
 						logger.debug("PROCESS FILE \"%s\"", path);
 
