@@ -86,6 +86,7 @@ namespace GalviNia.measure
 		private string storeOnePage(Logger logger, BinHeader header, BinTrackMeasure measure, BinMeasureKey key)
 		{
 			string newName = null;
+			AFile mergedFile = null;
 
 			AFile file = FileSystem.getDevicePage((int)header.DeviceID, key, measure.BeginDateTime, measure.EndDateTime, measure.PageStatus);
 
@@ -113,6 +114,7 @@ namespace GalviNia.measure
 							// start to this measure's end.
 							DateTime newStart = DateUtility.parseReverseShortDateTime(@params[0]);
 							newName = FileSystem.getDevicePagePattern((int)header.DeviceID, key, newStart, measure.EndDateTime, measure.PageStatus, false);
+							mergedFile = FileSystem.getDevicePage((int)header.DeviceID, key, newStart, measure.EndDateTime, measure.PageStatus);
 							// Writes into the open file first; it is moved to the merged name only
 							// after the write succeeds.
 							file = FileSystem.getDevicePage((int)header.DeviceID, key, newStart, measure.BeginDateTime, measure.PageStatus);
@@ -159,6 +161,10 @@ namespace GalviNia.measure
 			{
 				string oldName = io.Fullname;
 				result = io.move(newName);
+				if (result)
+				{
+					file = mergedFile;
+				}
 			}
 
 			millis = DateTimeHelperClass.CurrentUnixTimeMillis() - millis;
