@@ -418,12 +418,13 @@ namespace GalviNia.measure {
                             // The earlier page is dropped so that the later one takes its place in
                             // the result.
                             pages.Remove(last);
-                            pages.Add(page);
+                            last = page;
                         }
                         else if (page.PageEndDateTime == null || last.PageEndDateTime.Equals(page.PageStartDateTime))
                         {
                             if (last.PageStatus == page.PageStatus)
                             {
+                                pages.Remove(last);
                                 string name = "COMPACTED";
                                 last = new PageFileKey(last.KeyStartDateTime, last.KeyEndDateTime, last.SamplerMask, last.PageStartDateTime, page.PageEndDateTime, last.PageStatus, name);
                             }
