@@ -190,16 +190,15 @@ public class DeviceState {
 
     
     /// <summary>
-    /// All four DateTime? fields must be set, because .Value throws InvalidOperationException on
-    /// null.
+    /// A DateTime? field that is null is copied to the clone as null.
     /// </summary>
     public virtual DeviceState cloneDeviceState() {
     	DeviceState clone = new DeviceState();
     	clone.CycleState = cycleState;
-    	clone.HeadCommonMeasure = new DateTime(headCommonMeasure.Value.Ticks);
-    	clone.HeadIntensiveMeasure = new DateTime(headIntensiveMeasure.Value.Ticks);
-    	clone.NextCycleStart = new DateTime(nextCycleStart.Value.Ticks);
-    	clone.NextCycleStop = new DateTime(nextCycleStop.Value.Ticks);
+    	clone.HeadCommonMeasure = headCommonMeasure.HasValue ? new DateTime(headCommonMeasure.Value.Ticks) : (DateTime?)null;
+    	clone.HeadIntensiveMeasure = headIntensiveMeasure.HasValue ? new DateTime(headIntensiveMeasure.Value.Ticks) : (DateTime?)null;
+    	clone.NextCycleStart = nextCycleStart.HasValue ? new DateTime(nextCycleStart.Value.Ticks) : (DateTime?)null;
+    	clone.NextCycleStop = nextCycleStop.HasValue ? new DateTime(nextCycleStop.Value.Ticks) : (DateTime?)null;
     	// The mask is copied as is, not rebuilt from the cloned map.
     	clone.SamplerMask = samplerMask;
     	clone.UnsentReports = unsentReports;
