@@ -86,13 +86,13 @@ namespace GalviNia.message.common {
         /// <returns></returns>
         public virtual SamplerState cloneSampler() {
             SamplerState sampler = new SamplerState();
-            sampler.NextCommonStart = new DateTime(this.nextCommonStart.Value.Ticks);
-            sampler.NextCommonStop = new DateTime(this.nextCommonStop.Value.Ticks);
-            sampler.NextIntensiveStart = new DateTime(this.nextIntensiveStart.Value.Ticks);
-            sampler.NextIntensiveStop = new DateTime(this.nextIntensiveStop.Value.Ticks);
+            sampler.NextCommonStart = this.nextCommonStart;
+            sampler.NextCommonStop = this.nextCommonStop;
+            sampler.NextIntensiveStart = this.nextIntensiveStart;
+            sampler.NextIntensiveStop = this.nextIntensiveStop;
             sampler.SamplerID = this.samplerID;
             sampler.Unit = this.unit;
-            sampler.Value = value == null ? null : (int?)(value + 100);
+            sampler.Value = this.value;
             return sampler;
         }
 
