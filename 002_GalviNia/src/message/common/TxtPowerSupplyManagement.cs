@@ -58,15 +58,17 @@ namespace GalviNia.message.common
         /// </summary>
         public TxtPowerSupplyManagement(TxtPowerSupplyManagement management)
         {
-            // powerSupplyType and operationResult are not assigned here, so they stay null in the
+            // powerSupplyType and operationResult are copied along with every other field into the
             // new instance.
             this.deviceID = management.DeviceID;
+            this.powerSupplyType = management.PowerSupplyType;
             this.manifacturerID = management.ManifacturerID;
             this.powerDeviceID = management.PowerDeviceID;
             this.operationRequest = management.OperationRequest;
             this.reference = management.Reference;
             this.minCurrent = management.MinCurrent;
             this.maxCurrent = management.MaxCurrent;
+            this.operationResult = management.OperationResult;
             this.alarmMask = management.AlarmMask;
             this.controlID = management.ControlID;
             this.powerStatusID = management.PowerStatusID;
