@@ -269,12 +269,11 @@ namespace GalviNia.message.id
         }
 
         /// <summary>
-        /// The upper bound is G4-C (0x0C), so G4-P (0x0D) counts as out of range here even though
-        /// getText and parse know it.
+        /// The upper bound is G4-P (0x0D), the highest class code that getText and parse know.
         /// </summary>
         public static bool isOutOfRange(int deviceClass)
         {
-            return deviceClass < 0x01 || deviceClass > DEVICE_CLASS_G4_C;
+            return deviceClass < 0x01 || deviceClass > DEVICE_CLASS_G4_P;
         }
 
         /// <summary>
