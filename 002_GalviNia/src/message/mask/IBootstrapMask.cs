@@ -138,6 +138,6 @@ namespace GalviNia.message.mask
         /**
 		 * A failure has occurred within the manifest flash memory
 		 */
-        public static readonly int BOOTSTRAP_MANIFEST_FLASH_MEMORY_FAILURE = BitMask.getIntBit(25);
+        public static readonly int BOOTSTRAP_MANIFEST_FLASH_MEMORY_FAILURE = BitMask.getIntBit(26);
     }
 }
