@@ -9,7 +9,7 @@ namespace GalviNia.message.pressure {
 	/// </summary>
 	public class EventBundleData: BundleData {
 		
-		[IEncoder(Order = 2, SizeOf = "eventsPages")]
+		[IEncoder(Order = 2, MaskOf = "eventsPages[]")]
 		private int? eventPageMask;
 		
 		/// <summary>
