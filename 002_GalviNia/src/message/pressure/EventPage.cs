@@ -14,7 +14,7 @@ namespace GalviNia.message.pressure {
 		[IEncoder(Order = 8, SizeOf = "analogsPages")]
 		private int? analogsCount;
 		
-		[IEncoder(Order = 9, MaskOf = "analogsPages")]
+		[IEncoder(Order = 9, MaskOf = "analogsPages[]")]
 		private int? analogsMask;
 		
 		[IEncoder(Order = 10), ICollectionEncoder(Value = typeof(AnalogEventPage), Loop = "analogsCount", Mask = "analogsMask")]
@@ -23,7 +23,7 @@ namespace GalviNia.message.pressure {
 		[IEncoder(Order = 2, SizeOf = "contactsPages")]
 		private int? contactsCount;
 		
-		[IEncoder(Order = 3, SizeOf = "contactsPages")]
+		[IEncoder(Order = 3, MaskOf = "contactsPages[]")]
 		private int? contactsMask;
 		
 		[ICollectionEncoder(Value = typeof(ContactEventPage), Loop = "contactsCount", Mask = "contactsMask")]
@@ -34,17 +34,16 @@ namespace GalviNia.message.pressure {
 		private int? countersCount;
 		
 		/// <summary>
-		/// Order 65 places this field after all the others in the page, not between the counter
+		/// Order 6 places this field between the counter
 		/// count and the counter pages.
 		/// </summary>
-		[IEncoder(Order = 65, SizeOf = "countersPages")]
+		[IEncoder(Order = 6, MaskOf = "countersPages[]")]
 		private int? countersMask;
 		
 		/// <summary>
-		/// Each element is decoded as a ContactEventPage, whose three fields have the same layout
-		/// as a CounterEventPage.
+		/// Each element is decoded as a CounterEventPage.
 		/// </summary>
-		[IEncoder(Order = 7), ICollectionEncoder(Value = typeof(ContactEventPage), Loop = "countersCount", Mask = "countersMask")]
+		[IEncoder(Order = 7), ICollectionEncoder(Value = typeof(CounterEventPage), Loop = "countersCount", Mask = "countersMask")]
 		private System.Collections.Generic.ICollection<CounterEventPage> countersPages;
 		
 		[IEncoder(Order = 1)]
