@@ -51,15 +51,15 @@ namespace GalviNia.message.tcp
 					this.message = value;
 					
 					if(value != null){
-						// The check is whether the value's type can be assigned from the header
-						// type, so it matches that header class or one of its base types.
-						if(value.GetType().GetTypeInfo().IsAssignableFrom(typeof(SmsHeader).GetTypeInfo())){
+						// The check is whether the header type can be assigned from the value's
+						// type, so it matches that header class or one of its subclasses.
+						if(typeof(SmsHeader).GetTypeInfo().IsAssignableFrom(value.GetType().GetTypeInfo())){
 							formatID = (int?) 2;
-						}else if(value.GetType().GetTypeInfo().IsAssignableFrom(typeof(BinHeader).GetTypeInfo())){
+						}else if(typeof(BinHeader).GetTypeInfo().IsAssignableFrom(value.GetType().GetTypeInfo())){
 							formatID = (int?) 1;
-						}else if(value.GetType().GetTypeInfo().IsAssignableFrom(typeof(TcpHeader).GetTypeInfo())){
+						}else if(typeof(TcpHeader).GetTypeInfo().IsAssignableFrom(value.GetType().GetTypeInfo())){
 							formatID = (int?) 4;
-						}else if(value.GetType().GetTypeInfo().IsAssignableFrom(typeof(TxtHeader).GetTypeInfo())){
+						}else if(typeof(TxtHeader).GetTypeInfo().IsAssignableFrom(value.GetType().GetTypeInfo())){
 							formatID = (int?) 8;
 						}
 					}
