@@ -51,6 +51,10 @@ namespace GalviNia.utility
 				while (offset < length)
 				{
 					count ++;
+					if (end < length && end - offset > 1 && char.IsHighSurrogate(text[end - 1]))
+					{
+						end--;
+					}
 					string message = text.Substring(offset, (end) - (offset));
 					write(message);
 					offset = end;
