@@ -31,7 +31,7 @@ namespace GalviNia.utility
 		}
 
 		/// <summary>
-		/// Peek does not remove the item, so repeated calls return the same head; an empty queue
+		/// Dequeue removes and returns the head; an empty queue
 		/// logs and returns default(T).
 		/// </summary>
 		public virtual T take()
@@ -39,7 +39,7 @@ namespace GalviNia.utility
 			T e = default(T);
 			try
 			{
-				e = queue.Peek();
+				e = queue.Dequeue();
 			} catch (Exception ex)
 			{
 				LoggingException.exception(ex);
@@ -80,6 +80,7 @@ namespace GalviNia.utility
 				{
 					MonitorUtility.waitNotify(this, -1);
 				}
+				MonitorUtility.notifyOneWaiting(this);
 			}
 		}
 	}
