@@ -68,7 +68,10 @@ namespace GalviNia.utility
                 ZipItem taken = null;
                 try
                 {
-                    taken = QUEUE.Dequeue();
+                    lock (typeof(ZipCompressor))
+                    {
+                        taken = QUEUE.Dequeue();
+                    }
                     string source = taken.Source;
                     bool compressed = false;
                     logger.debug(string.Format("SERVING SOURCE [{0}] ..", new object[]{source}), new object[]{source});
@@ -89,6 +92,7 @@ namespace GalviNia.utility
                                 logger.error(string.Format("FOUND DESTINATION {0} ALREADY EXIST...TRYING DELETE!", new object[]{zip.Name}), new object[]{zip.Name});
                                 logger.info(TorneLor.util.FileSystemUtility.deleteFile(zip.Path), "DELETE FILE", new object[0]);
                             }
+                            zip = FileSystem.Current.GetFolderFromPathAsync(TorneLor.util.FileSystemUtility.getDirParentDir(folder.Path)).Result.CreateFileAsync(folder.Name + ".zip", CreationCollisionOption.ReplaceExisting).Result;
                             logger.debug(string.Format("DIRECTORY COMPRESSION INTO {0}", new object[]{zip.Name}), new object[]{zip.Name});
                             ZipOutputStream stream = null;
                             try
@@ -158,8 +162,8 @@ namespace GalviNia.utility
         }
 
         /// <summary>
-        /// Entries are named by full path. Read errors are swallowed, so the entry can be left
-        /// truncated without failing the whole folder.
+        /// Entries are named by full path. Read errors are passed on to the caller, so a failed
+        /// file fails the whole folder.
         /// </summary>
         private void compress(IFile file, ZipOutputStream output)
         {
@@ -167,7 +171,7 @@ namespace GalviNia.utility
             output.PutNextEntry(entry);
             try
             {
-                using (var inp = file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite).Result)
+                using (var inp = file.OpenAsync(PCLStorage.FileAccess.Read).Result)
                 {
                     byte[] buffer = new byte[10 * 1024];//10KB
                     int n = 0;
@@ -180,6 +184,7 @@ namespace GalviNia.utility
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
