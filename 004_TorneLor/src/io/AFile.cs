@@ -282,11 +282,16 @@ namespace TorneLor.io
 		}
 
 		/// <summary>
-		/// Compared by path text, case-sensitive; GetHashCode is not overridden alongside it.
+		/// Compared by path text, case-sensitive; GetHashCode is derived from the path text.
 		/// </summary>
 		public override bool Equals(object obj)
 		{
 			return ((obj != null) && (obj is AFile) && this.CompareTo((AFile) obj) == 0);
+		}
+
+		public override int GetHashCode()
+		{
+			return this.path.GetHashCode();
 		}
 
 		public override string ToString()
