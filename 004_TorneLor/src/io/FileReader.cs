@@ -113,6 +113,7 @@ namespace TorneLor.io
 			target.Write(buffer, 0, count);
 			}
 
+			reader.Dispose();
 			stream = null;
 			reader = null;
 			returned = true;
@@ -121,6 +122,17 @@ namespace TorneLor.io
 		  catch (System.Exception)
 		  {
 			returned = false;
+		  }
+		  finally
+		  {
+			if (reader != null)
+			{
+			  reader.Dispose();
+			}
+			else if (stream != null)
+			{
+			  stream.Dispose();
+			}
 		  }
 
 		  string retorno = null;
