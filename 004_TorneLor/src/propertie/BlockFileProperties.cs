@@ -66,7 +66,7 @@ namespace TorneLor.propertie
             props_reader.execute();
 
             IList<string> propertyLines = props_reader.ListRows?.Cast<string>().ToList();
-            if (propertyLines != null || propertyLines.Count > 0)
+            if (propertyLines != null && propertyLines.Count > 0)
             {
                 result = true;
 
@@ -99,6 +99,7 @@ namespace TorneLor.propertie
                                 sameIdentifier++;
                             }
                             current = new FileProperties(currentIdentifier, false);
+                            current.putKey(key, value);
                             loaded[currentIdentifier] = current;
                         }
                         else if (current != null)
@@ -207,7 +208,7 @@ namespace TorneLor.propertie
         }
 
         /// <summary>
-        /// Writes the key=value lines of every block while holding the lock. No .Identifier lines
+        /// Writes the key=value lines of every block, its identifier key first, while holding the lock. No .Identifier lines
         /// are written here, so the block structure only survives if each block stores its own
         /// identifier key.
         /// </summary>
@@ -232,7 +233,7 @@ namespace TorneLor.propertie
                             var propertyNames = properties.getKeys("*");
                             if (propertyNames != null && propertyNames.Count > 0)
                             {
-                                var itPropertyNames = propertyNames.GetEnumerator();
+                                var itPropertyNames = propertyNames.OrderBy(n => new StringMatcher("*.Identifier").match(n, true) ? 0 : 1).GetEnumerator();
                                 while (itPropertyNames.MoveNext())
                                 {
                                     string propertyName = itPropertyNames.Current;
