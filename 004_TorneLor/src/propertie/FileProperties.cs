@@ -118,7 +118,9 @@ namespace TorneLor.propertie
                 {
                     // This blocks on the async open, and the stream is opened read-write. It
                     // returns null when no resource is set.
-                    return FileSystem.Current.GetFileFromPathAsync(resource).Result.OpenAsync(PCLStorage.FileAccess.ReadAndWrite).Result;
+                    Stream stream = FileSystem.Current.GetFileFromPathAsync(resource).Result.OpenAsync(PCLStorage.FileAccess.ReadAndWrite).Result;
+                    stream.SetLength(0);
+                    return stream;
                 }
                 return null;
             }
@@ -743,7 +745,7 @@ namespace TorneLor.propertie
             while (off < end)
             {
                 aChar = @in[off++];
-                if (aChar == '\\')
+                if (aChar == '\\' && off < end)
                 {
                     aChar = @in[off++];
                     if (aChar == 'u')
@@ -1552,25 +1554,25 @@ namespace TorneLor.propertie
             if (hasSecond)
             {
                 long d = parseInt(text, 0);
-                d *= 1000;
+                d *= TimeSpan.TicksPerSecond;
                 val = new DateTime(d);
             }
             else if (hasMinute)
             {
                 long d = parseInt(text, 0);
-                d *= 60000;
+                d *= TimeSpan.TicksPerMinute;
                 val = new DateTime(d);
             }
             else if (hasHour)
             {
                 long d = parseInt(text, 0);
-                d *= 3600000;
+                d *= TimeSpan.TicksPerHour;
                 val = new DateTime(d);
             }
             else if (hasDay)
             {
                 long d = parseInt(text, 0);
-                d *= 86400000;
+                d *= TimeSpan.TicksPerDay;
                 val = new DateTime(d);
             }
             return val;
@@ -1700,7 +1702,7 @@ namespace TorneLor.propertie
             {
                 return (DateTime) defaultvalue;
             }
-            return parseDateTime(text).Value;
+            return (parseDateTime(text) ?? parseSimpleTime(text)).Value;
         }
 
         /// <summary>
@@ -1742,7 +1744,7 @@ namespace TorneLor.propertie
         /// </summary>
         public virtual IList<DateTime?> getRangeDateKey(string key, string defaultvalue)
         {
-            string text = getStringKey(key);
+            string text = getStringKey(key, null);
             if (text == null || text.Trim().Length == 0)
             {
                 text = defaultvalue;
@@ -1760,7 +1762,7 @@ namespace TorneLor.propertie
                 if (arrValue.Length == 1)
                 {
                     DateTime time = (DateTime) parseDateTime(text);
-                    long timeMs = time.Ticks/1000L;
+                    long timeMs = time.Ticks/TimeSpan.TicksPerSecond;
                     stop = DateTime.Now;
                     start = DateUtility.addTime(stop.Value, DateUtility.CALENDAR.SECONDS, -1 * (int) timeMs);
                 }
