@@ -34,9 +34,8 @@ namespace TorneLor.util
 			try
 			{
 				IFile file = FileSystem.Current.GetFileFromPathAsync(absolutePath).Result;
-				// The delete task is not awaited, so true means the delete was started, not that
-				// it finished.
-				file.DeleteAsync();
+				// The delete task is waited on, so true means the delete finished.
+				file.DeleteAsync().Wait();
 				return true;
 			}
 			catch (Exception)
@@ -46,8 +45,8 @@ namespace TorneLor.util
 		}
 
 		/// <summary>
-		/// Returns true for an empty path or a started delete; false only when looking up the
-		/// folder throws.
+		/// Returns true for an empty path or a finished delete; false when looking up the
+		/// folder or deleting it throws.
 		/// </summary>
 		public static bool deleteDirectory(string path)
 		{
@@ -62,7 +61,7 @@ namespace TorneLor.util
 			{
 				IFolder folder = FileSystem.Current.GetFolderFromPathAsync(path).Result;
 				if (folder != null)
-					folder.DeleteAsync();
+					folder.DeleteAsync().Wait();
 				return true;
 			}
 			catch (Exception)
@@ -123,6 +122,10 @@ namespace TorneLor.util
 
 			// next delte directories
 			IList<string> dirs = listDirs(path);
+			if (dirs == null)
+			{
+				countErrors = false;
+			}
 			if (dirs != null && dirs.Count > 0)
 			{
 				foreach (string dir in dirs)
@@ -252,6 +255,7 @@ namespace TorneLor.util
 			for (int i = 0; i < paths.Length; i++)
 			{
 				string path = paths[i];
+				createDirectories(result + path);
 				result = result + path + FILE_SEPARATOR;
 			}
 
