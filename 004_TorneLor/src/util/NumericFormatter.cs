@@ -5,7 +5,7 @@ namespace TorneLor.util
 	public class NumericFormatter
 	{
 		/// <summary>
-		/// Returns the first n characters of the whole number, one more when it is not positive to
+		/// Returns the first n characters of the whole number, one more when it is negative to
 		/// keep the minus sign: 12345 with n=2 gives "12", -12345 gives "-1".
 		/// </summary>
 		public static string  formatIntegerN(int? value, int n) 
@@ -25,8 +25,9 @@ namespace TorneLor.util
 				{
 					return s;
 				}
-				// Throws when the number has fewer than n digits.
-				return (int)value > 0 ? s.Substring(0, n): s.Substring(0, n+1);
+				// A number with fewer than n digits is returned whole.
+				int length = (int)value >= 0 ? n : n+1;
+				return s.Length <= length ? s : s.Substring(0, length);
 			}
 		}
 
