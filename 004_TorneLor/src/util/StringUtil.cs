@@ -42,7 +42,14 @@ namespace TorneLor.util
 				message = message.Replace("#"+i, StringUtil.ToString(args[i]));
 				message = message.Replace("{"+i+"}", StringUtil.ToString(args[i]));
 			}
-			 message = String.Format(message, args);
+			try
+			{
+				message = String.Format(message, args);
+			}
+			catch (FormatException)
+			{
+				// Literal braces remain as text; placeholders are already substituted above.
+			}
 			return message;
 		}
 

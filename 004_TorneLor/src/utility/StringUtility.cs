@@ -23,11 +23,17 @@ namespace TorneLor.utility
             {
                 // Both the "#i" and "{i}" placeholders are replaced with the text of argument i
                 // before string.Format runs, so string.Format only sees braces that are left over.
-                // Argument text that itself contains braces can still make it throw.
                 message = message.Replace("#" + i, StringUtility.ToString(args[i]));
                 message = message.Replace("{"+i+"}", ToString(args[i]));
             }
-            message = string.Format(message, args);
+            try
+            {
+                message = string.Format(message, args);
+            }
+            catch (FormatException)
+            {
+                // Literal braces remain as text; placeholders are already substituted above.
+            }
             return message;
         }
 
