@@ -19,10 +19,11 @@ namespace TorneLor.util
 			using (MemoryStream outMemoryStream = new MemoryStream())
 			{
 				bool result = ZipFiles(listFiles, outMemoryStream);
-				// ReadAndWrite does not truncate, so bytes from a longer existing file can remain
-				// after the zip data.
+				// ReadAndWrite does not truncate, so the stream is emptied before the zip data
+				// is written.
 				using (Stream ostream = file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite).Result)
 				{
+					ostream.SetLength(0);
 					outMemoryStream.Position = 0;
 					outMemoryStream.CopyTo(ostream);
 				}
