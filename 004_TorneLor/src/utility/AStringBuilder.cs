@@ -88,9 +88,10 @@ namespace TorneLor.utility
 		[System.Security.SecuritySafeCritical]
 		public AStringBuilder Append(Char[] value)
 		{
-			// A char array arrives here boxed, so it is appended through the object overload,
-			// which writes its ToString text rather than its characters.
-			return AppendV(value);
+			// A null array goes through AppendV so it writes "null"; otherwise its characters are appended.
+			if (value == null) return AppendV(value);
+			_buffer.Append(value);
+			return this;
 		}
 
 		public AStringBuilder Append(bool value)
@@ -249,9 +250,8 @@ namespace TorneLor.utility
 
 		public bool Equals(AStringBuilder sb)
 		{
-			// This compares the inner StringBuilder with the wrapper object, not with its buffer,
-			// so a different instance never compares equal.
-			return _buffer.Equals(sb);
+			// This compares the inner StringBuilder with the other wrapper's buffer.
+			return sb != null && _buffer.Equals(sb._buffer);
 		}
 
 		public AStringBuilder Insert(int index, bool value)
@@ -300,12 +300,13 @@ namespace TorneLor.utility
 		}
 
 		/// <summary>
-		/// A char array is inserted as an object here, so the text of its ToString goes in, not its
-		/// characters.
+		/// A null char array inserts "null"; otherwise its characters are inserted.
 		/// </summary>
 		public AStringBuilder Insert(int index, char[] value)
 		{
-			return InsertV(index, value);
+			if (value == null) return InsertV(index, value);
+			_buffer.Insert(index, value);
+			return this;
 		}
 
 		public AStringBuilder Insert(int index, object value)
