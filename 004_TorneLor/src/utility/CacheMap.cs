@@ -17,6 +17,7 @@ namespace TorneLor.utility
 		/// guarantee it moves to the end; the "first" key is not always the oldest.
 		/// </summary>
 		private readonly ISet<K> FIFO_KEYS;
+		private readonly LinkedList<K> FIFO_ORDER;
 
 		private readonly int maxSize;
 
@@ -24,6 +25,7 @@ namespace TorneLor.utility
 		{
 			CACHE = new HashMap<K, V>();
 			FIFO_KEYS = new HashSet<K>();
+			FIFO_ORDER = new LinkedList<K>();
 			this.maxSize = maxSize;
 		}
 
@@ -31,6 +33,8 @@ namespace TorneLor.utility
 		{
 			FIFO_KEYS.Remove(key);
 			FIFO_KEYS.Add(key);
+			FIFO_ORDER.Remove(key);
+			FIFO_ORDER.AddLast(key);
 		}
 
         public virtual int put(K key, V value)
@@ -52,11 +56,10 @@ namespace TorneLor.utility
         {
         	if (CACHE.Count > maxSize)
         	{
-        		IEnumerator<K> i = FIFO_KEYS.GetEnumerator();
-        		i.MoveNext();
-        		K old = i.Current;
+        		K old = FIFO_ORDER.First.Value;
         		if (old != null)
         		{
+        			FIFO_ORDER.RemoveFirst();
         			FIFO_KEYS.Remove(old);
         			CACHE.Remove(old);
         		}
@@ -68,10 +71,13 @@ namespace TorneLor.utility
         	V value;
         	lock(CACHE)
         	{
-				// A key that is not present takes HashMap's indexer behaviour, and it is still
-				// added to the key set by updateFifo.
+				// A key that is not present takes HashMap's indexer behaviour, and it is not
+				// added to the key set.
 				value = CACHE[key];
-				updateFifo(key);
+				if (CACHE.Keys.Contains(key))
+				{
+					updateFifo(key);
+				}
         	}
         	return value;
         }
@@ -88,6 +94,7 @@ namespace TorneLor.utility
 				if (value != null)
 				{
 					FIFO_KEYS.Remove(key);
+					FIFO_ORDER.Remove(key);
 				}
         	}
         	return value;
