@@ -117,14 +117,15 @@ namespace TorneLor.utility
                 current.Append(c);
             }
 
-            // The text after the last splitter is always added, so "a," gives ["a", ""] and a
-            // string with no splitter gives one element.
+            // Unless matchStop was reached, the text after the last splitter is added, so "a,"
+            // gives ["a", ""] and a string with no splitter gives one element.
             currentSplitValue = current.ToString();
 
             if (trim)
                 currentSplitValue = currentSplitValue.Trim();
 
-            splitted.Add(currentSplitValue);
+            if (matchStop <= 0 || matchCount < matchStop)
+                splitted.Add(currentSplitValue);
 
             string[] result = splitted.ToArray();
 
@@ -427,9 +428,9 @@ namespace TorneLor.utility
             for (int i = 0;i< splitters.Length;i++)
             {
                 // Before the first splitter, accumulated is empty and processor holds only the
-                // original text. Later rounds add the previous round's pieces, so processor keeps
-                // growing.
-                CollectionUtility.addRange(processor, accumulated);
+                // original text. Later rounds replace it with the previous round's pieces.
+                if (i > 0)
+                    processor = new HashSet<string>(accumulated);
                 accumulated.Clear();
 
                 char splitter = splitters[i];
