@@ -119,10 +119,10 @@ namespace TorneLor.utils
         {
             // Replacement runs from index 0 upward, so "#1" also matches the start of "#10"; with
             // 11 or more arguments, "#10" gets argument 1 followed by a '0'.
-            message = message.Replace("#" + i, formatArgument(args[i]).ToString());
+            message = message.Replace("#" + i, formatArgument(args[i]).ToString().Replace("{", "{{").Replace("}", "}}"));
             // Every "{i}" is replaced here already, so String.Format later only sees placeholders
             // with a format spec such as "{0:N2}" and braces left over.
-            message = message.Replace("{" + i + "}", formatArgument(args[i]).ToString());
+            message = message.Replace("{" + i + "}", formatArgument(args[i]).ToString().Replace("{", "{{").Replace("}", "}}"));
         }
 
         // The caller's array is overwritten in place with the formatted values, so callers who
@@ -231,13 +231,16 @@ namespace TorneLor.utils
             }
         }
 
-        // The text after the last separator is always added, so "a;" gives two pieces, "a" and "".
+        // The text after the last separator is added unless the limit was reached, so "a;" gives two pieces, "a" and "".
         String valueLast = buffer.ToString();
         if (trim)
         {
             valueLast = valueLast.Trim();
         }
-        result.Add(valueLast);
+        if ((matchStop <= 0) || (matchCount < matchStop))
+        {
+            result.Add(valueLast);
+        }
 
         String[] texts = result.ToArray();
         if (csv)
