@@ -60,19 +60,19 @@ namespace FidoUniversal.jalroza.util
 			System.DateTime fromTime = measure.FromDateTime;
 			// The timestamp uses the 1-based counter, so the first sample is stamped one timeBase
 			// after FromDateTime.
-			int delta = (int)(cnt * (timeBase * 1000));
+			double delta = cnt * (timeBase * 1000);
 
 			double min = MathUtil.swapMin(minValue, minValueSample);
 			if (min != minValue)
 			{
 				minValue = min;
-				minDate = DateUtility.addTime(fromTime, DateUtility.CALENDAR.MILLISECOND, delta);
+				minDate = fromTime.AddMilliseconds(delta);
 			}
 			double max = MathUtil.swapMax(maxValue, maxValueSample);
 			if (max != maxValue)
 			{
 				maxValue = max;
-				maxDate = DateUtility.addTime(fromTime, DateUtility.CALENDAR.MILLISECOND, delta);
+				maxDate = fromTime.AddMilliseconds(delta);
 			}
 
 			//others

@@ -68,19 +68,19 @@ namespace FidoUniversal.jalroza.util
             // ---------------
 
             System.DateTime fromTime = measure.FromDateTime;
-            int delta = (int)(cnt * (timeBase * 1000));
+            double delta = cnt * (timeBase * 1000);
 
             double min = MathUtil.swapMin(minValue, value);
             if (min != minValue)
             {
                 minValue = min;
-                minDate = DateUtility.addTime(fromTime, DateUtility.CALENDAR.MILLISECOND, delta);
+                minDate = fromTime.AddMilliseconds(delta);
             }
             double max = MathUtil.swapMax(maxValue, value);
             if (max != maxValue)
             {
                 maxValue = max;
-                maxDate = DateUtility.addTime(fromTime, DateUtility.CALENDAR.MILLISECOND, delta);
+                maxDate = fromTime.AddMilliseconds(delta);
             }
 
             //others
