@@ -37,7 +37,7 @@ namespace GalviNia.io
 		/// </summary>
 		protected internal override bool isTarget(DataContainer<string> buffer, int data, string target)
 		{
-			int currentIndex = buffer.Length - targetSize;
+			int currentIndex = buffer.Length - target.Length;
 
 			int index = buffer.ToString().IndexOf(target);
 			return (index != -1) && (index == currentIndex);
