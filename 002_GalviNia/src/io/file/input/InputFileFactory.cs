@@ -15,7 +15,11 @@ namespace GalviNia.io.file.input
 			{
 				if (BitMaskUtility.areBitsSet(IFileTransferMode.MODE_NORMAL, transferMode.Value))
 				{
-					long size = file.OpenFile(false).Length;
+					long size;
+					using (var stream = file.OpenFile(false))
+					{
+						size = stream.Length;
+					}
 					if (size > 0 && size <= MAX_FILE_SIZE_IN_MEMORY)
 					{
 						inputFile = new BufferedInputFile(file, packetSize);
