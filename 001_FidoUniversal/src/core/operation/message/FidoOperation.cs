@@ -301,7 +301,7 @@ namespace FidoUniversal.core.operation.message {
 			// 4.
 			fidoEvent.PageType = 1;
 			fidoEvent.MeasureType = 2;
-			if(ICable.isIntensiveG2O(fidoEvent.Cable.Value)) {
+			if(ICable.isIntensiveG2O(fidoEvent.Cable ?? 0)) {
 				fidoEvent.PageType = 2;
 				fidoEvent.MeasureType = 4;
 			}

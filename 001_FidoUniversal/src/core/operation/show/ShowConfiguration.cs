@@ -429,7 +429,7 @@ namespace FidoUniversal.core.operation.show
 
         /// <summary>
         /// Uses the cached sampler configurations of the device, or builds them once from cable
-        /// index 0 and stores them back. It assumes Cable has a value.
+        /// index 0 and stores them back; a null cable counts as cable 0.
         /// </summary>
         protected override bool doExecute()
         {
@@ -437,7 +437,7 @@ namespace FidoUniversal.core.operation.show
             List<FidoSamplerConfiguration> listSamplers = deviceConfiguration.ListSamplerConfigurations;
             if (listSamplers == null)
             {
-                listSamplers = IFidoCableSamplers.getSamplerConfiguration(deviceConfiguration.Cable.Value, 0, context, deviceConfiguration.DeviceClass, deviceConfiguration.DeviceClassMask, deviceConfiguration.DeviceCustomization);
+                listSamplers = IFidoCableSamplers.getSamplerConfiguration(deviceConfiguration.Cable ?? 0, 0, context, deviceConfiguration.DeviceClass, deviceConfiguration.DeviceClassMask, deviceConfiguration.DeviceCustomization);
                 deviceConfiguration.ListSamplerConfigurations = listSamplers;
             }
             var jListSampler = new List<SimpleSampler>(listSamplers.Count);
@@ -640,7 +640,7 @@ namespace FidoUniversal.core.operation.show
                     context.configuration.FillModemConfiguration(deviceConfiguration.ModemConfiguration);
                 }
             }
-            var listCables = getCableList(deviceConfiguration.DeviceClass);
+            var listCables = deviceConfiguration != null ? getCableList(deviceConfiguration.DeviceClass) : new List<int>();
             var cInstallation = new object[1];
             if (currentAction.CurrentInstallation!=null)
             {
@@ -705,7 +705,7 @@ namespace FidoUniversal.core.operation.show
             var reviewInstallation = currentAction.ReviewInstallation;
             // Only the first stored installation for the device is used. With none stored, the
             // action keeps an empty review installation so later steps do not find null.
-            if (reviewInstallation == null)
+            if (reviewInstallation == null && deviceConfiguration != null)
             {
                 reviewInstallation = new ReviewInstallation();
                 currentAction.ReviewInstallation = reviewInstallation;
