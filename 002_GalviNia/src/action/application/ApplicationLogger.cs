@@ -145,6 +145,10 @@ namespace GalviNia.action.application
                 {
                     logger.error(string.Format("CONNECTION FAILURE ON CORE {0}:{1}..", new object[] { logHostname, logPort }), logHostname, logPort);
                     listener.onConnectionFailure(logHostname, logPort);
+                    if (Ethernet.Open)
+                    {
+                        Ethernet.close();
+                    }
                 }
 
                 // wait until core is down
