@@ -99,13 +99,15 @@ namespace GalviNia.io.file
 			byte[] bytes = null;
 			if (file != null)
 			{
-				Stream stream = Open(file, FileAccess.Read);
 				// A stream of length zero gives null, not an empty array. A single Read may return
-				// fewer bytes than the length, and the stream is not disposed here.
-				if (stream.Length > 0)
+				// fewer bytes than the length.
+				using (Stream stream = Open(file, FileAccess.Read))
 				{
-					bytes = new byte[stream.Length];
-					stream.Read(bytes, 0, bytes.Length);
+					if (stream.Length > 0)
+					{
+						bytes = new byte[stream.Length];
+						stream.Read(bytes, 0, bytes.Length);
+					}
 				}
 			}
 			return bytes;
@@ -116,11 +118,13 @@ namespace GalviNia.io.file
 			byte[] bytes = null;
 			if (file != null)
 			{
-				Stream stream = file.OpenFile(false);
-				if (stream.Length > 0)
+				using (Stream stream = file.OpenFile(false))
 				{
-					bytes = new byte[stream.Length];
-					stream.Read(bytes, 0, bytes.Length);
+					if (stream.Length > 0)
+					{
+						bytes = new byte[stream.Length];
+						stream.Read(bytes, 0, bytes.Length);
+					}
 				}
 			}
 			return bytes;
@@ -145,12 +149,13 @@ namespace GalviNia.io.file
 		public static long Length(PCLStorage.IFile file)
 		{
 			long length = 0;
-			// Length opens the file for reading just to get its size, and does not dispose the
-			// stream.
-			Stream stream = Open(file, FileAccess.Read);
-			if (stream != null)
+			// Length opens the file for reading just to get its size.
+			using (Stream stream = Open(file, FileAccess.Read))
 			{
-				length = stream.Length;
+				if (stream != null)
+				{
+					length = stream.Length;
+				}
 			}
 			return length;
 		}
@@ -158,10 +163,12 @@ namespace GalviNia.io.file
 		public static long Length(AFile file)
 		{
 			long length = 0;
-			Stream stream = file.OpenFile(false);
-			if (stream != null)
+			using (Stream stream = file.OpenFile(false))
 			{
-				length = stream.Length;
+				if (stream != null)
+				{
+					length = stream.Length;
+				}
 			}
 			return length;
 		}
