@@ -83,6 +83,23 @@ namespace Tests.FidoUniversal
 			views.revertChangeView();
 			Assert.Equal("tlc-installation-config", views.getCurrentView().RootUrl);
 			Assert.Equal("tlc-installation-secondary", views.getNextView().RootUrl);
+
+			// Started from an extra view, an action shows its own views and "next" stays in it.
+			views.getViewByKey("main");
+			Assert.True(views.onActionStart(1));
+			Assert.Equal("tlc-installation-config", views.getCurrentView().RootUrl);
+			Assert.Equal("tlc-installation-secondary", views.getNextView().RootUrl);
+		}
+
+		[Fact]
+		public void StoreAppConfigurationChangesTheLanguageAlsoWithNoUserLogged()
+		{
+			CoreContext context = FidoApp.Start();
+			context.doLogout();
+			using var calls = new JsCalls();
+			string language = context.CurrentLanguage == "it" ? "en" : "it";
+			Assert.True(Call(context, calls, "StoreAppConfiguration", new { language, listAppConfigurations = new object[0] }).success);
+			Assert.Equal(language, context.CurrentLanguage);
 		}
 
 		[Fact]

@@ -119,6 +119,22 @@ namespace Tests.FidoUniversal
 		}
 
 		[Fact]
+		public void SchedulesSortInProgressFirstThenScheduledThenCompletedEachByStart()
+		{
+			var t = new DateTime(2024, 5, 1, 10, 0, 0);
+			var running = new ScheduleEvent { FromDateTime = t.AddHours(2), OnProgress = true, Scheduled = true };
+			var runningOnly = new ScheduleEvent { FromDateTime = t.AddHours(1), OnProgress = true };
+			var late = new ScheduleEvent { FromDateTime = t.AddHours(3), Scheduled = true, Confirmed = true };
+			var early = new ScheduleEvent { FromDateTime = t, Scheduled = true };
+			var done = new ScheduleEvent { FromDateTime = t.AddHours(-1), Completed = true, Confirmed = true };
+			Assert.Equal((-1, 1), (runningOnly.CompareTo(running), running.CompareTo(runningOnly)));
+			Assert.Equal((-1, 1), (early.CompareTo(late), late.CompareTo(early)));
+			var list = new List<ScheduleEvent> { done, late, running, early, runningOnly };
+			list.Sort();
+			Assert.Equal(new[] { runningOnly, running, early, late, done }, list);
+		}
+
+		[Fact]
 		public void FirmwareUpdateMovesTheDeviceToTheNewVersionAndAStopLeavesItOnTheOld()
 		{
 			using DevicePeer device = StartDevice(4, 4822, 700, "battery 3600", "boardRevision 1");
