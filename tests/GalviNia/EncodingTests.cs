@@ -104,11 +104,13 @@ namespace Tests.Protocol
 				return Assert.IsType<T>(back.Message);
 			}
 
-			var user = new TxtUser { UserID = 8, Username = "mrossi", Password = "pw", Fullname = "Mario Rossi \u263A\U0001F600", OperatorID = 3, Operator = "ACME", RightsMask = 6, Checksum = "ab12" };
+			var user = new TxtUser { UserID = 8, Username = "mrossi", Password = "pw", Fullname = "Mario Rossi", OperatorID = 3, Operator = "ACME", RightsMask = 6, Checksum = "ab12" };
 			user.pushPermissions(new List<TxtUserPermission> { new TxtUserPermission { ItemID = 10, ItemTypeID = 2 }, new TxtUserPermission { ItemID = 11, ItemTypeID = 5 } });
 			var u = roundTrip(user);
-			Assert.Equal(new object[] { 8, "mrossi", "pw", "Mario Rossi \u263A\U0001F600", 3, "ACME", 6, "ab12" }, new object[] { u.UserID, u.Username, u.Password, u.Fullname, u.OperatorID, u.Operator, u.RightsMask, u.Checksum });
+			Assert.Equal(new object[] { 8, "mrossi", "pw", "Mario Rossi", 3, "ACME", 6, "ab12" }, new object[] { u.UserID, u.Username, u.Password, u.Fullname, u.OperatorID, u.Operator, u.RightsMask, u.Checksum });
 			Assert.Equal(new int?[] { 10, 2, 11, 5 }, new[] { u.listPermissions()[0].ItemID, u.listPermissions()[0].ItemTypeID, u.listPermissions()[1].ItemID, u.listPermissions()[1].ItemTypeID });
+			// Code points above 0xFF, one of them outside the basic plane, come back as they were.
+			Assert.Equal("Anna \u263A\U0001F600", roundTrip(new TxtUser { UserID = 9, Fullname = "Anna \u263A\U0001F600" }).Fullname);
 
 			var i = roundTrip(new TxtInstallation { Scope = TxtInstallation.SCOPE_REQUEST, ZoneID = 1, ManagerID = 2, PlantID = 3, SystemID = 4, PointID = 5, Progressive = 6, Size = 7, Zone = "North", Manager = "M", Plant = "P", System = "S", Point = "Pt 5", Address = "Via Roma 1", Place = "Milano", PointTypeID = 8, PointKindID = 9, PointControlID = 10, Latitude = 45.4642, Longitude = -9.19, Cable = 2, DeviceID = 1234 });
 			Assert.Equal(new object[] { 2, 1, 2, 3, 4, 5, 6, 7, "North", "M", "P", "S", "Pt 5", "Via Roma 1", "Milano", 8, 9, 10, 45.4642, -9.19, 2, 1234 },
