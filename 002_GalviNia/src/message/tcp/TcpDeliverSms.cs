@@ -37,7 +37,7 @@ namespace GalviNia.message.tcp
 
 			public override int? OperationID 
 			{
-				get{ return (int?) DELIVER_SMS; }
+				get{ return DELIVER_SMS; }
 			}
 			
 			

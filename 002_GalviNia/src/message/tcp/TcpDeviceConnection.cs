@@ -54,8 +54,8 @@ namespace GalviNia.message.tcp
 					
 					if(this.device != null){
 						if(this.device.Status.HasValue){
-							result =  this.device.hasStatus((int?) 2) ||
-								this.device.hasStatus((int?) 4);
+							result =  this.device.hasStatus(2) ||
+								this.device.hasStatus(4);
 						}
 					}
 					
@@ -65,7 +65,7 @@ namespace GalviNia.message.tcp
 			
 			public override int? OperationID {
 				get {
-					return (int?) DEVICE_CONNECTION;	
+					return DEVICE_CONNECTION;	
 				}
 			}
 			

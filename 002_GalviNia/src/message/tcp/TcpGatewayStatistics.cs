@@ -19,7 +19,7 @@ namespace GalviNia.message.tcp
 					
 			public override int? OperationID 
 			{
-				get{ return (int?) GATEWAY_STATISTICS; }
+				get{ return GATEWAY_STATISTICS; }
 			}
 			
 			public virtual BridgeStatistics Statistics {

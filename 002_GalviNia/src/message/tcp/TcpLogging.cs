@@ -150,7 +150,7 @@ namespace GalviNia.message.tcp
 					
 			public override int? OperationID 
 			{
-				get{ return (int?) LOGGING; }
+				get{ return LOGGING; }
 			}
 			
 			public virtual string Name {

@@ -48,7 +48,7 @@ namespace GalviNia.message.tcp
 			/// Format ID 4 matches the value TcpTransportMessage assigns to a TcpHeader payload.
 			/// </summary>
 			public override int? MessageFormatID {
-				get{ return (int?) 4; }
+				get{ return 4; }
 			}					
 		}
 	

@@ -42,7 +42,7 @@ namespace GalviNia.message.tcp
 					
 			public override int? OperationID 
 			{
-				get{ return (int?) REGISTRATION; }
+				get{ return REGISTRATION; }
 			}
 			
 			public virtual Account Account {

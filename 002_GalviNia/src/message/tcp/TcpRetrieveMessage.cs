@@ -68,7 +68,7 @@ namespace GalviNia.message.tcp
 					
 			public override int? OperationID 
 			{
-				get{ return (int?) RETRIEVE_MESSAGE; }
+				get{ return RETRIEVE_MESSAGE; }
 			}
 
 			public virtual List<TcpHeader> ListTcpMessages {

@@ -20,12 +20,12 @@ namespace GalviNia.message.tcp
 			
 			public TcpSessionNotifier(){
 				// New notifiers start in state 1.
-				this.sessionStateID = (int?) 1;
+				this.sessionStateID = 1;
 			}
 			
 			public override int? OperationID 
 			{
-				get{ return (int?) SESSION_NOTIFIER; }
+				get{ return SESSION_NOTIFIER; }
 			}
 			
 			public virtual string UniqueID {

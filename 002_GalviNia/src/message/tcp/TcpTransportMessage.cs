@@ -54,13 +54,13 @@ namespace GalviNia.message.tcp
 						// The check is whether the header type can be assigned from the value's
 						// type, so it matches that header class or one of its subclasses.
 						if(typeof(SmsHeader).GetTypeInfo().IsAssignableFrom(value.GetType().GetTypeInfo())){
-							formatID = (int?) 2;
+							formatID = 2;
 						}else if(typeof(BinHeader).GetTypeInfo().IsAssignableFrom(value.GetType().GetTypeInfo())){
-							formatID = (int?) 1;
+							formatID = 1;
 						}else if(typeof(TcpHeader).GetTypeInfo().IsAssignableFrom(value.GetType().GetTypeInfo())){
-							formatID = (int?) 4;
+							formatID = 4;
 						}else if(typeof(TxtHeader).GetTypeInfo().IsAssignableFrom(value.GetType().GetTypeInfo())){
-							formatID = (int?) 8;
+							formatID = 8;
 						}
 					}
 				}
@@ -68,7 +68,7 @@ namespace GalviNia.message.tcp
 					
 			public override int? OperationID 
 			{
-				get{ return (int?) TRANSPORT_MESSAGE; }
+				get{ return TRANSPORT_MESSAGE; }
 			}
 			
 			

@@ -40,7 +40,7 @@ namespace GalviNia.message.txt
 					
 			public override int? OperationID 
 			{
-				get{ return (int?) WRAPPER; }
+				get{ return WRAPPER; }
 			}
 
 			/// <summary>

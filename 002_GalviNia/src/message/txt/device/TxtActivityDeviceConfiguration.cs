@@ -38,7 +38,7 @@ namespace GalviNia.message.txt.device
 					
 			public override int? OperationID {
 				get {
-					return (int?) ACTIVITY_DEVICE_CONFIGURATION;
+					return ACTIVITY_DEVICE_CONFIGURATION;
 				}
 			}
 

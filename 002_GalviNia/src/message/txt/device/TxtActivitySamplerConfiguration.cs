@@ -42,7 +42,7 @@ namespace GalviNia.message.txt.device
 					
 			public override int? OperationID {
 				get {
-					return (int?) ACTIVITY_SAMPLER_CONFIGURATION;	
+					return ACTIVITY_SAMPLER_CONFIGURATION;	
 				}
 			}
 
