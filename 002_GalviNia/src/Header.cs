@@ -230,7 +230,7 @@ namespace GalviNia {
 			public bool isExitMessage() {
 				// EXIT is a static field that can be reassigned, so this comparison follows its
 				// current value.
-				return hasOperationID((int)Message<H,M>.EXIT);
+				return hasOperationID(Message<H,M>.EXIT);
 			}
 
 			/// <summary>

@@ -29,7 +29,7 @@ namespace GalviNia.io
 				if (mapBytes != null && mapBytes.Count > 0)
 				{
 					int prevIndex = 0;
-					IEnumerator<int?> e = (IEnumerator<int?>)mapBytes.Keys.GetEnumerator();
+					IEnumerator<int?> e = mapBytes.Keys.GetEnumerator();
 					while (e.MoveNext())
 					{
 						int index = e.Current.Value;

@@ -85,7 +85,7 @@ namespace GalviNia.service
                 else
                 {
                     logger.error(string.Format("CLIENT {0} FORCEFULLY REJECTED DUE MAX THREADS {1} EXCEEDED!", new object[]{client, context.MaxThreads}), new object[]{client, context.MaxThreads});
-                    ((IDisposable)client).Dispose();
+                    client.Dispose();
                 }
             }
             catch (Exception e)

@@ -60,7 +60,7 @@ namespace FidoUniversal.core.device {
                 BinHeader request = bridge.getBinHeader(whoami, IModifier.MODIFIER_GET, 1);
                 BinHeader response = bridge.putBinRequest<BinBirth>(request, typeof(BinBirth));
 				if (response!=null) {
-					BinBirth whois = (BinBirth)response.getContent<BinBirth>();
+					BinBirth whois = response.getContent<BinBirth>();
 				
 					bool rejectWhois = false;
 					// A null reply or any missing or non-positive identity field rejects the

@@ -27,7 +27,7 @@ namespace GalviNia.action.core {
         return null;
       }
       
-      LoggerManager.putListener((EthernetBridge) bridge, input);
+      LoggerManager.putListener(bridge, input);
       
       return new TcpGenericMessage();
     }

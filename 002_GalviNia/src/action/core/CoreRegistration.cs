@@ -39,7 +39,7 @@ namespace GalviNia.action.core {
 
         if (device != null) {
           
-          DeviceAccount deviceAccount = (DeviceAccount) device;
+          DeviceAccount deviceAccount = device;
           
           if (deviceAccount.hasStatus(4)) {
             

@@ -508,7 +508,7 @@ namespace GalviNia.action.gateway
             {
                 entry = ik.Current;
 
-                BinHeader header = (BinHeader)device.getSetBinHeader(entry, 2);
+                BinHeader header = device.getSetBinHeader(entry, 2);
 
                 logger.debug("SENDING FIRMWARE PAGE {0} OF SEQUENCE {1} OF {2}..", entry.PageNumber, entry.SequenceProgressive, entry.SequenceSize);
 
@@ -568,7 +568,7 @@ namespace GalviNia.action.gateway
 
                 binFirmwareGetRequest.SequenceSize = entry.SequenceSize;
 
-                BinHeader getHeader = (BinHeader) device.getGetBinHeader(binFirmwareGetRequest, 4);
+                BinHeader getHeader = device.getGetBinHeader(binFirmwareGetRequest, 4);
 
                 sending = device.putBinMessage(getHeader);
                 if (!sending)
@@ -662,13 +662,13 @@ namespace GalviNia.action.gateway
         private BinHeader takeReading(Device device, BinHeader ack, SortedMap<int?, BinFirmware> mapBlock, SortedMap<int?, BinFirmware> mapUnsent, SortedMap<int?, BinFirmware> mapSent, SortedMap<int?, BinFirmware> mapSequence, GalviNia.utility.HashMap<int?, BinFirmware> mapFailures, SortedSet<int?> setBlockSent, GalviNia.logger.Logger logger, bool firsttime)
         {
 
-            BinHeader output = (BinHeader)device.takeBinMessage<BinFirmware>(null);
+            BinHeader output = device.takeBinMessage<BinFirmware>(null);
 
             // The first read of a block may wait MaxReadingTimeout empty reads; retries in the
             // same block give up after one.
             int countdown = (firsttime) ? MaxReadingTimeout : 1;
 
-            for (; output == null || (!device.hasSameRequest(ack.RequestID, output.RequestID)); output = (BinHeader)device.takeBinMessage<BinFirmware>(null))
+            for (; output == null || (!device.hasSameRequest(ack.RequestID, output.RequestID)); output = device.takeBinMessage<BinFirmware>(null))
             {
                 if (output == null)
                 {
@@ -1195,7 +1195,7 @@ namespace GalviNia.action.gateway
 
             BinHeader header = device.getBinHeader(binFirmware, IModifier.MODIFIER_EXECUTE, 8);
 
-            BinHeader response = (BinHeader)device.putBinRequest<BinFirmware>(header, null);
+            BinHeader response = device.putBinRequest<BinFirmware>(header, null);
 
             return response;
         }

@@ -457,7 +457,7 @@ namespace GalviNia.io.modem {
 				}
 			}
 			if (done) {
-				done = ((IDeviceCommunication) this.modem).put(codePoint, format, args);
+				done = this.modem.put(codePoint, format, args);
 				logger.debug(String.Format("DATA SENT LEAVE \"AT-COUNTDOWN\" OF {0} MILLISECONDS", GsmModem.AT_TIMEOUT - delta), GsmModem.AT_TIMEOUT - delta);
 			}
 			return done;
@@ -526,20 +526,20 @@ namespace GalviNia.io.modem {
 		public bool putTarget(bool codePoint, char? startTarget, char? endTarget, string message,
 			params object[] parameters) {
 			lock (this) {
-				return ((IDeviceCommunication) this.modem).putTarget(codePoint, startTarget, endTarget, message, parameters);
+				return this.modem.putTarget(codePoint, startTarget, endTarget, message, parameters);
 			}
 		}
 
 		public bool putTarget(bool codePoint, string startTarget, string endTarget, string message,
 			params object[] parameters) {
 			lock (this) {
-				return ((IDeviceCommunication) this.modem).putTarget(codePoint, startTarget, endTarget, message, parameters);
+				return this.modem.putTarget(codePoint, startTarget, endTarget, message, parameters);
 			}
 		}
 
 		public bool putln(bool codePoint, string format, params object[] args) {
 			lock (this) {
-				return ((IDeviceCommunication) this.modem).putln(codePoint, format, args);
+				return this.modem.putln(codePoint, format, args);
 			}
 		}
 
@@ -557,13 +557,13 @@ namespace GalviNia.io.modem {
 
 		public string takeTarget(char? startTarget, char? endTarget, int timeout) {
 			lock (this) {
-				return ((IDeviceCommunication) this.modem).takeTarget(startTarget, endTarget, timeout);
+				return this.modem.takeTarget(startTarget, endTarget, timeout);
 			}
 		}
 
 		public string takeTarget(string startTarget, string endTarget, int timeout) {
 			lock (this) {
-				return ((IDeviceCommunication) this.modem).takeTarget(startTarget, endTarget, timeout);
+				return this.modem.takeTarget(startTarget, endTarget, timeout);
 			}
 		}
 
@@ -1526,7 +1526,7 @@ namespace GalviNia.io.modem {
 		}
 
 		private bool putAt(string text) {
-			return ((IDeviceCommunication) this.modem).put(true, text);
+			return this.modem.put(true, text);
 		}
 
 		/// <summary>

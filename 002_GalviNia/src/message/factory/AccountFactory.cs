@@ -26,7 +26,7 @@ namespace GalviNia.message.factory
 		public Type getClass(Object key)
 		{
 			// The key must be a boxed int or null; other types make the cast throw.
-			return (Type)accounts[(int?)key];
+			return accounts[(int?)key];
 		}
 
 		private static readonly HashMap<int?, Type> accounts = newMessages();

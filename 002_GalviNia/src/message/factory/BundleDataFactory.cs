@@ -19,7 +19,7 @@ namespace GalviNia.message.factory
 
         public Type getClass(Object key)
         {
-            return (Type)HEADERS[(int?)key];
+            return HEADERS[(int?)key];
         }
 
         private static readonly HashMap<int?, Type> HEADERS = newMessages();

@@ -26,7 +26,7 @@ namespace GalviNia.message.factory
 		}
         public Type getClass(Object key)
 		{
-			return (Type)FORMATS[(int?)key];
+			return FORMATS[(int?)key];
 		}
 
 		private static readonly HashMap<int?, Type> FORMATS = newMessages();

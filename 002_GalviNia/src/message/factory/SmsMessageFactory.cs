@@ -36,7 +36,7 @@ namespace GalviNia.message.factory
 
 		public Type getClass(Object key)
 		{
-			return (Type)MESSAGES[(int?)key];
+			return MESSAGES[(int?)key];
 		}
 
 		private static readonly HashMap<int?, Type> MESSAGES = newMessages();

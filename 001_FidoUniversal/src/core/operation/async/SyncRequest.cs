@@ -65,7 +65,7 @@ namespace FidoUniversal.core.operation.async
                 var bridgingDevice = CurrentDevice.bridgingDevice;
                 // The recognized device replaces the current one, but the bridging device is
                 // carried over from the old one.
-                CurrentDevice = (DeviceCommunication)recognize.CurrentDevice;
+                CurrentDevice = recognize.CurrentDevice;
                 CurrentDevice.InitSimpleDevice();
                 CurrentDevice.bridgingDevice = bridgingDevice;
 
