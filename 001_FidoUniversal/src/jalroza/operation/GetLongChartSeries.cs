@@ -288,13 +288,13 @@ namespace FidoUniversal.jalroza.operation
             List<ResampledValue> output = null;
             if (isFixFile)
             {
-                FixSerieResampler equalizer = new FixSerieResampler(num, ((List<ResampledValue>)listValues.Cast<ResampledValue>().ToList()), series);
+                FixSerieResampler equalizer = new FixSerieResampler(num, listValues.Cast<ResampledValue>().ToList(), series);
                 equalizer.execute();
                 output = equalizer.getOutput();
             }
             else
             {
-                LongSerieResampler longEqualizer = new LongSerieResampler(num, ((List<LongSample>)listValues.Cast<LongSample>().ToList()), series);
+                LongSerieResampler longEqualizer = new LongSerieResampler(num, listValues.Cast<LongSample>().ToList(), series);
                 longEqualizer.execute();
                 output = longEqualizer.getOutput();
             }
@@ -315,7 +315,7 @@ namespace FidoUniversal.jalroza.operation
             List<ISampleDate> list = null;
             if (!options.hasTimeBound())
             {
-                list = ((List<ISampleDate>)protoSeries.listValues.Cast<ISampleDate>().ToList());
+                list = protoSeries.listValues.Cast<ISampleDate>().ToList();
             }
             else
             {

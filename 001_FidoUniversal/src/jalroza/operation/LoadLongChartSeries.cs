@@ -95,7 +95,7 @@ namespace FidoUniversal.jalroza.operation
                 if (!options.isTimeRealMode())
                 {
                     OrderSet<LongChartSeries> set = new OrderSet<LongChartSeries>();
-                    set.addAll((ICollection<LongChartSeries>)listSeries);
+                    set.addAll(listSeries);
                     SortedSet<LongChartSeries>.Enumerator enumerator = set.GetEnumerator();
                     if (enumerator.MoveNext())
                     {
@@ -133,7 +133,7 @@ namespace FidoUniversal.jalroza.operation
         /// </summary>
         private bool ensureMeasure(DualChMeasureItem measure, LongChartOption options, long currentOffset)
         {
-            measure.load((IJalroZaFileSystem)context.FileSystem, options.channelID);
+            measure.load(context.FileSystem, options.channelID);
             if (!measure.hasFiles() || measure.MeasureValueSize < 2)
             {
                 return false;

@@ -150,7 +150,7 @@ namespace FidoUniversal.jalroza.operation
 
         public override void populateOutput(List<ResampledValue> input, List<ResampledValue> output)
         {            
-            List<ResampledValue> list = CollectionUtility.convertList<ResampledValue, ResampledValue>(input, (Func<ResampledValue, ResampledValue>)((element => element)));
+            List<ResampledValue> list = CollectionUtility.convertList<ResampledValue, ResampledValue>(input, element => element);
             if (list != null && list.Count > 0)
             {
                 output.AddRange(list);
@@ -186,7 +186,7 @@ namespace FidoUniversal.jalroza.operation
 
         public override void populateOutput(List<LongSample> input, List<ResampledValue> output)
         {
-            List<ResampledValue> list = CollectionUtility.convertList<LongSample, ResampledValue>(input, (Func<LongSample, ResampledValue>)((element => new ResampledValue(element, element, element))));
+            List<ResampledValue> list = CollectionUtility.convertList<LongSample, ResampledValue>(input, element => new ResampledValue(element, element, element));
             if (list != null && list.Count > 0)
             {
                 output.AddRange(list);

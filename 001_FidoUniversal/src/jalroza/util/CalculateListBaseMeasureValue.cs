@@ -210,7 +210,7 @@ namespace FidoUniversal.jalroza.util
 			get
 			{
 				bool isEven = ((modeValuesCount % 2) == 0);
-				int pos = (int)modeValuesCount / 2;
+				int pos = modeValuesCount / 2;
 				if (isEven)
 				{
 					--pos;
