@@ -111,7 +111,7 @@ namespace FidoUniversal.domain
             if (deviceValue != null && fileValue != null)
             {
                 if (allCompatibilityZero
-                    && (int?)fileValue == 0)
+                    && fileValue == 0)
                 {
                     // a zero file value is compatible with any device value
                 }

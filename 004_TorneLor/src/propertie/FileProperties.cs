@@ -1202,7 +1202,7 @@ namespace TorneLor.propertie
                 res = (float) val.Value;
                 if (mill)
                 {
-                    res = res / (float)1000;
+                    res = res / 1000;
                 }
             }
             return res;

@@ -11,7 +11,7 @@ public sealed class CompareUtils
 {
 public static bool areEquals(object o1, object o2)
 {
-	return(int)(compare(0, o1, o2)) == 0;
+	return compare(0, o1, o2) == 0;
 }
 
 	/// <summary>
@@ -27,7 +27,7 @@ public static bool areEqualsOverNullMaster(object o1, object o2)
 	{
 		return true;
 	}
-	return(int)(compare(0, o1, o2)) == 0;
+	return compare(0, o1, o2) == 0;
 }
 
 

@@ -52,7 +52,7 @@ namespace TorneLor.utils
             IEnumerator i = values.GetEnumerator();
             while (i.MoveNext())
             {
-                Object o = (Object) i.Current;
+                Object o = i.Current;
                 // The separator goes before every element except the first, so an empty collection
                 // prints as "[]".
                 if (virgula)

@@ -45,7 +45,7 @@ namespace FidoUniversal.webprotection.domain{
 				Int32? crc = Crc;
 				if (crc != null)
 				{
-					return ((Int32?)crc).Value.ToString("x");
+					return crc.Value.ToString("x");
 				}
 				return "";
 			}
