@@ -343,7 +343,7 @@ namespace GalviNia.io
 		public virtual string getGatewayComComPort(string gateway)
 		{
 			// Null when the key is absent.
-			return getStringKey(getKey(KEY_GATEWAY_COM_COM_PORT, gateway), (string)null);
+			return getStringKey(getKey(KEY_GATEWAY_COM_COM_PORT, gateway), null);
 		}
 
 		/// <summary>
@@ -359,7 +359,7 @@ namespace GalviNia.io
 		/// </summary>
 		public virtual string getGatewayGsmComPort(string gateway)
 		{
-			return getStringKey(getKey("GatewayGSM.%s.ComPort", gateway), (string)null);
+			return getStringKey(getKey("GatewayGSM.%s.ComPort", gateway), null);
 		}
 
 		/// <summary>
@@ -400,7 +400,7 @@ namespace GalviNia.io
 		public virtual DateTime getStartReportRequestDate(string gateway)
 		{
 			// A null default is passed, so the result for a missing key depends on getDateKey.
-			return getDateKey(getKey(KEY_GATEWAY_START_REPORT_REQUEST_DATE, gateway), (object)null);
+			return getDateKey(getKey(KEY_GATEWAY_START_REPORT_REQUEST_DATE, gateway), null);
 		}
 
 		/// <summary>
@@ -408,7 +408,7 @@ namespace GalviNia.io
 		/// </summary>
 		public virtual string getElrarexAssistantAuthenticationDomain(string assistant)
 		{
-			return getStringKey(getKey(KEY_ELRAREX_ASSISTANT_AUTHENTICATION_DOMAIN, assistant), (string)null);
+			return getStringKey(getKey(KEY_ELRAREX_ASSISTANT_AUTHENTICATION_DOMAIN, assistant), null);
 		}
 
 		/// <summary>
@@ -416,7 +416,7 @@ namespace GalviNia.io
 		/// </summary>
 		public virtual string getElrarexAssistantAuthenticationUsername(string assistant)
 		{
-			return getStringKey(getKey(KEY_ELRAREX_ASSISTANT_AUTHENTICATION_USERNAME, assistant), (string)null);
+			return getStringKey(getKey(KEY_ELRAREX_ASSISTANT_AUTHENTICATION_USERNAME, assistant), null);
 		}
 
 		/// <summary>
@@ -424,7 +424,7 @@ namespace GalviNia.io
 		/// </summary>
 		public virtual string getElrarexAssistantAuthenticationPassword(string assistant)
 		{
-			return getStringKey(getKey(KEY_ELRAREX_ASSISTANT_AUTHENTICATION_PASSWORD, assistant), (string)null);
+			return getStringKey(getKey(KEY_ELRAREX_ASSISTANT_AUTHENTICATION_PASSWORD, assistant), null);
 		}
 
 		/// <summary>
@@ -432,7 +432,7 @@ namespace GalviNia.io
 		/// </summary>
 		public virtual string getElrarexAssistantAuthenticationLanguage(string assistant)
 		{
-			return getStringKey(getKey(KEY_ELRAREX_ASSISTANT_AUTHENTICATION_LANGUAGE, assistant), (string)null);
+			return getStringKey(getKey(KEY_ELRAREX_ASSISTANT_AUTHENTICATION_LANGUAGE, assistant), null);
 		}
 
 		/// <summary>
@@ -442,10 +442,10 @@ namespace GalviNia.io
 		{
 			// The assistant's own value wins. An empty string counts as missing, and only then is
 			// the shared profile named by SmtpIdentifier consulted.
-			string retVal = getStringKey(getKey(KEY_ELRAREX_ASSISTANT_SMTP_HOSTNAME, assistant), (string)null);
+			string retVal = getStringKey(getKey(KEY_ELRAREX_ASSISTANT_SMTP_HOSTNAME, assistant), null);
 			if (retVal == null || retVal.Length == 0)
 			{
-				string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), (string)null);
+				string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), null);
 				retVal = smtpParameters.getHostname(identifier);
 			}
 			return retVal;
@@ -459,7 +459,7 @@ namespace GalviNia.io
 			// The order is reversed compared with the string getters. The profile value is only
 			// the default, so an explicit UseAuthentication key overrides it even when it is
 			// false.
-			string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), (string)null);
+			string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), null);
 			bool defaultValue = smtpParameters.isAuthentication(identifier);
 			return getBooleanKey(getKey("ElrarexAssistant.%s.Smtp.UseAuthentication", assistant), defaultValue);
 		}
@@ -471,7 +471,7 @@ namespace GalviNia.io
 		{
 			// Like the other flags, the profile decides only when SendPowerSms is absent from the
 			// assistant's own keys.
-			string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), (string)null);
+			string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), null);
 			bool defaultValue = smtpParameters.isSendPowerSms(identifier);
 			return getBooleanKey(getKey("ElrarexAssistant.%s.Smtp.SendPowerSms", assistant), defaultValue);
 		}
@@ -483,7 +483,7 @@ namespace GalviNia.io
 		{
 			// Like the other flags, the profile decides only when Active is absent from the
 			// assistant's own keys.
-			string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), (string)null);
+			string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), null);
 			bool defaultValue = smtpParameters.isActive(identifier);
 			return getBooleanKey(getKey("ElrarexAssistant.%s.Smtp.Active", assistant), defaultValue);
 		}
@@ -514,10 +514,10 @@ namespace GalviNia.io
 		/// </summary>
 		public virtual string getElrarexAssistantSmtpUsername(string assistant)
 		{
-			string retVal = getStringKey(getKey(KEY_ELRAREX_ASSISTANT_SMTP_USERNAME, assistant), (string)null);
+			string retVal = getStringKey(getKey(KEY_ELRAREX_ASSISTANT_SMTP_USERNAME, assistant), null);
 			if (retVal == null || retVal.Length == 0)
 			{
-				string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), (string)null);
+				string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), null);
 				retVal = smtpParameters.getUsername(identifier);
 			}
 			return retVal;
@@ -528,10 +528,10 @@ namespace GalviNia.io
 		/// </summary>
 		public virtual string getElrarexAssistantSmtpPassword(string assistant)
 		{
-			string retVal = getStringKey(getKey(KEY_ELRAREX_ASSISTANT_SMTP_PASSWORD, assistant), (string)null);
+			string retVal = getStringKey(getKey(KEY_ELRAREX_ASSISTANT_SMTP_PASSWORD, assistant), null);
 			if (retVal == null || retVal.Length == 0)
 			{
-				string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), (string)null);
+				string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), null);
 				retVal = smtpParameters.getPassword(identifier);
 			}
 			return retVal;
@@ -539,10 +539,10 @@ namespace GalviNia.io
 
 		public virtual string getElrarexAssistantSmtpAlertPrefix(string assistant)
 		{
-			string retVal = getStringKey(getKey("ElrarexAssistant.%s.Smtp.AlertPrefix", assistant), (string)null);
+			string retVal = getStringKey(getKey("ElrarexAssistant.%s.Smtp.AlertPrefix", assistant), null);
 			if (retVal == null || retVal.Length == 0)
 			{
-				string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), (string)null);
+				string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), null);
 				retVal = smtpParameters.getAlertPrefix(identifier);
 			}
 			return retVal;
@@ -550,10 +550,10 @@ namespace GalviNia.io
 
 		public virtual string getElrarexAssistantSmtpMonitorPrefix(string assistant)
 		{
-			string retVal = getStringKey(getKey("ElrarexAssistant.%s.Smtp.MonitorPrefix", assistant), (string)null);
+			string retVal = getStringKey(getKey("ElrarexAssistant.%s.Smtp.MonitorPrefix", assistant), null);
 			if (retVal == null || retVal.Length == 0)
 			{
-				string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), (string)null);
+				string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), null);
 				retVal = smtpParameters.getMonitorPrefix(identifier);
 			}
 			return retVal;
@@ -563,21 +563,21 @@ namespace GalviNia.io
 		{
 			// Here the shared profile is read first and the assistant key is only the fallback,
 			// the opposite order to the other prefix getters.
-			string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), (string)null);
+			string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), null);
 			string retVal = smtpParameters.getReviewPrefix(identifier);
 			if (retVal == null || retVal.Length == 0)
 			{
-				retVal = getStringKey(getKey("ElrarexAssistant.%s.Smtp.ReviewPrefix", assistant), (string)null);
+				retVal = getStringKey(getKey("ElrarexAssistant.%s.Smtp.ReviewPrefix", assistant), null);
 			}
 			return retVal;
 		}
 
 		public virtual string getElrarexAssistantSmtpStatusPrefix(string assistant)
 		{
-			string retVal = getStringKey(getKey("ElrarexAssistant.%s.Smtp.StatusPrefix", assistant), (string)null);
+			string retVal = getStringKey(getKey("ElrarexAssistant.%s.Smtp.StatusPrefix", assistant), null);
 			if (retVal == null || retVal.Length == 0)
 			{
-				string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), (string)null);
+				string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), null);
 				retVal = smtpParameters.getStatusPrefix(identifier);
 			}
 			return retVal;
@@ -588,10 +588,10 @@ namespace GalviNia.io
 		/// </summary>
 		public virtual string getElrarexAssistantSmtpSender(string assistant)
 		{
-			string retVal = getStringKey(getKey(KEY_ELRAREX_ASSISTANT_SMTP_SENDER, assistant), (string)null);
+			string retVal = getStringKey(getKey(KEY_ELRAREX_ASSISTANT_SMTP_SENDER, assistant), null);
 			if (retVal == null || retVal.Length == 0)
 			{
-				string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), (string)null);
+				string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), null);
 				retVal = smtpParameters.getSender(identifier);
 			}
 			return retVal;
@@ -605,10 +605,10 @@ namespace GalviNia.io
 			// Both spellings of the key are accepted. The "ModemAssitant" form is tried first, and
 			// "ModemAssistant" is read only when the first returns null; an empty string from the
 			// first form is kept as is.
-			string retVal = getStringKey(getKey("ElrarexAssistant.%s.ModemAssitant.ComPort", assistant), (string)null);
+			string retVal = getStringKey(getKey("ElrarexAssistant.%s.ModemAssitant.ComPort", assistant), null);
 			if (retVal == null)
 			{
-				retVal = getStringKey(getKey("ElrarexAssistant.%s.ModemAssistant.ComPort", assistant), (string)null);
+				retVal = getStringKey(getKey("ElrarexAssistant.%s.ModemAssistant.ComPort", assistant), null);
 			}
 			return retVal;
 		}
@@ -619,10 +619,10 @@ namespace GalviNia.io
 		public virtual string getElrarexAssistantModemAssistantSmsc(string assistant)
 		{
 			// Same two-spelling lookup as the COM port, read through getSmscKey.
-			string retVal = getSmscKey(getKey("ElrarexAssistant.%s.ModemAssitant.SMSC", assistant), (string)null);
+			string retVal = getSmscKey(getKey("ElrarexAssistant.%s.ModemAssitant.SMSC", assistant), null);
 			if (retVal == null)
 			{
-				retVal = getSmscKey(getKey("ElrarexAssistant.%s.ModemAssistant.SMSC", assistant), (string)null);
+				retVal = getSmscKey(getKey("ElrarexAssistant.%s.ModemAssistant.SMSC", assistant), null);
 			}
 			return retVal;
 		}
@@ -648,7 +648,7 @@ namespace GalviNia.io
 		public virtual string getElrarexAssistantModemAssistantCountryPhonePrefix(string assistant)
 		{
 			// Only the "ModemAssitant" spelling is read for this key.
-			return getStringKey(getKey("ElrarexAssistant.%s.ModemAssitant.CountryPhonePrefix", assistant), (string)null);
+			return getStringKey(getKey("ElrarexAssistant.%s.ModemAssitant.CountryPhonePrefix", assistant), null);
 		}
 
 		/// <summary>
@@ -664,7 +664,7 @@ namespace GalviNia.io
 		/// </summary>
 		public virtual IMessageUtility getElrarexAssistantModemAssistantDefaultJNI(string assistant)
 		{
-			return MessageUtilityFactory.getMessageUtilityByText(getStringKey(getKey("ElrarexAssistant.%s.ModemAssistant.DefaultJNI", assistant), (string)null));
+			return MessageUtilityFactory.getMessageUtilityByText(getStringKey(getKey("ElrarexAssistant.%s.ModemAssistant.DefaultJNI", assistant), null));
 		}
 
 		/// <summary>
@@ -677,7 +677,7 @@ namespace GalviNia.io
 			IList<string> retVal = getStringListKey(getKey("ElrarexAssistant.%s.AssistanceReceivers", assistant));
 			if (retVal == null || retVal.Count == 0)
 			{
-				string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), (string)null);
+				string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), null);
 				retVal = smtpParameters.getReceiversA(identifier);
 			}
 			return retVal;
@@ -693,7 +693,7 @@ namespace GalviNia.io
 			IList<string> retVal = getStringListKey(getKey("ElrarexAssistant.%s.CoordinatorReceivers", assistant));
 			if (retVal == null || retVal.Count == 0)
 			{
-				string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), (string)null);
+				string identifier = getStringKey(getKey("ElrarexAssistant.%s.SmtpIdentifier", assistant), null);
 				retVal = smtpParameters.getReceiversCc(identifier);
 			}
 			return retVal;
@@ -771,17 +771,17 @@ namespace GalviNia.io
 
 		public virtual string getElrarexAssistantPressureServiceDomain(string assistant)
 		{
-			return getStringKey(getKey("ElrarexAssistant.%s.PressureService.Domain", assistant), (string)null);
+			return getStringKey(getKey("ElrarexAssistant.%s.PressureService.Domain", assistant), null);
 		}
 
 		public virtual string getElrarexAssistantPressureServiceUsername(string assistant)
 		{
-			return getStringKey(getKey("ElrarexAssistant.%s.PressureService.Username", assistant), (string)null);
+			return getStringKey(getKey("ElrarexAssistant.%s.PressureService.Username", assistant), null);
 		}
 
 		public virtual string getElrarexAssistantPressureServicePassword(string assistant)
 		{
-			return getStringKey(getKey("ElrarexAssistant.%s.PressureService.Password", assistant), (string)null);
+			return getStringKey(getKey("ElrarexAssistant.%s.PressureService.Password", assistant), null);
 		}
 
 		/// <summary>
@@ -794,22 +794,22 @@ namespace GalviNia.io
 
 		public virtual string getImporterDomain(string importer)
 		{
-			return getStringKey(getKey("Importer.%s.Domain", importer), (string)null);
+			return getStringKey(getKey("Importer.%s.Domain", importer), null);
 		}
 
 		public virtual string getImporterUsername(string importer)
 		{
-			return getStringKey(getKey("Importer.%s.Username", importer), (string)null);
+			return getStringKey(getKey("Importer.%s.Username", importer), null);
 		}
 
 		public virtual string getImporterPassword(string importer)
 		{
-			return getStringKey(getKey("Importer.%s.Password", importer), (string)null);
+			return getStringKey(getKey("Importer.%s.Password", importer), null);
 		}
 
 		public virtual string getImporterLanguage(string importer)
 		{
-			return getStringKey(getKey("Importer.%s.Language", importer), (string)null);
+			return getStringKey(getKey("Importer.%s.Language", importer), null);
 		}
 
 		/// <summary>
@@ -882,7 +882,7 @@ namespace GalviNia.io
 		public virtual DateTime getImporterMinImportDate(string importer)
 		{
 			// A null default is passed, so the result for a missing key depends on getDateKey.
-			return getDateKey(getKey("Importer.%s.MinImportDate", importer), (object)null);
+			return getDateKey(getKey("Importer.%s.MinImportDate", importer), null);
 		}
 
 		/// <summary>
@@ -920,7 +920,7 @@ namespace GalviNia.io
 
 		public virtual string getImporterSmtpIdentifier(string importer)
 		{
-			return getStringKey(getKey("Importer.%s.SmtpIdentifier", importer), (string)null);
+			return getStringKey(getKey("Importer.%s.SmtpIdentifier", importer), null);
 		}
 
 		public virtual int getImporterAcceptPort(string importer)
