@@ -12,35 +12,25 @@ public static partial class DateUtility
 {
 public static string formatDateTimeMillisecond(DateTime value)
 {
-	string result = null;
 		// Day-first pattern, for example "05/03/2024 14:07:09 123"; the "/" and ":" come from the
 		// current culture.
-		result = string.Format("{0:dd/MM/yyyy HH:mm:ss fff}",value);
-	return result;
+		return string.Format("{0:dd/MM/yyyy HH:mm:ss fff}",value);
 }
 
 public static string formatDateTime(DateTime value)
 {
-	string result = null;
-		result = string.Format("{0:dd/MM/yyyy HH:mm:ss}",value);
-	return result;
+		return string.Format("{0:dd/MM/yyyy HH:mm:ss}",value);
 }
 
 public static string formatEnglishDateTime(DateTime value)
 {
-	string result = null;
-
 		System.Globalization.CultureInfo info = new System.Globalization.CultureInfo("en-US");
-		result = value.ToString(info);
-	return result;
+		return value.ToString(info);
 }
 
 public static string formatDate(DateTime value)
 {
-	string result = null;
-		
-	result = string.Format("{0:dd/MM/yyyy}",value);
-	return result;
+	return string.Format("{0:dd/MM/yyyy}",value);
 }
 
 public static int getHour(DateTime date)
