@@ -328,8 +328,7 @@ namespace FidoUniversal.utility {
         }
         
         public static IList<TxtActivityUserReviewAccuracy> getTxtActivityUserReviewAccuracy(ReviewAction action) {
-            IList<TxtActivityUserReviewAccuracy> result = new List<TxtActivityUserReviewAccuracy>(0);
-            return result;
+            return new List<TxtActivityUserReviewAccuracy>(0);
         }
 
         /// <summary>

@@ -256,9 +256,7 @@ namespace FidoUniversal.core.device
 
             BinHeader responseMessage = putBinRequest<BinDeviceConfiguration>(IModifier.MODIFIER_GET, message, DEVICE_TIMEOUT, "DEVICE-CONFIGURATION", true);
 
-            var binMessage = getBinMessage<BinDeviceConfiguration>(responseMessage);
-
-            return binMessage;
+            return getBinMessage<BinDeviceConfiguration>(responseMessage);
         }
 
         public override BinSamplerConfiguration putPressureSamplersConfiguration()
@@ -269,9 +267,7 @@ namespace FidoUniversal.core.device
 
             BinHeader responseMessage = putBinRequest<BinSamplerConfiguration>(IModifier.MODIFIER_GET, message, DEVICE_TIMEOUT, "SAMPLER-CONFIGURATION", true);
 
-            var binMessage = getBinMessage<BinSamplerConfiguration>(responseMessage);
-
-            return binMessage;
+            return getBinMessage<BinSamplerConfiguration>(responseMessage);
         }
     }
 }

@@ -16,8 +16,7 @@ namespace FidoUniversal.webprotection.domain
 
 		public virtual bool hasEntry()
 		{
-			bool result = (hashSecurityPermission != null) && !hashSecurityPermission.Empty;
-			return result;
+			return (hashSecurityPermission != null) && !hashSecurityPermission.Empty;
 		}
 
 		public virtual Int32? SecurityTreeItemKey

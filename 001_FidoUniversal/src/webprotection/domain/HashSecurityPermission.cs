@@ -19,16 +19,14 @@ namespace FidoUniversal.webprotection.domain
 		{
 			get
 			{
-				bool result = (this.listEntry == null) || (this.listEntry.Count == 0);
-				return result;
+				return (this.listEntry == null) || (this.listEntry.Count == 0);
 			}
 		}
 
 		public virtual HashEntry getHashEntry(int itemTypeID, Int32? itemID)
 		{
 			IDictionary<Int32?, HashEntry> entryMap = getListHashEntry (itemTypeID);
-			HashEntry result = entryMap != null ? entryMap [itemID] : null;
-			return result;
+			return entryMap != null ? entryMap [itemID] : null;
 		}
 
 		public virtual bool allowSecurityTreeItem(ISecurityTreeItem item)
@@ -72,8 +70,7 @@ namespace FidoUniversal.webprotection.domain
 			
 			/* Else */
 			IDictionary<Int32?, HashEntry> entryMap = listEntry[itemTypeID];
-			bool result= (entryMap != null) && entryMap.ContainsKey (itemID);
-			return result;
+			return (entryMap != null) && entryMap.ContainsKey (itemID);
 		}
 
 		public virtual void removeSecurityTreeItemDenied<T1>(IList<T1> list) where T1 : ISecurityTreeItem

@@ -30,9 +30,7 @@ namespace FidoUniversal.webprotection.domain
 			AStringBuilder builder = new AStringBuilder();
 			builder.Append("u:").Append(user.Username);
 			builder.Append("p:").Append(user.Password);
-			String result = DigestorMD5.digestMD5(builder.ToString());
-
-			return result;
+			return DigestorMD5.digestMD5(builder.ToString());
 		}
 
 		public LoginUser ()

@@ -17,9 +17,7 @@ namespace FidoUniversal.core.operation.message
 
 		protected override bool doExecute(object data)
 		{
-			bool success = context.deviceManager.StopAsyncOperation<DeviceServerConnectionRequest>();
-
-			return success;
+			return context.deviceManager.StopAsyncOperation<DeviceServerConnectionRequest>();
 		}
 	}
 }
