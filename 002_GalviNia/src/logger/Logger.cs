@@ -403,8 +403,7 @@ namespace GalviNia.logger
         {
             // The copy keeps only sourceID and filename. Device ID, user, domain, flags and
             // forwarding loggers start again from the constructor defaults.
-            Logger log = new Logger(sourceID, filename) { instanceID = genInstanceID() };
-            return log;
+            return new Logger(sourceID, filename) { instanceID = genInstanceID() };
         }
 
         /* Last instance ID. */

@@ -26,8 +26,7 @@ namespace GalviNia.measure
             get
             {
                 // almost one children page 
-                bool toReturn = parentPage != null && children.Count > 0;
-                return toReturn;
+                return parentPage != null && children.Count > 0;
             }
         }
 
@@ -269,8 +268,7 @@ namespace GalviNia.measure
             get
             {
                 // almost one children page 
-                bool toReturn = chunks.Count > 0 || ((current != null) && current.Mergeble);
-                return toReturn;
+                return chunks.Count > 0 || ((current != null) && current.Mergeble);
             }
         }
 

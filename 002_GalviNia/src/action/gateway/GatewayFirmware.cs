@@ -1195,9 +1195,7 @@ namespace GalviNia.action.gateway
 
             BinHeader header = device.getBinHeader(binFirmware, IModifier.MODIFIER_EXECUTE, 8);
 
-            BinHeader response = device.putBinRequest<BinFirmware>(header, null);
-
-            return response;
+            return device.putBinRequest<BinFirmware>(header, null);
         }
 
         /// <summary>

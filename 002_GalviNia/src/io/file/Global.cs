@@ -83,15 +83,13 @@ namespace GalviNia.io.file
 
 		public static async Task<PCLStorage.IFile> OpenAsync(string path)
 		{
-			var result = await PCLStorage.FileSystem.Current.GetFileFromPathAsync(path);
-			return result;
+			return await PCLStorage.FileSystem.Current.GetFileFromPathAsync(path);
 		}
 
 		public static async Task<Stream> OpenAsync(string path, FileAccess mode)
 		{
 			var result = await PCLStorage.FileSystem.Current.GetFileFromPathAsync(path);
-			var stream = await result.OpenAsync(mode);
-			return stream;
+			return await result.OpenAsync(mode);
 		}
 
 		public static byte[] ReadAllBytes(PCLStorage.IFile file)

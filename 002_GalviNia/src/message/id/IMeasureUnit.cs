@@ -446,8 +446,7 @@ namespace GalviNia.message.id
                     }
                 }
             }
-            ArrayStringMatcher matcher = new ArrayStringMatcher(measureUnitsNames.ToArray());
-            return matcher;
+            return new ArrayStringMatcher(measureUnitsNames.ToArray());
         }
 
 
