@@ -59,18 +59,18 @@ namespace FidoUniversal.core
         public virtual string getFilePath(int? pointID, int? measureID, int channelID, int? revision)
         {
             string path = getRawFilePath(pointID, measureID, channelID, revision, true);
-            string quest = path;
-            AFile f = new AFile(quest);
+            string result = path;
+            AFile f = new AFile(result);
             if (!f.exists())
             {
-                quest = getRawFilePath(pointID, measureID, channelID, revision, false);
-                f = new AFile(quest);
+                result = getRawFilePath(pointID, measureID, channelID, revision, false);
+                f = new AFile(result);
                 if (!f.exists())
                 {
-                    quest = path;
+                    result = path;
                 }
             }
-            return quest;
+            return result;
         }
 
         /**
@@ -86,26 +86,26 @@ namespace FidoUniversal.core
             string fmt2 = compressed ? "{0}\\{1:D}\\{2:D}.DA{3:D}.r{4:D}.zip"
                 : "{0}\\{1:D}\\{2:D}.DA{3:D}.r{4:D}";
 
-            string quest = null;
+            string result = null;
             if (!revision.HasValue)
             {
-                quest = String.Format(fmt1, this.daxFolderPath, pointID,
+                result = String.Format(fmt1, this.daxFolderPath, pointID,
                         measureID, channelID);
             }
             else
             {
-                quest = String.Format(fmt2, this.daxFolderPath, pointID,
+                result = String.Format(fmt2, this.daxFolderPath, pointID,
                         measureID, channelID, revision);
             }
 
             // When the path already uses forward slashes, replace the
             // backslashes too
-            if (quest.Contains("/"))
+            if (result.Contains("/"))
             {
-                quest = quest.Replace("\\", "/");
+                result = result.Replace("\\", "/");
             }
 
-            return quest;
+            return result;
         }
 
         /// <summary>
@@ -126,8 +126,8 @@ namespace FidoUniversal.core
             bool exist = false;
             try
             {
-                string quest = getFilePath(rootID, measureID, channelID);
-                AFile file = new AFile(quest);
+                string result = getFilePath(rootID, measureID, channelID);
+                AFile file = new AFile(result);
                 // A directory with the file's name does not count, and any error while probing is
                 // read as absent.
                 exist = file.exists() && (!file.isDirectory());
@@ -142,8 +142,8 @@ namespace FidoUniversal.core
 
         public string getFilePath(int? rootID, int? measureID, int channelID)
         {
-            string quest = this.getFilePath(rootID, measureID, channelID, null);
-            return quest;
+            string result = this.getFilePath(rootID, measureID, channelID, null);
+            return result;
         }
 
         public string getFolderPath()
@@ -156,12 +156,12 @@ namespace FidoUniversal.core
          */
         public virtual bool deleteFile(String source)
         {
-            bool quest = false;
+            bool result = false;
 
             AFile src = new AFile(source);
             if (src.exists())
             {
-                quest = false;
+                result = false;
                 try
                 {
                     source = src.AbsolutePath + "-deleted-"
@@ -178,16 +178,16 @@ namespace FidoUniversal.core
                         dst = new AFile(source + "d." + (i++));
                     }
 
-                    quest = src.renameTo(dst);
+                    result = src.renameTo(dst);
                 }
                 catch (Exception e)
                 {
-                    quest = false;
+                    result = false;
                 }
             }
 
             src = null;
-            return quest;
+            return result;
         }
 
         /// <summary>
@@ -196,58 +196,58 @@ namespace FidoUniversal.core
         /// </summary>
         public virtual bool forcefullyDeleteFile(String source)
         {
-            bool quest = false;
+            bool result = false;
 
             AFile src = new AFile(source);
             if (src.exists())
             {
-                quest = false;
+                result = false;
                 try
                 {
-                    quest = src.delete();
+                    result = src.delete();
                 }
                 catch (Exception e)
                 {
-                    quest = false;
+                    result = false;
                 }
             }
 
             src = null;
-            return quest;
+            return result;
         }
 
         public bool deleteMeasureFile(int? rootID, int? measureID, int channelID)
         {
 
-            string quest;
+            string result;
             string source;
 
-            quest = getFilePath(rootID, measureID, channelID);
-            source = quest;
+            result = getFilePath(rootID, measureID, channelID);
+            source = result;
             return this.deleteFile(source);
         }
 
         public bool forcefullyDeleteMeasureFile(int? rootID, int? measureID, int channelID)
         {
 
-            string quest;
+            string result;
             string source;
 
-            quest = getFilePath(rootID, measureID, channelID);
-            source = quest;
+            result = getFilePath(rootID, measureID, channelID);
+            source = result;
             return this.forcefullyDeleteFile(source);
         }
 
         public virtual string getRootDir(int? rootID)
         {
-            string quest = String.Format("{0}\\{1:D}\\", daxFolderPath, rootID);
+            string result = String.Format("{0}\\{1:D}\\", daxFolderPath, rootID);
             // Se il percorso usa gia' le barre, sostituisce anche le \\
-            if (quest.Contains("/"))
+            if (result.Contains("/"))
             {
-                quest = quest.Replace("\\", "/");
+                result = result.Replace("\\", "/");
             }
 
-            return quest;
+            return result;
 
         }
 
@@ -276,9 +276,9 @@ namespace FidoUniversal.core
             int revision = this.getMeasureRevision(pointID, measureID, channelID);
 
             // -1 means no current file, so there is nothing to archive.
-            bool quest = (revision != -1);
+            bool result = (revision != -1);
 
-            if (quest)
+            if (result)
             {
                 revision++;
 
@@ -294,16 +294,16 @@ namespace FidoUniversal.core
                 {
                     AFile actFile = new AFile(actualFile);
                     AFile newFileHandle = new AFile(newFile);
-                    quest = FileSystem.Instance.copy(actFile, newFileHandle);
+                    result = FileSystem.Instance.copy(actFile, newFileHandle);
                 }
                 catch (Exception e)
                 {
-                    quest = false;
+                    result = false;
                 }
 
             }
 
-            return quest;
+            return result;
 
         }
 
@@ -312,9 +312,9 @@ namespace FidoUniversal.core
 
             int revision = this.getMeasureRevision(pointID, measureID, channelID);
 
-            bool quest = (revision > 0);
+            bool result = (revision > 0);
 
-            if (quest)
+            if (result)
             {
 
                 String actualFile =
@@ -332,15 +332,15 @@ namespace FidoUniversal.core
                     this.forcefullyDeleteMeasureFile(pointID, measureID, channelID);
                     AFile newFileHandle = new AFile(newFile);
                     AFile actFileHandle = new AFile(actualFile);
-                    quest = newFileHandle.renameTo(actFileHandle);
+                    result = newFileHandle.renameTo(actFileHandle);
                 }
                 catch (Exception e)
                 {
-                    quest = false;
+                    result = false;
                 }
             }
 
-            return quest;
+            return result;
         }
 
         public bool clearMeasure(int? pointID, int? measureID, int channelID)
@@ -348,9 +348,9 @@ namespace FidoUniversal.core
 
             int revision = this.getMeasureRevision(pointID, measureID, channelID);
 
-            bool quest = (revision > 0);
+            bool result = (revision > 0);
 
-            if (quest)
+            if (result)
             {
 
                 String actualFile = this.getFilePath(pointID, measureID, channelID);
@@ -382,15 +382,15 @@ namespace FidoUniversal.core
                     this.forcefullyDeleteMeasureFile(pointID, measureID, channelID);
                     AFile measureFileHandle = new AFile(measureFile);
                     AFile actFileHandle = new AFile(actualFile);
-                    quest = measureFileHandle.renameTo(actFileHandle);
+                    result = measureFileHandle.renameTo(actFileHandle);
                 }
                 catch (Exception e)
                 {
-                    quest = false;
+                    result = false;
                 }
             }
 
-            return quest;
+            return result;
         }
 
         /**
@@ -405,7 +405,7 @@ namespace FidoUniversal.core
                 return -1;
             }
 
-            bool quest = true;
+            bool result = true;
             int idx = 0;
 
             do
@@ -415,13 +415,13 @@ namespace FidoUniversal.core
                 {
                     AFile file = new AFile(
                             this.getFilePath(pointID, measureID, channelID, idx));
-                    quest = file.exists();
+                    result = file.exists();
                 }
                 catch (Exception e)
                 {
-                    quest = false;
+                    result = false;
                 }
-            } while (quest);
+            } while (result);
 
             // idx is one past the last existing revision when the loop ends.
             return --idx;

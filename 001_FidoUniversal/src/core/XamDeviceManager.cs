@@ -46,9 +46,9 @@ namespace FidoUniversal.core
 
         public bool Init() {
 
-            bool quest = MonitorUtility.doSync<bool>(CrossMedia.Current.Initialize());
+            bool result = MonitorUtility.doSync<bool>(CrossMedia.Current.Initialize());
 
-            return quest;
+            return result;
         }
 
         public bool CanTakePhoto() {
@@ -132,7 +132,7 @@ namespace FidoUniversal.core
 
         public bool IsWiFiConnected() {
 
-            bool quest = false;
+            bool result = false;
             var conns = CrossConnectivity.Current.ConnectionTypes;
 
             if (conns != null)
@@ -141,13 +141,13 @@ namespace FidoUniversal.core
                 {
                     if (conn == ConnectionType.WiFi)
                     {
-                        quest = true;
+                        result = true;
                         break;
                     }
                 }
             }
 
-            return quest;
+            return result;
         }
 
         public bool IsServerReachable(string url) {
@@ -160,18 +160,18 @@ namespace FidoUniversal.core
         /// </summary>
         public string GetDeviceUniqueIdentifier() {
             
-            string quest = null;
+            string result = null;
 
             try {
                 Platform p = CrossDeviceInfo.Current.Platform;
                 string id = CrossDeviceInfo.Current.Id;
 
-                quest = String.Format("{0}-{1}", p, id);
+                result = String.Format("{0}-{1}", p, id);
             }catch(Exception ex){
-                quest = null;
+                result = null;
             }
 
-            return quest;
+            return result;
         }
 
 
@@ -228,36 +228,36 @@ namespace FidoUniversal.core
         }
 
         public bool CheckLocationPermission(){
-            bool quest = true;
+            bool result = true;
 
             Platform platform = CrossDeviceInfo.Current.Platform;
 
             // Only Android prompts at runtime here; other platforms are reported as granted.
             if (platform == Platform.Android) {
-                quest = MonitorUtility.doSync(CheckPermission(Permission.Location));
+                result = MonitorUtility.doSync(CheckPermission(Permission.Location));
             }
 
-            return quest;
+            return result;
         }
 
         public bool CheckStoragePermission()
         {
-            bool quest = true;
+            bool result = true;
 
             Platform platform = CrossDeviceInfo.Current.Platform;
 
             if (platform == Platform.Android)
             {
-                quest = MonitorUtility.doSync(CheckPermission(Permission.Storage));
+                result = MonitorUtility.doSync(CheckPermission(Permission.Storage));
             }
 
-            return quest;
+            return result;
         }
 
 
         private async Task<bool> CheckPermission(Permission permission)
         {
-            bool quest = false;
+            bool result = false;
             try
             {
 
@@ -273,18 +273,18 @@ namespace FidoUniversal.core
                 // e controllo se l'utente ha dato il permesso
                 if( status == PermissionStatus.Granted)
                 {
-                    quest = true;
+                    result = true;
                 }
                 else
                 {
-                    quest = false;
+                    result = false;
                 }
 
             }catch(Exception e)
             {
-                quest = false;
+                result = false;
             }
-            return quest;
+            return result;
         }
 
     }
