@@ -48,8 +48,7 @@ namespace FidoUniversal.core
         public AFile GetExportFile(String dirname, String filename)
         {
             AFile dir = GetExportDirectory(dirname);
-            AFile rv = new AFile(dir, filename);
-            return rv;
+            return new AFile(dir, filename);
         }
 
         /// <summary>
@@ -142,8 +141,7 @@ namespace FidoUniversal.core
 
         public string getFilePath(int? rootID, int? measureID, int channelID)
         {
-            string result = this.getFilePath(rootID, measureID, channelID, null);
-            return result;
+            return this.getFilePath(rootID, measureID, channelID, null);
         }
 
         public string getFolderPath()
@@ -219,23 +217,13 @@ namespace FidoUniversal.core
         public bool deleteMeasureFile(int? rootID, int? measureID, int channelID)
         {
 
-            string result;
-            string source;
-
-            result = getFilePath(rootID, measureID, channelID);
-            source = result;
-            return this.deleteFile(source);
+            return this.deleteFile(getFilePath(rootID, measureID, channelID));
         }
 
         public bool forcefullyDeleteMeasureFile(int? rootID, int? measureID, int channelID)
         {
 
-            string result;
-            string source;
-
-            result = getFilePath(rootID, measureID, channelID);
-            source = result;
-            return this.forcefullyDeleteFile(source);
+            return this.forcefullyDeleteFile(getFilePath(rootID, measureID, channelID));
         }
 
         public virtual string getRootDir(int? rootID)

@@ -46,9 +46,7 @@ namespace FidoUniversal.core
 
         public bool Init() {
 
-            bool result = MonitorUtility.doSync<bool>(CrossMedia.Current.Initialize());
-
-            return result;
+            return MonitorUtility.doSync<bool>(CrossMedia.Current.Initialize());
         }
 
         public bool CanTakePhoto() {
@@ -223,8 +221,7 @@ namespace FidoUniversal.core
 
         public string GetExportAbsolutePath(String filename) {
             var db = DependencyService.Get<ISQLiteDatabase>();
-            var absolutePath = db.getExportAbsolutePath(filename);
-            return absolutePath;
+            return db.getExportAbsolutePath(filename);
         }
 
         public bool CheckLocationPermission(){
