@@ -29,17 +29,17 @@ namespace FidoUniversal.core.operation.message
 
 		protected override bool doExecute(String data)
 		{
-            EthernetBridge ebri = connect();
+            EthernetBridge bridge = connect();
 
-            if (ebri != null)
+            if (bridge != null)
             {
                 int step = 1;
 
-                SyncUsers sususers = new SyncUsers(context, ebri, null);
+                SyncUsers syncUsers = new SyncUsers(context, bridge, null);
                 // Installations are synced only when users synced; both results are discarded.
-                bool useSync = step == 1 && sususers.execute();
-                SyncInstallations suii = new SyncInstallations(context, ebri, null);
-                bool activitySync = useSync && suii.execute();
+                bool usersSynced = step == 1 && syncUsers.execute();
+                SyncInstallations syncInstallations = new SyncInstallations(context, bridge, null);
+                bool activitySync = usersSynced && syncInstallations.execute();
             }
 			return true;
 		}
