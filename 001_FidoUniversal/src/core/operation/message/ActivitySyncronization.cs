@@ -33,13 +33,14 @@ namespace FidoUniversal.core.operation.message
 
             if (bridge != null)
             {
-                int step = 1;
-
                 SyncUsers syncUsers = new SyncUsers(context, bridge, null);
                 // Installations are synced only when users synced; both results are discarded.
-                bool usersSynced = step == 1 && syncUsers.execute();
+                bool usersSynced = syncUsers.execute();
                 SyncInstallations syncInstallations = new SyncInstallations(context, bridge, null);
-                bool activitySync = usersSynced && syncInstallations.execute();
+                if (usersSynced)
+                {
+                    syncInstallations.execute();
+                }
             }
 			return true;
 		}
