@@ -59,15 +59,15 @@ namespace FidoUniversal.Droid.db
                 // previous export.
                 var file = new Java.IO.File(directory, "FidoDB_Export.db3");
 
-                bool error = true;
+                bool canWrite = true;
                 // The copy runs only when no earlier export exists or it was deleted; if Delete
                 // fails, the internal path is returned.
                 if(file.Exists())
                 {
-                    error = file.Delete();
+                    canWrite = file.Delete();
                 }
 
-                if(error)
+                if(canWrite)
                 {
                     var fileAbsolutePath = file.AbsolutePath;
                     // File.Copy does not overwrite, so the old export must be gone first.
@@ -93,14 +93,14 @@ namespace FidoUniversal.Droid.db
                 directory.Mkdirs();
                 var file = new Java.IO.File(directory, filename);
 
-                bool error = true;
+                bool canWrite = true;
                 // If an existing file cannot be deleted, or anything throws, null is returned.
                 if (file.Exists())
                 {
-                    error = file.Delete();
+                    canWrite = file.Delete();
                 }
 
-                if (error)
+                if (canWrite)
                 {
                     absolutePath = file.AbsolutePath;
                 }
