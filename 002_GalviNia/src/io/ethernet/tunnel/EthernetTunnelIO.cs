@@ -436,9 +436,9 @@ namespace GalviNia.io.ethernet.tunnel {
 						}
 
 					
-						EthernetIO balcao = new EthernetIO(outerInstance.logger, socketClient);
+						EthernetIO clientIO = new EthernetIO(outerInstance.logger, socketClient);
 					
-						tunnelListener.onClientConnected(balcao, port);
+						tunnelListener.onClientConnected(clientIO, port);
 						
 					} catch(Exception x) {
 						outerInstance.logger.error(string.Format("EXCEPTION WHILE LISTENING ON PORT:{0}", port), port);
