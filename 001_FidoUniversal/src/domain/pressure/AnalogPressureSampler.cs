@@ -359,11 +359,11 @@ namespace FidoUniversal.domain.pressure
 		{
 			long range = adc;
 
-			int ter = limit - offset;
-			if (ter != 0)
+			int adcSpan = limit - offset;
+			if (adcSpan != 0)
 			{
 				range *= fullscale;
-				range /= ter;
+				range /= adcSpan;
 			}
 			else
 			{
