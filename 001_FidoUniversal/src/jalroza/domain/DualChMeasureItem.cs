@@ -236,7 +236,7 @@ namespace FidoUniversal.jalroza.domain
 			// The reference value falls back from Max to Avg to Min, skipping null and NaN at each
 			// step. If all three are missing, validity is left untouched.
 			double? mVal = channel1.Max;
-			double? mTfs = channel1.MaxLevel;
+			double? mMaxLevel = channel1.MaxLevel;
 			if (mVal == null || double.IsNaN(mVal.Value))
 			{
 				mVal = channel1.Avg;
@@ -255,9 +255,9 @@ namespace FidoUniversal.jalroza.domain
 			// When channel one carries no usable level, this threshold applies. With control 0,
 			// type 0, a value of -0.90 is valid and -0.80 is not.
 			double mLevel = -0.85;
-			if (mTfs != null && !double.IsNaN(mTfs.Value))
+			if (mMaxLevel != null && !double.IsNaN(mMaxLevel.Value))
 			{
-				mLevel = mTfs.Value;
+				mLevel = mMaxLevel.Value;
 			}
 
 			double? mTime = channel1.MaxLevelOutTime;
