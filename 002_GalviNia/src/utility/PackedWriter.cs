@@ -12,19 +12,19 @@ namespace GalviNia.utility
 	{
 		public const int GC_PACK_LIMIT = 15;
 		public const int PACK_BYTES = 1024;
-		private readonly bool close_Renamed;
+		private readonly bool closeWhenDone;
 		private readonly string text;
 		private bool error;
 
 		public PackedWriter(string text, bool close)
 		{
 			this.text = text;
-			this.close_Renamed = close;
+			this.closeWhenDone = close;
 		}
 
 		public virtual bool Error => error;
 
-		public virtual bool Close => close_Renamed;
+		public virtual bool Close => closeWhenDone;
 
 		/// <summary>
 		/// A null text returns without calling start, flush or close.
@@ -113,7 +113,7 @@ namespace GalviNia.utility
 		{
 			try
 			{
-				if (close_Renamed)
+				if (closeWhenDone)
 				{
 					this.close();
 				}
