@@ -32,7 +32,7 @@ namespace GalviNia.encode
 		private readonly HashMap<string, MethodInfo> mapGetters;
 		private readonly HashMap<string, MethodInfo> mapSetters;
 
-		private object current_Renamed = null;
+		private object currentElement = null;
 		private long currentMask;
 		private IEnumerator instanceIt;
 		private bool instanceIterable = false;
@@ -232,7 +232,7 @@ namespace GalviNia.encode
 
 		private IEnumerator iterator()
 		{
-			current_Renamed = null;
+			currentElement = null;
 			instanceIterable = false;
 			// Elements are copied into a snapshot list, so later changes to the instance do not
 			// reach a running iteration.
@@ -255,13 +255,13 @@ namespace GalviNia.encode
 		public virtual bool hasNext()
 		{
 			bool has = instanceIt.MoveNext();
-			current_Renamed = has ? instanceIt.Current : null;
+			currentElement = has ? instanceIt.Current : null;
 			return has;
 		}
 
 		public virtual object current()
 		{
-			return current_Renamed;
+			return currentElement;
 		}
 
 		public virtual object next()
@@ -269,7 +269,7 @@ namespace GalviNia.encode
 			if (hasNext())
 			{
 				object current = instanceIt.Current;
-				current_Renamed = current;
+				currentElement = current;
 				return current;
 			}
 			return null;
@@ -297,7 +297,7 @@ namespace GalviNia.encode
 			// position is returned.
 			if (IterableType)
 			{
-				value = current_Renamed;
+				value = currentElement;
 			}
 			else
 			{
