@@ -835,25 +835,25 @@ namespace GalviNia.encode
 			private readonly BaseContext outerInstance;
 
 			internal BaseContext context;
-			internal bool exception_Renamed;
+			internal bool exceptionEnabled;
 
 			internal EncoderLogger(BaseContext outerInstance, Logger logger, BaseContext context) : base(logger.SourceID, logger.Filename)
 			{
 				this.outerInstance = outerInstance;
 				this.context = context;
-				this.exception_Renamed = true;
+				this.exceptionEnabled = true;
 				this.DeviceID = logger.DeviceID;
 				this.InstanceID = logger.InstanceID;
 			}
 
 			public virtual void disableException()
 			{
-				this.exception_Renamed = false;
+				this.exceptionEnabled = false;
 			}
 
 			public virtual void enableException()
 			{
-				this.exception_Renamed = true;
+				this.exceptionEnabled = true;
 			}
 
 			internal virtual string getLogMessage(int category, object format, params object[] parameters)
@@ -921,7 +921,7 @@ namespace GalviNia.encode
 
 			public override void exception(Exception ex)
 			{
-				if (!this.exception_Renamed)
+				if (!this.exceptionEnabled)
 				{
 					return;
 				}
