@@ -45,14 +45,14 @@ namespace GalviNia.io
             /// Cooperative lock flag, separate from the monitor; lock() and unlock() return false
             /// when the flag was already in the requested state.
             /// </summary>
-            private bool lock_Renamed;
+            private bool locked;
             private int startIndex;
 
             internal TakeBuffer(ChannelIO outerInstance, ChannelIO channel)
             {
                 this.outerInstance = outerInstance;
                 this.channel = channel;
-                lock_Renamed = false;
+                locked = false;
                 clear();
             }
 
@@ -60,7 +60,7 @@ namespace GalviNia.io
             {
                 get
                 {
-                    return lock_Renamed;
+                    return locked;
                 }
             }
 
@@ -68,7 +68,7 @@ namespace GalviNia.io
             {
                 get
                 {
-                    return !lock_Renamed;
+                    return !locked;
                 }
             }
 
@@ -96,10 +96,10 @@ namespace GalviNia.io
             {
                 lock (this)
                 {
-                    bool flag = !lock_Renamed;
+                    bool flag = !locked;
                     if (flag)
                     {
-                        lock_Renamed = true;
+                        locked = true;
                         MonitorUtility.notifyOneWaiting(this);
                     }
                     return flag;
@@ -110,10 +110,10 @@ namespace GalviNia.io
             {
                 lock (this)
                 {
-                    bool flag = lock_Renamed;
+                    bool flag = locked;
                     if (flag)
                     {
-                        lock_Renamed = false;
+                        locked = false;
                         MonitorUtility.notifyOneWaiting(this);
                     }
                     return flag;
@@ -126,7 +126,7 @@ namespace GalviNia.io
             /// </summary>
             public virtual void waitUnlock(int maxTime)
             {
-                while (lock_Renamed)
+                while (locked)
                 {
                     MonitorUtility.waitNotify(this, maxTime);
                 }
