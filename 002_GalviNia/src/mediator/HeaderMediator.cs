@@ -143,10 +143,10 @@ namespace GalviNia.mediator
 
 					// Entries read from the source go to the destination, and all others go to the
 					// source.
-					MediatorBridge<T, H> brige = source;
+					MediatorBridge<T, H> bridge = source;
 					if (entry.Source)
 					{
-						brige = destination;
+						bridge = destination;
 					}
 
 					// Exit is checked first because it overrides request, response and stream
@@ -166,7 +166,7 @@ namespace GalviNia.mediator
 							requests.Remove(requestKey);
 							requests[requestKey] = entry;
 
-							if (!brige.putMessage(header))
+							if (!bridge.putMessage(header))
 							{
 								logger.error(string.Format("MEDIATION ERRORS REQUESTING MESSAGE \"{0}\"..", entry), entry);
 								close();
@@ -192,7 +192,7 @@ namespace GalviNia.mediator
 								}
 								else
 								{
-									if (!brige.putMessage(header))
+									if (!bridge.putMessage(header))
 									{
 										logger.error(string.Format("MEDIATION ERRORS REPLYING AT REQUEST \"{0}\" WITH RESPONSE \"{1}\"..", reqEntry, entry), reqEntry, entry);
 										close();
@@ -203,7 +203,7 @@ namespace GalviNia.mediator
 							{
 								if (entry.Streaming)
 								{
-									if (!brige.putMessage(header))
+									if (!bridge.putMessage(header))
 									{
 										logger.error(string.Format("MEDIATION ERRORS STREAMING MESSAGE \"{0}\"..", entry), entry);
 										close();
