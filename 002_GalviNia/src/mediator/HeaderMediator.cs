@@ -338,7 +338,7 @@ namespace GalviNia.mediator
 				get
 				{
 					// Operation 1 marks an exit request.
-					return (object)header != null && header.hasOperationID(1);
+					return (object)header != null && header.isExitMessage();
 				}
 			}
 
