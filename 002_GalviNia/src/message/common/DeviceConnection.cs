@@ -193,27 +193,27 @@ public class DeviceConnection {
 	/// never appear. An empty instance yields just "(DeviceConnection)".
 	/// </summary>
 	public override String ToString() {
-		AStringBuilder buffy = new AStringBuilder("(DeviceConnection)");
+		AStringBuilder builder = new AStringBuilder("(DeviceConnection)");
 		if(this.deviceID != null && this.deviceID>0) {
-			buffy.Append(" id (").Append(deviceID).Append(")");
+			builder.Append(" id (").Append(deviceID).Append(")");
 		}
 
 		if(this.macAddress != null && this.macAddress>0) {
-			buffy.Append(" mac (").Append(macAddress).Append(")");
+			builder.Append(" mac (").Append(macAddress).Append(")");
 		}
 
 		if(this.phone != null && this.phone.Length>0) {
-			buffy.Append(" phone (").Append(phone).Append(")");
+			builder.Append(" phone (").Append(phone).Append(")");
 		}        
 
 		if(this.hostname != null && this.hostname.Length>0) {
-			buffy.Append(" hostname (").Append(hostname).Append(")");
+			builder.Append(" hostname (").Append(hostname).Append(")");
 		}
 
 		if(this.port != null && this.port>0) {
-			buffy.Append(" port (").Append(port).Append(")");
+			builder.Append(" port (").Append(port).Append(")");
 		}
-		return buffy.ToString();
+		return builder.ToString();
 	}        
 }
 
