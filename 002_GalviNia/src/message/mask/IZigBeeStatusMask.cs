@@ -5,7 +5,7 @@ namespace GalviNia.message.mask
     /// <summary>
     /// Radio module failure flags, one for each stage from wakeup to poll.
     /// </summary>
-    public static class IZeegBeeStatusMask
+    public static class IZigBeeStatusMask
     {
         public static readonly int POWER_WAKEUP_FAILURE = BitMask.getIntBit(1);
         public static readonly int INIT_PROTOCOL_FAILURE = BitMask.getIntBit(2);
