@@ -207,22 +207,22 @@ namespace FidoUniversal.core
 			switch (message.operationMode)
 			{
 				
-				case 3:
+				case OperationModeID.OPERATION_MODE_CALLBACK:
 					ExecuteOperation(message);
 					break;
 				
-				case 5:
+				case OperationModeID.OPERATION_MODE_START:
 					ExecuteActionStart(message);
 					break;
 				
-				case 1:
-				case 2:
+				case OperationModeID.OPERATION_MODE_NEXT:
+				case OperationModeID.OPERATION_MODE_PREV:
 					ViewManager viewManager = context.viewManager;
 					ViewDescriptor currentView = viewManager.getCurrentView();
 					ViewDescriptor nextView;
 					Type operationType = null;
 					bool forward = false;
-					if (message.operationMode == 1)
+					if (message.operationMode == OperationModeID.OPERATION_MODE_NEXT)
 					{
 						
 						forward = true;
@@ -248,7 +248,7 @@ namespace FidoUniversal.core
 					ExecuteChangeViewOperation(message, nextView, operationType, true, forward);
 					break;
 
-				case 4:
+				case OperationModeID.OPERATION_MODE_EXIT:
 					string abortAction = OperationUtil.TryCast<string>(message.data);
 					if (abortAction != null && abortAction.Equals("login"))
 					{
@@ -260,7 +260,7 @@ namespace FidoUniversal.core
 					}
 					break;
 			
-				case 6:
+				case OperationModeID.OPERATION_MODE_OPEN:
 					ViewDescriptor currentExtraView = context.viewManager.getCurrentView();
 					string extraView = OperationUtil.TryCast<string>(message.data);
 					ViewDescriptor nextExtraView = context.viewManager.getViewByKey(extraView);

@@ -2,6 +2,7 @@ using AutomaLibrary.Controls;
 using AutomaLibrary.Ioc;
 using AutomaLibrary.Serialization;
 using FidoUniversal.core;
+using FidoUniversal.core.operation;
 using FidoUniversal.ui;
 using GalviNia.logger;
 using System;
@@ -107,12 +108,12 @@ namespace FidoUniversal.jsLayer
         // dispatch the js call to the native API
         private void callMethod(Message message)
         {
-            if (message.operationMode == 11)
+            if (message.operationMode == OperationModeID.OPERATION_MODE_ADD_LISTENER)
             {
                 addListener(message);
                 return;
             }
-            if (message.operationMode == 12)
+            if (message.operationMode == OperationModeID.OPERATION_MODE_REMOVE_LISTENER)
             {
                 removeListener(message);
                 return;
