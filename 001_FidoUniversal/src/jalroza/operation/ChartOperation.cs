@@ -63,7 +63,7 @@ namespace FidoUniversal.jalroza.operation
             bool result = false;
 			// In operation mode 3 the result goes on the message, and the listener's error
 			// callback is skipped.
-			bool isRxMessage = (message != null && message.operationMode == 3);
+			bool isRxMessage = (message != null && message.operationMode == OperationModeID.OPERATION_MODE_CALLBACK);
 			try
 			{
                 // doExecute always receives default(D); subclasses must take their input from
