@@ -174,8 +174,7 @@ namespace FidoUniversal.jalroza.operation
             if (operationErrorText != null)
                 return operationErrorText;
 
-            string className = GetType().Name;
-            return className;
+            return GetType().Name;
         }
     }
 }
