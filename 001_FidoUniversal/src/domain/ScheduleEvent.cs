@@ -74,11 +74,11 @@ namespace FidoUniversal.domain
             get
             {
                 string pageText = "UNKNOWN";
-                if (PageType == 1)
+                if (PageType == IPageType.PAGE_TYPE_COMMON)
                     pageText = "COMMON";
-                else if (PageType == 2)
+                else if (PageType == IPageType.PAGE_TYPE_INTENSIVE)
                     pageText = "INTENSIVE";
-                else if (PageType == 4)
+                else if (PageType == IPageType.PAGE_TYPE_REPORT)
                     pageText = "REPORT";
                 return pageText;
             }

@@ -507,8 +507,8 @@ namespace FidoUniversal.utility {
                 key.SamplerMask = samplermask;
 
                 if(forceCommon) {
-                    key.MeasureType = 2;
-                    key.PageType = 1;
+                    key.MeasureType = IMeasureType.MEASURE_TYPE_LONG;
+                    key.PageType = IPageType.PAGE_TYPE_COMMON;
                 }
 
                 BinMeasureCalendarEvent binEvent = new BinMeasureCalendarEvent() {
@@ -716,7 +716,7 @@ namespace FidoUniversal.utility {
                 if(scheduleEvent.Cable != null) {
                     // Page type 1 events on dummy-common cables are dropped here.
                     // getBinMeasureCalendarEvent writes these as the extra forced-common event.
-                    if(IFidoWorkaround.isG2OCableDummyCommon(scheduleEvent.Cable) && key.PageType == 1) {
+                    if(IFidoWorkaround.isG2OCableDummyCommon(scheduleEvent.Cable) && key.PageType == IPageType.PAGE_TYPE_COMMON) {
                         return null;
                     }
 

@@ -152,8 +152,8 @@ namespace GalviNia.device
 			BinMeasureKey key = new BinMeasureKey();
 			key.BeginDateTime = now;
 			key.EndDateTime = endDate;
-			key.MeasureType = 2;
-			key.PageType = 1;
+			key.MeasureType = IMeasureType.MEASURE_TYPE_LONG;
+			key.PageType = IPageType.PAGE_TYPE_COMMON;
 			key.DeviceID = deviceID;
 			// Bits 0 and 1 together select samplers 0 and 1.
 			key.SamplerMask = 1 + 2;
@@ -161,7 +161,7 @@ namespace GalviNia.device
 			// The page is built but never attached, so the response has no page.
 			Page page = new Page();
 			page.Counter = 1;
-			page.PageType = 1;
+			page.PageType = IPageType.PAGE_TYPE_COMMON;
 			return putResponse(message, requestID);
 		}
 

@@ -2,6 +2,7 @@ using GalviNia.logger;
 using GalviNia.message;
 using GalviNia.message.bin;
 using GalviNia.message.common;
+using GalviNia.message.id;
 using GalviNia.message.tcp;
 using GalviNia.utility;
 using System;
@@ -310,7 +311,7 @@ namespace GalviNia.encode {
 				return false;
 			}
 			BinTrackMeasure binTrackMeasure = (BinTrackMeasure) (object) this.Output.Message;
-			if (binTrackMeasure == null || binTrackMeasure.Page == null || (binTrackMeasure.page.PageType != 1 && binTrackMeasure.page.PageType != 2))
+			if (binTrackMeasure == null || binTrackMeasure.Page == null || (binTrackMeasure.page.PageType != IPageType.PAGE_TYPE_COMMON && binTrackMeasure.page.PageType != IPageType.PAGE_TYPE_INTENSIVE))
 			{
 				return false;
 			}

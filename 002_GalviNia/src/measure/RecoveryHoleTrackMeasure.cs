@@ -2,6 +2,7 @@ using TorneLor.io;
 using TorneLor.util;
 using GalviNia.io;
 using GalviNia.logger;
+using GalviNia.message.id;
 using System.Collections.Generic;
 
 namespace GalviNia.measure
@@ -35,7 +36,7 @@ namespace GalviNia.measure
 							message.bin.BinTrackMeasure measure = header.getContent<message.bin.BinTrackMeasure>();
 							// Only track measures holding page type 4 are renamed; all others are
 							// logged and left as they are.
-							if (measure != null && measure.hasPageType(4))
+							if (measure != null && measure.hasPageType(IPageType.PAGE_TYPE_REPORT))
 							{
 								logger.debug("BIN-TRACK-MEASURE REPORT RECOGNIZED!");
 

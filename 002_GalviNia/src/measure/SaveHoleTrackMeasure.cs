@@ -5,6 +5,7 @@ using TorneLor.utility;
 using GalviNia.io;
 using GalviNia.logger;
 using GalviNia.message.bin;
+using GalviNia.message.id;
 using System;
 using System.Collections.Generic;
 
@@ -92,7 +93,7 @@ namespace GalviNia.measure
 
 			// A present page of any type but 4, with dates on both key and measure, is appended to
 			// a single still-open page that ends at this measure's begin time.
-			if (measure.PageType != 4 && measure.PageStatus == 1 && key.hasDates() && measure.hasDates())
+			if (measure.PageType != IPageType.PAGE_TYPE_REPORT && measure.PageStatus == 1 && key.hasDates() && measure.hasDates())
 			{
 				AFile directory = FileSystem.getPageDirectory((int)header.DeviceID, key);
 

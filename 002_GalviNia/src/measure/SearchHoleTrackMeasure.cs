@@ -208,7 +208,7 @@ namespace GalviNia.measure {
                 DateTime? lower = key.BeginDateTime;
                 DateTime? upper = key.EndDateTime;
                 
-                if(input != null && input.PageType == 1)
+                if(input != null && input.PageType == IPageType.PAGE_TYPE_COMMON)
                 {
                     lower = DateUtility.addTime((DateTime)lower, DateUtility.CALENDAR.MINUTE, -10);
                     upper = DateUtility.addTime((DateTime)upper, DateUtility.CALENDAR.MINUTE, 10);
@@ -317,7 +317,7 @@ namespace GalviNia.measure {
                         if(fileSystemCompact && input != null)
                         {
                             // Page type 4 files are indexed but never queued for merging.
-                            if(input.PageType != 4)
+                            if(input.PageType != IPageType.PAGE_TYPE_REPORT)
                             {
                                 fileSystemCompactor.pushPage(file.File, logger);
                             }

@@ -137,7 +137,7 @@ namespace FidoUniversal.core.device
             setMeasure.Event = event1;
 
             string typeText = "COMMON";
-            if (pageType == 2)
+            if (pageType == IPageType.PAGE_TYPE_INTENSIVE)
             {
                 typeText = "INTENSIVE";
             }

@@ -24,12 +24,12 @@ namespace FidoUniversal.domain.export
         public BinTrackMeasure GetRequestMessage()
         {
             BinTrackMeasure request = null;
-            if (PageType == 4)
+            if (PageType == IPageType.PAGE_TYPE_REPORT)
             {
                 BinMeasureKey key = new BinMeasureKey();
                 key.DeviceID = new Int32?(0);
-                key.MeasureType = new Int32?(1);
-                key.PageType = new Int32?(4);
+                key.MeasureType = new Int32?(IMeasureType.MEASURE_TYPE_REPORT);
+                key.PageType = new Int32?(IPageType.PAGE_TYPE_REPORT);
                 key.BeginDateTime = null;
                 key.EndDateTime = null;
                 request = new BinTrackMeasure();
@@ -37,12 +37,12 @@ namespace FidoUniversal.domain.export
                 request.BeginDateTime = BeginDateTime;
                 request.EndDateTime = EndDateTime;
             }
-            else if (PageType == 1)
+            else if (PageType == IPageType.PAGE_TYPE_COMMON)
             {
                 BinMeasureKey key = new BinMeasureKey();
                 key.DeviceID = new Int32?(0);
-                key.MeasureType = new Int32?(2);
-                key.PageType = new Int32?(1);
+                key.MeasureType = new Int32?(IMeasureType.MEASURE_TYPE_LONG);
+                key.PageType = new Int32?(IPageType.PAGE_TYPE_COMMON);
                 key.BeginDateTime = BeginDateTime;
                 key.EndDateTime = EndDateTime;
                 request = new BinTrackMeasure();
@@ -50,12 +50,12 @@ namespace FidoUniversal.domain.export
                 request.BeginDateTime = BeginDateTime;
                 request.EndDateTime = EndDateTime;
             }
-            else if (PageType == 2)
+            else if (PageType == IPageType.PAGE_TYPE_INTENSIVE)
             {
                 BinMeasureKey key = new BinMeasureKey();
                 key.DeviceID = new Int32?(0);
-                key.MeasureType = new Int32?(4);
-                key.PageType = new Int32?(2);
+                key.MeasureType = new Int32?(IMeasureType.MEASURE_TYPE_IOFF);
+                key.PageType = new Int32?(IPageType.PAGE_TYPE_INTENSIVE);
                 key.BeginDateTime = BeginDateTime;
                 key.EndDateTime = EndDateTime;
                 request = new BinTrackMeasure();

@@ -98,7 +98,7 @@ namespace GalviNia.action.core
 			logger.info("REQUESTING TRACK MEASURE KEY=(" + measure.Key + ") " + "DATETIME=(" + measure.BeginDateTime + ", " + measure.EndDateTime + ")..", measure.Key, measure.BeginDateTime, measure.EndDateTime);
 			// Resample pages (type 3) are not requested from firmware 453 or later; the request
 			// returns before any timeout change.
-			if (device != null && device.FirmwareVersion != null && device.FirmwareVersion >= 453 && measure.Key != null && measure.PageType == 3)
+			if (device != null && device.FirmwareVersion != null && device.FirmwareVersion >= 453 && measure.Key != null && measure.PageType == IPageType.PAGE_TYPE_RESAMPLE)
 			{
 				logger.error("UNUSEFUL REQUEST RESAMPLE-PAGE DUE FIRMWARE " + device.FirmwareVersion + " IS TOO NEWBIE!", device.FirmwareVersion);
 				return;

@@ -133,7 +133,7 @@ namespace GalviNia.action.device
             List<BinTrackMeasure> listPages = null;
             BinTrackMeasure binTrackFirst = binTrackMeasures[0];
             // A page of type 4 is sent as one page covering the whole day from its begin.
-            if(binTrackFirst.PageType== 4)
+            if(binTrackFirst.PageType== IPageType.PAGE_TYPE_REPORT)
             {
                 DateTime? begin = binTrackFirst.BeginDateTime;
                 DateTime end = DateUtility.addDate(begin.Value, DateUtility.CALENDAR.DAY_OF_YEAR, 1);
@@ -254,7 +254,7 @@ namespace GalviNia.action.device
             DateTime date = DateUtility.toDate(year, month, day);
             DateTime dateEnd = DateUtility.addDate(date, DateUtility.CALENDAR.DAY_OF_YEAR, 1);
             BinTrackMeasure binTrackMeasure = new BinTrackMeasure();
-            BinMeasureKey key = new BinMeasureKey() { BeginDateTime = date, EndDateTime = dateEnd, SamplerMask = ISampler.SAMPLER_FULLMASK, MeasureType = 1, PageType = 4 };
+            BinMeasureKey key = new BinMeasureKey() { BeginDateTime = date, EndDateTime = dateEnd, SamplerMask = ISampler.SAMPLER_FULLMASK, MeasureType = IMeasureType.MEASURE_TYPE_REPORT, PageType = IPageType.PAGE_TYPE_REPORT };
             if(input.Key!=null)
             {if (input.Key.PageType != null && input.Key.PageType > 0) key.PageType = input.Key.PageType;
                 if (input.Key.SamplerMask != null && input.Key.SamplerMask > 0) key.SamplerMask = input.Key.SamplerMask;
@@ -355,8 +355,8 @@ namespace GalviNia.action.device
                 key.BeginDateTime = dateTimeBegin;
                 key.EndDateTime = dateTimeEnd;
                 key.SamplerMask = ISampler.SAMPLER_FULLMASK;
-                key.MeasureType = 1;
-                key.PageType = 4;
+                key.MeasureType = IMeasureType.MEASURE_TYPE_REPORT;
+                key.PageType = IPageType.PAGE_TYPE_REPORT;
 
                 if (input.Key != null)
                 {

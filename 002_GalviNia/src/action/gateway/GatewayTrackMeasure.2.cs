@@ -181,7 +181,7 @@ namespace GalviNia.action.gateway
         {
             get
             {
-                return 3;
+                return IPageType.PAGE_TYPE_RESAMPLE;
             }
         }
 
@@ -189,7 +189,7 @@ namespace GalviNia.action.gateway
         {
             get
             {
-                return new int?[] {2, 4};
+                return new int?[] {IMeasureType.MEASURE_TYPE_LONG, IMeasureType.MEASURE_TYPE_IOFF};
             }
         }
 
@@ -201,7 +201,7 @@ namespace GalviNia.action.gateway
         {
             get
             {
-                return 4;
+                return IPageType.PAGE_TYPE_REPORT;
             }
         }
 
@@ -209,7 +209,7 @@ namespace GalviNia.action.gateway
         {
             get
             {
-                return new int?[] {1};
+                return new int?[] {IMeasureType.MEASURE_TYPE_REPORT};
             }
         }
     }
@@ -220,7 +220,7 @@ namespace GalviNia.action.gateway
         {
             get
             {
-                return 2;
+                return IPageType.PAGE_TYPE_INTENSIVE;
             }
         }
 
@@ -228,7 +228,7 @@ namespace GalviNia.action.gateway
         {
             get
             {
-                return new int?[] {4};
+                return new int?[] {IMeasureType.MEASURE_TYPE_IOFF};
             }
         }
     }
@@ -239,7 +239,7 @@ namespace GalviNia.action.gateway
         {
             get
             {
-                return 7;
+                return IPageType.PAGE_TYPE_RESAMPLED_INTENSIVE;
             }
         }
 
@@ -247,7 +247,7 @@ namespace GalviNia.action.gateway
         {
             get
             {
-                return new int?[] {4};
+                return new int?[] {IMeasureType.MEASURE_TYPE_IOFF};
             }
         }
     }
@@ -258,7 +258,7 @@ namespace GalviNia.action.gateway
         {
             get
             {
-                return 1;
+                return IPageType.PAGE_TYPE_COMMON;
             }
         }
 
@@ -266,7 +266,7 @@ namespace GalviNia.action.gateway
         {
             get
             {
-                return new int?[] {2};
+                return new int?[] {IMeasureType.MEASURE_TYPE_LONG};
             }
         }
     }

@@ -68,10 +68,10 @@ namespace GalviNia.action.gateway
         private static HashMap<int?, PageTrack> newPageTracks()
         {
             HashMap<int?, PageTrack> map = new HashMap<int?, PageTrack>();
-            map[1] = new PageCommon();
-            map[4] = new PageReport();
-            map[2] = new PageIntensive();
-            map[7] = new PageResampledIntensive();
+            map[IPageType.PAGE_TYPE_COMMON] = new PageCommon();
+            map[IPageType.PAGE_TYPE_REPORT] = new PageReport();
+            map[IPageType.PAGE_TYPE_INTENSIVE] = new PageIntensive();
+            map[IPageType.PAGE_TYPE_RESAMPLED_INTENSIVE] = new PageResampledIntensive();
             return map;
         }
 
@@ -261,10 +261,10 @@ namespace GalviNia.action.gateway
 
             if (list.Count == 0)
             {
-                list.Add(PAGE_TRACKS[4]);
-                list.Add(PAGE_TRACKS[1]);
-                list.Add(PAGE_TRACKS[2]);
-                list.Add(PAGE_TRACKS[7]);
+                list.Add(PAGE_TRACKS[IPageType.PAGE_TYPE_REPORT]);
+                list.Add(PAGE_TRACKS[IPageType.PAGE_TYPE_COMMON]);
+                list.Add(PAGE_TRACKS[IPageType.PAGE_TYPE_INTENSIVE]);
+                list.Add(PAGE_TRACKS[IPageType.PAGE_TYPE_RESAMPLED_INTENSIVE]);
             }
             return list;
         }
@@ -838,7 +838,7 @@ namespace GalviNia.action.gateway
                         {
                             // With firmware 453 or newer, page type 3 is not requested. The key is
                             // recorded as complete, so it still appears in the result.
-                            if (device.Whois.FirmwareVersion >= 453 && track.Key != null && track.PageType == 3)
+                            if (device.Whois.FirmwareVersion >= 453 && track.Key != null && track.PageType == IPageType.PAGE_TYPE_RESAMPLE)
                             {
                                 logger.error(string.Format("UNUSEFUL REQUEST RESAMPLE-PAGE DUE FIRMWARE {0} IS TOO NEWBIE!", device.Whois.FirmwareVersion), device.Whois.FirmwareVersion);
                                 pushCompleteKey(track.Key);
@@ -969,7 +969,7 @@ namespace GalviNia.action.gateway
         private bool skipRequest(BinTrackMeasure measure, DateTime startReportRequestDate, Logger logger)
         {
             bool skip = false;
-            if (measure.PageType == 4)
+            if (measure.PageType == IPageType.PAGE_TYPE_REPORT)
             {
                 if (measure.EndDateTime != null && measure.EndDateTime.Value.CompareTo(startReportRequestDate) < 0)
                 {

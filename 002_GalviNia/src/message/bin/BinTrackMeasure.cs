@@ -301,9 +301,9 @@ namespace GalviNia.message.bin
 		public virtual void putReportTrack()
 		{
 			key = new BinMeasureKey();
-			key.MeasureType = 1;
+			key.MeasureType = IMeasureType.MEASURE_TYPE_REPORT;
 			key.SamplerMask = ISampler.SAMPLER_FULLMASK;
-			key.PageType = 4;
+			key.PageType = IPageType.PAGE_TYPE_REPORT;
 			this.Key = key;
 		}
 
@@ -329,11 +329,11 @@ namespace GalviNia.message.bin
 		public virtual void putCommonTrack(DateTime beginDateTime, DateTime endDateTime, int enlargeBefore, int enlargeAfter)
 		{
 			key = new BinMeasureKey();
-			key.MeasureType = 2;
+			key.MeasureType = IMeasureType.MEASURE_TYPE_LONG;
 			key.BeginDateTime = beginDateTime;
 			key.EndDateTime = endDateTime;
 			key.SamplerMask = ISampler.SAMPLER_FULLMASK;
-			key.PageType = 1;
+			key.PageType = IPageType.PAGE_TYPE_COMMON;
 
 			DateTime? keyBeginDateTime = beginDateTime;
 			DateTime? keyEndDateTime = endDateTime;
@@ -360,11 +360,11 @@ namespace GalviNia.message.bin
 		public virtual void putIntensiveTrack(DateTime beginDateTime, DateTime endDateTime)
 		{
 			key = new BinMeasureKey();
-			key.MeasureType = 4;
+			key.MeasureType = IMeasureType.MEASURE_TYPE_IOFF;
 			key.BeginDateTime = beginDateTime;
 			key.EndDateTime = endDateTime;
 			key.SamplerMask = ISampler.SAMPLER_FULLMASK;
-			key.PageType = 2;
+			key.PageType = IPageType.PAGE_TYPE_INTENSIVE;
 			BeginDateTime = beginDateTime;
 			EndDateTime = endDateTime;
 			Key = key;
@@ -373,11 +373,11 @@ namespace GalviNia.message.bin
 		public virtual void putResampledIntensiveTrack(DateTime beginDateTime, DateTime endDateTime)
 		{
 			key = new BinMeasureKey();
-			key.MeasureType = 4;
+			key.MeasureType = IMeasureType.MEASURE_TYPE_IOFF;
 			key.BeginDateTime = beginDateTime;
 			key.EndDateTime = endDateTime;
 			key.SamplerMask = ISampler.SAMPLER_FULLMASK;
-			key.PageType = 7;
+			key.PageType = IPageType.PAGE_TYPE_RESAMPLED_INTENSIVE;
 			BeginDateTime = beginDateTime;
 			EndDateTime = endDateTime;
 			Key = key;

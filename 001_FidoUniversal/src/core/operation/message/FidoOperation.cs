@@ -299,11 +299,11 @@ namespace FidoUniversal.core.operation.message {
 
 			// Default page 1 and measure type 2; intensive G2O cables use page 2 and measure type
 			// 4.
-			fidoEvent.PageType = 1;
-			fidoEvent.MeasureType = 2;
+			fidoEvent.PageType = IPageType.PAGE_TYPE_COMMON;
+			fidoEvent.MeasureType = IMeasureType.MEASURE_TYPE_LONG;
 			if(ICable.isIntensiveG2O(fidoEvent.Cable ?? 0)) {
-				fidoEvent.PageType = 2;
-				fidoEvent.MeasureType = 4;
+				fidoEvent.PageType = IPageType.PAGE_TYPE_INTENSIVE;
+				fidoEvent.MeasureType = IMeasureType.MEASURE_TYPE_IOFF;
 			}
 
 			// -1 is stored when no monitor or sampler mask is known.

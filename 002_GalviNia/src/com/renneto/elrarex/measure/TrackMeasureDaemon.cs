@@ -198,36 +198,36 @@ namespace com.renneto.elrarex.measure {
             key.SamplerMask = ISampler.SAMPLER_FULLMASK;
             input.Key = key;
             string pageName = null;
-            key.PageType = 4;
-            key.MeasureType = 1;
-            pageName = IPageTypeID.getPageName(4);
+            key.PageType = IPageType.PAGE_TYPE_REPORT;
+            key.MeasureType = IMeasureType.MEASURE_TYPE_REPORT;
+            pageName = IPageTypeID.getPageName(IPageType.PAGE_TYPE_REPORT);
             if (doTrackMeasure(deviceID.Value, input, pageName, false)) {
                 logger.info("DETECTED REPORT-TRACK-MEASURE CHANGES FOR DEVICEID %d.", deviceID);
                 tryFreeMemory("REPORT-TRACK-MEASURE IMPORT COMPLETE");
                 changed = true;
             }
 
-            key.PageType = 2;
-            key.MeasureType = 4;
-            pageName = IPageTypeID.getPageName(2);
+            key.PageType = IPageType.PAGE_TYPE_INTENSIVE;
+            key.MeasureType = IMeasureType.MEASURE_TYPE_IOFF;
+            pageName = IPageTypeID.getPageName(IPageType.PAGE_TYPE_INTENSIVE);
             if (doTrackMeasure(deviceID.Value, input, pageName, true)) {
                 logger.info("DETECTED INTENSIVE-TRACK MEASURE CHANGES FOR DEVICEID %d.", deviceID);
                 tryFreeMemory("INTENSIVE-TRACK MEASURE IMPORT COMPLETE");
                 changed = true;
             }
 
-            key.PageType = 1;
-            key.MeasureType = 2;
-            pageName = IPageTypeID.getPageName(1);
+            key.PageType = IPageType.PAGE_TYPE_COMMON;
+            key.MeasureType = IMeasureType.MEASURE_TYPE_LONG;
+            pageName = IPageTypeID.getPageName(IPageType.PAGE_TYPE_COMMON);
             if (doTrackMeasure(deviceID.Value, input, pageName, true)) {
                 logger.info("DETECTED COMMON-TRACK-MEASURE CHANGES FOR DEVICEID %d.", deviceID);
                 tryFreeMemory("COMMON-TRACK-MEASURE IMPORT COMPLETE");
                 changed = true;
             }
 
-            key.PageType = 7;
-            key.MeasureType = 4;
-            pageName = IPageTypeID.getPageName(7);
+            key.PageType = IPageType.PAGE_TYPE_RESAMPLED_INTENSIVE;
+            key.MeasureType = IMeasureType.MEASURE_TYPE_IOFF;
+            pageName = IPageTypeID.getPageName(IPageType.PAGE_TYPE_RESAMPLED_INTENSIVE);
             if (doTrackMeasure(deviceID.Value, input, pageName, true)) {
                 logger.info("DETECTED RESAMPLED-INTENSIVE-TRACK MEASURE CHANGES FOR DEVICEID %d.", deviceID);
                 tryFreeMemory("RESAMPLED-INTENSIVE-TRACK MEASURE IMPORT COMPLETE");
@@ -558,7 +558,7 @@ namespace com.renneto.elrarex.measure {
                 if (index.putKeys()) {
                     // Compression runs only after the common pages (page type 1) are imported and
                     // their index saved, so it is limited to pages that are already recorded.
-                    if(input.Key.PageType == 1) {
+                    if(input.Key.PageType == IPageType.PAGE_TYPE_COMMON) {
                         doCommonPageCompression(deviceID, index.Keys);
                     }
                     logger.debug("FILE-INDEX \"%s\" CORRECTLY UPDATED.", name);
