@@ -170,7 +170,7 @@ namespace FidoUniversal.domain
         [Ignore]
         public bool PageStatusMissing
         {
-            get { return (PageStatus == 2) ; }
+            get { return (PageStatus == IPageStatus.PAGE_MISSING) ; }
         }
 
 

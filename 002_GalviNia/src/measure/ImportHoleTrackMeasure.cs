@@ -5,6 +5,7 @@ using GalviNia.io;
 using GalviNia.logger;
 using GalviNia.message.bin;
 using GalviNia.message.common;
+using GalviNia.message.id;
 using GalviNia.utility;
 using TorneLor.io;
 using TorneLor.utility;
@@ -245,7 +246,7 @@ namespace GalviNia.measure
 					measure.BeginDateTime = beginDateTime;
 					measure.EndDateTime = endDateTime;
 					measure.Key = key;
-					measure.PageStatus = 4;
+					measure.PageStatus = IPageStatus.PAGE_INCOMPLETE;
 
 					BinHeader header = new BinHeader();
 					header.Message = measure;
@@ -301,7 +302,7 @@ namespace GalviNia.measure
 				measure.BeginDateTime = beginDateTime;
 				measure.EndDateTime = endDateTime;
 				measure.Key = key;
-				measure.PageStatus = 2;
+				measure.PageStatus = IPageStatus.PAGE_MISSING;
 
 				return new BinHeader()
 				{
@@ -416,19 +417,19 @@ namespace GalviNia.measure
 					}
 					switch (pageStatus)
 					{
-						case 1:
+						case IPageStatus.PAGE_PRESENT:
 							cntOk++;
 							break;
 
-						case 4:
+						case IPageStatus.PAGE_INCOMPLETE:
 							cntIct++;
 							break;
 
-						case 2:
+						case IPageStatus.PAGE_MISSING:
 							cntPre++;
 							break;
 
-						case 3:
+						case IPageStatus.PAGE_CORRUPTED:
 							cntBad++;
 							break;
 

@@ -6,6 +6,7 @@ using TorneLor.utility;
 using GalviNia.io;
 using GalviNia.logger;
 using GalviNia.message.bin;
+using GalviNia.message.id;
 
 namespace GalviNia.measure
 {
@@ -303,7 +304,7 @@ namespace GalviNia.measure
             PageFileKey pageKey = GalviNia.io.FileSystem.getPageFileKey(source);
             if (pageKey != null)
             {
-                if ((pageKey.PageStatus == 1) && pageKey.hasKeyDates() && pageKey.hasPageDates())
+                if ((pageKey.PageStatus == IPageStatus.PAGE_PRESENT) && pageKey.hasKeyDates() && pageKey.hasPageDates())
                 {
                     if ((current == null) || (!current.isNextPage(pageKey)))
                     {

@@ -2,6 +2,7 @@ using TorneLor.utility;
 using TorneLor.io;
 using System;
 using GalviNia.message.bin;
+using GalviNia.message.id;
 using GalviNia.utility;
 using StringUtility = GalviNia.utility.StringUtility;
 
@@ -63,7 +64,7 @@ namespace GalviNia.measure
 		{
 			get
 			{
-				return pageStatus == 1;
+				return pageStatus == IPageStatus.PAGE_PRESENT;
 			}
 		}
 

@@ -93,11 +93,11 @@ namespace GalviNia.measure
 
 			// A present page of any type but 4, with dates on both key and measure, is appended to
 			// a single still-open page that ends at this measure's begin time.
-			if (measure.PageType != IPageType.PAGE_TYPE_REPORT && measure.PageStatus == 1 && key.hasDates() && measure.hasDates())
+			if (measure.PageType != IPageType.PAGE_TYPE_REPORT && measure.PageStatus == IPageStatus.PAGE_PRESENT && key.hasDates() && measure.hasDates())
 			{
 				AFile directory = FileSystem.getPageDirectory((int)header.DeviceID, key);
 
-				string open_pattern = FileSystem.getDevicePagePattern((int)header.DeviceID, key, null, measure.BeginDateTime, 1, true);
+				string open_pattern = FileSystem.getDevicePagePattern((int)header.DeviceID, key, null, measure.BeginDateTime, IPageStatus.PAGE_PRESENT, true);
 				ISet<FileIO> page_io_set = FileSystem.Instance.listFiles(directory, open_pattern);
 				if (page_io_set != null && page_io_set.Count > 0)
 				{

@@ -78,7 +78,7 @@ namespace GalviNia.action.device
             BinMeasureKey key = binTrackMeasure.Key;
             key.BeginDateTime = null;
             key.EndDateTime = null;
-            binTrackMeasure.PageStatus = 2;
+            binTrackMeasure.PageStatus = IPageStatus.PAGE_MISSING;
             binTrackMeasure.BeginDateTime = null;
             binTrackMeasure.EndDateTime = null;
             bridge.replyBinRequest(16, header);
@@ -114,7 +114,7 @@ namespace GalviNia.action.device
             else
             {
                 BinTrackMeasure replyBinTrackMeasure = binTrackMeasures[0];
-                replyBinTrackMeasure.PageStatus = 2;
+                replyBinTrackMeasure.PageStatus = IPageStatus.PAGE_MISSING;
                 header.Message = replyBinTrackMeasure;
                 logger.debug(String.Format("REPLYING NO-STREAMING TRACK MEASURE {0}", replyBinTrackMeasure), replyBinTrackMeasure);
                 bool success = bridge.replyBinRequest(16, header);
@@ -143,7 +143,7 @@ namespace GalviNia.action.device
                 binTrackFirst.Key.BeginDateTime = begin;
                 binTrackFirst.Key.EndDateTime = end ;
                 listPages = new List<BinTrackMeasure>();
-                binTrackFirst.PageStatus = 1;
+                binTrackFirst.PageStatus = IPageStatus.PAGE_PRESENT;
                 listPages.Add(binTrackFirst);
             }
             else
@@ -193,7 +193,7 @@ namespace GalviNia.action.device
                 // SequenceSize.
                 page.SequenceProgressive = partial = partial + 1;
                 page.SequenceSize = sequenceSize;
-                page.PageStatus = 1;
+                page.PageStatus = IPageStatus.PAGE_PRESENT;
                 // Every 137th page ID is dropped to simulate a lost page. This reads PageID, which
                 // also increases the shared counter.
                 int? error = PageID % SKIP_MEASURE_ERROR;
@@ -263,7 +263,7 @@ namespace GalviNia.action.device
             binTrackMeasure.Key = key;
             binTrackMeasure.BeginDateTime = date;
             binTrackMeasure.EndDateTime = dateEnd;
-            binTrackMeasure.PageStatus = 1;
+            binTrackMeasure.PageStatus = IPageStatus.PAGE_PRESENT;
            
             
             return binTrackMeasure;

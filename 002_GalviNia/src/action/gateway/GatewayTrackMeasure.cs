@@ -139,7 +139,7 @@ namespace GalviNia.action.gateway
 
             // A present page (status 1) must have both key dates. Otherwise it is downgraded to
             // missing (status 2) with cleared dates, instead of being rejected.
-            if (measure.hasPageStatus(1))
+            if (measure.hasPageStatus(IPageStatus.PAGE_PRESENT))
             {
                 if (key.BeginDateTime == null || key.EndDateTime == null)
                 {
@@ -147,7 +147,7 @@ namespace GalviNia.action.gateway
                     logger.error("FORCEFULLY CONFIGURED PAGE-STATUS AS MISSING");
                     key.BeginDateTime = null;
                     key.EndDateTime = null;
-                    measure.PageStatus = 2;
+                    measure.PageStatus = IPageStatus.PAGE_MISSING;
                 }
 
                 if (key.EndDateTime != null)

@@ -386,7 +386,7 @@ namespace GalviNia.message.bin
 		public override string ToString()
 		{
 			// Status shows "present" only when page status equals 1.
-			return StringUtility.format("KEY=({0}) DATETIME=({1:dd/MM/yyyy HH:mm:ss}, {2:dd/MM/yyyy HH:mm:ss}) STATUS={3}", key, beginDateTime, endDateTime, hasPageStatus(1) ? "present" : "MISSING");
+			return StringUtility.format("KEY=({0}) DATETIME=({1:dd/MM/yyyy HH:mm:ss}, {2:dd/MM/yyyy HH:mm:ss}) STATUS={3}", key, beginDateTime, endDateTime, hasPageStatus(IPageStatus.PAGE_PRESENT) ? "present" : "MISSING");
 		}
 
 		public override IDeviceResponse getDeviceResponse<B>(DeviceInstance<B> instance)

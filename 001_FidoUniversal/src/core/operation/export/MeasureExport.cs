@@ -564,12 +564,12 @@ namespace FidoUniversal.core.operation.export
 
                 // Page status 2 marks a missing page and 1 a present page. Only present pages
                 // produce rows.
-                if (msgBTM.hasPageStatus(2))
+                if (msgBTM.hasPageStatus(IPageStatus.PAGE_MISSING))
                 {
                     Logger.debug("MISSING PAGE %s FOUND...DISCARDED.", msgBTM);
                     continue;
                 }
-                else if (msgBTM.hasPageStatus(1))
+                else if (msgBTM.hasPageStatus(IPageStatus.PAGE_PRESENT))
                 {
                     row = doExportPage(msgBTM, below, row);
                 }

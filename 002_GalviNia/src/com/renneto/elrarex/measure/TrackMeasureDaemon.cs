@@ -726,7 +726,7 @@ namespace com.renneto.elrarex.measure {
                 BinHeader header = iter.Current;
                 if (header.hasOperationID(104)){
                     BinTrackMeasure msg = header.getContent<BinTrackMeasure>();
-                    if (msg != null && !msg.hasPageStatus(2)) {
+                    if (msg != null && !msg.hasPageStatus(IPageStatus.PAGE_MISSING)) {
                         only = false;
                         break;
                     }
