@@ -11,6 +11,7 @@ using GalviNia.message.txt;
 using GalviNia.message.txt.device;
 
 using FidoUniversal.domain;
+using FidoUniversal.domain.id;
 using FidoUniversal.domain.Filters;
 
 using FidoUniversal.jalroza.domain;
@@ -52,7 +53,7 @@ namespace FidoUniversal.utility {
             int state = 0;
 
             switch(actionMode) {
-                case 1: {
+                case IFidoActionMode.ACTION_MODE_CATHODIC_DEVICE_INSTALLATION: {
                     if(activitySync) {
                         state = 6;
                     }
@@ -61,25 +62,25 @@ namespace FidoUniversal.utility {
                     }
                     break;
                 }
-                case 4: {
+                case IFidoActionMode.ACTION_MODE_CATHODIC_DEVICE_MEASURE_ACCURACY_CHECK: {
                     state = 5;
                     break;
                 }
-                case 2: {
+                case IFidoActionMode.ACTION_MODE_CATHODIC_DEVICE_MONITOR: {
                     state = 3;
                     break;
                 }
-                case 3:
-                case 12: {
+                case IFidoActionMode.ACTION_MODE_CATHODIC_POINT_MEASURE_INSERT:
+                case IFidoActionMode.ACTION_MODE_OPERATOR_MANUAL_MEASURES: {
                     state = 4;
                     break;
                 }
-                case 14: {
+                case IFidoActionMode.ACTION_MODE_CATHODIC_DEVICE_UNINSTALLATION: {
                     state = 7;
 
                     break;
                 }
-                case 5: {
+                case IFidoActionMode.ACTION_MODE_CATHODIC_SYNCHRONIZATION: {
                     break;
                 }
             }
@@ -94,7 +95,7 @@ namespace FidoUniversal.utility {
         private static int getFullOperationMask(ReviewAction action, ReviewInstallation installation) {
             int fullOpMask = action.OperationMask != null ? (int)action.OperationMask : 0;
 
-            if(action.ActionMode == 1) {
+            if(action.ActionMode == IFidoActionMode.ACTION_MODE_CATHODIC_DEVICE_INSTALLATION) {
                 if(installation.ChangeDeviceID != null && installation.ChangeDeviceID > 0) {
                     fullOpMask = BitMaskUtility.setBitSet(IOperationMask.OPERATION_DEVICE_CHANGE, fullOpMask, true);
                 }
