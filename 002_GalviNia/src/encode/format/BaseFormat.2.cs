@@ -106,20 +106,20 @@ namespace GalviNia.encode.format{
 		{
 			Object result = null;
 			switch(property.DeviceType){
-			case 5:
-			case 6:
-			case 12:
-			case 13:
-			case 14:
+			case IDeviceType.CHAR_TYPE:
+			case IDeviceType.UCHAR_TYPE:
+			case IDeviceType.INT8_TYPE:
+			case IDeviceType.UINT8_TYPE:
+			case IDeviceType.BYTE_TYPE:
 				result = text[0];
 				break;
-			case 1:
+			case IDeviceType.INT_TYPE:
 				result = BitConverter.ToInt16(text, 0);
 				break;
-			case 2:
+			case IDeviceType.UINT_TYPE:
 				result = BitConverter.ToUInt16(text, 0);
 				break;
-			case 21:
+			case IDeviceType.LONG24_TYPE:
 				byte[] ui1 = new byte[4];
 				// Sign-extends a 24-bit value: filling with 0xFF first leaves byte 3 set after the
 				// copy, e.g. 00 00 80 reads as -8388608.
@@ -132,22 +132,22 @@ namespace GalviNia.encode.format{
 				Array.Copy(text, 0, ui1, 0, 3);
 				result = BitConverter.ToInt32(ui1, 0);
 				break;
-			case 3:
+			case IDeviceType.LONG_TYPE:
 				result = BitConverter.ToInt32(text, 0);
 				break;
-			case 4:
+			case IDeviceType.ULONG_TYPE:
 				result = BitConverter.ToUInt32(text, 0);
 				break;
-			case 10:
+			case IDeviceType.LONGLONG_TYPE:
 				result = BitConverter.ToInt64(text, 0);
 				break;
-			case 11:
+			case IDeviceType.ULONGLONG_TYPE:
 				result = BitConverter.ToUInt64(text, 0);
 				break;
-			case 16:
+			case IDeviceType.DOUBLE_TYPE:
 				result = BitConverter.ToDouble(text, 0);
 				break;
-			case 15:
+			case IDeviceType.FLOAT_TYPE:
 				// Reads the four bytes as a float.
 				result = BitConverter.ToSingle(text, 0);
 				break;
@@ -159,21 +159,21 @@ namespace GalviNia.encode.format{
 		{
 			byte[] result = null;
 			switch(property.DeviceType){
-			case 5:
-			case 6:
-			case 12:
-			case 13:
-			case 14:
+			case IDeviceType.CHAR_TYPE:
+			case IDeviceType.UCHAR_TYPE:
+			case IDeviceType.INT8_TYPE:
+			case IDeviceType.UINT8_TYPE:
+			case IDeviceType.BYTE_TYPE:
 				result = new byte [1];
 				result[0] = Convert.ToByte(number);
 				break;
-			case 1:
+			case IDeviceType.INT_TYPE:
 				result = BitConverter.GetBytes(Convert.ToInt16((short)number.Value));
 				break;
-			case 2:
+			case IDeviceType.UINT_TYPE:
 				result = BitConverter.GetBytes(Convert.ToUInt16((ushort)number.Value));
 				break;
-			case 21:
+			case IDeviceType.LONG24_TYPE:
 				// Keeps the three low-order bytes; on big-endian hosts they start at index 1.
 				// Values outside the signed 24-bit range are silently truncated.
 				result = BitConverter.GetBytes(Convert.ToInt32(number));
@@ -185,16 +185,16 @@ namespace GalviNia.encode.format{
 				}
 				result = ui1;
 				break;
-			case 3:
+			case IDeviceType.LONG_TYPE:
 				result = BitConverter.GetBytes(Convert.ToInt32(number));
 				break;
-			case 4:
+			case IDeviceType.ULONG_TYPE:
 				result = BitConverter.GetBytes(Convert.ToUInt32(number));
 				break;
-			case 10:
+			case IDeviceType.LONGLONG_TYPE:
 				result = BitConverter.GetBytes(number.Value);
 				break;
-			case 11:
+			case IDeviceType.ULONGLONG_TYPE:
 				result = BitConverter.GetBytes(number.Value);
 				break;
 			}
