@@ -32,8 +32,7 @@ namespace GalviNia.encode.format{
 		{
 			try
 			{
-				var _object = decodeText(text);
-				return _object;
+				return decodeText(text);
 			}
 			catch (Exception ex)
 			{
@@ -51,8 +50,7 @@ namespace GalviNia.encode.format{
 		{
 			try
 			{
-				String encode = encodeValue((T) value);
-				return encode;
+				return encodeValue((T) value);
 			}
 			catch (Exception ex)
 			{
@@ -68,8 +66,7 @@ namespace GalviNia.encode.format{
 		{
 			try
 			{
-				var _object = decodeBytes(text, property);
-				return _object;
+				return decodeBytes(text, property);
 			}
 			catch (Exception ex)
 			{
@@ -85,8 +82,7 @@ namespace GalviNia.encode.format{
 		{
 			try
 			{
-				var encode = encodeBytes((T)value, property);
-				return encode;
+				return encodeBytes((T)value, property);
 			}
 			catch (Exception ex)
 			{
