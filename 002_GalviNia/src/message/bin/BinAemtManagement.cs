@@ -3,25 +3,26 @@ using GalviNia.message;
 using GalviNia.message.id;
 using GalviNia.utility;
 using TorneLor.utility;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 namespace GalviNia.message.bin
 {
     public class BinAemtManagement : BinMessage
 	{
         [IEncoderP(Exclude = true),
-         IEncoder(Order = 1, DeviceType = 1)]
+         IEncoder(Order = 1, DeviceType = IDeviceType.INT_TYPE)]
 			private int? powerSupplyID;
         /// <summary>
         /// Operation request values are taken from IAemtOperationRequest.
         /// </summary>
         [IEncoderP(Exclude = true),
-         IEncoder(Order = 2, Reference = typeof(IAemtOperationRequest), DeviceType = 5)]
+         IEncoder(Order = 2, Reference = typeof(IAemtOperationRequest), DeviceType = IDeviceType.CHAR_TYPE)]
 			private int? operationRequest;
         [IEncoderP(Exclude = true),
-         IEncoder(Order = 3, DeviceType = 1)]
+         IEncoder(Order = 3, DeviceType = IDeviceType.INT_TYPE)]
 			private int? reference;
         [IEncoderP(Exclude = true),
-         IEncoder(Order = 4, DeviceType = 1)]
+         IEncoder(Order = 4, DeviceType = IDeviceType.INT_TYPE)]
 			private int? minimumCurrent;
         /// <summary>
         /// Version strings are limited to 20 bytes each when encoded.

@@ -7,6 +7,7 @@ using GalviNia.message.id;
 using TorneLor.utility;
 using GalviNia.utility;
 using GalviNia.message.mask;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.bin
@@ -30,31 +31,31 @@ namespace GalviNia.message.bin
         /// Wire layout runs in Order 1 to 9. Fields 4 to 9 are marked Blow = false, so
         /// ClassUtility.blow is told to leave them.
         /// </summary>
-        [IEncoder(Order = 1, DeviceType = 2)]
+        [IEncoder(Order = 1, DeviceType = IDeviceType.UINT_TYPE)]
         private Nullable<int> deviceID;
-        [IEncoder(Order = 2, DeviceType = 4)]
+        [IEncoder(Order = 2, DeviceType = IDeviceType.ULONG_TYPE)]
 			private Nullable<int> macAddress;
-        [IEncoder(Order = 3, DeviceType = 2)]
+        [IEncoder(Order = 3, DeviceType = IDeviceType.UINT_TYPE)]
 			private Nullable<int> firmwareVersion;
         /// <summary>
         /// Now = true marks senderTime for the current time when encoded. When syncDeviceTime is
         /// set, blow() also overwrites it with local DateTime.Now.
         /// </summary>
-        [IEncoder(Order = 4, Blow = false, Now = true, DeviceType = 17)]
+        [IEncoder(Order = 4, Blow = false, Now = true, DeviceType = IDeviceType.DATETIME_TYPE)]
 			private Nullable<DateTime> senderTime;
-        [IEncoder(Order = 5, Blow = false, Exclude = false, DeviceType = 3)]
+        [IEncoder(Order = 5, Blow = false, Exclude = false, DeviceType = IDeviceType.LONG_TYPE)]
 			private Nullable<int> localTimeOffset;
         /// <summary>
         /// Class, mask and customization values come from IDeviceClass, IDeviceClassMask and
         /// IDeviceCustomization. Together they form the DeviceConfigurationMapping key.
         /// </summary>
-        [IEncoder(Order = 6, Blow = false, Reference = typeof(IDeviceClass), Exclude = false, DeviceType = 3)]
+        [IEncoder(Order = 6, Blow = false, Reference = typeof(IDeviceClass), Exclude = false, DeviceType = IDeviceType.LONG_TYPE)]
         private Nullable<int> deviceClass = null;
-        [IEncoder(Order = 7, Blow = false, Reference = typeof(IDeviceClassMask), Exclude = false, DeviceType = 3)]
+        [IEncoder(Order = 7, Blow = false, Reference = typeof(IDeviceClassMask), Exclude = false, DeviceType = IDeviceType.LONG_TYPE)]
             private Nullable<int> deviceClassMask = null;
-        [IEncoder(Order = 8, Blow = false, Reference = typeof(IDeviceCustomization), Exclude = false, DeviceType = 3)]
+        [IEncoder(Order = 8, Blow = false, Reference = typeof(IDeviceCustomization), Exclude = false, DeviceType = IDeviceType.LONG_TYPE)]
             private Nullable<int> deviceCustomization = null;
-        [IEncoder(Order = 9, Blow = false, Exclude = false, DeviceType = 3)]
+        [IEncoder(Order = 9, Blow = false, Exclude = false, DeviceType = IDeviceType.LONG_TYPE)]
         private Nullable<int> boardRevision;
         /// <summary>
         /// Local flags and the version number are excluded from both encoders and never go on the

@@ -5,6 +5,7 @@ using GalviNia.message;
 using GalviNia.message.id;
 using TorneLor.utility;
 using GalviNia.utility;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.bin
@@ -15,22 +16,22 @@ namespace GalviNia.message.bin
         /// state, command, ledState and cyclicTestResult are typed through their reference
         /// interfaces with DeviceType 14.
         /// </summary>
-        [IEncoder(Order = 1, Reference = typeof(IBridgeCalibrationState), DeviceType = 14)]
+        [IEncoder(Order = 1, Reference = typeof(IBridgeCalibrationState), DeviceType = IDeviceType.BYTE_TYPE)]
 			private int? state;
-        [IEncoder(Order = 2, Reference = typeof(IBridgeCalibrationCommand), DeviceType = 14)]
+        [IEncoder(Order = 2, Reference = typeof(IBridgeCalibrationCommand), DeviceType = IDeviceType.BYTE_TYPE)]
 			private int? command;
-        [IEncoder(Order = 3, DeviceType = 3)]
+        [IEncoder(Order = 3, DeviceType = IDeviceType.LONG_TYPE)]
 			private int? batteryValue;
-        [IEncoder(Order = 4, DeviceType = 3)]
+        [IEncoder(Order = 4, DeviceType = IDeviceType.LONG_TYPE)]
 			private int? powerConsumptionValue;
         /// <summary>
         /// ledBlinkCounter is the only long field, using DeviceType 4.
         /// </summary>
-        [IEncoder(Order = 5, DeviceType = 4)]
+        [IEncoder(Order = 5, DeviceType = IDeviceType.ULONG_TYPE)]
 			private long? ledBlinkCounter;
-        [IEncoder(Order = 6, DeviceType = 14)]
+        [IEncoder(Order = 6, DeviceType = IDeviceType.BYTE_TYPE)]
 			private int? ledState;
-        [IEncoder(Order = 7, Reference = typeof(IBridgeCalibrationCyclicTestResult), DeviceType = 14)]
+        [IEncoder(Order = 7, Reference = typeof(IBridgeCalibrationCyclicTestResult), DeviceType = IDeviceType.BYTE_TYPE)]
 			private int? cyclicTestResult;
 		/// <summary>
 		/// Fixed operation ID 117 identifies bridge calibration messages.

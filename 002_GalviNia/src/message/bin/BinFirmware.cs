@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.id;
 using GalviNia.message.factory;
@@ -16,32 +17,32 @@ namespace GalviNia.message.bin
     public class BinFirmware : BinMessage
 	{
 
-		[IEncoder(Order = 1, DeviceType = 2)]
+		[IEncoder(Order = 1, DeviceType = IDeviceType.UINT_TYPE)]
 		
 		private int? firmwareVersion;
-		[IEncoder(Order = 2, DeviceType = 2)]
+		[IEncoder(Order = 2, DeviceType = IDeviceType.UINT_TYPE)]
 		
 		private int? sequenceProgressive;
-		[IEncoder(Order = 3, DeviceType = 2)]
+		[IEncoder(Order = 3, DeviceType = IDeviceType.UINT_TYPE)]
 		
 		private int? sequenceSize;
-		[IEncoder(Order = 4, DeviceType = 2)]
+		[IEncoder(Order = 4, DeviceType = IDeviceType.UINT_TYPE)]
 		
 		private int? pageNumber;
-		[IEncoder(Order = 5, DeviceType = 2)]
+		[IEncoder(Order = 5, DeviceType = IDeviceType.UINT_TYPE)]
 		
 		private int? pageCount;
-		[IEncoder(Order = 6, DeviceType = 2)]
+		[IEncoder(Order = 6, DeviceType = IDeviceType.UINT_TYPE)]
 		
 		private int? successCount;
-		[IEncoder(Order = 7, DeviceType = 2)]
+		[IEncoder(Order = 7, DeviceType = IDeviceType.UINT_TYPE)]
 		
 		private int? failureCount;
 		/// <summary>
 		/// Filled from the count of listAddresses on encode and read first on decode, so it must
 		/// stay ahead of the list it sizes.
 		/// </summary>
-		[IEncoder(Order = 8, SizeOf = "listAddresses", DeviceType = 2)]
+		[IEncoder(Order = 8, SizeOf = "listAddresses", DeviceType = IDeviceType.UINT_TYPE)]
 		
 		private int? addressesSize;
 		/// <summary>

@@ -1,4 +1,5 @@
 using System;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.factory;
 using GalviNia.utility;
@@ -15,13 +16,13 @@ namespace GalviNia.message.bin
 	public class BinFirmwareAddress
 	{
 
-		[IEncoder(Order = 1, DeviceType = 2)]
+		[IEncoder(Order = 1, DeviceType = IDeviceType.UINT_TYPE)]
 		
 		private int? firmwarePage;
-		[IEncoder(Order = 2, DeviceType = 2)]
+		[IEncoder(Order = 2, DeviceType = IDeviceType.UINT_TYPE)]
 		
 		private int? size;
-		[IEncoder(Order = 3, DeviceType = 4)]
+		[IEncoder(Order = 3, DeviceType = IDeviceType.ULONG_TYPE)]
 		
 		private long? address;
 		/// <summary>

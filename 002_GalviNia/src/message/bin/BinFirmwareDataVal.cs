@@ -1,3 +1,4 @@
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.bin
@@ -8,7 +9,7 @@ namespace GalviNia.message.bin
 	public class BinFirmwareDataVal
 	{
 
-		[IEncoder(Order = 1, DeviceType = 4)]
+		[IEncoder(Order = 1, DeviceType = IDeviceType.ULONG_TYPE)]
 		
 		private long? val;
 

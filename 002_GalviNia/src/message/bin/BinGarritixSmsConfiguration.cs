@@ -1,4 +1,5 @@
 using System;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.utility;
 using TorneLor.utility;
@@ -19,7 +20,7 @@ namespace GalviNia.message.bin
         public const int SELECT_LAST_RECEIVED_SMS = 2;
         public const int SELECT_LAST_CONFIRMED_CONFIGURATION = 3;
 
-        [IEncoder(Order = 1, DeviceType = 2)]
+        [IEncoder(Order = 1, DeviceType = IDeviceType.UINT_TYPE)]
 
         private int? selector;
         /// <summary>
@@ -28,7 +29,7 @@ namespace GalviNia.message.bin
         [IEncoder(Order = 2, MaxByteSize = 16)]
 
         private string senderPhoneNumber;
-        [IEncoder(Order = 3, DeviceType = 22)]
+        [IEncoder(Order = 3, DeviceType = IDeviceType.TIMESERIAL_TYPE)]
         private DateTime? messageDateTime;
         [IEncoder(Order = 4, MaxByteSize = 16)]
 
@@ -39,31 +40,31 @@ namespace GalviNia.message.bin
         [IEncoder(Order = 6, MaxByteSize = 16)]
 
         private string pointName;
-        [IEncoder(Order = 7, DeviceType = 3)]
+        [IEncoder(Order = 7, DeviceType = IDeviceType.LONG_TYPE)]
 
         private int? ddpDcRangeUpper;
-        [IEncoder(Order = 8, DeviceType = 3)]
+        [IEncoder(Order = 8, DeviceType = IDeviceType.LONG_TYPE)]
 
         private int? ddpDcRangeLower;
-        [IEncoder(Order = 9, DeviceType = 3)]
+        [IEncoder(Order = 9, DeviceType = IDeviceType.LONG_TYPE)]
 
         private int? ddpAcRangeUpper;
-        [IEncoder(Order = 10, DeviceType = 3)]
+        [IEncoder(Order = 10, DeviceType = IDeviceType.LONG_TYPE)]
 
         private int? ddpAcRangeLower;
-        [IEncoder(Order = 11, DeviceType = 3)]
+        [IEncoder(Order = 11, DeviceType = IDeviceType.LONG_TYPE)]
 
         private int? currentDcRangeUpper;
-        [IEncoder(Order = 12, DeviceType = 3)]
+        [IEncoder(Order = 12, DeviceType = IDeviceType.LONG_TYPE)]
 
         private int? currentDcRangeLower;
-        [IEncoder(Order = 13, DeviceType = 3)]
+        [IEncoder(Order = 13, DeviceType = IDeviceType.LONG_TYPE)]
 
         private int? currentAcRangeUpper;
-        [IEncoder(Order = 14, DeviceType = 3)]
+        [IEncoder(Order = 14, DeviceType = IDeviceType.LONG_TYPE)]
 
         private int? currentAcRangeLower;
-        [IEncoder(Order = 15, DeviceType = 1)]
+        [IEncoder(Order = 15, DeviceType = IDeviceType.INT_TYPE)]
 
         private int? pointTypeOfUse;
 

@@ -1,5 +1,6 @@
 using System;
 using GalviNia.crc;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message;
 using GalviNia.message.id;
@@ -19,38 +20,38 @@ namespace GalviNia.message.bin
 
         private const int DEFAULT_VERSION = 1;
 
-		[IEncoder(Order = 1, DeviceType = 2)]
+		[IEncoder(Order = 1, DeviceType = IDeviceType.UINT_TYPE)]
 		
 		private int? version;
-		[IEncoder(Order = 2, DeviceType = 2)]
+		[IEncoder(Order = 2, DeviceType = IDeviceType.UINT_TYPE)]
 		
 		private int? deviceID;
-		[IEncoder(Order = 3, DeviceType = 4)]
+		[IEncoder(Order = 3, DeviceType = IDeviceType.ULONG_TYPE)]
 		
 		private int? macAddress;
-		[IEncoder(Order = 4, DeviceType = 3)]
+		[IEncoder(Order = 4, DeviceType = IDeviceType.LONG_TYPE)]
 		
 		private int? requestID;
 		/// <summary>
 		/// The operation ID selects the message class through BinMessageFactory at Order 10.
 		/// </summary>
-		[IEncoder(Order = 5, Reference = typeof(BinMessage), DeviceType = 2)]
+		[IEncoder(Order = 5, Reference = typeof(BinMessage), DeviceType = IDeviceType.UINT_TYPE)]
 		
 		private int? operationID;
-		[IEncoder(Order = 6, Reference = typeof(IModifier), DeviceType = 2)]
+		[IEncoder(Order = 6, Reference = typeof(IModifier), DeviceType = IDeviceType.UINT_TYPE)]
 		
 		private int? modifier;
 		/// <summary>
 		/// Bit mask recording which message fields are present; the message is encoded according to
 		/// it.
 		/// </summary>
-		[IEncoder(Order = 7, MaskOf = "message", DeviceType = 10)]
+		[IEncoder(Order = 7, MaskOf = "message", DeviceType = IDeviceType.LONGLONG_TYPE)]
 		
 		private long? dataMask;
 		/// <summary>
 		/// Order 8 is not used, so messageType follows dataMask directly.
 		/// </summary>
-		[IEncoder(Order = 9, Reference = typeof(IMessageType), DeviceType = 1)]
+		[IEncoder(Order = 9, Reference = typeof(IMessageType), DeviceType = IDeviceType.INT_TYPE)]
 		
 		private int? messageType;
 		[IEncoder(Order = 10)]
@@ -60,7 +61,7 @@ namespace GalviNia.message.bin
 		/// <summary>
 		/// Filled by the encoder with the data length and encoded after the message it measures.
 		/// </summary>
-		[IEncoder(Order = 11, DeviceType = 2)]
+		[IEncoder(Order = 11, DeviceType = IDeviceType.UINT_TYPE)]
 		[IDataSizeEncoder]
 		
 		private int? dataSize;
@@ -68,7 +69,7 @@ namespace GalviNia.message.bin
 		/// CRC32 checksum written last and only in binary encoding, so it covers the fields before
 		/// it.
 		/// </summary>
-		[IEncoder(Order = 12, DeviceType = 3)]
+		[IEncoder(Order = 12, DeviceType = IDeviceType.LONG_TYPE)]
 		[IChecksumEncoder(Algorithm = typeof(CRC32), OnlyBinary = true)]
 		
 		private int? crc;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.id;
 using GalviNia.utility;
@@ -20,20 +21,20 @@ namespace GalviNia.message.bin
         /// One-byte mask of which fields of the single event are present; the event is encoded
         /// according to it.
         /// </summary>
-        [IEncoder(Order = 1, MaskOf = "event", DeviceType = 1)]
+        [IEncoder(Order = 1, MaskOf = "event", DeviceType = IDeviceType.INT_TYPE)]
 		
 		private int? eventMask;
         [IEncoder(Order = 2)]
         [IClassEncoder(Mask = "eventMask")]
         
         private BinMeasureCalendarEvent @event;
-        [IEncoder(Order = 3, DeviceType = 2)]
+        [IEncoder(Order = 3, DeviceType = IDeviceType.UINT_TYPE)]
         
         private int? nextEventIndex;
         /// <summary>
         /// Filled from the length of listEvents; the decoder reads exactly that many events.
         /// </summary>
-        [IEncoder(Order = 4, SizeOf = "listEvents", DeviceType = 2)]
+        [IEncoder(Order = 4, SizeOf = "listEvents", DeviceType = IDeviceType.UINT_TYPE)]
         
         private int? listEventsSize;
         [ICollectionEncoder(Loop = "listEventsSize", Value = typeof(BinMeasureCalendarEvent))]

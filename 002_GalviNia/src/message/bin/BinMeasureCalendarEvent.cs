@@ -1,4 +1,5 @@
 using TorneLor.utility;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.id;
 using GalviNia.message.mask;
@@ -29,10 +30,10 @@ namespace GalviNia.message.bin
 		public static readonly int STATE_CONNECTION_RAISED = BitMask.getIntBit(7);
 		public const int STATE_BLANK = 0;
 
-		[IEncoder(Order = 1, DeviceType = 2)]
+		[IEncoder(Order = 1, DeviceType = IDeviceType.UINT_TYPE)]
 		private int? index = null;
 
-		[IEncoder(Order = 2, DeviceType = 2)]
+		[IEncoder(Order = 2, DeviceType = IDeviceType.UINT_TYPE)]
 		private int? state = null;
 
 		[IClassEncoder]

@@ -1,5 +1,6 @@
 using GalviNia.message.id;
 using GalviNia.utility;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using TorneLor.utility;
 using System;
@@ -20,13 +21,13 @@ namespace GalviNia.message.bin
 		/// <summary>
 		/// It identifies a measure inside a Page, needed to reconstruct the correct sequence
 		/// </summary>
-		[IEncoder(Order = 1, DeviceType = 14)]
+		[IEncoder(Order = 1, DeviceType = IDeviceType.BYTE_TYPE)]
 		private int? pageType = null;
 
 		/// <summary>
 		/// Key fields are encoded in Order, so reordering the attributes changes the wire layout.
 		/// </summary>
-		[IEncoder(Order = 2, DeviceType = 14)]
+		[IEncoder(Order = 2, DeviceType = IDeviceType.BYTE_TYPE)]
 		private int? measureType = null;
 
 		/// <summary>
@@ -49,15 +50,15 @@ namespace GalviNia.message.bin
 		/// the fourth byte is nultiplied by 2^3.
 		/// 
 		/// </summary>
-		[IEncoder(Order = 5, DeviceType = 12)]
-		[IEncoder16(Order = 5, DeviceType = 2)]
+		[IEncoder(Order = 5, DeviceType = IDeviceType.INT8_TYPE)]
+		[IEncoder16(Order = 5, DeviceType = IDeviceType.UINT_TYPE)]
 		private int? samplerMask = null;
 
 		/// <summary>
 		/// The device id is excluded from every encoder and from Equals, hash code and comparison,
 		/// so keys from different devices can match.
 		/// </summary>
-		[IEncoder(Exclude = true, DeviceType = 3)]
+		[IEncoder(Exclude = true, DeviceType = IDeviceType.LONG_TYPE)]
 		[IEncoderP(Exclude = true)]
 		private int? deviceID = null;
 

@@ -1,4 +1,5 @@
 using TorneLor.utility;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.common;
 using GalviNia.message.id;
@@ -33,16 +34,16 @@ namespace GalviNia.message.bin
 		/// Sampler configuration will be evaluated only for the third sampler even if there are
 		/// other configurations with other samplers.
 		/// </summary>
-		[IEncoderP(Order = 1, MaskOf = "page.listMeasureHeaders", Bits = 8, JniDependentBits = true, DeviceType = 12)]
-		[IEncoder16(Order = 1, MaskOf = "page.listMeasureHeaders", Bits = 16, JniDependentBits = true, DeviceType = 2)]
-		[IEncoder(Order = 1, MaskOf = "listSamplerConfigurations", Bits = 16, JniDependentBits = true, DeviceType = 12)]
+		[IEncoderP(Order = 1, MaskOf = "page.listMeasureHeaders", Bits = 8, JniDependentBits = true, DeviceType = IDeviceType.INT8_TYPE)]
+		[IEncoder16(Order = 1, MaskOf = "page.listMeasureHeaders", Bits = 16, JniDependentBits = true, DeviceType = IDeviceType.UINT_TYPE)]
+		[IEncoder(Order = 1, MaskOf = "listSamplerConfigurations", Bits = 16, JniDependentBits = true, DeviceType = IDeviceType.INT8_TYPE)]
 		private int? samplerMask = null;
 
 		/// <summary>
 		/// Holds the per-entry configuration mask that drives which parts of each
 		/// SamplerConfiguration get encoded.
 		/// </summary>
-		[IEncoder(Order = 2, MaskOf = "listSamplerConfigurations[]", DeviceType = 10)]
+		[IEncoder(Order = 2, MaskOf = "listSamplerConfigurations[]", DeviceType = IDeviceType.LONGLONG_TYPE)]
 		private long? configurationMask = null;
 
 		/// <summary>

@@ -2,6 +2,7 @@ using TorneLor.utility;
 using GalviNia.action;
 using GalviNia.action.device;
 using GalviNia.device;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.common;
 using GalviNia.message.id;
@@ -36,16 +37,16 @@ namespace GalviNia.message.bin
 		[IEncoder(Order = 3, DeviceType = ISampler.SAMPLER_DATATYPE_DATE)]
 		private DateTime? endDateTime = null;
 
-		[IEncoder(Order = 4, DeviceType = 2)]
+		[IEncoder(Order = 4, DeviceType = IDeviceType.UINT_TYPE)]
 		private int? sequenceProgressive = null;
 
-		[IEncoder(Order = 5, DeviceType = 2)]
+		[IEncoder(Order = 5, DeviceType = IDeviceType.UINT_TYPE)]
 		private int? sequenceSize = null;
 
-		[IEncoder(Order = 6, DeviceType = 2)]
+		[IEncoder(Order = 6, DeviceType = IDeviceType.UINT_TYPE)]
 		private int? pageNumber = null;
 
-		[IEncoder(Order = 7, DeviceType = 2)]
+		[IEncoder(Order = 7, DeviceType = IDeviceType.UINT_TYPE)]
 		private int? pageStatus = null;
 
 		[IEncoder(Order = 8)]

@@ -1,3 +1,4 @@
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.utility;
 
@@ -15,7 +16,7 @@ namespace GalviNia.message.bin
 		/// <summary>
 		/// Expected to hold SMS_TYPE_TEXT or SMS_TYPE_BINARY.
 		/// </summary>
-		[IEncoder(Order = 1, DeviceType = 2)]
+		[IEncoder(Order = 1, DeviceType = IDeviceType.UINT_TYPE)]
 		private int? smsType;
 
 		/// <summary>
@@ -34,7 +35,7 @@ namespace GalviNia.message.bin
 		/// <summary>
 		/// Encoded with its own DeviceType, separate from the string fields after it.
 		/// </summary>
-		[IEncoder(Order = 5, DeviceType = 14)]
+		[IEncoder(Order = 5, DeviceType = IDeviceType.BYTE_TYPE)]
 		private int? binarySize;
 
 		[IEncoder(Order = 6, MaxByteSize = 140)]

@@ -1,6 +1,7 @@
 using GalviNia.action;
 using GalviNia.action.device;
 using GalviNia.device;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.io;
 using GalviNia.utility;
@@ -26,7 +27,7 @@ namespace GalviNia.message.bin
 		public const int INDEX_BLOCK_8 = 8;
 		public const int INDEX_BLOCK_9 = 9;
 
-		[IEncoder(Order = 1, DeviceType = 2)]
+		[IEncoder(Order = 1, DeviceType = IDeviceType.UINT_TYPE)]
 		private int? index;
 
 		/// <summary>

@@ -1,4 +1,5 @@
 using TorneLor.utility;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.mask;
 using GalviNia.utility;
@@ -24,43 +25,43 @@ namespace GalviNia.message.bin
 		/// The encoded layout is fixed by Order: analog mask, eight samplers, then the four digital
 		/// masks.
 		/// </summary>
-		[IEncoder(Order = 1, DeviceType = 13)]
+		[IEncoder(Order = 1, DeviceType = IDeviceType.UINT8_TYPE)]
 		private int? analogMaskIO;
 
-		[IEncoder(Order = 2, DeviceType = 1)]
+		[IEncoder(Order = 2, DeviceType = IDeviceType.INT_TYPE)]
 		private int? sampler1;
 
-		[IEncoder(Order = 3, DeviceType = 1)]
+		[IEncoder(Order = 3, DeviceType = IDeviceType.INT_TYPE)]
 		private int? sampler2;
 
-		[IEncoder(Order = 4, DeviceType = 1)]
+		[IEncoder(Order = 4, DeviceType = IDeviceType.INT_TYPE)]
 		private int? sampler3;
 
-		[IEncoder(Order = 5, DeviceType = 1)]
+		[IEncoder(Order = 5, DeviceType = IDeviceType.INT_TYPE)]
 		private int? sampler4;
 
-		[IEncoder(Order = 6, DeviceType = 1)]
+		[IEncoder(Order = 6, DeviceType = IDeviceType.INT_TYPE)]
 		private int? sampler5;
 
-		[IEncoder(Order = 7, DeviceType = 1)]
+		[IEncoder(Order = 7, DeviceType = IDeviceType.INT_TYPE)]
 		private int? sampler6;
 
-		[IEncoder(Order = 8, DeviceType = 1)]
+		[IEncoder(Order = 8, DeviceType = IDeviceType.INT_TYPE)]
 		private int? sampler7;
 
-		[IEncoder(Order = 9, DeviceType = 1)]
+		[IEncoder(Order = 9, DeviceType = IDeviceType.INT_TYPE)]
 		private int? sampler8;
 
-		[IEncoder(Order = 10, DeviceType = 13)]
+		[IEncoder(Order = 10, DeviceType = IDeviceType.UINT8_TYPE)]
 		private int? digitalInputsManagementMask;
 
-		[IEncoder(Order = 11, DeviceType = 13)]
+		[IEncoder(Order = 11, DeviceType = IDeviceType.UINT8_TYPE)]
 		private int? digitalInputsStateMask;
 
-		[IEncoder(Order = 12, DeviceType = 13)]
+		[IEncoder(Order = 12, DeviceType = IDeviceType.UINT8_TYPE)]
 		private int? digitalOutputsManagementMask;
 
-		[IEncoder(Order = 13, DeviceType = 13)]
+		[IEncoder(Order = 13, DeviceType = IDeviceType.UINT8_TYPE)]
 		private int? digitalOutputsStateMask;
 
 		/// <summary>

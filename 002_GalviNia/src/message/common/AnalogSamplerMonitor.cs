@@ -6,14 +6,14 @@ namespace GalviNia.message.common
     /// </summary>
     public class AnalogSamplerMonitor : IElrarexSamplerMonitor
     {
-        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 1, DeviceType = 3)]
+        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 1, DeviceType = encode.IDeviceType.LONG_TYPE)]
         private int? flagsBitmask;
 
         /// <summary>
         /// samplerValueMask is encoded before samplerValue and names it through MaskOf, so which
         /// fields of samplerValue are present depends on this mask.
         /// </summary>
-        [encode.annotation.IEncoderP(Order = 2, MaskOf = "samplerValue", DeviceType = 3),
+        [encode.annotation.IEncoderP(Order = 2, MaskOf = "samplerValue", DeviceType = encode.IDeviceType.LONG_TYPE),
          encode.annotation.IEncoder(Exclude = true)]
         private int? samplerValueMask;
 

@@ -6,25 +6,25 @@ namespace GalviNia.message.common
     /// </summary>
     public class AnalogSamplerValue : IElrarexSamplerValue
     {
-        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 1, DeviceType = 3)]
+        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 1, DeviceType = encode.IDeviceType.LONG_TYPE)]
         private int? correctedValue;
 
-        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 2, DeviceType = 3)]
+        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 2, DeviceType = encode.IDeviceType.LONG_TYPE)]
         private int? elrarexValue;
 
-        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 3, DeviceType = 3)]
+        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 3, DeviceType = encode.IDeviceType.LONG_TYPE)]
         private int? driverValue;
 
         /// <summary>
         /// This field is the only one with DeviceType 4; the other fields use 3.
         /// </summary>
-        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 4, DeviceType = 4)]
+        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 4, DeviceType = encode.IDeviceType.ULONG_TYPE)]
         private int? unconfirmedEventCounter;
 
-        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 5, DeviceType = 3)]
+        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 5, DeviceType = encode.IDeviceType.LONG_TYPE)]
         private int? highBandValue;
 
-        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 6, DeviceType = 3)]
+        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 6, DeviceType = encode.IDeviceType.LONG_TYPE)]
         private int? lowBandValue;
 
         /**

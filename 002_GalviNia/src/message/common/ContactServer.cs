@@ -8,7 +8,7 @@ namespace GalviNia.message.common
     /// </summary>
     public class ContactServer
     {
-        [encode.annotation.IEncoder(Order = 1, DeviceType = 22)] private DateTime? contactDateTime;
+        [encode.annotation.IEncoder(Order = 1, DeviceType = encode.IDeviceType.TIMESERIAL_TYPE)] private DateTime? contactDateTime;
         [encode.annotation.IEncoder(Order = 2, MaxByteSize = 64)] private string privateAddress;
         [encode.annotation.IEncoder(Order = 3, MaxByteSize = 64)] private string publicAddress;
         [encode.annotation.IEncoder(Order = 4, MaxByteSize = 16)] private string serverPhone;

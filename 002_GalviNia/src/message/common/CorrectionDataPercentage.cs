@@ -10,27 +10,27 @@ namespace GalviNia.message.common
     /// </summary>
     public class CorrectionDataPercentage : ICorrectionDataImplementation
     {
-        [encode.annotation.IEncoderP(Order = 1, DeviceType = 3),
+        [encode.annotation.IEncoderP(Order = 1, DeviceType = encode.IDeviceType.LONG_TYPE),
          encode.annotation.IEncoder(Exclude = true)]
         private int? algorithMask = null;
 
-        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 2, DeviceType = 3)] private
+        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 2, DeviceType = encode.IDeviceType.LONG_TYPE)] private
             int? percentage0
             ;
 
-        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 3, DeviceType = 3)] private
+        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 3, DeviceType = encode.IDeviceType.LONG_TYPE)] private
             int? percentage25
             ;
 
-        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 4, DeviceType = 3)] private
+        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 4, DeviceType = encode.IDeviceType.LONG_TYPE)] private
             int? percentage50
             ;
 
-        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 5, DeviceType = 3)] private
+        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 5, DeviceType = encode.IDeviceType.LONG_TYPE)] private
             int? percentage75
             ;
 
-        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 6, DeviceType = 3)] private
+        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 6, DeviceType = encode.IDeviceType.LONG_TYPE)] private
             int? percentage100
             ;
 

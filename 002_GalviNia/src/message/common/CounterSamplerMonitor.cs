@@ -5,7 +5,7 @@ namespace GalviNia.message.common
     /// </summary>
     public class CounterSamplerMonitor : IElrarexSamplerMonitor
     {
-        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 1, DeviceType = 3)]
+        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 1, DeviceType = encode.IDeviceType.LONG_TYPE)]
         private int? flagsBitmask;
 
 
@@ -13,7 +13,7 @@ namespace GalviNia.message.common
         /// MaskOf ties this mask to samplerValue by the field name as a string, and it must be
         /// encoded before that field.
         /// </summary>
-        [encode.annotation.IEncoderP(Order = 2, MaskOf = "samplerValue", DeviceType = 3),
+        [encode.annotation.IEncoderP(Order = 2, MaskOf = "samplerValue", DeviceType = encode.IDeviceType.LONG_TYPE),
          encode.annotation.IEncoder(Exclude = true)]
         private int? samplerValueMask;
 

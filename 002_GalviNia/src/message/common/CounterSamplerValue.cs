@@ -6,13 +6,13 @@ namespace GalviNia.message.common
     /// </summary>
     public class CounterSamplerValue : IElrarexSamplerValue
     {
-        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 1, DeviceType = 2)]
+        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 1, DeviceType = encode.IDeviceType.UINT_TYPE)]
         private int? finalValue;
 
-        [encode.annotation.IEncoderP(Order = 2, DeviceType = 2), encode.annotation.IEncoder(Exclude = true)]
+        [encode.annotation.IEncoderP(Order = 2, DeviceType = encode.IDeviceType.UINT_TYPE), encode.annotation.IEncoder(Exclude = true)]
         private int? currentState;
 
-        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 3, DeviceType = 4)]
+        [encode.annotation.IEncoder(Exclude = true), encode.annotation.IEncoderP(Order = 3, DeviceType = encode.IDeviceType.ULONG_TYPE)]
         private int? unconfirmedEventCounter;
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using TorneLor.utility;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.id;
 using GalviNia.message.mask;
@@ -23,25 +24,25 @@ namespace GalviNia.message.common
         /// </summary>
         private static readonly long MASK62 = 0x3FFFFFFF80000000L;
 
-        [IEncoder(Order = 1,  Reference = typeof (IOperativeMode), DeviceType = 1)]
+        [IEncoder(Order = 1,  Reference = typeof (IOperativeMode), DeviceType = IDeviceType.INT_TYPE)]
         private Int32? operativeMode;
-        [IEncoder(Order = 2, DeviceType = 4)]
+        [IEncoder(Order = 2, DeviceType = IDeviceType.ULONG_TYPE)]
         private Int32? activationFrequency;
-        [IEncoder(Order = 3, DeviceType = 2)]
+        [IEncoder(Order = 3, DeviceType = IDeviceType.UINT_TYPE)]
         private Int32? activationShortRetryCount;
-        [IEncoder(Order = 4, DeviceType = 4)]
+        [IEncoder(Order = 4, DeviceType = IDeviceType.ULONG_TYPE)]
         private Int32? activationShortRetryDelay;
-        [IEncoder(Order = 5, DeviceType = 2)]
+        [IEncoder(Order = 5, DeviceType = IDeviceType.UINT_TYPE)]
         private Int32? activationLongRetryCount;
-        [IEncoder(Order = 6, DeviceType = 4)]
+        [IEncoder(Order = 6, DeviceType = IDeviceType.ULONG_TYPE)]
         private Int32? activationLongRetryDelay;
-        [IEncoder(Order = 7, DeviceType = 1)]
+        [IEncoder(Order = 7, DeviceType = IDeviceType.INT_TYPE)]
         private Int32? activationMode;
-        [IEncoder(Order = 8, DeviceType = 4)]
+        [IEncoder(Order = 8, DeviceType = IDeviceType.ULONG_TYPE)]
         private Int32? activationTimeout;
-        [IEncoder(Order = 9, DeviceType = 4)]
+        [IEncoder(Order = 9, DeviceType = IDeviceType.ULONG_TYPE)]
         private Int32? activationDynamicDelay;
-        [IEncoder(Order = 10, DeviceType = 4)]
+        [IEncoder(Order = 10, DeviceType = IDeviceType.ULONG_TYPE)]
         private Int32? activationDynamicModule;
 
         
@@ -120,21 +121,21 @@ namespace GalviNia.message.common
         [IEncoder(Order = 27, MaxByteSize = 64)]
         private string privateServer3;
 
-        [IEncoder(Order = 28, DeviceType = 2)]
+        [IEncoder(Order = 28, DeviceType = IDeviceType.UINT_TYPE)]
         private Int32? cycleOn;
-        [IEncoder(Order = 29, DeviceType = 2)]
+        [IEncoder(Order = 29, DeviceType = IDeviceType.UINT_TYPE)]
         private Int32? cycleOff;
-        [IEncoder(Order = 30, DeviceType = 20)]
+        [IEncoder(Order = 30, DeviceType = IDeviceType.RECURRENTTIME_TYPE)]
         private RecurrentDate cycleRepeat;
-        [IEncoder(Order = 31, DeviceType = 19)]
+        [IEncoder(Order = 31, DeviceType = IDeviceType.TIME_TYPE)]
         private DateTime? cycleTime;
-        [IEncoder(Order = 32, DeviceType = 4)]
+        [IEncoder(Order = 32, DeviceType = IDeviceType.ULONG_TYPE)]
         private Int32? cycleLength;
         /// <summary>
         /// The full status word. StatusMask31 and StatusMask62 read and write its two 31-bit
         /// halves.
         /// </summary>
-        [IEncoder(Order = 33, DeviceType = 10)]
+        [IEncoder(Order = 33, DeviceType = IDeviceType.LONGLONG_TYPE)]
         private Int64? statusMask;
 
         /// <summary>
@@ -150,12 +151,12 @@ namespace GalviNia.message.common
         private string primaryDns;
         [IEncoder(Order = 36, MaxByteSize = 20)]
         private string secondaryDns;
-        [IEncoder(Order = 37, DeviceType = 14)]
+        [IEncoder(Order = 37, DeviceType = IDeviceType.BYTE_TYPE)]
         private Int32? commonSamplingMode;
-        [IEncoder(Order = 38, DeviceType = 14)]
+        [IEncoder(Order = 38, DeviceType = IDeviceType.BYTE_TYPE)]
         private Int32? intensiveSamplingMode;
 
-        [IEncoder(Order = 39, Reference = typeof(IElrarexUsage), DeviceType = 1)]
+        [IEncoder(Order = 39, Reference = typeof(IElrarexUsage), DeviceType = IDeviceType.INT_TYPE)]
         private Int32? usageMask;
 
         [IEncoder(Order = 40,
@@ -206,14 +207,14 @@ namespace GalviNia.message.common
         ]
         private string smsPhone3;
 
-        [IEncoder(Order = 46, Reference = typeof(IFrequencyMask), DeviceType = 4)]
+        [IEncoder(Order = 46, Reference = typeof(IFrequencyMask), DeviceType = IDeviceType.ULONG_TYPE)]
         private Int32? frequencyMode;
         /// <summary>
         /// MaskOf ties this mask to deviceConfigurationPressure, and the IClassEncoder on that
         /// field names this mask in turn. Both names are string references, so renaming either
         /// field breaks the pairing.
         /// </summary>
-        [IEncoder(Order = 47, MaskOf = "deviceConfigurationPressure",  Blow = false,  Exclude = false, DeviceType = 3)]
+        [IEncoder(Order = 47, MaskOf = "deviceConfigurationPressure",  Blow = false,  Exclude = false, DeviceType = IDeviceType.LONG_TYPE)]
         private Int32? deviceConfigurationPressureMask;
         [IClassEncoder(Mask = "deviceConfigurationPressureMask")]
         [IEncoder(Order = 48,  Blow = false,  Exclude = false)]
@@ -222,12 +223,12 @@ namespace GalviNia.message.common
         /// Paired with deviceConfigurationPower through the same string references, MaskOf here and
         /// Mask on the class field.
         /// </summary>
-        [IEncoder(Order = 49, MaskOf = "deviceConfigurationPower",  Blow = false, DeviceType = 3)]
+        [IEncoder(Order = 49, MaskOf = "deviceConfigurationPower",  Blow = false, DeviceType = IDeviceType.LONG_TYPE)]
         private Int32? deviceConfigurationPowerMask;
         [IClassEncoder(Mask = "deviceConfigurationPowerMask")]
         [IEncoder(Order = 50,  Blow = false)]
         private DeviceConfigurationPower deviceConfigurationPower;
-        [IEncoder(Order = 51,  Reference = typeof(IGpsModeMask),  Blow = false,  Exclude = false, DeviceType = 4)]
+        [IEncoder(Order = 51,  Reference = typeof(IGpsModeMask),  Blow = false,  Exclude = false, DeviceType = IDeviceType.ULONG_TYPE)]
         private Int32? gpsModeMask;
         
 
@@ -235,7 +236,7 @@ namespace GalviNia.message.common
         /// Paired by name with deviceConfigurationTime and held as Int64, unlike the pressure and
         /// power masks.
         /// </summary>
-        [IEncoder(Order = 52, MaskOf = "deviceConfigurationTime",  Blow = false,  Exclude = false, DeviceType = 3)]
+        [IEncoder(Order = 52, MaskOf = "deviceConfigurationTime",  Blow = false,  Exclude = false, DeviceType = IDeviceType.LONG_TYPE)]
         private Int64? deviceConfigurationTimeMask;
         [IClassEncoder(Mask = "deviceConfigurationTimeMask")]
         [IEncoder(Order = 53,  Blow = false,  Exclude = false)]
@@ -244,7 +245,7 @@ namespace GalviNia.message.common
         /// <summary>
         /// Paired by name with deviceConfigurationEvent.
         /// </summary>
-        [IEncoder(Order = 54, MaskOf = "deviceConfigurationEvent",  Blow = false,  Exclude = false, DeviceType = 3)]
+        [IEncoder(Order = 54, MaskOf = "deviceConfigurationEvent",  Blow = false,  Exclude = false, DeviceType = IDeviceType.LONG_TYPE)]
         private Int64? deviceConfigurationEventMask;
         [IClassEncoder(Mask="deviceConfigurationEventMask")]
         [IEncoder(Order = 55,  Blow = false,  Exclude = false)]
@@ -254,7 +255,7 @@ namespace GalviNia.message.common
         /// IEncoderP excludes this field, and that layout reuses orders 56 and 57 for the
         /// expiration timeouts below, so the two layouts differ from this point on.
         /// </summary>
-        [IEncoder(Order = 56, MaskOf = "deviceConfigurationInstantOff",  Blow = false, DeviceType = 1)]
+        [IEncoder(Order = 56, MaskOf = "deviceConfigurationInstantOff",  Blow = false, DeviceType = IDeviceType.INT_TYPE)]
 		[IEncoderP(Exclude = true)]
         private Int64? deviceConfigurationInstantOffMask;
         [IEncoderP(Exclude = true)]
@@ -267,7 +268,7 @@ namespace GalviNia.message.common
         /// the other two.
         /// </summary>
         [IEncoderP(Exclude = true)]
-        [IEncoder16(Order = 58,  Blow = false, DeviceType = 14)]
+        [IEncoder16(Order = 58,  Blow = false, DeviceType = IDeviceType.BYTE_TYPE)]
         [IEncoder(Exclude = true)]
         private Int32? miWiChannel;
 
@@ -276,16 +277,16 @@ namespace GalviNia.message.common
         /// orders of the instant-off fields, which are excluded from that layout.
         /// </summary>
         [IEncoder(Exclude=true)]
-        [IEncoderP(Order = 56,  Blow = false, DeviceType = 4)]
+        [IEncoderP(Order = 56,  Blow = false, DeviceType = IDeviceType.ULONG_TYPE)]
         private Int32? privateExpirationTimeout;
-        [IEncoderP(Order = 57,  Blow = false, DeviceType = 4)]
+        [IEncoderP(Order = 57,  Blow = false, DeviceType = IDeviceType.ULONG_TYPE)]
         [IEncoder(Exclude = true)]
         private Int32? publicExpirationTimeout;
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 58,  Blow = false, DeviceType = 2)]
+        [IEncoderP(Order = 58,  Blow = false, DeviceType = IDeviceType.UINT_TYPE)]
         private Int32? privateSimSelector;
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 59,  Blow = false, DeviceType = 2)]
+        [IEncoderP(Order = 59,  Blow = false, DeviceType = IDeviceType.UINT_TYPE)]
         private Int32? publicSimSelector;
 
         /// <summary>

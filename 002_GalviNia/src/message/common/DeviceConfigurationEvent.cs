@@ -1,4 +1,5 @@
 using TorneLor.utility;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.mask;
 
@@ -14,16 +15,16 @@ public class DeviceConfigurationEvent {
 	/// Order, not declaration order, sets the wire position. All four fields share DeviceType 2, so
 	/// reordering the declarations changes nothing.
 	/// </summary>
-	[IEncoder(Order=1,DeviceType=2)]
+	[IEncoder(Order=1,DeviceType=IDeviceType.UINT_TYPE)]
 	private int? rangeEventMinInterval;
 
-	[IEncoder(Order=2,DeviceType=2)]
+	[IEncoder(Order=2,DeviceType=IDeviceType.UINT_TYPE)]
 	private int? rangeEventMinDuration;
 
-	[IEncoder(Order=3,DeviceType=2)]
+	[IEncoder(Order=3,DeviceType=IDeviceType.UINT_TYPE)]
 	private int? eventSmsMaxRetryNumber;
 
-	[IEncoder(Order=4,DeviceType=2)]
+	[IEncoder(Order=4,DeviceType=IDeviceType.UINT_TYPE)]
 	private int? eventSmsSendErrorRetryInterval;
 
 	public virtual int? RangeEventMinInterval {

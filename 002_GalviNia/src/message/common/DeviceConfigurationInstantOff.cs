@@ -1,6 +1,7 @@
 using System;
 
 using TorneLor.utility;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.mask;
 
@@ -21,45 +22,45 @@ public class DeviceConfigurationInstantOff {
 	/// against that mask type.
 	/// </summary>
 	[IEncoderP(Exclude=true)]
-	[IEncoder(Order=1, Reference=typeof(IConfigurationInstantOffMask), DeviceType=12)]
+	[IEncoder(Order=1, Reference=typeof(IConfigurationInstantOffMask), DeviceType=IDeviceType.INT8_TYPE)]
 	private int? flags;
 
 
-	[IEncoder(Order=2, DeviceType=14)]
+	[IEncoder(Order=2, DeviceType=IDeviceType.BYTE_TYPE)]
 	[IEncoderP(Exclude=true)]
 	private int? subSamplingStartSample;
 
-	[IEncoder(Order=3, DeviceType=14)]
+	[IEncoder(Order=3, DeviceType=IDeviceType.BYTE_TYPE)]
 	[IEncoderP(Exclude=true)]
 	private int? subSamplingSamplesCount;
 
 
 	[IEncoderP(Exclude=true)]
-	[IEncoder(Order=4, DeviceType=14)]
+	[IEncoder(Order=4, DeviceType=IDeviceType.BYTE_TYPE)]
 	private int? switchOffEdgeToSampleDelay;
 
 	[IEncoderP(Exclude=true)]
-	[IEncoder(Order=5, DeviceType=1)]
+	[IEncoder(Order=5, DeviceType=IDeviceType.INT_TYPE)]
 	private int? switchOffSampleDelay;
 
 	[IEncoderP(Exclude=true)]
-	[IEncoder(Order=6, DeviceType=1)]
+	[IEncoder(Order=6, DeviceType=IDeviceType.INT_TYPE)]
 	private int? sampleLength;
 
 	/// <summary>
 	/// IEncoder excludes this field and IEncoder16 writes it. Only the 16 format carries Order 7
 	/// and 8, so the two encodings differ in length.
 	/// </summary>
-	[IEncoder(Order=7, DeviceType=14, Blow=false, Exclude=true)]
-	[IEncoder16(Order=7, DeviceType=14, Blow=false)]
+	[IEncoder(Order=7, DeviceType=IDeviceType.BYTE_TYPE, Blow=false, Exclude=true)]
+	[IEncoder16(Order=7, DeviceType=IDeviceType.BYTE_TYPE, Blow=false)]
 	private int? inversePcrDelay;
 
 
 	/// <summary>
 	/// Same as Order 7: only IEncoder16 writes this field, with Blow=false.
 	/// </summary>
-	[IEncoder(Order=8, DeviceType=14, Blow=false, Exclude=true)]
-	[IEncoder16(Order=8, DeviceType=14, Blow=false)]
+	[IEncoder(Order=8, DeviceType=IDeviceType.BYTE_TYPE, Blow=false, Exclude=true)]
+	[IEncoder16(Order=8, DeviceType=IDeviceType.BYTE_TYPE, Blow=false)]
 	private int? measureSampleDelay;
 
 	public virtual int? Flags {

@@ -1,4 +1,5 @@
 using TorneLor.utility;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.mask;
 
@@ -13,16 +14,16 @@ public class DeviceConfigurationPower {
 	/// <summary>
 	/// The value is kept as a raw int here. Nothing in this class tests or sets its bits.
 	/// </summary>
-	[IEncoder(Order=1, DeviceType=2)]
+	[IEncoder(Order=1, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? powerUsageMask;
 
-	[IEncoder(Order=2, DeviceType=2)]
+	[IEncoder(Order=2, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? blackoutSmsAlarmDelay;
 
-	[IEncoder(Order=3, DeviceType=2)]
+	[IEncoder(Order=3, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? reenterSmsAlarmDelay;
 
-	[IEncoder(Order=4, DeviceType=2)]
+	[IEncoder(Order=4, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? maxPowerSmsPerDay;
 
 	public virtual int? PowerUsageMask {

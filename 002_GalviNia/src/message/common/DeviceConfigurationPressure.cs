@@ -1,4 +1,5 @@
 using TorneLor.utility;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.mask;
 
@@ -11,16 +12,16 @@ namespace GalviNia.message.common {
 /// </summary>
 public class DeviceConfigurationPressure {
 
-	[IEncoder(Order=1, DeviceType=2)]
+	[IEncoder(Order=1, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? communicationDeviceID;
 
-	[IEncoder(Order=2, DeviceType=2)]
+	[IEncoder(Order=2, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? communicationBatteryID;
 
-	[IEncoder(Order=3, DeviceType=2)]
+	[IEncoder(Order=3, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? communicationGsmCSQID;
 
-	[IEncoder(Order=4, DeviceType=2)]
+	[IEncoder(Order=4, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? communicationGsmDbmID;
 
 	/// <summary>
@@ -28,23 +29,23 @@ public class DeviceConfigurationPressure {
 	/// Changing the type changes the field's width on the wire.
 	/// </summary>
 	[IEncoder(Exclude=true)]
-	[IEncoderP(Order=5, DeviceType=4)]
+	[IEncoderP(Order=5, DeviceType=IDeviceType.ULONG_TYPE)]
 	private int? samplingInterval;
 
 	[IEncoder(Exclude=true)]
-	[IEncoderP(Order=6, DeviceType=2)]
+	[IEncoderP(Order=6, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? listenerMode;
 
 	[IEncoder(Exclude=true)]
-	[IEncoderP(Order=7, DeviceType=2)]
+	[IEncoderP(Order=7, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? listenerServerPort;
 
 	[IEncoder(Exclude=true)]
-	[IEncoderP(Order=8, DeviceType=2)]
+	[IEncoderP(Order=8, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? listenerMirrorPort;
 
 	[IEncoder(Exclude=true)]
-	[IEncoderP(Order=9, DeviceType=2)]
+	[IEncoderP(Order=9, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? listenerPowerSafeMode;
 
 	/// <summary>
@@ -68,7 +69,7 @@ public class DeviceConfigurationPressure {
 	/// free Order, or the positions after it shift.
 	/// </summary>
 	[IEncoder(Exclude=true)]
-	[IEncoderP(Order=13, DeviceType=2)]
+	[IEncoderP(Order=13, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? communicationExternalBatteryID;
 
 	[IEncoder(Exclude=true)]
@@ -76,7 +77,7 @@ public class DeviceConfigurationPressure {
 	private string operatorCodeExternalBattery;
 
 	[IEncoder(Exclude=true)]
-	[IEncoderP(Order=15, DeviceType=2)]
+	[IEncoderP(Order=15, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? externalBatteryScale;
 
 	public virtual int? CommunicationDeviceID {

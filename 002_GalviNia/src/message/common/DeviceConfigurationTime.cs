@@ -1,4 +1,5 @@
 using TorneLor.utility;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.mask;
 
@@ -10,10 +11,10 @@ namespace GalviNia.message.common {
 /// </summary>
 public class DeviceConfigurationTime {
 
-	[IEncoder(Order=1, DeviceType=3)]
+	[IEncoder(Order=1, DeviceType=IDeviceType.LONG_TYPE)]
 	private int? serverTime;
 
-	[IEncoder(Order=2, DeviceType=3)]
+	[IEncoder(Order=2, DeviceType=IDeviceType.LONG_TYPE)]
 	private int? deviceTime;
 
 	public virtual int? ServerTime {

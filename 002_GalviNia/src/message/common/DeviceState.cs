@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using TorneLor.utility;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.mask;
 
@@ -17,13 +18,13 @@ namespace GalviNia.message.common {
 /// </summary>
 public class DeviceState {
 
-	[IEncoder(Order=3, DeviceType=14)]
+	[IEncoder(Order=3, DeviceType=IDeviceType.BYTE_TYPE)]
 	private int? cycleState;
 
-	[IEncoder(Order=1, DeviceType=17)]
+	[IEncoder(Order=1, DeviceType=IDeviceType.DATETIME_TYPE)]
 	private DateTime? headCommonMeasure;
 
-	[IEncoder(Order=2, DeviceType=17)]
+	[IEncoder(Order=2, DeviceType=IDeviceType.DATETIME_TYPE)]
 	private DateTime? headIntensiveMeasure;
  
     /// <summary>
@@ -40,22 +41,22 @@ public class DeviceState {
     [IEncoder(Exclude=true)]
     private List<SamplerState> listSimpleSamplers;
 
- 	[IEncoder(Order=4, DeviceType=17)]
+ 	[IEncoder(Order=4, DeviceType=IDeviceType.DATETIME_TYPE)]
 	private DateTime? nextCycleStart;
 
-	[IEncoder(Order=5, DeviceType=17)]
+	[IEncoder(Order=5, DeviceType=IDeviceType.DATETIME_TYPE)]
 	private DateTime? nextCycleStop;
 
 	/// <summary>
 	/// This mask is 16 bits in IEncoder16 and IEncoder but 8 bits in IEncoderP. JniDependentBits is
 	/// set in all three.
 	/// </summary>
-	[IEncoder16(Order=7, DeviceType=2, Bits=16, JniDependentBits=true, MaskOf="listSamplers")]
-	[IEncoderP(Order=7, Bits=8, JniDependentBits=true, MaskOf="listSamplers", DeviceType=12)]
-	[IEncoder(Order=7, DeviceType=12, Bits=16, JniDependentBits=true, MaskOf="listSamplers")]
+	[IEncoder16(Order=7, DeviceType=IDeviceType.UINT_TYPE, Bits=16, JniDependentBits=true, MaskOf="listSamplers")]
+	[IEncoderP(Order=7, Bits=8, JniDependentBits=true, MaskOf="listSamplers", DeviceType=IDeviceType.INT8_TYPE)]
+	[IEncoder(Order=7, DeviceType=IDeviceType.INT8_TYPE, Bits=16, JniDependentBits=true, MaskOf="listSamplers")]
 	private int? samplerMask;
 
-	[IEncoder(Order=6, DeviceType=2)]
+	[IEncoder(Order=6, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? unsentReports;
 
 

@@ -1,4 +1,5 @@
 using TorneLor.utility;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.mask;
 
@@ -15,10 +16,10 @@ public class DigitalSamplerMonitor : IElrarexSamplerMonitor {
 	/// reads it.
 	/// </summary>
 	[IEncoder(Exclude=true)]
-	[IEncoderP(Order=2, MaskOf="samplerValue", DeviceType=3)]
+	[IEncoderP(Order=2, MaskOf="samplerValue", DeviceType=IDeviceType.LONG_TYPE)]
 	private int? samplerValueMask;
 
-	[IEncoderP(Order=1, DeviceType=3)]
+	[IEncoderP(Order=1, DeviceType=IDeviceType.LONG_TYPE)]
 	[IEncoder(Exclude=true)]
 	private int? flagsBitmask;
 

@@ -1,4 +1,5 @@
 using TorneLor.utility;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.mask;
 
@@ -12,15 +13,15 @@ public class DigitalSamplerValue : IElrarexSamplerValue {
 
 
 	[IEncoder(Exclude=true)]
-	[IEncoderP(Order=1, DeviceType=2)]
+	[IEncoderP(Order=1, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? finalValue;
 
-	[IEncoderP(Order=2, DeviceType=2)]
+	[IEncoderP(Order=2, DeviceType=IDeviceType.UINT_TYPE)]
 	[IEncoder(Exclude=true)]
 	private int? driverReturnedValue;
 
 
-	[IEncoderP(Order=3, DeviceType=4)]
+	[IEncoderP(Order=3, DeviceType=IDeviceType.ULONG_TYPE)]
 	[IEncoder(Exclude=true)]
 	private int? unconfirmedEventCounter;
 	

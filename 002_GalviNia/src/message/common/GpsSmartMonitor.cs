@@ -1,6 +1,7 @@
 using System;
 
 using TorneLor.utility;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.mask;
 
@@ -15,39 +16,39 @@ namespace GalviNia.message.common {
 /// </summary>
 public class GpsSmartMonitor {
 
-	[IEncoder(Order=1, DeviceType=3)]
+	[IEncoder(Order=1, DeviceType=IDeviceType.LONG_TYPE)]
 	private int? statusMask;
 
-	[IEncoder(Order=2, DeviceType=14)]
+	[IEncoder(Order=2, DeviceType=IDeviceType.BYTE_TYPE)]
 	private int? fixQuality;
 
-	[IEncoder(Order=3, DeviceType=22)]
+	[IEncoder(Order=3, DeviceType=IDeviceType.TIMESERIAL_TYPE)]
 	private DateTime? gpsTime;
 
-	[IEncoder(Order=4, DeviceType=4)]
+	[IEncoder(Order=4, DeviceType=IDeviceType.ULONG_TYPE)]
 	private int? ppsCounter;
 
-	[IEncoder(Order=5, DeviceType=2)]
+	[IEncoder(Order=5, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? satNumber;
 
 
-	[IEncoder(Order=6, DeviceType=3)]
+	[IEncoder(Order=6, DeviceType=IDeviceType.LONG_TYPE)]
 	private int? latitude;
 
-	[IEncoder(Order=7, DeviceType=5)]
+	[IEncoder(Order=7, DeviceType=IDeviceType.CHAR_TYPE)]
 	private string latitudeDir;
 
-	[IEncoder(Order=8, DeviceType=3)]
+	[IEncoder(Order=8, DeviceType=IDeviceType.LONG_TYPE)]
 	private int? longitude;
 
-	[IEncoder(Order=9, DeviceType=5)]
+	[IEncoder(Order=9, DeviceType=IDeviceType.CHAR_TYPE)]
 	private string longitudeDir;
 
 
-	[IEncoder(Order=10, DeviceType=3)]
+	[IEncoder(Order=10, DeviceType=IDeviceType.LONG_TYPE)]
 	private int? altitude;
 
-	[IEncoder(Order=11, DeviceType=5)]
+	[IEncoder(Order=11, DeviceType=IDeviceType.CHAR_TYPE)]
 	private string altitudeUnits;
 
 	public virtual int? StatusMask {

@@ -1,3 +1,4 @@
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.mask;
 using GalviNia.message.id;
@@ -17,7 +18,7 @@ namespace GalviNia.message.common
 				/// Every field starts null. Callers need to know which fields a decoded payload
 				/// actually filled, so the nullable types must stay.
 				/// </summary>
-				[IEncoder(Order = 1, DeviceType = 2)]
+				[IEncoder(Order = 1, DeviceType = IDeviceType.UINT_TYPE)]
 		private int? scadaID = null;
 		
 		public virtual int? ScadaID
@@ -33,7 +34,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 2, DeviceType = 22)]
+		[IEncoder(Order = 2, DeviceType = IDeviceType.TIMESERIAL_TYPE)]
 		private DateTime? deviceDateTime = null;	
 		
 		public virtual DateTime? DeviceDateTime
@@ -49,7 +50,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 3, DeviceType = 4)]
+		[IEncoder(Order = 3, DeviceType = IDeviceType.ULONG_TYPE)]
 		private int? systemLifeTime = null;
 		
 		public virtual int? SystemLifeTime
@@ -65,7 +66,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 4, DeviceType = 4)]
+		[IEncoder(Order = 4, DeviceType = IDeviceType.ULONG_TYPE)]
 		private int? unconfirmedEventCounter = null;	
 		
 		public virtual int? UnconfirmedEventCounter
@@ -81,7 +82,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 5, DeviceType = 22)]
+		[IEncoder(Order = 5, DeviceType = IDeviceType.TIMESERIAL_TYPE)]
 		private DateTime? lastModbusCommand = null;
 		
 		public virtual DateTime? LastModbusCommand
@@ -97,7 +98,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 6, DeviceType = 22)]
+		[IEncoder(Order = 6, DeviceType = IDeviceType.TIMESERIAL_TYPE)]
 		private DateTime? lastScadaContact = null;
 		
 		public virtual DateTime? LastScadaContact
@@ -113,7 +114,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 7, DeviceType = 22)]
+		[IEncoder(Order = 7, DeviceType = IDeviceType.TIMESERIAL_TYPE)]
 		private DateTime? lastListenerOpen = null;
 		
 		public virtual DateTime? LastListenerOpen
@@ -129,7 +130,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 8, DeviceType = 22)]
+		[IEncoder(Order = 8, DeviceType = IDeviceType.TIMESERIAL_TYPE)]
 		private DateTime? lastModemRestart = null;	
 		
 		public virtual DateTime? LastModemRestart
@@ -145,7 +146,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 9, DeviceType = 22)]
+		[IEncoder(Order = 9, DeviceType = IDeviceType.TIMESERIAL_TYPE)]
 		private DateTime? lastEventFetch = null;	
 		
 		public virtual DateTime? LastEventFetch
@@ -161,7 +162,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 10, DeviceType = 22)]
+		[IEncoder(Order = 10, DeviceType = IDeviceType.TIMESERIAL_TYPE)]
 		private DateTime? lastEventConfirm = null;
 		
 		public virtual DateTime? LastEventConfirm
@@ -244,7 +245,7 @@ namespace GalviNia.message.common
 		/// <summary>
 		/// Bits are tested against the IDeviceStatusMask constants, and ModemOn reads this value.
 		/// </summary>
-		[IEncoder(Order = 15, Reference = typeof(IDeviceStatusMask), DeviceType = 3)]
+		[IEncoder(Order = 15, Reference = typeof(IDeviceStatusMask), DeviceType = IDeviceType.LONG_TYPE)]
 		private int? deviceStatusMask = null;
 		
 		public virtual int? DeviceStatusMask
@@ -260,7 +261,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 16, Reference = typeof(IModemMachineMonitorMask), DeviceType = 10)]
+		[IEncoder(Order = 16, Reference = typeof(IModemMachineMonitorMask), DeviceType = IDeviceType.LONGLONG_TYPE)]
 		private int? modemStatusMask = null;
 		
 		public virtual int? ModemStatusMask
@@ -280,7 +281,7 @@ namespace GalviNia.message.common
 		/// From Order 17 on, IEncoderP(Exclude = true) drops these fields from the IEncoderP
 		/// layout. That layout puts its own field, externalBatteryVoltage, at Order 17.
 		/// </summary>
-		[IEncoder(Order = 17, Reference = typeof(IModemStatus), DeviceType = 2), IEncoderP(Exclude = true)]
+		[IEncoder(Order = 17, Reference = typeof(IModemStatus), DeviceType = IDeviceType.UINT_TYPE), IEncoderP(Exclude = true)]
 		private int? modemStatus = null;
 		
 		public virtual int? ModemStatus
@@ -296,7 +297,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 18, Reference = typeof(IModemErrorCode), DeviceType = 3), IEncoderP(Exclude = true)]
+		[IEncoder(Order = 18, Reference = typeof(IModemErrorCode), DeviceType = IDeviceType.LONG_TYPE), IEncoderP(Exclude = true)]
 		private int? modemLastError = null;
 		
 		public virtual int? ModemLastError
@@ -312,7 +313,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 19, DeviceType = 2), IEncoderP(Exclude = true)]
+		[IEncoder(Order = 19, DeviceType = IDeviceType.UINT_TYPE), IEncoderP(Exclude = true)]
 		private int? pendingMeasures = null;	
 		
 		public virtual int? PendingMeasures
@@ -328,7 +329,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 20, DeviceType = 2), IEncoderP(Exclude = true)]
+		[IEncoder(Order = 20, DeviceType = IDeviceType.UINT_TYPE), IEncoderP(Exclude = true)]
 		private int? multiPreventRestartCounter = null;
 		
 		public virtual int? MultiPreventRestartCounter
@@ -396,7 +397,7 @@ namespace GalviNia.message.common
 		/// Blow = false here, as on the IEncoder16 fields below, changes how the encoder treats
 		/// this field compared with the fields above that lack it.
 		/// </summary>
-		[IEncoder(Order = 23, Blow = false, DeviceType = 4), IEncoderP(Exclude = true)]
+		[IEncoder(Order = 23, Blow = false, DeviceType = IDeviceType.ULONG_TYPE), IEncoderP(Exclude = true)]
 		private int? rconRegister = null;	
 		
 		public virtual int? RconRegister
@@ -416,7 +417,7 @@ namespace GalviNia.message.common
 		/// Only the IEncoder16 layout serializes this field, at Order 24, and IEncoder skips it.
 		/// Order 23 is not declared in the IEncoder16 layout.
 		/// </summary>
-		[IEncoder(Exclude = true), IEncoder16(Order = 24, Blow = false, DeviceType = 2)]
+		[IEncoder(Exclude = true), IEncoder16(Order = 24, Blow = false, DeviceType = IDeviceType.UINT_TYPE)]
 		private int? chargingCurrent = null;
 		
 		public virtual int? ChargingCurrent
@@ -432,7 +433,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Exclude = true), IEncoder16(Order = 25, Blow = false, DeviceType = 2)]
+		[IEncoder(Exclude = true), IEncoder16(Order = 25, Blow = false, DeviceType = IDeviceType.UINT_TYPE)]
 		private int? externalVoltage = null;
 		
 		public virtual int? ExternalVoltage
@@ -452,7 +453,7 @@ namespace GalviNia.message.common
 		/// Only the IEncoderP layout carries this field. It reuses Order 17, which IEncoder gives
 		/// to modemStatus, and IEncoderP excludes modemStatus.
 		/// </summary>
-		[IEncoder(Exclude = true), IEncoderP(Order = 17, DeviceType = 3)]
+		[IEncoder(Exclude = true), IEncoderP(Order = 17, DeviceType = IDeviceType.LONG_TYPE)]
 		private int? externalBatteryVoltage = null;	
 		
 		public virtual int? ExternalBatteryVoltage

@@ -1,3 +1,4 @@
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 namespace GalviNia.message.common
 {
@@ -11,7 +12,7 @@ namespace GalviNia.message.common
 		
 		
 		
-		[IEncoder(Order = 1, DeviceType = 14)]
+		[IEncoder(Order = 1, DeviceType = IDeviceType.BYTE_TYPE)]
 		private int? input = null;
 		
 		public virtual int? Input
@@ -27,7 +28,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 2, DeviceType = 21)]
+		[IEncoder(Order = 2, DeviceType = IDeviceType.LONG24_TYPE)]
 		private int? fullScale = null;
 		
 		public virtual int? FullScale
@@ -43,7 +44,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 3, DeviceType = 21)]
+		[IEncoder(Order = 3, DeviceType = IDeviceType.LONG24_TYPE)]
 		private int? offset = null;
 		
 		public virtual int? Offset
@@ -59,7 +60,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 4, DeviceType = 21)]
+		[IEncoder(Order = 4, DeviceType = IDeviceType.LONG24_TYPE)]
 		private int? limit = null;
 		
 		public virtual int? Limit
@@ -75,7 +76,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 5, DeviceType = 21)]
+		[IEncoder(Order = 5, DeviceType = IDeviceType.LONG24_TYPE)]
 		private int? deviceUpRange = null;	
 		
 		public virtual int? DeviceUpRange
@@ -91,7 +92,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 6, DeviceType = 21)]
+		[IEncoder(Order = 6, DeviceType = IDeviceType.LONG24_TYPE)]
 		private int? deviceDownRange = null;
 		
 		public virtual int? DeviceDownRange
@@ -107,7 +108,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 7, DeviceType = 21)]
+		[IEncoder(Order = 7, DeviceType = IDeviceType.LONG24_TYPE)]
 		private int? authorityUpRange = null;
 		
 		public virtual int? AuthorityUpRange
@@ -123,7 +124,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 8, DeviceType = 21)]
+		[IEncoder(Order = 8, DeviceType = IDeviceType.LONG24_TYPE)]
 		private int? authorityDownRange = null;
 		
 		public virtual int? AuthorityDownRange
@@ -143,7 +144,7 @@ namespace GalviNia.message.common
 		/// This mask tells the decoder which MeasureReport entries exist in every
 		/// PageMeasure.listReports for this channel. It must match the reports actually present.
 		/// </summary>
-		[IEncoder(Order = 9, MaskOf = "page.listMeasures[].listReports{}", DeviceType = 1)]
+		[IEncoder(Order = 9, MaskOf = "page.listMeasures[].listReports{}", DeviceType = IDeviceType.INT_TYPE)]
 		private int? reportMask = null;
 		
 		public virtual int? ReportMask

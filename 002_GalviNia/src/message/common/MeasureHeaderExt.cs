@@ -1,3 +1,4 @@
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 namespace GalviNia.message.common
 {
@@ -14,7 +15,7 @@ namespace GalviNia.message.common
 		/// IEncoderP Order 10 comes right after the inherited Order 9 (reportMask), so this field
 		/// takes the slot the base filler has under IEncoder.
 		/// </summary>
-		[IEncoder(Exclude = true), IEncoderP(Order = 10, DeviceType = 2)]
+		[IEncoder(Exclude = true), IEncoderP(Order = 10, DeviceType = IDeviceType.UINT_TYPE)]
 		private int? id = null;
 		
 		public virtual int? Id
@@ -30,7 +31,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Exclude = true), IEncoderP(Order = 11, DeviceType = 2)]
+		[IEncoder(Exclude = true), IEncoderP(Order = 11, DeviceType = IDeviceType.UINT_TYPE)]
 		private int? unit = null;
 		
 		public virtual int? Unit

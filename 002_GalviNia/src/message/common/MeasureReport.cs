@@ -1,3 +1,4 @@
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 namespace GalviNia.message.common
 {
@@ -13,7 +14,7 @@ namespace GalviNia.message.common
 		/// Order 15 on the wire, so it is written after AuthorityUpRangeCount (14), even though it
 		/// is declared first.
 		/// </summary>
-		[IEncoder(Order = 15, DeviceType = 3)]
+		[IEncoder(Order = 15, DeviceType = IDeviceType.LONG_TYPE)]
 		private int? authorityDownRangeCount = null;
 		
 		public virtual int? AuthorityDownRangeCount
@@ -29,7 +30,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 13, DeviceType = 3)]
+		[IEncoder(Order = 13, DeviceType = IDeviceType.LONG_TYPE)]
 		private int? authorityDownRangeLength = null;
 		
 		public virtual int? AuthorityDownRangeLength
@@ -45,7 +46,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 14, DeviceType = 3)]
+		[IEncoder(Order = 14, DeviceType = IDeviceType.LONG_TYPE)]
 		private int? authorityUpRangeCount = null;
 		
 		public virtual int? AuthorityUpRangeCount
@@ -61,7 +62,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 12, DeviceType = 3)]
+		[IEncoder(Order = 12, DeviceType = IDeviceType.LONG_TYPE)]
 		private int? authorityUpRangeLength = null;
 		
 		public virtual int? AuthorityUpRangeLength
@@ -77,7 +78,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 11, DeviceType = 3)]
+		[IEncoder(Order = 11, DeviceType = IDeviceType.LONG_TYPE)]
 		private int? deviceDownRangeLength = null;
 		
 		public virtual int? DeviceDownRangeLength
@@ -93,7 +94,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 10, DeviceType = 3)]
+		[IEncoder(Order = 10, DeviceType = IDeviceType.LONG_TYPE)]
 		private int? deviceUpRangeLength = null;
 		
 		public virtual int? DeviceUpRangeLength
@@ -113,7 +114,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 7, DeviceType = 3)]
+		[IEncoder(Order = 7, DeviceType = IDeviceType.LONG_TYPE)]
 		private int? max = null;
 		
 		public virtual int? Max
@@ -129,7 +130,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 8, DeviceType = 3)]
+		[IEncoder(Order = 8, DeviceType = IDeviceType.LONG_TYPE)]
 		private int? maxTime = null;
 		
 		public virtual int? MaxTime
@@ -145,7 +146,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 4, DeviceType = 3)]
+		[IEncoder(Order = 4, DeviceType = IDeviceType.LONG_TYPE)]
 		private int? mean = null;	
 		
 		public virtual int? Mean
@@ -161,7 +162,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 5, DeviceType = 3)]
+		[IEncoder(Order = 5, DeviceType = IDeviceType.LONG_TYPE)]
 		private int? median = null;
 		
 		public virtual int? Median
@@ -177,7 +178,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 2, DeviceType = 3)]
+		[IEncoder(Order = 2, DeviceType = IDeviceType.LONG_TYPE)]
 		private int? min = null;
 		
 		public virtual int? Min
@@ -193,7 +194,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 3, DeviceType = 3)]
+		[IEncoder(Order = 3, DeviceType = IDeviceType.LONG_TYPE)]
 		private int? minTime = null;	
 		
 		public virtual int? MinTime
@@ -209,7 +210,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 6, DeviceType = 3)]
+		[IEncoder(Order = 6, DeviceType = IDeviceType.LONG_TYPE)]
 		private int? mode = null;
 		
 		public virtual int? Mode
@@ -225,7 +226,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 9, DeviceType = 3)]
+		[IEncoder(Order = 9, DeviceType = IDeviceType.LONG_TYPE)]
 		private int? sqm = null;
 		
 		public virtual int? Sqm
@@ -246,7 +247,7 @@ namespace GalviNia.message.common
 		/// range fields use. In the setter, the parameter `value` and the field share a name, so
 		/// `this.` is what picks the field.
 		/// </summary>
-		[IEncoder(Order = 1, DeviceType = 21)]
+		[IEncoder(Order = 1, DeviceType = IDeviceType.LONG24_TYPE)]
 		private int? value = null;
 		
 		public virtual int? Value
@@ -266,7 +267,7 @@ namespace GalviNia.message.common
 		/// Order 16 is the last field written. It uses DeviceType 14, the same type as
 		/// MeasureHeader.Input.
 		/// </summary>
-		[IEncoder(Order = 16, DeviceType = 14)]
+		[IEncoder(Order = 16, DeviceType = IDeviceType.BYTE_TYPE)]
 		private int? variability = null;	
 		
 		public virtual int? Variability

@@ -1,3 +1,4 @@
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using System;
 namespace GalviNia.message.common
@@ -11,7 +12,7 @@ namespace GalviNia.message.common
 	{
 	
 		
-		[IEncoder(Order = 1, DeviceType = 22)]
+		[IEncoder(Order = 1, DeviceType = IDeviceType.TIMESERIAL_TYPE)]
 		private DateTime? deviceTime = null;
 		
 		public virtual DateTime? DeviceTime
@@ -31,13 +32,13 @@ namespace GalviNia.message.common
 		/// Its Order must stay below gpsStatusMonitor's. The decoder needs this mask before it can
 		/// decode the GpsSmartMonitor fields.
 		/// </summary>
-		[IEncoder(Order = 2, MaskOf = "gpsStatusMonitor", DeviceType = 3)]
+		[IEncoder(Order = 2, MaskOf = "gpsStatusMonitor", DeviceType = IDeviceType.LONG_TYPE)]
 		private int? gpsStatusMonitorMask = null;
 		
 		
 
 
-		[IEncoder(Order = 3, DeviceType = 3), IClassEncoder(Mask = "gpsStatusMonitorMask")]
+		[IEncoder(Order = 3, DeviceType = IDeviceType.LONG_TYPE), IClassEncoder(Mask = "gpsStatusMonitorMask")]
 		private GpsSmartMonitor gpsStatusMonitor = null;
 		
 		public virtual GpsSmartMonitor GpsStatusMonitor

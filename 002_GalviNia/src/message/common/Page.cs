@@ -1,3 +1,4 @@
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using TorneLor.utility;
 using GalviNia.message.factory;
@@ -15,7 +16,7 @@ namespace GalviNia.message.common
 	{
 		#region HEADER
 
-		[IEncoder(Order = 1, DeviceType = 14)]
+		[IEncoder(Order = 1, DeviceType = IDeviceType.BYTE_TYPE)]
 		private int? headerStartingTag = null;
 		
 		public virtual int? HeaderStartingTag
@@ -31,7 +32,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 2, DeviceType = 2)]
+		[IEncoder(Order = 2, DeviceType = IDeviceType.UINT_TYPE)]
 		private int? pageVersion = null;	
 		
 		public virtual int? PageVersion
@@ -47,7 +48,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 3, DeviceType = 17)]
+		[IEncoder(Order = 3, DeviceType = IDeviceType.DATETIME_TYPE)]
 		private DateTime? dateTime = null;
 		
 		public virtual DateTime? DateTime
@@ -63,7 +64,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 4, DeviceType = 4)]
+		[IEncoder(Order = 4, DeviceType = IDeviceType.ULONG_TYPE)]
 		private int? counter = null;
 		
 		public virtual int? Counter
@@ -79,7 +80,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 5, DeviceType = 2)]
+		[IEncoder(Order = 5, DeviceType = IDeviceType.UINT_TYPE)]
 		private int? pageNumber = null;	
 		
 		public virtual int? PageNumber
@@ -95,7 +96,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 6, DeviceType = 14)]
+		[IEncoder(Order = 6, DeviceType = IDeviceType.BYTE_TYPE)]
 		private int? pageType = null;
 		
 		public virtual int? PageType
@@ -115,7 +116,7 @@ namespace GalviNia.message.common
 		/// This is the element count of listMeasures, and it is also the Loop bound used to decode
 		/// them. A list of 5 measures gives pageSize 5.
 		/// </summary>
-		[IEncoder(Order = 7, SizeOf = "listMeasures", DeviceType = 2)]
+		[IEncoder(Order = 7, SizeOf = "listMeasures", DeviceType = IDeviceType.UINT_TYPE)]
 		private int? pageSize = null;
 		
 		public virtual int? PageSize
@@ -131,7 +132,7 @@ namespace GalviNia.message.common
 
 
 
-		[IEncoder(Order = 8, DeviceType = 4)]
+		[IEncoder(Order = 8, DeviceType = IDeviceType.ULONG_TYPE)]
 		private long? crc = null;
 		
 		public virtual long? Crc

@@ -1,4 +1,5 @@
 using System;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.mask;
 
@@ -438,68 +439,68 @@ namespace GalviNia.message.common
             return hash;
         }
 
-        [IEncoder(Order = 7, DeviceType = 3)]
+        [IEncoder(Order = 7, DeviceType = IDeviceType.LONG_TYPE)]
         private int? deviceUpRange;
-        [IEncoder(Order = 8, DeviceType = 3)]
+        [IEncoder(Order = 8, DeviceType = IDeviceType.LONG_TYPE)]
         private int? deviceDownRange;
-        [IEncoder(Order = 9, DeviceType = 3)]
+        [IEncoder(Order = 9, DeviceType = IDeviceType.LONG_TYPE)]
         private int? authorityUpRange;
-        [IEncoder(Order = 10, DeviceType = 3)]
+        [IEncoder(Order = 10, DeviceType = IDeviceType.LONG_TYPE)]
         private int? authorityDownRange;
-        [IEncoder(Order = 11, DeviceType = 2)]
+        [IEncoder(Order = 11, DeviceType = IDeviceType.UINT_TYPE)]
         private int? upRangeLength;
-        [IEncoder(Order = 12, DeviceType = 2)]
+        [IEncoder(Order = 12, DeviceType = IDeviceType.UINT_TYPE)]
         private int? downRangeLength;
-        [IEncoder(Order = 13, DeviceType = 20)]
+        [IEncoder(Order = 13, DeviceType = IDeviceType.RECURRENTTIME_TYPE)]
         private RecurrentDate intensiveRepeat;
-        [IEncoder(Order = 14, DeviceType = 19)]
+        [IEncoder(Order = 14, DeviceType = IDeviceType.TIME_TYPE)]
         private DateTime? intensiveTime;
-        [IEncoder(Order = 15, DeviceType = 4)]
+        [IEncoder(Order = 15, DeviceType = IDeviceType.ULONG_TYPE)]
         private int? intensiveLength;
-        [IEncoder(Order = 16, DeviceType = 2)]
+        [IEncoder(Order = 16, DeviceType = IDeviceType.UINT_TYPE)]
         private int? intensiveFlags;
-        [IEncoder(Order = 17, DeviceType = 20)]
+        [IEncoder(Order = 17, DeviceType = IDeviceType.RECURRENTTIME_TYPE)]
         private RecurrentDate resampleRepeat;
-        [IEncoder(Order = 18, DeviceType = 19)]
+        [IEncoder(Order = 18, DeviceType = IDeviceType.TIME_TYPE)]
         private DateTime? resampleTime;
-        [IEncoder(Order = 19, DeviceType = 4)]
+        [IEncoder(Order = 19, DeviceType = IDeviceType.ULONG_TYPE)]
         private int? resampleLength;
-        [IEncoder(Order = 20, DeviceType = 14)]
+        [IEncoder(Order = 20, DeviceType = IDeviceType.BYTE_TYPE)]
         private int? resampleType;
-        [IEncoder(Order = 21, DeviceType = 14)]
+        [IEncoder(Order = 21, DeviceType = IDeviceType.BYTE_TYPE)]
         private int? resampleSource;
-        [IEncoder(Order = 22, DeviceType = 4)]
+        [IEncoder(Order = 22, DeviceType = IDeviceType.ULONG_TYPE)]
         private int? resampleRecLength;
-        [IEncoder(Order = 23, DeviceType = 2)]
+        [IEncoder(Order = 23, DeviceType = IDeviceType.UINT_TYPE)]
         private int? resampleMask;
-        [IEncoder(Order = 24, DeviceType = 2)]
+        [IEncoder(Order = 24, DeviceType = IDeviceType.UINT_TYPE)]
         private int? resampleFlags;
-        [IEncoder(Order = 25, DeviceType = 2)]
+        [IEncoder(Order = 25, DeviceType = IDeviceType.UINT_TYPE)]
         private int? reportMask;
-        [IEncoder(Order = 26, DeviceType = 14)]
+        [IEncoder(Order = 26, DeviceType = IDeviceType.BYTE_TYPE)]
         private int? measureUnit;
         /// <summary>
         /// The bits of this mask select which fields of samplerConfigurationPressure are encoded.
         /// MaskOf names that field, and its IClassEncoder names this one back, so renaming either
         /// field requires updating both strings.
         /// </summary>
-        [IEncoder(Order = 27, MaskOf = "samplerConfigurationPressure", Exclude = false, DeviceType = 3)]
+        [IEncoder(Order = 27, MaskOf = "samplerConfigurationPressure", Exclude = false, DeviceType = IDeviceType.LONG_TYPE)]
         private int? samplerConfigurationPressureMask;
 
         /// <summary>
         /// Reference ties the bits of flags to ISamplerFlagMask.
         /// </summary>
-        [IEncoder(Order = 1, Reference = typeof(ISamplerFlagMask), DeviceType = 2)]
+        [IEncoder(Order = 1, Reference = typeof(ISamplerFlagMask), DeviceType = IDeviceType.UINT_TYPE)]
         private int? flags;
-        [IEncoder(Order = 2, DeviceType = 4)]
+        [IEncoder(Order = 2, DeviceType = IDeviceType.ULONG_TYPE)]
         private int? pointID;
-        [IEncoder(Order = 3, DeviceType = 14)]
+        [IEncoder(Order = 3, DeviceType = IDeviceType.BYTE_TYPE)]
         private int? samplerInputID;
-        [IEncoder(Order = 4, DeviceType = 3)]
+        [IEncoder(Order = 4, DeviceType = IDeviceType.LONG_TYPE)]
         private int? fullScale;
-        [IEncoder(Order = 5, DeviceType = 3)]
+        [IEncoder(Order = 5, DeviceType = IDeviceType.LONG_TYPE)]
         private int? offset;
-        [IEncoder(Order = 6, DeviceType = 3)]
+        [IEncoder(Order = 6, DeviceType = IDeviceType.LONG_TYPE)]
         private int? limit;
         /// <summary>
         /// Encoded last, after its mask at Order 27.

@@ -1,3 +1,4 @@
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.common
@@ -102,23 +103,23 @@ namespace GalviNia.message.common
         /// Fields marked with IEncoder Order 1 to 9 are encoded by IEncoder. The fields after
         /// debounceTime are excluded from IEncoder and carry positions only under IEncoderP.
         /// </summary>
-        [IEncoder(Order = 1, Pressure = true, Blow = false, DeviceType = 3)]
+        [IEncoder(Order = 1, Pressure = true, Blow = false, DeviceType = IDeviceType.LONG_TYPE)]
         private int? contactUpRange;
-        [IEncoder(Order = 2, Pressure = true, Blow = false, DeviceType = 3)]
+        [IEncoder(Order = 2, Pressure = true, Blow = false, DeviceType = IDeviceType.LONG_TYPE)]
         private int? contactDownRange;
-        [IEncoder(Order = 3, Pressure = true, Blow = false, DeviceType = 2)]
+        [IEncoder(Order = 3, Pressure = true, Blow = false, DeviceType = IDeviceType.UINT_TYPE)]
         private int? communicationSamplerID;
-        [IEncoder(Order = 4, Pressure = true, Blow = false, DeviceType = 2)]
+        [IEncoder(Order = 4, Pressure = true, Blow = false, DeviceType = IDeviceType.UINT_TYPE)]
         private int? pulseOptionMask;
-        [IEncoder(Order = 5, Pressure = true, Blow = false, DeviceType = 1)]
+        [IEncoder(Order = 5, Pressure = true, Blow = false, DeviceType = IDeviceType.INT_TYPE)]
         private int? pulseCountTick;
-        [IEncoder(Order = 6, Pressure = true, Blow = false, DeviceType = 14)]
+        [IEncoder(Order = 6, Pressure = true, Blow = false, DeviceType = IDeviceType.BYTE_TYPE)]
         private int? pulseTimeUnit;
-        [IEncoder(Order = 7, Pressure = true, Blow = false, DeviceType = 4)]
+        [IEncoder(Order = 7, Pressure = true, Blow = false, DeviceType = IDeviceType.ULONG_TYPE)]
         private int? pulseTimeLength;
-        [IEncoder(Order = 8, Pressure = true, Blow = false, DeviceType = 4)]
+        [IEncoder(Order = 8, Pressure = true, Blow = false, DeviceType = IDeviceType.ULONG_TYPE)]
         private int? maxPulsePerTime;
-        [IEncoder(Order = 9, Pressure = true, Blow = false, DeviceType = 2)]
+        [IEncoder(Order = 9, Pressure = true, Blow = false, DeviceType = IDeviceType.UINT_TYPE)]
         private int? debounceTime;
 
         /// <summary>
@@ -126,19 +127,19 @@ namespace GalviNia.message.common
         /// debounceTime's Order 9, so the two numbering runs must not overlap.
         /// </summary>
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 10, Pressure = true, Blow = false, DeviceType = 2)]
+        [IEncoderP(Order = 10, Pressure = true, Blow = false, DeviceType = IDeviceType.UINT_TYPE)]
         private int? communicationDigitalID;
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 11, Pressure = true, Blow = false, DeviceType = 2)]
+        [IEncoderP(Order = 11, Pressure = true, Blow = false, DeviceType = IDeviceType.UINT_TYPE)]
         private int? settlingDelay;
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 12, Pressure = true, Blow = false, DeviceType = 4)]
+        [IEncoderP(Order = 12, Pressure = true, Blow = false, DeviceType = IDeviceType.ULONG_TYPE)]
         private int? deadBand;
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 13, Pressure = true, Blow = false, DeviceType = 4)]
+        [IEncoderP(Order = 13, Pressure = true, Blow = false, DeviceType = IDeviceType.ULONG_TYPE)]
         private int? ratio;
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 14, Pressure = true, Blow = false, DeviceType = 4)]
+        [IEncoderP(Order = 14, Pressure = true, Blow = false, DeviceType = IDeviceType.ULONG_TYPE)]
         private int? smoothing;
         /// <summary>
         /// The two operator codes are limited to 8 bytes in the encoded form and have no

@@ -1,5 +1,6 @@
 using TorneLor.utility;
 using System;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.id;
 
@@ -99,9 +100,9 @@ namespace GalviNia.message.common
         private string point;
         [IEncoder(Exclude = true)]
         private int? sampler;
-        [IEncoder(Order = 1, DeviceType = 14)]
+        [IEncoder(Order = 1, DeviceType = IDeviceType.BYTE_TYPE)]
         private int? unit;
-        [IEncoder(Order = 2, DeviceType = 3)]
+        [IEncoder(Order = 2, DeviceType = IDeviceType.LONG_TYPE)]
         private int? value;
     }
 }

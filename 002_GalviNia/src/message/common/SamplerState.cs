@@ -1,4 +1,5 @@
 using System;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.common {
@@ -99,26 +100,26 @@ namespace GalviNia.message.common {
         [IEncoder(Exclude = true)]
         int? samplerID;
 
-        [IEncoder(Order = 1, DeviceType = 14)]
+        [IEncoder(Order = 1, DeviceType = IDeviceType.BYTE_TYPE)]
         int? unit;
 
-        [IEncoder(Order = 2, DeviceType = 3)]
+        [IEncoder(Order = 2, DeviceType = IDeviceType.LONG_TYPE)]
         int? value;
 
         /// <summary>
         /// The start and stop times use DeviceType 17, while SamplerConfiguration's schedule times
         /// use 19, so the two are not interchangeable in encoding.
         /// </summary>
-        [IEncoder(Order = 3, DeviceType = 17)]
+        [IEncoder(Order = 3, DeviceType = IDeviceType.DATETIME_TYPE)]
         DateTime? nextCommonStart;
 
-        [IEncoder(Order = 4, DeviceType = 17)]
+        [IEncoder(Order = 4, DeviceType = IDeviceType.DATETIME_TYPE)]
         DateTime? nextCommonStop;
 
-        [IEncoder(Order = 5, DeviceType = 17)]
+        [IEncoder(Order = 5, DeviceType = IDeviceType.DATETIME_TYPE)]
         DateTime? nextIntensiveStart;
 
-        [IEncoder(Order = 6, DeviceType = 17)]
+        [IEncoder(Order = 6, DeviceType = IDeviceType.DATETIME_TYPE)]
         DateTime? nextIntensiveStop;
 
         /// <summary>

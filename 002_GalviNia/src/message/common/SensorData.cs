@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using TorneLor.utility;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.factory;
 using GalviNia.message.id;
@@ -16,15 +17,15 @@ namespace GalviNia.message.common
     public class SensorData
     {
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 1, Reference = typeof(IAnalogUnit), DeviceType = 0x2)]
+        [IEncoderP(Order = 1, Reference = typeof(IAnalogUnit), DeviceType = IDeviceType.UINT_TYPE)]
         private int? sensorMeasureUnit;
 
-        [IEncoderP(Order = 2, MaskOf = "sensorDataImpl", DeviceType = 0x3)]
+        [IEncoderP(Order = 2, MaskOf = "sensorDataImpl", DeviceType = IDeviceType.LONG_TYPE)]
         [IEncoder(Exclude = true)]
         private int? sensorDataMask;
 
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 3, Reference = typeof(ISensorDataImplementation), DeviceType = 0x2)]
+        [IEncoderP(Order = 3, Reference = typeof(ISensorDataImplementation), DeviceType = IDeviceType.UINT_TYPE)]
         private int? sensorType;
 
         /// <summary>
@@ -41,11 +42,11 @@ namespace GalviNia.message.common
         private string sensorCode;
 
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 6, DeviceType = 0x3)]
+        [IEncoderP(Order = 6, DeviceType = IDeviceType.LONG_TYPE)]
         private int? sensorUpRange;
 
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 7, DeviceType = 0x3)]
+        [IEncoderP(Order = 7, DeviceType = IDeviceType.LONG_TYPE)]
         private int? sensorDownRange;
 
         /// <summary>

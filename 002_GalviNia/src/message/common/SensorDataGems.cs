@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.id;
 using GalviNia.utility;
@@ -20,55 +21,55 @@ namespace GalviNia.message.common{
 		/// checksum and text output all walk the same order, so a new coefficient must be added to
 		/// every list in that position.
 		/// </summary>
-		[IEncoderP(Order=1, DeviceType=16)][IEncoder(Exclude=true)]
+		[IEncoderP(Order=1, DeviceType=IDeviceType.DOUBLE_TYPE)][IEncoder(Exclude=true)]
 		private double? coefficientA0;
 		
-		[IEncoderP(Order=2, DeviceType=16)][IEncoder(Exclude=true)]
+		[IEncoderP(Order=2, DeviceType=IDeviceType.DOUBLE_TYPE)][IEncoder(Exclude=true)]
 		private double? coefficientA1;
 		
 		
-		[IEncoderP(Order=3, DeviceType=16)][IEncoder(Exclude=true)]
+		[IEncoderP(Order=3, DeviceType=IDeviceType.DOUBLE_TYPE)][IEncoder(Exclude=true)]
 		private double? coefficientA2;
 
-		[IEncoderP(Order=4, DeviceType=16)][IEncoder(Exclude=true)]
+		[IEncoderP(Order=4, DeviceType=IDeviceType.DOUBLE_TYPE)][IEncoder(Exclude=true)]
 		private double? coefficientA3;
 		
-		[IEncoderP(Order=5, DeviceType=16)][IEncoder(Exclude=true)]
+		[IEncoderP(Order=5, DeviceType=IDeviceType.DOUBLE_TYPE)][IEncoder(Exclude=true)]
 		private double? coefficientB0;
 		
-		[IEncoderP(Order=6, DeviceType=16)][IEncoder(Exclude=true)]
+		[IEncoderP(Order=6, DeviceType=IDeviceType.DOUBLE_TYPE)][IEncoder(Exclude=true)]
 		private double? coefficientB1;
 		
 		
-		[IEncoderP(Order=7, DeviceType=16)][IEncoder(Exclude=true)]
+		[IEncoderP(Order=7, DeviceType=IDeviceType.DOUBLE_TYPE)][IEncoder(Exclude=true)]
 		private double? coefficientB2;
 
-		[IEncoderP(Order=8, DeviceType=16)][IEncoder(Exclude=true)]
+		[IEncoderP(Order=8, DeviceType=IDeviceType.DOUBLE_TYPE)][IEncoder(Exclude=true)]
 		private double? coefficientB3;
 		
-		[IEncoderP(Order=9, DeviceType=16)][IEncoder(Exclude=true)]
+		[IEncoderP(Order=9, DeviceType=IDeviceType.DOUBLE_TYPE)][IEncoder(Exclude=true)]
 		private double? coefficientC0;
 		
-		[IEncoderP(Order=10, DeviceType=16)][IEncoder(Exclude=true)]
+		[IEncoderP(Order=10, DeviceType=IDeviceType.DOUBLE_TYPE)][IEncoder(Exclude=true)]
 		private double? coefficientC1;
 		
 		
-		[IEncoderP(Order=11, DeviceType=16)][IEncoder(Exclude=true)]
+		[IEncoderP(Order=11, DeviceType=IDeviceType.DOUBLE_TYPE)][IEncoder(Exclude=true)]
 		private double? coefficientC2;
 
-		[IEncoderP(Order=12, DeviceType=16)][IEncoder(Exclude=true)]
+		[IEncoderP(Order=12, DeviceType=IDeviceType.DOUBLE_TYPE)][IEncoder(Exclude=true)]
 		private double? coefficientC3;
 		
-		[IEncoderP(Order=13, DeviceType=16)][IEncoder(Exclude=true)]
+		[IEncoderP(Order=13, DeviceType=IDeviceType.DOUBLE_TYPE)][IEncoder(Exclude=true)]
 		private double? coefficientD0;
 		
-		[IEncoderP(Order=14, DeviceType=16)][IEncoder(Exclude=true)]
+		[IEncoderP(Order=14, DeviceType=IDeviceType.DOUBLE_TYPE)][IEncoder(Exclude=true)]
 		private double? coefficientD1;
 		
-		[IEncoderP(Order=15, DeviceType=16)][IEncoder(Exclude=true)]
+		[IEncoderP(Order=15, DeviceType=IDeviceType.DOUBLE_TYPE)][IEncoder(Exclude=true)]
 		private double? coefficientD2;
 
-		[IEncoderP(Order=16, DeviceType=16)][IEncoder(Exclude=true)]
+		[IEncoderP(Order=16, DeviceType=IDeviceType.DOUBLE_TYPE)][IEncoder(Exclude=true)]
 		private double? coefficientD3;
 
 		/// <summary>

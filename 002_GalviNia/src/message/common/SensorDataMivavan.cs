@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
 using TorneLor.utility;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.id;
 using GalviNia.utility;
@@ -19,67 +20,67 @@ namespace GalviNia.message.common
         /// import and checksum keep the same order.
         /// </summary>
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 1, DeviceType = 0x10)]
+        [IEncoderP(Order = 1, DeviceType = IDeviceType.DOUBLE_TYPE)]
         private double? coefficientA0;
 
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 2, DeviceType = 0x10)]
+        [IEncoderP(Order = 2, DeviceType = IDeviceType.DOUBLE_TYPE)]
         private double? coefficientA1;
 
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 3, DeviceType = 0x10)]
+        [IEncoderP(Order = 3, DeviceType = IDeviceType.DOUBLE_TYPE)]
         private double? coefficientA2;
 
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 4, DeviceType = 0x10)]
+        [IEncoderP(Order = 4, DeviceType = IDeviceType.DOUBLE_TYPE)]
         private double? coefficientA3;
 
-        [IEncoderP(Order = 5, DeviceType = 0x10)]
+        [IEncoderP(Order = 5, DeviceType = IDeviceType.DOUBLE_TYPE)]
         [IEncoder(Exclude = true)]
         private double? coefficientB0;
 
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 6, DeviceType = 0x10)]
+        [IEncoderP(Order = 6, DeviceType = IDeviceType.DOUBLE_TYPE)]
         private double? coefficientB1;
 
-        [IEncoderP(Order = 7, DeviceType = 0x10)]
+        [IEncoderP(Order = 7, DeviceType = IDeviceType.DOUBLE_TYPE)]
         [IEncoder(Exclude = true)]
         private double? coefficientB2;
 
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 8, DeviceType = 0x10)]
+        [IEncoderP(Order = 8, DeviceType = IDeviceType.DOUBLE_TYPE)]
         private double? coefficientB3;
 
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 9, DeviceType = 0x10)]
+        [IEncoderP(Order = 9, DeviceType = IDeviceType.DOUBLE_TYPE)]
         private double? coefficientC0;
 
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 10, DeviceType = 0x10)]
+        [IEncoderP(Order = 10, DeviceType = IDeviceType.DOUBLE_TYPE)]
         private double? coefficientC1;
 
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 11, DeviceType = 0x10)]
+        [IEncoderP(Order = 11, DeviceType = IDeviceType.DOUBLE_TYPE)]
         private double? coefficientC2;
 
-        [IEncoderP(Order = 12, DeviceType = 0x10)]
+        [IEncoderP(Order = 12, DeviceType = IDeviceType.DOUBLE_TYPE)]
         [IEncoder(Exclude = true)]
         private double? coefficientC3;
 
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 13, DeviceType = 0x10)]
+        [IEncoderP(Order = 13, DeviceType = IDeviceType.DOUBLE_TYPE)]
         private double? coefficientD0;
 
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 14, DeviceType = 0x10)]
+        [IEncoderP(Order = 14, DeviceType = IDeviceType.DOUBLE_TYPE)]
         private double? coefficientD1;
 
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 15, DeviceType = 0x10)]
+        [IEncoderP(Order = 15, DeviceType = IDeviceType.DOUBLE_TYPE)]
         private double? coefficientD2;
 
         [IEncoder(Exclude = true)]
-        [IEncoderP(Order = 16, DeviceType = 0x10)]
+        [IEncoderP(Order = 16, DeviceType = IDeviceType.DOUBLE_TYPE)]
         private double? coefficientD3;
 
         /// <summary>

@@ -1,4 +1,5 @@
 using TorneLor.utility;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.mask;
 using BitMask = GalviNia.message.mask.BitMask;
@@ -7,19 +8,19 @@ namespace GalviNia.message.common{
 	
 	public class SmartMonitor{
 		
-		[IEncoder(Order=1, DeviceType=1)] private int? battery;
+		[IEncoder(Order=1, DeviceType=IDeviceType.INT_TYPE)] private int? battery;
 		
 		/// <summary>
 		/// Bit flags from the startup self-test, read through the hasBootstrapFailure methods
 		/// below.
 		/// </summary>
-		[IEncoder(Order=10, Reference=typeof(IBootstrapMask), DeviceType=4)] private int? bootstrapMask;
+		[IEncoder(Order=10, Reference=typeof(IBootstrapMask), DeviceType=IDeviceType.ULONG_TYPE)] private int? bootstrapMask;
 		
-		[IEncoder(Order=3, DeviceType=14)] private int? dbm;
+		[IEncoder(Order=3, DeviceType=IDeviceType.BYTE_TYPE)] private int? dbm;
 		
-		[IEncoder(Order=4, DeviceType=14)] private int? gprsSQ;
+		[IEncoder(Order=4, DeviceType=IDeviceType.BYTE_TYPE)] private int? gprsSQ;
 		
-		[IEncoder(Order=5, DeviceType=14)] private int? gsmSQ;
+		[IEncoder(Order=5, DeviceType=IDeviceType.BYTE_TYPE)] private int? gsmSQ;
 		
 		/// <summary>
 		/// The samplerMask field is declared as the mask of this map, and the map's entries are
@@ -27,17 +28,17 @@ namespace GalviNia.message.common{
 		/// </summary>
 		[IMapEncoder(Mask="samplerMask", Value=typeof(SamplerMeasureValue))][IEncoder(Order=7)] private SortedMap<int?, SamplerMeasureValue> listMeasureValues;
 		
-		[IEncoder(Order=9, Reference=typeof(IMonitorStatusMask), DeviceType=3)] private int? monitorStatusMask;
+		[IEncoder(Order=9, Reference=typeof(IMonitorStatusMask), DeviceType=IDeviceType.LONG_TYPE)] private int? monitorStatusMask;
 		
-		[IEncoder(Order=2, DeviceType=14)] private int? rs;
+		[IEncoder(Order=2, DeviceType=IDeviceType.BYTE_TYPE)] private int? rs;
 		
 		/// <summary>
 		/// The mask width depends on the device type: a 16-bit encoder is used for device type 2
 		/// and the general encoder for type 12, both at order 6.
 		/// </summary>
-		[IEncoder16(Order=6, MaskOf="listMeasureValues", Bits=16, JniDependentBits=true, DeviceType=2)][IEncoder(Order=6, MaskOf="listMeasureValues", Bits=16, JniDependentBits=true, DeviceType=12)] private int? samplerMask;
+		[IEncoder16(Order=6, MaskOf="listMeasureValues", Bits=16, JniDependentBits=true, DeviceType=IDeviceType.UINT_TYPE)][IEncoder(Order=6, MaskOf="listMeasureValues", Bits=16, JniDependentBits=true, DeviceType=IDeviceType.INT8_TYPE)] private int? samplerMask;
 		
-		[IEncoder(Order=8, DeviceType=4)] private int? systemRestartCounter;
+		[IEncoder(Order=8, DeviceType=IDeviceType.ULONG_TYPE)] private int? systemRestartCounter;
 
 		/// <summary>
 		/// Gets the Battery property.

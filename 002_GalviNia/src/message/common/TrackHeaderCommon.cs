@@ -1,3 +1,4 @@
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.common{
@@ -11,7 +12,7 @@ namespace GalviNia.message.common{
 		/// Encoded with 16 bits as the mask of page.listMeasureHeaders; the device type chooses
 		/// which encoder is used.
 		/// </summary>
-		[IEncoder(Order=1, MaskOf="page.listMeasureHeaders", Bits=16, JniDependentBits=true, DeviceType=12)][IEncoder16(Order=1, MaskOf="page.listMeasureHeaders", Bits=16, JniDependentBits=true, DeviceType=2)]
+		[IEncoder(Order=1, MaskOf="page.listMeasureHeaders", Bits=16, JniDependentBits=true, DeviceType=IDeviceType.INT8_TYPE)][IEncoder16(Order=1, MaskOf="page.listMeasureHeaders", Bits=16, JniDependentBits=true, DeviceType=IDeviceType.UINT_TYPE)]
 		private int? samplerMask;
 		
 		/// <summary>

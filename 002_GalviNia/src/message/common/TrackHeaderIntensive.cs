@@ -1,3 +1,4 @@
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.common{
@@ -7,13 +8,13 @@ namespace GalviNia.message.common{
 	[IVariableEncoder(Name="trackHeader")]
     public class TrackHeaderIntensive : TrackHeader{
 		
-		[IEncoder(Order=1, MaskOf="page.listMeasureHeaders", Bits=16, JniDependentBits=true, DeviceType=12)][IEncoder16(Order=1, MaskOf="page.listMeasureHeaders", Bits=16, JniDependentBits=true, DeviceType=2)]
+		[IEncoder(Order=1, MaskOf="page.listMeasureHeaders", Bits=16, JniDependentBits=true, DeviceType=IDeviceType.INT8_TYPE)][IEncoder16(Order=1, MaskOf="page.listMeasureHeaders", Bits=16, JniDependentBits=true, DeviceType=IDeviceType.UINT_TYPE)]
 		private int? samplerMask;
 		
 		/// <summary>
 		/// Encoded only for device type 2.
 		/// </summary>
-		[IEncoder(Order=2, DeviceType=2)]
+		[IEncoder(Order=2, DeviceType=IDeviceType.UINT_TYPE)]
 		private int? samplePerSecond;
 		
 		/// <summary>

@@ -3,6 +3,7 @@ using GalviNia.action.device;
 using GalviNia.action;
 using GalviNia.message;
 using GalviNia.message.id;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.common
@@ -18,14 +19,14 @@ namespace GalviNia.message.common
 		/// Track 4 header. The sampler mask is a 16-bit mask over page.listMeasureHeaders, declared
 		/// for both encoders with JNI-dependent bit width.
 		/// </summary>
-		[IEncoder(Order = 1, MaskOf = "page.listMeasureHeaders", Bits = 16, JniDependentBits =  true, DeviceType = 12),
-		 IEncoder16(Order = 1, MaskOf = "page.listMeasureHeaders", Bits = 16, JniDependentBits = true, DeviceType = 2)]
+		[IEncoder(Order = 1, MaskOf = "page.listMeasureHeaders", Bits = 16, JniDependentBits =  true, DeviceType = IDeviceType.INT8_TYPE),
+		 IEncoder16(Order = 1, MaskOf = "page.listMeasureHeaders", Bits = 16, JniDependentBits = true, DeviceType = IDeviceType.UINT_TYPE)]
 		private Nullable<int> samplerMask;
 		/// <summary>
 		/// Mask over the status of each entry in page.listMeasures. It is encoded only by IEncoder,
 		/// after the sampler mask.
 		/// </summary>
-		[IEncoder(Order = 2, MaskOf = "page.listMeasures[].status", DeviceType = 10)]
+		[IEncoder(Order = 2, MaskOf = "page.listMeasures[].status", DeviceType = IDeviceType.LONGLONG_TYPE)]
         private Nullable<long> statusMask;
 		/// <summary>
 		/// Padding field that is never blown. IEncoder16 gives it no bytes and IEncoder gives it at

@@ -3,6 +3,7 @@ using GalviNia.action.device;
 using GalviNia.action;
 using GalviNia.message;
 using GalviNia.message.id;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.common
@@ -19,9 +20,9 @@ namespace GalviNia.message.common
 		/// Declared before samplerMask but encoded second. Wire order follows Order, not
 		/// declaration order.
 		/// </summary>
-		[IEncoder(Order = 2, DeviceType = 2)]
+		[IEncoder(Order = 2, DeviceType = IDeviceType.UINT_TYPE)]
 		private Nullable<int> samplePerRecord;
-		[IEncoder(Order = 1, MaskOf = "page.listMeasureHeaders", DeviceType = 12)]
+		[IEncoder(Order = 1, MaskOf = "page.listMeasureHeaders", DeviceType = IDeviceType.INT8_TYPE)]
 		private Nullable<int> samplerMask;
         
 

@@ -3,6 +3,7 @@ using GalviNia.action.device;
 using GalviNia.action;
 using GalviNia.message;
 using GalviNia.message.id;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.common
@@ -18,30 +19,30 @@ namespace GalviNia.message.common
         /// Track 7 header. Every field is excluded from IEncoderP, so only IEncoder writes them, in
         /// Order 1 to 6.
         /// </summary>
-        [IEncoder(Order = 1, MaskOf = "page.listMeasureHeaders", Bits = 16, JniDependentBits =  true, DeviceType = 12),
+        [IEncoder(Order = 1, MaskOf = "page.listMeasureHeaders", Bits = 16, JniDependentBits =  true, DeviceType = IDeviceType.INT8_TYPE),
          IEncoderP(Exclude = true)]
         private Nullable<int> samplerMask;
 		/// <summary>
 		/// timeOn and timeOff use DeviceType 14, while the three millisecond timings that follow
 		/// use DeviceType 2.
 		/// </summary>
-		[IEncoder(Order = 2, DeviceType = 14),
+		[IEncoder(Order = 2, DeviceType = IDeviceType.BYTE_TYPE),
          IEncoderP(Exclude = true)]
         private Nullable<int> timeOn;
-		[IEncoder(Order = 3, DeviceType = 14),
+		[IEncoder(Order = 3, DeviceType = IDeviceType.BYTE_TYPE),
          IEncoderP(Exclude = true)]
         private Nullable<int> timeOff;
 		/// <summary>
 		/// Wait, measure and sample durations follow in this order. Reordering the Order values
 		/// changes the byte layout.
 		/// </summary>
-		[IEncoder(Order = 4, DeviceType = 2),
+		[IEncoder(Order = 4, DeviceType = IDeviceType.UINT_TYPE),
          IEncoderP(Exclude = true)]
         private Nullable<int> timeWaitMillis;
-		[IEncoder(Order = 5, DeviceType = 2),
+		[IEncoder(Order = 5, DeviceType = IDeviceType.UINT_TYPE),
          IEncoderP(Exclude = true)]
         private Nullable<int> timeMeasureMillis;
-		[IEncoder(Order = 6, DeviceType = 2),
+		[IEncoder(Order = 6, DeviceType = IDeviceType.UINT_TYPE),
          IEncoderP(Exclude = true)]
         private Nullable<int> timeSampleMillis;
 		/// <summary>

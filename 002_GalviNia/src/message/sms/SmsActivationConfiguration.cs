@@ -1,3 +1,4 @@
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.sms
@@ -23,7 +24,7 @@ namespace GalviNia.message.sms
         /// <summary>
         /// dataMask is paired with data and must precede it in the encoding.
         /// </summary>
-        [IEncoder(Order=1, MaskOf = "data", DeviceType=1)]
+        [IEncoder(Order=1, MaskOf = "data", DeviceType=IDeviceType.INT_TYPE)]
         private int? dataMask;
         
         [IClassEncoder(Mask="dataMask")]

@@ -1,3 +1,4 @@
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.sms
@@ -10,56 +11,56 @@ namespace GalviNia.message.sms
         /// <summary>
         /// frequenza fissa per le attivazioni on demand in secondi
         /// </summary>
-        [IEncoder(Order=1, DeviceType=4)]
+        [IEncoder(Order=1, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? activationFrequency;
         
         /// <summary>
         /// definizione del primo timer
         /// </summary>
-        [IEncoder(Order=2, DeviceType=2)]
+        [IEncoder(Order=2, DeviceType=IDeviceType.UINT_TYPE)]
         private int? activationShortRetryCount;
         
         /// <summary>
         /// Delay between the short retries, encoded in DeviceType 4 like the other timing fields.
         /// </summary>
-        [IEncoder(Order=3, DeviceType=4)]
+        [IEncoder(Order=3, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? activationShortRetryDelay;
         
         /// <summary>
         /// definizione del secondo timer
         /// </summary>
-        [IEncoder(Order=4, DeviceType=2)]
+        [IEncoder(Order=4, DeviceType=IDeviceType.UINT_TYPE)]
         private int? activationLongRetryCount;
         
         /// <summary>
         /// The second retry timer mirrors the first. The count is DeviceType 2 and the delay is
         /// DeviceType 4.
         /// </summary>
-        [IEncoder(Order=5, DeviceType=4)]
+        [IEncoder(Order=5, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? activationLongRetryDelay;
         
         /// <summary>
         /// modalita di attivazione
         /// </summary>
-        [IEncoder(Order=6, DeviceType=1)]
+        [IEncoder(Order=6, DeviceType=IDeviceType.INT_TYPE)]
         private int? activationMode;
         
         /// <summary>
         /// timeout per le ventivazioni on demand di sessione
         /// </summary>
-        [IEncoder(Order=7, DeviceType=4)]
+        [IEncoder(Order=7, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? activationTimeout;
         
         /// <summary>
         /// tempo convenzionale di connessione da assumare nel calcolo del consumo batteria
         /// </summary>
-        [IEncoder(Order=8, DeviceType=4)]
+        [IEncoder(Order=8, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? activationDynamicDelay;
         
         /// <summary>
         /// attivazione dinamica per medie riferite ad una tipologia di sampler sample (formato REF8008 [R,R,R,R,R,R,R,S,S,S,S,S,S,S T,T,T,T,T,T,T,T C,C,C,C,C,C,C,C]
         /// </summary>
-        [IEncoder(Order=9, DeviceType=4)]
+        [IEncoder(Order=9, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? activationDynamicModule;
         
         /// <summary>

@@ -1,3 +1,4 @@
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.common;
 
@@ -24,7 +25,7 @@ namespace GalviNia.message.sms
         /// <summary>
         /// contactMask is paired with contact and must precede it in the encoding.
         /// </summary>
-        [IEncoder(Order=1, MaskOf = "contact", DeviceType=1)]
+        [IEncoder(Order=1, MaskOf = "contact", DeviceType=IDeviceType.INT_TYPE)]
         private int? contactMask;
         
         [IEncoder(Order=2)]

@@ -1,3 +1,4 @@
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using System;
 
@@ -25,13 +26,13 @@ namespace GalviNia.message.sms
         /// DeviceType 17 is the same encoding used for the switch-on and switch-off dates in
         /// StatusReport.
         /// </summary>
-        [IEncoder(Order=1, DeviceType=17)]
+        [IEncoder(Order=1, DeviceType=IDeviceType.DATETIME_TYPE)]
         private DateTime? sentDateTime;
         
         /// <summary>
         /// Encoded as a long with DeviceType 11, like the ADC exception mask.
         /// </summary>
-        [IEncoder(Order=2, DeviceType=11)]
+        [IEncoder(Order=2, DeviceType=IDeviceType.ULONGLONG_TYPE)]
         private long? sentCounter;
         
         public virtual DateTime? SentDateTime

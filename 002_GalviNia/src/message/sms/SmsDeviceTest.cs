@@ -1,3 +1,4 @@
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.sms
@@ -21,7 +22,7 @@ namespace GalviNia.message.sms
         /// <summary>
         /// A single mask field that is encoded with DeviceType 1.
         /// </summary>
-        [IEncoder(Order=1, DeviceType=1)]
+        [IEncoder(Order=1, DeviceType=IDeviceType.INT_TYPE)]
         private int? testMask;
         
         public virtual int? TestMask

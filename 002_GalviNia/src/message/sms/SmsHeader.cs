@@ -1,6 +1,7 @@
 namespace GalviNia.message.sms {
 	
 	using System;
+	using IDeviceType = GalviNia.encode.IDeviceType;
 	using IEncoder = GalviNia.encode.annotation.IEncoder;
 	using IVariableEncoder = GalviNia.encode.annotation.IVariableEncoder;
 	using IChecksumEncoder = GalviNia.encode.annotation.IChecksumEncoder;
@@ -27,7 +28,7 @@ namespace GalviNia.message.sms {
 		/// <summary>
 		/// Two-byte device identifier on the wire.
 		/// </summary>
-		[IEncoder(Order = 2, DeviceType = 2)]
+		[IEncoder(Order = 2, DeviceType = IDeviceType.UINT_TYPE)]
 		private int? deviceID;
 		
 		[IEncoder(Order = 3, DeviceType = DeviceTypeConstants.BYTE)]
@@ -42,7 +43,7 @@ namespace GalviNia.message.sms {
 		[IEncoder(Order = 6, DeviceType = DeviceTypeConstants.DATE)]
 		private System.Nullable<DateTime> messageDate;
 		
-		[IEncoder(Order = 7, DeviceType = 2)]
+		[IEncoder(Order = 7, DeviceType = IDeviceType.UINT_TYPE)]
 		private System.Nullable<int> validity = DEFAULT_VALIDITY;
 		
 		/// <summary>

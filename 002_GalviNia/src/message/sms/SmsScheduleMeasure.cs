@@ -1,5 +1,6 @@
 namespace GalviNia.message.sms {
 	
+	using IDeviceType = GalviNia.encode.IDeviceType;
 	using IEncoder = GalviNia.encode.annotation.IEncoder;
 	
 	/// <summary>
@@ -13,13 +14,13 @@ namespace GalviNia.message.sms {
 		/// <summary>
 		/// Two-byte length on the wire.
 		/// </summary>
-		[IEncoder(Order = 2, DeviceType = 2)]
+		[IEncoder(Order = 2, DeviceType = IDeviceType.UINT_TYPE)]
 		private int? resampleLength;
 		
 		[IEncoder(Order = 3, DeviceType = DeviceTypeConstants.MEASURESCHEDULE)]
 		private RecurrentDate intensiveRepeat;
 		
-		[IEncoder(Order = 4, DeviceType = 2)]
+		[IEncoder(Order = 4, DeviceType = IDeviceType.UINT_TYPE)]
 		private int? intensiveLength;
 		
 		public virtual bool IntensiveDisabled {

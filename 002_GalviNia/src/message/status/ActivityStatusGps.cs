@@ -1,4 +1,5 @@
 using System;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.status
@@ -13,49 +14,49 @@ namespace GalviNia.message.status
 		/// Order sets the position of each field in the encoded sequence, so reordering or
 		/// inserting a field shifts every field after it.
 		/// </summary>
-		[IEncoder(Order = 1, DeviceType = 4)]
+		[IEncoder(Order = 1, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> handledNmeaPacketCounter = null;
-		[IEncoder(Order = 2, DeviceType = 4)]
+		[IEncoder(Order = 2, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> invalidNmeaPacketCounter = null;
-		[IEncoder(Order = 3, DeviceType = 4)]
+		[IEncoder(Order = 3, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> handledNmeaZdaPacketCounter = null;
-		[IEncoder(Order = 4, DeviceType = 4)]
+		[IEncoder(Order = 4, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> handledNmeaGgaPacketCounter = null;
-		[IEncoder(Order = 5, DeviceType = 4)]
+		[IEncoder(Order = 5, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> lastNmeaZdaPacketTicks = null;
-		[IEncoder(Order = 6, DeviceType = 4)]
+		[IEncoder(Order = 6, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> lastNmeaGgaPacketTicks = null;
-		[IEncoder(Order = 7, DeviceType = 4)]
+		[IEncoder(Order = 7, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> gpsTimeSyncCounter = null;
 		/// <summary>
 		/// gpsTime is the only DateTime in this part and carries DeviceType 17, unlike the counters
 		/// around it.
 		/// </summary>
-		[IEncoder(Order = 8, DeviceType = 17)]
+		[IEncoder(Order = 8, DeviceType = IDeviceType.DATETIME_TYPE)]
 		private Nullable<DateTime> gpsTime = null;
-		[IEncoder(Order = 9, DeviceType = 4)]
+		[IEncoder(Order = 9, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> ppsCounter = null;
-		[IEncoder(Order = 10, DeviceType = 4)]
+		[IEncoder(Order = 10, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> lastValidPpsPulseTicks = null;
-		[IEncoder(Order = 11, DeviceType = 4)]
+		[IEncoder(Order = 11, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> lastPpsPulseTicks = null;
-		[IEncoder(Order = 12, DeviceType = 4)]
+		[IEncoder(Order = 12, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> lastFixTicks = null;
-		[IEncoder(Order = 13, DeviceType = 4)]
+		[IEncoder(Order = 13, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> lastFixLength = null;
-		[IEncoder(Order = 14, DeviceType = 4)]
+		[IEncoder(Order = 14, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> moduleRestartCounter = null;
-		[IEncoder(Order = 15, DeviceType = 4)]
+		[IEncoder(Order = 15, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> ppsLossCounter = null;
-		[IEncoder(Order = 16, DeviceType = 4)]
+		[IEncoder(Order = 16, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> nonPpsSwitchCycleCounter = null;
-		[IEncoder(Order = 17, DeviceType = 4)]
+		[IEncoder(Order = 17, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> nonPpsMeasureCycleCounter = null;
 		/// <summary>
 		/// statusMask is encoded with DeviceType 3, not the 4 used by the other counters, so
 		/// changing its type changes how it is encoded.
 		/// </summary>
-		[IEncoder(Order = 18, DeviceType = 3)]
+		[IEncoder(Order = 18, DeviceType = IDeviceType.LONG_TYPE)]
 		private Nullable<int> statusMask = null;
 		/// <summary>
 		/// Excluded from encoding; the report ID is kept on the object but never written into the

@@ -1,4 +1,5 @@
 using System;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.status
@@ -14,45 +15,45 @@ namespace GalviNia.message.status
 		/// Order sets the encoded position, so field order here is part of the wire layout and must
 		/// not be rearranged.
 		/// </summary>
-		[IEncoder(Order = 1, DeviceType = 4)]
+		[IEncoder(Order = 1, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> sleepEnterCount = null;
-		[IEncoder(Order = 2, DeviceType = 4)]
+		[IEncoder(Order = 2, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> sleepBreakCount = null;
-		[IEncoder(Order = 3, DeviceType = 4)]
+		[IEncoder(Order = 3, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> sleepLeaveCount = null;
-		[IEncoder(Order = 4, DeviceType = 4)]
+		[IEncoder(Order = 4, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> adcInterruptCount = null;
-		[IEncoder(Order = 5, DeviceType = 4)]
+		[IEncoder(Order = 5, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> adcInterruptWakeCount = null;
-		[IEncoder(Order = 6, DeviceType = 4)]
+		[IEncoder(Order = 6, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> buttonInterruptCount = null;
-		[IEncoder(Order = 7, DeviceType = 4)]
+		[IEncoder(Order = 7, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> buttonInterruptWakeCount = null;
-		[IEncoder(Order = 8, DeviceType = 4)]
+		[IEncoder(Order = 8, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> powerInterruptCount = null;
-		[IEncoder(Order = 9, DeviceType = 4)]
+		[IEncoder(Order = 9, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> powerInterruptWakeCount = null;
 		/// <summary>
 		/// The com wake counter is placed before the com interrupt counter, the reverse of the adc,
 		/// button and power pairs above; the Order values, not the naming pattern, fix the layout.
 		/// </summary>
-		[IEncoder(Order = 10, DeviceType = 4)]
+		[IEncoder(Order = 10, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> comInterruptWakeCount = null;
-		[IEncoder(Order = 11, DeviceType = 4)]
+		[IEncoder(Order = 11, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> comInterruptCount = null;
-		[IEncoder(Order = 12, DeviceType = 4)]
+		[IEncoder(Order = 12, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> chngNotificationIntCnt = null;
-		[IEncoder(Order = 13, DeviceType = 4)]
+		[IEncoder(Order = 13, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> modemComInterruptCount = null;
-		[IEncoder(Order = 14, DeviceType = 4)]
+		[IEncoder(Order = 14, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> miwiInterruptCount = null;
-		[IEncoder(Order = 15, DeviceType = 4)]
+		[IEncoder(Order = 15, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> digitalInput1InterruptCount = null;
-		[IEncoder(Order = 16, DeviceType = 4)]
+		[IEncoder(Order = 16, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> digitalInput2InterruptCount = null;
-		[IEncoder(Order = 17, DeviceType = 4)]
+		[IEncoder(Order = 17, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> digitalInput3InterruptCount = null;
-		[IEncoder(Order = 18, DeviceType = 4)]
+		[IEncoder(Order = 18, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> digitalInput4InterruptCount = null;
 		/// <summary>
 		/// Excluded from encoding; the ID is held on the object only.

@@ -1,4 +1,5 @@
 using System;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.status
@@ -13,35 +14,35 @@ namespace GalviNia.message.status
 		/// The power message counters use DeviceType 2, while commRequest, commErrors and
 		/// activityMask use 4.
 		/// </summary>
-		[IEncoder(Order = 1, DeviceType = 2)]
+		[IEncoder(Order = 1, DeviceType = IDeviceType.UINT_TYPE)]
 		private Nullable<int> powerSmsSent = null;
-		[IEncoder(Order = 2, DeviceType = 2)]
+		[IEncoder(Order = 2, DeviceType = IDeviceType.UINT_TYPE)]
 		private Nullable<int> powerSmsRaised = null;
-		[IEncoder(Order = 3, DeviceType = 2)]
+		[IEncoder(Order = 3, DeviceType = IDeviceType.UINT_TYPE)]
 		private Nullable<int> powerSmsFailed = null;
-		[IEncoder(Order = 4, DeviceType = 2)]
+		[IEncoder(Order = 4, DeviceType = IDeviceType.UINT_TYPE)]
 		private Nullable<int> powerSmsDelayed = null;
-		[IEncoder(Order = 5, DeviceType = 2)]
+		[IEncoder(Order = 5, DeviceType = IDeviceType.UINT_TYPE)]
 		private Nullable<int> powerSmsCanceled = null;
-		[IEncoder(Order = 6, DeviceType = 2)]
+		[IEncoder(Order = 6, DeviceType = IDeviceType.UINT_TYPE)]
 		private Nullable<int> powerSmsDiscarded = null;
 		/// <summary>
 		/// Orders 7 to 11 are marked IEncoderP Exclude, so they are left out of that encoding while
 		/// still taking part in IEncoder.
 		/// </summary>
-		[IEncoder(Order = 7, DeviceType = 4)]
+		[IEncoder(Order = 7, DeviceType = IDeviceType.ULONG_TYPE)]
 		[IEncoderP(Exclude=true)]
 		private Nullable<int> commRequest = null;
-		[IEncoder(Order = 8, DeviceType = 4)]
+		[IEncoder(Order = 8, DeviceType = IDeviceType.ULONG_TYPE)]
 		[IEncoderP(Exclude=true)]
 		private Nullable<int> commErrors = null;
-		[IEncoder(Order = 9, DeviceType = 4)]
+		[IEncoder(Order = 9, DeviceType = IDeviceType.ULONG_TYPE)]
 		[IEncoderP(Exclude=true)]
 		private Nullable<int> activityMask = null;
-		[IEncoder(Order = 10, DeviceType = 2)]
+		[IEncoder(Order = 10, DeviceType = IDeviceType.UINT_TYPE)]
 		[IEncoderP(Exclude=true)]
 		private Nullable<int> powerRestartCounter = null;
-		[IEncoder(Order = 11, DeviceType = 2)]
+		[IEncoder(Order = 11, DeviceType = IDeviceType.UINT_TYPE)]
 		[IEncoderP(Exclude=true)]
 		private Nullable<int> timeoutsErrors = null;
 		/// <summary>

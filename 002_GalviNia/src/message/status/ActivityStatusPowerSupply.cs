@@ -1,4 +1,5 @@
 using System;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.status
@@ -9,11 +10,11 @@ namespace GalviNia.message.status
 	/// </summary>
 	public class ActivityStatusPowerSupply : IAttachStatusReport
 	{
-		[IEncoder(Order = 1, DeviceType = 4)]
+		[IEncoder(Order = 1, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> commRequest = null;
-		[IEncoder(Order = 2, DeviceType = 4)]
+		[IEncoder(Order = 2, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> commErrors = null;
-		[IEncoder(Order = 3, DeviceType = 4)]
+		[IEncoder(Order = 3, DeviceType = IDeviceType.ULONG_TYPE)]
 		private Nullable<int> activityMask = null;
 		[IEncoder(Exclude = true)]
 		private Nullable<int> statusReportID = null;

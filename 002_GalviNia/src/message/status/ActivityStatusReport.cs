@@ -1,4 +1,5 @@
 using System;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.status
@@ -13,17 +14,17 @@ namespace GalviNia.message.status
 		/// MaskOf and IClassEncoder Mask refer to field names as strings, so renaming a part or
 		/// mask field breaks the pairing without a compile error.
 		/// </summary>
-		[IEncoder(Order = 1, MaskOf = "activityStatusPower", DeviceType = 10)]
+		[IEncoder(Order = 1, MaskOf = "activityStatusPower", DeviceType = IDeviceType.LONGLONG_TYPE)]
 		private Nullable<long> activityStatusPowerMask = null;
 		[IEncoder(Order = 2)]
 		[IClassEncoder(Mask = "activityStatusPowerMask")]
 		private ActivityStatusPower activityStatusPower = null;
-		[IEncoder(Order = 3, MaskOf = "activityStatusSwitches", Exclude = false, DeviceType = 10)]
+		[IEncoder(Order = 3, MaskOf = "activityStatusSwitches", Exclude = false, DeviceType = IDeviceType.LONGLONG_TYPE)]
 		private Nullable<long> activityStatusSwitchesMask = null;
 		[IEncoder(Order = 4, Exclude = false)]
 		[IClassEncoder(Mask = "activityStatusSwitchesMask")]
 		private ActivityStatusSwitches activityStatusSwitches = null;
-		[IEncoder(Order = 5, MaskOf = "activityStatusGps", Exclude = false, DeviceType = 10)]
+		[IEncoder(Order = 5, MaskOf = "activityStatusGps", Exclude = false, DeviceType = IDeviceType.LONGLONG_TYPE)]
 		private Nullable<long> activityStatusGpsMask = null;
 		[IEncoder(Order = 6, Exclude = false)]
 		[IClassEncoder(Mask = "activityStatusGpsMask")]

@@ -1,4 +1,5 @@
 using System;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.status
@@ -12,17 +13,17 @@ namespace GalviNia.message.status
 		/// <summary>
 		/// flags uses DeviceType 2 while the length and counter fields use 3.
 		/// </summary>
-		[IEncoder(Order = 1, DeviceType = 2)]
+		[IEncoder(Order = 1, DeviceType = IDeviceType.UINT_TYPE)]
 		private Nullable<int> flags = null;
-		[IEncoder(Order = 2, DeviceType = 3)]
+		[IEncoder(Order = 2, DeviceType = IDeviceType.LONG_TYPE)]
 		private Nullable<int> lastUseLength = null;
-		[IEncoder(Order = 3, DeviceType = 3)]
+		[IEncoder(Order = 3, DeviceType = IDeviceType.LONG_TYPE)]
 		private Nullable<int> openCounter = null;
-		[IEncoder(Order = 4, DeviceType = 3)]
+		[IEncoder(Order = 4, DeviceType = IDeviceType.LONG_TYPE)]
 		private Nullable<int> closeCounter = null;
-		[IEncoder(Order = 5, DeviceType = 3)]
+		[IEncoder(Order = 5, DeviceType = IDeviceType.LONG_TYPE)]
 		private Nullable<int> maxOpenPeriodLength = null;
-		[IEncoder(Order = 6, DeviceType = 3)]
+		[IEncoder(Order = 6, DeviceType = IDeviceType.LONG_TYPE)]
 		private Nullable<int> maxClosePeriodLength = null;
 		[IEncoder(Exclude = true)]
 		private Nullable<int> statusReportID = null;

@@ -1,4 +1,5 @@
 using System;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 
 namespace GalviNia.message.status
@@ -13,12 +14,12 @@ namespace GalviNia.message.status
 		public const int SWITCH_TYPE_INTERNAL = 2;
 		public const int SWITCH_TYPE_EXTERNAL = 3;
 
-		[IEncoder(Order = 1, MaskOf = "fastSwitchStatus", DeviceType = 3)]
+		[IEncoder(Order = 1, MaskOf = "fastSwitchStatus", DeviceType = IDeviceType.LONG_TYPE)]
 		private Nullable<int> fastSwitchStatusMask = null;
 		[IEncoder(Order = 2)]
 		[IClassEncoder(Mask = "fastSwitchStatusMask")]
 		private ActivityStatusSwitch fastSwitchStatus = null;
-		[IEncoder(Order = 3, MaskOf = "intSwitchStatus", DeviceType = 3)]
+		[IEncoder(Order = 3, MaskOf = "intSwitchStatus", DeviceType = IDeviceType.LONG_TYPE)]
 		private Nullable<int> intSwitchStatusMask = null;
 		[IEncoder(Order = 4)]
 		[IClassEncoder(Mask = "intSwitchStatusMask")]
@@ -27,7 +28,7 @@ namespace GalviNia.message.status
 		/// The mask here is named extSwitchMask, not extSwitchStatusMask; IClassEncoder refers to
 		/// it by that exact name.
 		/// </summary>
-		[IEncoder(Order = 5, MaskOf = "extSwitchStatus", DeviceType = 3)]
+		[IEncoder(Order = 5, MaskOf = "extSwitchStatus", DeviceType = IDeviceType.LONG_TYPE)]
 		private Nullable<int> extSwitchMask = null;
 		[IClassEncoder(Mask = "extSwitchMask")]
 		[IEncoder(Order = 6)]

@@ -1,3 +1,4 @@
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.imask;
 using GalviNia.message.mask;
@@ -33,169 +34,169 @@ namespace GalviNia.message.status
         /// Order fixes the position of each field in the binary encoding. Inserting, removing or
         /// renumbering a field shifts every later field on the wire.
         /// </summary>
-        [IEncoder(Order=1, DeviceType=1)]
+        [IEncoder(Order=1, DeviceType=IDeviceType.INT_TYPE)]
         private int? batteryMin;
         
-        [IEncoder(Order=2, DeviceType=1)]
+        [IEncoder(Order=2, DeviceType=IDeviceType.INT_TYPE)]
         private int? batteryAvg;
         
-        [IEncoder(Order=3, DeviceType=1)]
+        [IEncoder(Order=3, DeviceType=IDeviceType.INT_TYPE)]
         private int? batteryMax;
         
-        [IEncoder(Order=4, DeviceType=1)]
+        [IEncoder(Order=4, DeviceType=IDeviceType.INT_TYPE)]
         private int? batteryFirst;
         
-        [IEncoder(Order=5, DeviceType=1)]
+        [IEncoder(Order=5, DeviceType=IDeviceType.INT_TYPE)]
         private int? batteryLast;
         
         /// <summary>
         /// Reference ties the raw int to the mask interface that names its bits. The value itself
         /// is stored unchanged.
         /// </summary>
-        [IEncoder(Order=6, DeviceType=3, Reference=typeof(IModemStatusMask))]
+        [IEncoder(Order=6, DeviceType=IDeviceType.LONG_TYPE, Reference=typeof(IModemStatusMask))]
         private int? modemMask;
         
-        [IEncoder(Order=7, DeviceType=3)]
+        [IEncoder(Order=7, DeviceType=IDeviceType.LONG_TYPE)]
         private int? zigBeeMask;
         
-        [IEncoder(Order=8, DeviceType=3, Reference=typeof(IAdcStatusMask))]
+        [IEncoder(Order=8, DeviceType=IDeviceType.LONG_TYPE, Reference=typeof(IAdcStatusMask))]
         private int? adcMask;
         
-        [IEncoder(Order=9, DeviceType=3, Reference=typeof(IFlashStatusMask))]
+        [IEncoder(Order=9, DeviceType=IDeviceType.LONG_TYPE, Reference=typeof(IFlashStatusMask))]
         private int? flashMask;
         
-        [IEncoder(Order=10, DeviceType=2)]
+        [IEncoder(Order=10, DeviceType=IDeviceType.UINT_TYPE)]
         private int? systemRestartCounter;
         
-        [IEncoder(Order=11, DeviceType=4)]
+        [IEncoder(Order=11, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? timeModemOn;
         
-        [IEncoder(Order=12, DeviceType=4)]
+        [IEncoder(Order=12, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? timeZigBeeOn;
         
-        [IEncoder(Order=13, DeviceType=4)]
+        [IEncoder(Order=13, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? timeModemIdle;
         
-        [IEncoder(Order=14, DeviceType=4)]
+        [IEncoder(Order=14, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? timeConnectGsm;
         
-        [IEncoder(Order=15, DeviceType=4)]
+        [IEncoder(Order=15, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? timeConnectGprs;
         
-        [IEncoder(Order=16, DeviceType=4)]
+        [IEncoder(Order=16, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? timeAdcHighPower;
         
-        [IEncoder(Order=17, DeviceType=4)]
+        [IEncoder(Order=17, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? timeMicroHighPower;
         
-        [IEncoder(Order=18, DeviceType=4)]
+        [IEncoder(Order=18, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? byteTxGprs;
         
-        [IEncoder(Order=19, DeviceType=4)]
+        [IEncoder(Order=19, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? byteRxGprs;
         
-        [IEncoder(Order=20, DeviceType=4)]
+        [IEncoder(Order=20, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? byteTxZigBee;
         
-        [IEncoder(Order=21, DeviceType=4)]
+        [IEncoder(Order=21, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? byteRxZigBee;
         
-        [IEncoder(Order=22, DeviceType=4)]
+        [IEncoder(Order=22, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? byteTxGsm;
         
-        [IEncoder(Order=23, DeviceType=4)]
+        [IEncoder(Order=23, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? byteRxGsm;
         
-        [IEncoder(Order=24, DeviceType=4)]
+        [IEncoder(Order=24, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? byteTxFlash;
         
-        [IEncoder(Order=25, DeviceType=4)]
+        [IEncoder(Order=25, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? byteRxFlash;
         
-        [IEncoder(Order=26, DeviceType=2)]
+        [IEncoder(Order=26, DeviceType=IDeviceType.UINT_TYPE)]
         private int? smsTx;
         
-        [IEncoder(Order=27, DeviceType=2)]
+        [IEncoder(Order=27, DeviceType=IDeviceType.UINT_TYPE)]
         private int? smsRx;
         
-        [IEncoder(Order=28, DeviceType=2)]
+        [IEncoder(Order=28, DeviceType=IDeviceType.UINT_TYPE)]
         private int? smsTxFailure;
         
-        [IEncoder(Order=29, DeviceType=2)]
+        [IEncoder(Order=29, DeviceType=IDeviceType.UINT_TYPE)]
         private int? smsRxFailure;
         
-        [IEncoder(Order=30, DeviceType=6)]
+        [IEncoder(Order=30, DeviceType=IDeviceType.UCHAR_TYPE)]
         private int? rsMin;
         
-        [IEncoder(Order=31, DeviceType=6)]
+        [IEncoder(Order=31, DeviceType=IDeviceType.UCHAR_TYPE)]
         private int? rsMax;
         
-        [IEncoder(Order=32, DeviceType=6)]
+        [IEncoder(Order=32, DeviceType=IDeviceType.UCHAR_TYPE)]
         private int? dbmMin;
         
-        [IEncoder(Order=33, DeviceType=6)]
+        [IEncoder(Order=33, DeviceType=IDeviceType.UCHAR_TYPE)]
         private int? dbmMax;
         
-        [IEncoder(Order=34, DeviceType=6)]
+        [IEncoder(Order=34, DeviceType=IDeviceType.UCHAR_TYPE)]
         private int? gprsSQMin;
         
-        [IEncoder(Order=35, DeviceType=6)]
+        [IEncoder(Order=35, DeviceType=IDeviceType.UCHAR_TYPE)]
         private int? gprsSQMax;
         
-        [IEncoder(Order=36, DeviceType=6)]
+        [IEncoder(Order=36, DeviceType=IDeviceType.UCHAR_TYPE)]
         private int? gsmSQMin;
         
-        [IEncoder(Order=37, DeviceType=6)]
+        [IEncoder(Order=37, DeviceType=IDeviceType.UCHAR_TYPE)]
         private int? gsmSQMax;
         
-        [IEncoder(Order=38, DeviceType=4)]
+        [IEncoder(Order=38, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? systemLifeTime;
         
-        [IEncoder(Order=39, DeviceType=17)]
+        [IEncoder(Order=39, DeviceType=IDeviceType.DATETIME_TYPE)]
         private DateTime? firstSwitchOffDateTime;
         
-        [IEncoder(Order=40, DeviceType=17)]
+        [IEncoder(Order=40, DeviceType=IDeviceType.DATETIME_TYPE)]
         private DateTime? lastSwitchOnDateTime;
         
-        [IEncoder(Order=41, DeviceType=3)]
+        [IEncoder(Order=41, DeviceType=IDeviceType.LONG_TYPE)]
         private int? timeOff;
         
-        [IEncoder(Order=42, DeviceType=3)]
+        [IEncoder(Order=42, DeviceType=IDeviceType.LONG_TYPE)]
         private int? timeOn;
         
-        [IEncoder(Order=43, DeviceType=3)]
+        [IEncoder(Order=43, DeviceType=IDeviceType.LONG_TYPE)]
         private int? onceSwitchOff;
         
-        [IEncoder(Order=44, DeviceType=3)]
+        [IEncoder(Order=44, DeviceType=IDeviceType.LONG_TYPE)]
         private int? onceSwitchOn;
         
-        [IEncoder(Order=45, DeviceType=2)]
+        [IEncoder(Order=45, DeviceType=IDeviceType.UINT_TYPE)]
         private int? powerTemporaryMissingCounter;
         
-        [IEncoder(Order=46, DeviceType=2)]
+        [IEncoder(Order=46, DeviceType=IDeviceType.UINT_TYPE)]
         private int? powerMissingCounter;
         
-        [IEncoder(Order=47, DeviceType=2)]
+        [IEncoder(Order=47, DeviceType=IDeviceType.UINT_TYPE)]
         private int? powerRestoreCounter;
         
-        [IEncoder(Order=48, DeviceType=2)]
+        [IEncoder(Order=48, DeviceType=IDeviceType.UINT_TYPE)]
         private int? restartSmsCounter;
         
-        [IEncoder(Order=49, DeviceType=3, Reference=typeof(IDeviceStatusMask))]
+        [IEncoder(Order=49, DeviceType=IDeviceType.LONG_TYPE, Reference=typeof(IDeviceStatusMask))]
         private int? deviceMask;
         
         /// <summary>
         /// The only 64-bit plain mask field here. AdcExceptionMask31 and AdcExceptionMask62 split
         /// it into two ints of 31 bits each.
         /// </summary>
-        [IEncoder(Order=50, DeviceType=11, Reference = typeof(IAdcExceptionMask))]
+        [IEncoder(Order=50, DeviceType=IDeviceType.ULONGLONG_TYPE, Reference = typeof(IAdcExceptionMask))]
         private long? adcExceptionMask;
         
         /// <summary>
         /// MaskOf pairs this mask with the activityStatusInterrupt object. It must be encoded
         /// before that object, which its IClassEncoder names through Mask.
         /// </summary>
-        [IEncoder(Order=51, DeviceType=3, MaskOf = "activityStatusInterrupt")]
+        [IEncoder(Order=51, DeviceType=IDeviceType.LONG_TYPE, MaskOf = "activityStatusInterrupt")]
         private int? activityStatusInterruptMask;
         
         /// <summary>
@@ -206,7 +207,7 @@ namespace GalviNia.message.status
         [IClassEncoder(Mask="activityStatusInterruptMask")]
         private ActivityStatusInterrupt activityStatusInterrupt;
         
-        [IEncoder(Order=53, DeviceType=3, MaskOf = "activityStatusFlash")]
+        [IEncoder(Order=53, DeviceType=IDeviceType.LONG_TYPE, MaskOf = "activityStatusFlash")]
         private int? activityStatusFlashMask;
         
         [IEncoder(Order=54)]
@@ -217,29 +218,29 @@ namespace GalviNia.message.status
         /// A long mask, unlike the int masks of the interrupt and flash activities. The task
         /// activity therefore uses a different DeviceType.
         /// </summary>
-        [IEncoder(Order=55, DeviceType=10, MaskOf = "activityStatusTask")]
+        [IEncoder(Order=55, DeviceType=IDeviceType.LONGLONG_TYPE, MaskOf = "activityStatusTask")]
         private long? activityStatusTaskMask;
         
         [IEncoder(Order=56)]
         [IClassEncoder(Mask="activityStatusTaskMask")]
         private ActivityStatusTask activityStatusTask;
         
-        [IEncoder(Order=57, DeviceType=4)]
+        [IEncoder(Order=57, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? measureAliasCounter;
         
-        [IEncoder(Order=58, DeviceType=4)]
+        [IEncoder(Order=58, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? firmwareVersion;
         
-        [IEncoder(Order=59, DeviceType=4)]
+        [IEncoder(Order=59, DeviceType=IDeviceType.ULONG_TYPE)]
         private int? accumulatedLifeTime;
         
-        [IEncoder(Order=60, DeviceType=3)]
+        [IEncoder(Order=60, DeviceType=IDeviceType.LONG_TYPE)]
         private int? deviceExtensionMask;
         
         /// <summary>
         /// Blow=false is set on both this mask and its object, and on no other pair in the report.
         /// </summary>
-        [IEncoder(Order=61, DeviceType=10, MaskOf = "activityStatusReport", Blow=false)]
+        [IEncoder(Order=61, DeviceType=IDeviceType.LONGLONG_TYPE, MaskOf = "activityStatusReport", Blow=false)]
         private long? activityStatusReportMask;
         
         [IEncoder(Order=62, Blow=false)]
