@@ -1,6 +1,7 @@
 using System;
 
 using TorneLor.utility;
+using GalviNia.encode;
 using GalviNia.encode.annotation;
 using GalviNia.message.mask;
 
@@ -21,10 +22,10 @@ public class DeviceConnection {
 	public const int CONNECTION_MODE_CONNECT = 0;
 	public const int CONNECTION_MODE_LISTENER = 1;
 
-	[IEncoder(Order=1, DeviceType=2)]
+	[IEncoder(Order=1, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? deviceID;
 
-	[IEncoder(Order=2, DeviceType=2)]
+	[IEncoder(Order=2, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? macAddress;
 
 	/// <summary>
@@ -36,23 +37,23 @@ public class DeviceConnection {
 	[IEncoder(Order=4, MaxByteSize=64)]
 	private string hostname;
 
-	[IEncoder(Order=5, DeviceType=2)]
+	[IEncoder(Order=5, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? port;
 
-	[IEncoder(Order=6, DeviceType=2)]
+	[IEncoder(Order=6, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? connectionMode;
 
-	[IEncoder(Order=7, DeviceType=2)]
+	[IEncoder(Order=7, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? timeout;
 
 	/// <summary>
 	/// FirmwareVersion and DeviceClass are written only by IEncoderP; IEncoder excludes them.
 	/// </summary>
 	[IEncoder(Exclude=true)]
-	[IEncoderP(Order=8, DeviceType=2)]
+	[IEncoderP(Order=8, DeviceType=IDeviceType.UINT_TYPE)]
 	private int? firmwareVersion;
 
-	[IEncoderP(Order=9, DeviceType=2)]
+	[IEncoderP(Order=9, DeviceType=IDeviceType.UINT_TYPE)]
 	[IEncoder(Exclude=true)]
 	private int? deviceClass;
 
