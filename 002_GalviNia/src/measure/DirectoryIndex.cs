@@ -213,14 +213,6 @@ namespace GalviNia.measure
 		public virtual bool hasFileChanges(FileKey current)
 		{
 				FileKey first = Keys.FirstOrDefault(k => k != null && k.CompareTo(current) == 0);
-				if (first == null || first.CompareTo(current) != 0)
-				{
-					first = Keys.Min;
-					if (first == null || first.CompareTo(current) != 0)
-					{
-						first = null;
-					}
-				}
 	
 				bool ret = true;
 				if (first != null)

@@ -12,11 +12,6 @@ namespace TorneLor.utility
 	public class CacheMap<K, V>
 	{
 		private readonly HashMap<K, V> CACHE;
-		/// <summary>
-		/// HashSet has no defined enumeration order, so removing a key and adding it back does not
-		/// guarantee it moves to the end; the "first" key is not always the oldest.
-		/// </summary>
-		private readonly ISet<K> FIFO_KEYS;
 		private readonly LinkedList<K> FIFO_ORDER;
 
 		private readonly int maxSize;
@@ -24,15 +19,12 @@ namespace TorneLor.utility
 		public CacheMap(int maxSize)
 		{
 			CACHE = new HashMap<K, V>();
-			FIFO_KEYS = new HashSet<K>();
 			FIFO_ORDER = new LinkedList<K>();
 			this.maxSize = maxSize;
 		}
 
 		private void updateFifo(K key)
 		{
-			FIFO_KEYS.Remove(key);
-			FIFO_KEYS.Add(key);
 			FIFO_ORDER.Remove(key);
 			FIFO_ORDER.AddLast(key);
 		}
@@ -60,7 +52,6 @@ namespace TorneLor.utility
         		if (old != null)
         		{
         			FIFO_ORDER.RemoveFirst();
-        			FIFO_KEYS.Remove(old);
         			CACHE.Remove(old);
         		}
         	}
@@ -74,7 +65,7 @@ namespace TorneLor.utility
 				// A key that is not present takes HashMap's indexer behaviour, and it is not
 				// added to the key set.
 				value = CACHE[key];
-				if (CACHE.Keys.Contains(key))
+				if (CACHE.ContainsKey(key))
 				{
 					updateFifo(key);
 				}
@@ -93,7 +84,6 @@ namespace TorneLor.utility
 				// key set.
 				if (value != null)
 				{
-					FIFO_KEYS.Remove(key);
 					FIFO_ORDER.Remove(key);
 				}
         	}

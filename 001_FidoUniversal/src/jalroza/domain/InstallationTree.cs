@@ -450,26 +450,11 @@ namespace FidoUniversal.jalroza.domain {
 		}
 
 		/// <summary>
-		/// Counts points under the branch by recursing with a path built from each child. child is
-		/// used without a null check.
+		/// Counts points under the branch the path leads to. The branch is used without a null
+		/// check.
 		/// </summary>
 		public virtual int getPointCount(TxtInstallation installation) {
-			int count = 0;
-			InstallationChild child = this.getChild(installation);
-			if (child.hasChildren()) {
-				foreach (InstallationChild gc in child.ListChildren.Values) {
-					TxtInstallation inst = new TxtInstallation();
-					inst.ZoneID = gc.ZoneID;
-					inst.ManagerID = gc.ManagerID;
-					inst.PlantID = gc.PlantID;
-					inst.SystemID = gc.SystemID;
-					inst.PointID = null;
-					count += countPoints(gc);
-				}
-			} else if (child.hasInstallations()) {
-				count = child.ListInstallations.Count;
-			}
-			return count;
+			return countPoints(this.getChild(installation));
 		}
 
 		private int countPoints(InstallationChild node) {

@@ -29,12 +29,6 @@ namespace GalviNia.action.application
 		protected internal abstract A Account{ get; }
 		
 		
-		/// <summary>
-		/// The request-id indicates from which service instance the
-		/// dispatching request was sent...never equals to 0
-		/// </summary>
-		private static int REQUESTID = 0;
-		
 		private bool errors;
 		private bool running;
 		
@@ -115,7 +109,8 @@ namespace GalviNia.action.application
 	}
 	
 	/// <summary>
-	/// Request-id counter shared by all account types of ApplicationAction.
+	/// The request-id indicates from which service instance the dispatching request was sent,
+	/// never equals to 0; one counter is shared by all account types of ApplicationAction.
 	/// </summary>
 	internal static class ApplicationActionRequestCounter
 	{
