@@ -39,7 +39,6 @@ namespace FidoUniversal.utility
                             try
                             {
                                 outStream = destination.OpenFile(true);
-                                outStream.SetLength(0);
 
                                 // The copy runs synchronously inside the continuation, so the
                                 // outer Wait covers the whole write before the stream is closed.

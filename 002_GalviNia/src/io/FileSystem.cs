@@ -1420,7 +1420,6 @@ namespace GalviNia.io
                 long time = DateTimeHelperClass.CurrentUnixTimeMillis();
                 input = source.OpenFile(false);
                 output = destination.OpenFile(true);
-                output.SetLength(0);
                 sbyte[] buffer = new sbyte[1024];
                 int length;
                 while ((length = input.Read((byte[])(object)buffer, 0, buffer.Length)) > 0)

@@ -776,6 +776,12 @@ namespace TorneLor.io
 					// are not tracked.
 					st.Seek(st.Length, System.IO.SeekOrigin.Begin);
 				}
+				else if ((st != null) && write)
+				{
+					// Writing without append replaces the content, so no tail of a longer old file
+					// remains.
+					st.SetLength(0);
+				}
 			}
 			catch (System.Exception)
 			{
