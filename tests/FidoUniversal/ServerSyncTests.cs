@@ -175,7 +175,9 @@ namespace Tests.FidoUniversal
 			var steps = new List<string>();
 			while (steps.LastOrDefault() != "ServerSync.SyncPhotos")
 			{
-				string step = (string)JObject.FromObject(calls.Next("notifyAsync", m => m.asyncFunctionName == "onServerSyncProgress").data)["currentStepInfo"];
+				JObject progress = JObject.FromObject(calls.Next("notifyAsync", m => m.asyncFunctionName == "onServerSyncProgress").data);
+				Assert.InRange((double)progress["currentStepPercentage"], 0, 100);
+				string step = (string)progress["currentStepInfo"];
 				if (steps.LastOrDefault() != step) steps.Add(step);
 			}
 			Assert.Equal(new[] { "ServerSync.SyncUsers", "ServerSync.SyncInstallations", "ServerSync.SyncActivities", "ServerSync.SyncPhotos" }, steps);

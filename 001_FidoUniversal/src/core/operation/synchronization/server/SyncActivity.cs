@@ -573,8 +573,8 @@ namespace FidoUniversal.core.operation.synchronization.server
                     // gives 37.5. A total of 0 reports 0% instead of dividing by zero.
                     progressPerCent = ((progress * 100.0) / total);
                 }
-                // currentPhase starts at 0, so events for the first phase report 0 of 6.
-                source.listener.onProgress(currentPhase, totalPhases, description, progressPerCent, null);
+                // currentPhase counts from 0; phases are reported from 1, so the first is 1 of 6.
+                source.listener.onProgress(currentPhase + 1, totalPhases, description, progressPerCent, null);
             }
 
             public void onPhaseComplete(bool success)
