@@ -38,6 +38,7 @@ namespace Tests.FidoUniversal
 			Assert.True(found.success);
 			JToken listed = JArray.FromObject(found.data).Single();
 			Assert.Equal(("G2-4711", 4711), ((string)listed["deviceName"], (int)listed["deviceID"]));
+			Assert.Equal(0, Established(device.Port));
 
 			Message none = Call(context, calls, "ScanDevices", new { bleScan = false, url = "127.0.0.1:" + Tests.Protocol.Net.FreePort(), autoconnect = false });
 			Assert.False(none.success);
@@ -64,6 +65,11 @@ namespace Tests.FidoUniversal
 				Assert.False(Call(context, calls, "DisconnectDevice", new { deviceUrl = "127.0.0.1:" + device.Port }).success);
 				Assert.True(Call(context, calls, "DisconnectDevice", connected).success);
 				Assert.Null(context.deviceManager.GetSimpleDeviceInfo());
+
+				// A device whose birth carries no device id is not recognized, and its link is closed.
+				using DevicePeer unknown = StartDevice(1, 0);
+				Assert.False(Call(context, calls, "ConnectDevice", new { deviceUrl = "127.0.0.1:" + unknown.Port }).success);
+				Assert.Equal(0, Established(unknown.Port));
 			}
 			finally
 			{

@@ -102,6 +102,13 @@ namespace Tests.FidoUniversal
 			return calls.Next("notifyCallback", m => m.requestId == id);
 		}
 
+		/// <summary>The connections this machine holds open to the port, as their client.</summary>
+		public static int Established(int port)
+		{
+			return System.Linq.Enumerable.Count(System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections(),
+				c => c.RemoteEndPoint.Port == port && c.State == System.Net.NetworkInformation.TcpState.Established);
+		}
+
 		/// <summary>Sends a move of the given mode and gives the view shown next, past the progress view.</summary>
 		public static Message View(CoreContext context, JsCalls calls, int mode, object data)
 		{

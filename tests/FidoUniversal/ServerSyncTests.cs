@@ -161,6 +161,25 @@ namespace Tests.FidoUniversal
 		}
 
 		[Fact]
+		public void ActivitySyncronizationTakesTheUsersOfTheSyncServerAndClosesItsConnection()
+		{
+			Domain domain = selectServerDomain(Tests.Protocol.Net.FreePort());
+			string server = Environment.GetEnvironmentVariable("FIDO_SYNC_SERVER");
+			Environment.SetEnvironmentVariable("FIDO_SYNC_SERVER", "127.0.0.1:" + peer.Port);
+			try
+			{
+				using var calls = new JsCalls();
+				Assert.True(Call(context, calls, "ActivitySyncronization", null).success);
+				Assert.Equal(0, Established(peer.Port));
+				Assert.True(context.doLogin(domain.DomainID.Value, "marco", "marco1", false, "en"));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("FIDO_SYNC_SERVER", server);
+			}
+		}
+
+		[Fact]
 		public void ManualServerSynchronizationThroughThePageThenWithTheServerStoppedFailsWithError2()
 		{
 			Domain domain = selectServerDomain(peer.Port);

@@ -126,6 +126,9 @@ namespace Tests.Protocol
 			Assert.Equal(new int?[] { 4321, 0x00A1B2C3, 17, 4 }, new[] { birth.DeviceID, birth.MacAddress, birth.FirmwareVersion, birth.DeviceClass });
 			Assert.Equal(new DateTime(2025, 1, 2, 3, 4, 5), birth.SenderTime);
 			Assert.True(response.ResponseSuccess);
+			// A binary message of a concrete kind is wrapped in its header, then in a transport message.
+			var transport = Assert.IsType<GalviNia.message.tcp.TcpTransportMessage>(bridge.newTcpRequest<BinMessage, BinHeader>(new BinBirth()).Message);
+			Assert.IsType<BinBirth>(Assert.IsType<BinHeader>(transport.Message).Message);
 			client.close();
 			server.close();
 		}

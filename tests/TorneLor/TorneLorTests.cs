@@ -69,6 +69,7 @@ namespace Tests.TorneLor
 			Assert.True(array.match("fw.zip", false));
 			Assert.Equal(1, array.MatchIndex);
 			Assert.False(array.match("fw.txt", false));
+			Assert.Equal(new[] { "*.hex", "*.zip" }, array.ListMatchers);
 		}
 
 		[Fact]
@@ -121,6 +122,10 @@ namespace Tests.TorneLor
 				reader.execute();
 				Assert.Equal(new object[] { "first", "2", "third" }, reader.ListRows.Cast<object>().ToArray());
 			}
+			// With no local file the rows come from the address; one that cannot be read is an error.
+			var unreachable = new FileReader(null, "http://127.0.0.1:" + Tests.Protocol.Net.FreePort() + "/rows.txt", null, null);
+			unreachable.execute();
+			Assert.True(unreachable.ErrorOnLastResult);
 		}
 
 		[Fact]

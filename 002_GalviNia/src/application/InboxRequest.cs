@@ -157,10 +157,10 @@ namespace GalviNia.application
 
 				AFile output = FileSystem.getInboxTxtActivity(deviceID.Value, activity.ActivityDateTimeStart.Value, this.activity.ActivityScope.Value);
 				this.source = FileSystem.Instance.get(output);
-				// The file name is built from the start time, so on a clash the code waits until
-				// just past the next whole second and retries. For example, at 12345 ms into the
-				// epoch it sleeps 1001 - 345 = 656 ms.
-				while (this.source != null)
+				// The file name is built from the start time, so while a file of that name exists the
+				// code waits until just past the next whole second and retries. For example, at
+				// 12345 ms into the epoch it sleeps 1001 - 345 = 656 ms.
+				while (this.source.exists())
 				{
 					logger.error("OUTPUT FILE \"{0}\" ALREADY EXIST!", output);
 					this.source.dispose();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
 using TorneLor.utility;
@@ -518,12 +517,21 @@ namespace GalviNia.encode
 			}
 			else if (instance is ICollection)
 			{
-				Collection<object> icollection = instance as Collection<object>;
+				ICollection icollection = (ICollection) instance;
 				IList list = new List<object>();
-				list.Add(icollection);
+				foreach (object element in icollection)
+				{
+					list.Add(element);
+				}
+				valueRemoved = list[index];
 				list.RemoveAt(index);
-				icollection.Clear();
-				icollection.Add(list);
+				// A collection that is not a list is rebuilt through its own Clear and Add.
+				instance.GetType().GetMethod("Clear").Invoke(instance, null);
+				MethodInfo add = instance.GetType().GetMethod("Add");
+				foreach (object element in list)
+				{
+					add.Invoke(instance, new object[] { element });
+				}
 			}
 			else
 			{

@@ -960,21 +960,21 @@ namespace GalviNia.io
 
 			if (typeof(TcpHeader) == headerClass)
 			{
-				// Convert.ChangeType throws when the message does not convert, and the exception
-				// reaches the caller. Header types other than TCP, binary and SMS give null.
-				TcpMessage tcpMessage = (TcpMessage)Convert.ChangeType(message, typeof(TcpMessage));
+				// A message of another kind throws on the cast, and the exception reaches the
+				// caller. Header types other than TCP, binary and SMS give null.
+				TcpMessage tcpMessage = (TcpMessage)(object)message;
 
 				request = (object)newTcpRequest(messageType, tcpMessage) as T;
 			}
 		    else if (typeof(BinHeader) == headerClass)
 			{
-				BinMessage binMessage = (BinMessage)Convert.ChangeType(message, typeof(BinMessage));
+				BinMessage binMessage = (BinMessage)(object)message;
 
 				request = (object)newBinRequest(messageType, binMessage) as T;
 			}
 		    else if (typeof(SmsHeader) == headerClass)
 		    {
-		        SmsMessage smsMessage = (SmsMessage)Convert.ChangeType(message, typeof(SmsMessage));
+		        SmsMessage smsMessage = (SmsMessage)(object)message;
 
 		        request = (object)newSmsRequest(messageType, smsMessage, null, null) as T;
             }

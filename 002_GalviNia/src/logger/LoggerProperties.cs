@@ -17,13 +17,12 @@ namespace GalviNia.logger {
 		//
 		private static readonly LoggerProperties SINGLETON;
 		/// <summary>
-		/// The instance is built before the policy is set, so unless properties was already set its
-		/// constructor sees null and leaves all global verbosities and matchers null, which lets
-		/// everything through.
+		/// The policy is set before the instance is built, so its constructor reads the global
+		/// verbosities and matchers from it.
 		/// </summary>
 		static LoggerProperties() {
-			SINGLETON = new LoggerProperties();
 			setProperties(new GalviNia.io.GalviNiaPolicy());
+			SINGLETON = new LoggerProperties();
 		}
 
 

@@ -68,24 +68,28 @@ namespace GalviNia.service
             I clientInstance = default(I);
             try
             {
-                // The localhost check comes first, so a remote client is refused even when there
-                // are free slots.
-                if (context.OnlyLocalhost && !isLocalhost(client))
+                // The count check and the insert hold the same lock as removeClientInstance.
+                lock (this)
                 {
-                    logger.error(string.Format("CLIENT {0} FORCEFULLY REJECTED DUE LOCALHOST POLICY VIOLATION!", new object[]{client}), new object[]{client});
-                    client.DisconnectAsync();
-                }
-                else if (context.MaxThreads <= 0 || listClients.Count < context.MaxThreads)
-                {
-                    int? requestID = genRequestID();
-                    clientInstance = newClientInstance(requestID, client);
-                    listClients[requestID] = clientInstance;
-                    System.Threading.Tasks.Task.Factory.StartNew(clientInstance.run, System.Threading.Tasks.TaskCreationOptions.LongRunning);
-                }
-                else
-                {
-                    logger.error(string.Format("CLIENT {0} FORCEFULLY REJECTED DUE MAX THREADS {1} EXCEEDED!", new object[]{client, context.MaxThreads}), new object[]{client, context.MaxThreads});
-                    client.Dispose();
+                    // The localhost check comes first, so a remote client is refused even when there
+                    // are free slots.
+                    if (context.OnlyLocalhost && !isLocalhost(client))
+                    {
+                        logger.error(string.Format("CLIENT {0} FORCEFULLY REJECTED DUE LOCALHOST POLICY VIOLATION!", new object[]{client}), new object[]{client});
+                        client.DisconnectAsync();
+                    }
+                    else if (context.MaxThreads <= 0 || listClients.Count < context.MaxThreads)
+                    {
+                        int? requestID = genRequestID();
+                        clientInstance = newClientInstance(requestID, client);
+                        listClients[requestID] = clientInstance;
+                        System.Threading.Tasks.Task.Factory.StartNew(clientInstance.run, System.Threading.Tasks.TaskCreationOptions.LongRunning);
+                    }
+                    else
+                    {
+                        logger.error(string.Format("CLIENT {0} FORCEFULLY REJECTED DUE MAX THREADS {1} EXCEEDED!", new object[]{client, context.MaxThreads}), new object[]{client, context.MaxThreads});
+                        client.Dispose();
+                    }
                 }
             }
             catch (Exception e)
@@ -114,8 +118,7 @@ namespace GalviNia.service
         }
 
         /// <summary>
-        /// The lock on this protects only removal here; inserts in getClientInstance happen without
-        /// it.
+        /// Holds the lock on this, as the count check and insert in getClientInstance do.
         /// </summary>
         protected internal virtual void removeClientInstance(int? requestID)
         {

@@ -183,13 +183,14 @@ namespace TorneLor.io
 					  try
 					  {
 						// Web fallback runs only when the local file could not be opened; a
-						// failure leaves the stream null, giving no rows.
+						// failure is passed on and marks the result as an error.
 						isFile = WebRequest.Create(inputUrl).GetResponseAsync().Result.GetResponseStream();
 						int pos = inputUrl.LastIndexOf("/", System.StringComparison.Ordinal);
 						string ts = inputUrl.Substring(pos, inputUrl.Length - pos);
 					  }
 					  catch (System.Exception)
 					  {
+						throw;
 					  }
 					}
 				}

@@ -27,7 +27,7 @@ namespace TorneLor.matcher
 		{
 			if (list != null)
 			{
-				return list.ToString();
+				return StringUtility.formatCollection((System.Collections.IList) list, "");
 			}
 			return "[]";
 		}

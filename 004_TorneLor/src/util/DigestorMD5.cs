@@ -20,6 +20,14 @@ namespace TorneLor.util
 			}
 		}
 
+		public static string digestMD5(byte[] bytes)
+		{
+			using (MD5 md5 = MD5.Create())
+			{
+				return toHex(md5.ComputeHash(bytes));
+			}
+		}
+
 		public static string digestMD5(AFile file)
 		{
 			return fileMD5(file.AbsolutePath, null, true);

@@ -199,6 +199,10 @@ namespace FidoUniversal.core.device
                     currentDevice.InitSimpleDevice();
                     requestManager.SyncUnlock();
                 }
+                else
+                {
+                    bridge.close();
+                }
             }
             
             return success;
@@ -293,6 +297,10 @@ namespace FidoUniversal.core.device
                              ElrarexDeviceConnectedEventArgs args = new ElrarexDeviceConnectedEventArgs() { SimpleDevice = this.currentDevice.SimpleDevice };
                              this.ElrarexDeviceConnected?.Invoke(this, args);
                         }
+                        else
+                        {
+                            bridgeObj.close();
+                        }
                     }                    
                 }
                 else
@@ -359,6 +367,7 @@ namespace FidoUniversal.core.device
                     }
                 }
 
+                bridge.close();
             }
 
             return devices;

@@ -95,6 +95,7 @@ namespace GalviNia.action.core {
                   
               } else {
                 
+                activityRequestInbox = ActivityProcess.SUCCESS;
                 logger.info("USER REQUEST SUCCESSFULLY MOVED TO \"{0}\", REQUEST " +
                   "WILL NOT BE PROCESSED ANYMORE!", activityDirectory);
               }

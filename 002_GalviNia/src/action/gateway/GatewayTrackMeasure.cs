@@ -307,7 +307,7 @@ namespace GalviNia.action.gateway
             return result;
         }
 
-        private bool ensureDateDifferent(Logger logger, DateTime dt1, DateTime dt2, String error)
+        private bool ensureDateDifferent(Logger logger, DateTime? dt1, DateTime? dt2, String error)
         {
             bool result = true;
 
@@ -366,7 +366,7 @@ namespace GalviNia.action.gateway
                 return false;
             }
 
-            if (!ensureDateDifferent(logger, ccbd.Value, cced.Value, $"INTEGRITY VIOLATION OF TRACK MEASURE DUE SAME ({ccbd.Value}, " + $"{cced.Value}) REQUEST PAGE DATES!"))
+            if (!ensureDateDifferent(logger, ccbd, cced, $"INTEGRITY VIOLATION OF TRACK MEASURE DUE SAME ({ccbd}, " + $"{cced}) REQUEST PAGE DATES!"))
             {
                 return false;
             }
@@ -402,7 +402,7 @@ namespace GalviNia.action.gateway
                 return false;
             }
 
-            if (!ensureDateDifferent(logger, ccbd.Value, cced.Value, $"INTEGRITY VIOLATION OF TRACK MEASURE DUE SAME ({ccbd.Value}, " + $"{cced.Value}) RESPONSE PAGE DATES!"))
+            if (!ensureDateDifferent(logger, ccbd, cced, $"INTEGRITY VIOLATION OF TRACK MEASURE DUE SAME ({ccbd}, " + $"{cced}) RESPONSE PAGE DATES!"))
             {
                 return false;
             }
@@ -819,10 +819,10 @@ namespace GalviNia.action.gateway
                 bool goNext = true;
                 while (DeviceReady & goNext && ipageTrack.MoveNext())
                 {
-                    _ = ipageTrack.Current;
+                    PageTrack pageTrack = ipageTrack.Current;
 
-                    int pageType = PageTrack.PageType.Value;
-                    IEnumerator<int?> imt = ((IEnumerable<int?>)PageTrack.MeasureTypes).GetEnumerator();
+                    int pageType = pageTrack.PageType.Value;
+                    IEnumerator<int?> imt = ((IEnumerable<int?>)pageTrack.MeasureTypes).GetEnumerator();
 
                     while (DeviceReady & goNext && imt.MoveNext())
                     {
@@ -944,13 +944,13 @@ namespace GalviNia.action.gateway
 
                     if (io != null)
                     {
-                        msg = io.newBinRequest(8, track);
+                        msg = io.newBinRequest(8, measure);
                     }
                     else
                     {
                         msg = new BinHeader();
                         msg.MessageType = 8;
-                        msg.Message = track;
+                        msg.Message = measure;
                     }
 
                     result.Add(msg);

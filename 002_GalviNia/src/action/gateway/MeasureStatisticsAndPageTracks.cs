@@ -133,7 +133,7 @@ namespace GalviNia.action.gateway
 
     /// <summary>
     /// Pairs a page type with the measure types it carries; the subclasses fix those values through
-    /// properties that hide the static ones.
+    /// properties that override the ones set here.
     /// </summary>
     internal class PageTrack
     {
@@ -149,14 +149,10 @@ namespace GalviNia.action.gateway
             MeasureTypes = measureTypes;
         }
 
-        /// <summary>
-        /// These are static, so every instance built with arguments overwrites the values that all
-        /// others read.
-        /// </summary>
-        public static int? PageType {get; private set;}
-        public static int?[] MeasureTypes {get; private set;}
+        public virtual int? PageType {get; private set;}
+        public virtual int?[] MeasureTypes {get; private set;}
 
-        public static string ToString()
+        public override string ToString()
         {
             AStringBuilder asb = new AStringBuilder();
             asb.Append("PAGETYPE=")
@@ -177,7 +173,7 @@ namespace GalviNia.action.gateway
         {
         }
 
-        public int? PageType
+        public override int? PageType
         {
             get
             {
@@ -185,7 +181,7 @@ namespace GalviNia.action.gateway
             }
         }
 
-        public int?[] MeasureTypes
+        public override int?[] MeasureTypes
         {
             get
             {
@@ -197,7 +193,7 @@ namespace GalviNia.action.gateway
 
     internal class PageReport : PageTrack
     {
-        public int? PageType
+        public override int? PageType
         {
             get
             {
@@ -205,7 +201,7 @@ namespace GalviNia.action.gateway
             }
         }
 
-        public int?[] MeasureTypes
+        public override int?[] MeasureTypes
         {
             get
             {
@@ -216,7 +212,7 @@ namespace GalviNia.action.gateway
 
     internal class PageIntensive : PageTrack
     {
-        public int? PageType
+        public override int? PageType
         {
             get
             {
@@ -224,7 +220,7 @@ namespace GalviNia.action.gateway
             }
         }
 
-        public int?[] MeasureTypes
+        public override int?[] MeasureTypes
         {
             get
             {
@@ -235,7 +231,7 @@ namespace GalviNia.action.gateway
 
     internal class PageResampledIntensive : PageTrack
     {
-        public int? PageType
+        public override int? PageType
         {
             get
             {
@@ -243,7 +239,7 @@ namespace GalviNia.action.gateway
             }
         }
 
-        public int?[] MeasureTypes
+        public override int?[] MeasureTypes
         {
             get
             {
@@ -254,7 +250,7 @@ namespace GalviNia.action.gateway
 
     internal class PageCommon : PageTrack
     {
-        public int? PageType
+        public override int? PageType
         {
             get
             {
@@ -262,7 +258,7 @@ namespace GalviNia.action.gateway
             }
         }
 
-        public int?[] MeasureTypes
+        public override int?[] MeasureTypes
         {
             get
             {

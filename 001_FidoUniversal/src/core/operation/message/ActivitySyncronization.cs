@@ -41,6 +41,7 @@ namespace FidoUniversal.core.operation.message
                 {
                     syncInstallations.execute();
                 }
+                bridge.close();
             }
 			return true;
 		}

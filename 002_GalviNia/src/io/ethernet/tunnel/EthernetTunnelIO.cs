@@ -105,13 +105,6 @@ namespace GalviNia.io.ethernet.tunnel {
 			System.Threading.Tasks.Task.Factory.StartNew(new ClientListener(this, exitPort, this).run, System.Threading.Tasks.TaskCreationOptions.LongRunning);
 
 
-			// Never returns, so Main starts only the first active tunnel.
-			while (true) {
-				MonitorUtility.sleeping(100000);
-
-			}
-
-
 			
 
 
@@ -145,6 +138,13 @@ namespace GalviNia.io.ethernet.tunnel {
 							new EthernetTunnelIO(new Logger(2, propertieFilename), tunnelProperties.getIntegerKey("%s.EntryPort", -1), tunnelProperties.getIntegerKey("%s.ExitPort", -1), tunnelProperties.getIntegerKey("%s.Timeout", 1000), tunnelProperties.getIntegerKey("%s.BufferLength", 1024)).start();
 						}
 					}
+				}
+
+				// start returns once a tunnel's channels run, so every active tunnel is started
+				// before the program waits here for good.
+				while (true) {
+					MonitorUtility.sleeping(100000);
+
 				}
 
 

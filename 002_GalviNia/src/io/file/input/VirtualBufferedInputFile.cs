@@ -12,10 +12,23 @@ namespace GalviNia.io.file.input
 			name = filename;
 		}
 
+		public override string Name
+		{
+			get { return name; }
+		}
+
+		/// <summary>
+		/// Measures and hashes the given bytes, as there is no file behind them.
+		/// </summary>
 		public override void process()
 		{
-			base.process();
-		    hash = DigestorMD5.digestMD5(file);
+			size = bytes.Length;
+			totalPackets = (int) size / packetSize;
+			if (size % packetSize > 0)
+			{
+				totalPackets++;
+			}
+		    hash = DigestorMD5.digestMD5(bytes);
 			System.GC.Collect();
 		}
 	}
