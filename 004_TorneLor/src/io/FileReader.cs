@@ -180,18 +180,11 @@ namespace TorneLor.io
 					}
 					else
 					{
-					  try
-					  {
 						// Web fallback runs only when the local file could not be opened; a
-						// failure is passed on and marks the result as an error.
+						// failure reaches the catch below and marks the result as an error.
 						isFile = WebRequest.Create(inputUrl).GetResponseAsync().Result.GetResponseStream();
 						int pos = inputUrl.LastIndexOf("/", System.StringComparison.Ordinal);
 						string ts = inputUrl.Substring(pos, inputUrl.Length - pos);
-					  }
-					  catch (System.Exception)
-					  {
-						throw;
-					  }
 					}
 				}
 
