@@ -2,7 +2,8 @@
 // over System.Net.Sockets with only the members this project calls. A client's streams read and
 // write the connected socket; a read that outlasts ReadTimeout throws TimeoutException (0 or less
 // waits without limit), and once the peer has closed the connection, or the client is
-// disconnected, ReadStream and WriteStream are null. A listener accepts on every interface and
+// disconnected, ReadStream and WriteStream are null; disposing a client whose connect is pending
+// ends the connect. A listener accepts on every interface and
 // takes a connection out of the backlog only while ConnectionReceived has a handler.
 using System;
 using System.IO;
@@ -86,9 +87,20 @@ namespace Sockets.Plugin
 		public async Task ConnectAsync(string address, int port)
 		{
 			TcpClient tcp = new TcpClient();
+			lock (sync)
+			{
+				client = tcp;
+			}
 			try
 			{
 				await tcp.ConnectAsync(address, port).ConfigureAwait(false);
+				lock (sync)
+				{
+					if (client != tcp)
+					{
+						throw new ObjectDisposedException(nameof(TcpSocketClient));
+					}
+				}
 			}
 			catch
 			{

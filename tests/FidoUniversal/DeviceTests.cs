@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using FidoUniversal.core;
 using FidoUniversal.domain;
 using FidoUniversal.domain.js;
@@ -66,10 +69,25 @@ namespace Tests.FidoUniversal
 				Assert.True(Call(context, calls, "DisconnectDevice", connected).success);
 				Assert.Null(context.deviceManager.GetSimpleDeviceInfo());
 
-				// A device whose birth carries no device id is not recognized, and its link is closed.
+				// A device whose birth carries no device id is not recognized, and its link is closed,
+				// as is the link of the device that was current.
+				Assert.True(Call(context, calls, "ConnectDevice", new { deviceUrl = "127.0.0.1:" + device.Port }).success);
 				using DevicePeer unknown = StartDevice(1, 0);
 				Assert.False(Call(context, calls, "ConnectDevice", new { deviceUrl = "127.0.0.1:" + unknown.Port }).success);
 				Assert.Equal(0, Established(unknown.Port));
+				Assert.Equal(0, Established(device.Port));
+
+				// A connect that the device does not take within the timeout is ended, so the link
+				// the device takes later is not opened.
+				TcpListener busy = new TcpListener(IPAddress.Loopback, 0);
+				busy.Start(0);
+				int busyPort = ((IPEndPoint)busy.LocalEndpoint).Port;
+				using (new TcpClient("127.0.0.1", busyPort))
+					Assert.False(Call(context, calls, "ConnectDevice", new { deviceUrl = "127.0.0.1:" + busyPort }).success);
+				busy.AcceptTcpClient().Dispose();
+				Thread.Sleep(6000);
+				Assert.Equal(0, Established(busyPort));
+				busy.Stop();
 			}
 			finally
 			{

@@ -180,6 +180,9 @@ namespace FidoUniversal.core.device
 
         public Boolean StartEthernetCommunication(string url)
         {
+            // The previous link is closed first, so a failed attempt leaves no current device.
+            ResetDevice();
+
             GalviNia.io.ethernet.EthernetIO io = new GalviNia.io.ethernet.EthernetIO(new Logger("FidoDeviceCommunication"));
 
             // Connection timeout of 3000 ms.

@@ -367,8 +367,9 @@ namespace GalviNia.io.ethernet {
 
 			try {
 				client = new TcpSocketClient();
-				// Wait returns false when the timeout passes; the pending connect is left running.
+				// Wait returns false when the timeout passes; the pending connect is then disposed.
 				result = client.ConnectAsync(host, port).Wait(timeout);
+				if (!result) client.Dispose();
 
 			} catch (Exception x) {
 				client.Dispose();
@@ -383,6 +384,7 @@ namespace GalviNia.io.ethernet {
 				try {
 					client = new TcpSocketClient();
 					result = client.ConnectAsync(proxyHost, proxyPort).Wait(timeout);
+					if (!result) client.Dispose();
 					
 				} catch (Exception x) {
 					client.Dispose();
