@@ -14,10 +14,7 @@ namespace TorneLor.util
 	{
 		public static string digestMD5(string text)
 		{
-			using (MD5 md5 = MD5.Create())
-			{
-				return toHex(md5.ComputeHash(Encoding.UTF8.GetBytes(text)));
-			}
+			return digestMD5(Encoding.UTF8.GetBytes(text));
 		}
 
 		public static string digestMD5(byte[] bytes)
